@@ -1,0 +1,36 @@
+using UnityEngine.UI;
+using UnityEngine;
+using DG.Tweening;
+
+/// <summary>
+/// Relays book and page animation events to the controller. Unity calls these by method name, so
+/// renaming breaks the clips; without a controller they do nothing.
+/// </summary>
+public class CBonusGameAnimDelegatePharaohsRing : MonoBehaviour
+{
+	public CBonusGamePharaohsRing BonusGameController;
+	//*************************************************************
+	public void AnimationOpenBookCompleted()
+	{
+		if (BonusGameController != null)
+		{
+			BonusGameController.AnimationOpenBookCompleted();
+		}
+	}
+	//*************************************************************
+	public void AnimationOpenPageStart()
+	{
+		if (BonusGameController != null)
+		{
+			BonusGameController.AnimationOpenPageStart();
+		}
+	}
+	//*************************************************************
+	public void AnimationOpenPageCompleted()
+	{
+		if (BonusGameController != null)
+		{
+			BonusGameController.AnimationOpenPageCompleted();
+		}
+	}
+}

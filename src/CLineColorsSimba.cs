@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CLineColorsSimba : MonoBehaviour
+{
+    public Color ScatterColor;
+
+    public Color[] LineColors = null;
+}

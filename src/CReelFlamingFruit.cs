@@ -1,0 +1,124 @@
+using UnityEngine;
+
+public class CReelFlamingFruit : MonoBehaviour
+{
+	private int SymbolShiftedOnMove = 44;
+	public CSymbolFlamingFruit[] BaseSymbols;
+	public string[] PrefixSymbols;
+	private CSlotMachineFlamingFruit m_SlotMachine;
+
+	private CSymbolFlamingFruit[] m_Symbols;
+
+	public void Init(CSlotMachineFlamingFruit _SlotMachine, int _ReelIndex)
+	{
+		m_SlotMachine = _SlotMachine;
+
+		Vector2 CellSize = m_SlotMachine.GetCellSize();
+		int ReelsCount = m_SlotMachine.GetReelsCount();
+		// Integer halving centres the reels. With 5 reels, reel 0 sits at -2 cells and reel 4 at
+		// +2.
+		transform.position = new Vector3((_ReelIndex - ReelsCount / 2) * CellSize.x, transform.position.y, transform.position.z);
+
+		int SymbolsCount = BaseSymbols.GetLength(0);
+
+		int SymbolInitialIndex = -SymbolsCount / 10; //Почему 10? При ращзых доработках может сломаться вся логика изза SymbolShiftedOnMove, который регулирует расположение символов на барабанах для исключения нескольких уникальных символов на одном барабане
+
+		Debug.LogError("number = " + SymbolInitialIndex);
+
+		// Create slot reel
+		m_Symbols = new CSymbolFlamingFruit[SymbolsCount];
+
+		for (int SymbolIndex = 0; SymbolIndex < SymbolsCount; ++SymbolIndex)
+		{
+			CSymbolFlamingFruit NewSymbol = GameObject.Instantiate(BaseSymbols[SymbolIndex]);
+			// With 20 symbols, SymbolInitialIndex is -2, so the bounds passed are 18 and -2 cell
+			// heights.
+			NewSymbol.Init(m_SlotMachine, _ReelIndex, CellSize.y * (SymbolsCount + SymbolInitialIndex), CellSize.y * SymbolInitialIndex);
+			// With 20 symbols, the column runs from -2 to 17 cells.
+			NewSymbol.SetPosition(new Vector2(transform.position.x, (SymbolIndex + SymbolInitialIndex) * CellSize.y));
+			NewSymbol.GetComponent<Transform>().SetParent(transform);
+			m_Symbols[SymbolIndex] = NewSymbol;
+		}
+	}
+
+	/// <summary>
+	/// Init must run first, because m_Symbols stays null until then. Returns how many symbols were
+	/// started.
+	/// </summary>
+	public int StartSpin(float _MaxSpinTime, float _ScrollSpeed, float _SpinDelay, int _RandomIndex)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.StartSpin(_MaxSpinTime, _ScrollSpeed,_SpinDelay, _RandomIndex); 
+		}
+		
+		return m_Symbols.Length;
+	}
+
+	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.СontinueSpin(_ScrollTime, _ScrollSpeed);
+		}
+	}
+
+	public void StopSpin()
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.StopSpin();
+		}
+	}
+
+	public void MoveOn(int _Index)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.MoveOn(_Index);
+		}
+	}
+	// метод проверки уникальных символов
+	public int GetSpinOffsetWithoutScatter(int _RandomizeMoveIndex)
+	{
+		foreach(var symbol in m_Symbols)
+		{
+			if(symbol.GetSymbolType() == ESymbolTypeFlamingFruit.ST_SCATTER)
+			{
+				int EnteredValue = symbol.GetIndexOnReel() - SymbolShiftedOnMove - _RandomizeMoveIndex;
+				// Index 50 with offset 3 gives 3, which is returned as 4. Without a scatter in
+				// range, the offset is returned unchanged.
+				if(EnteredValue >= 0 && EnteredValue < CSlotMachineBase.SymbolsCount)
+				{
+					return EnteredValue + 1;
+				}
+			}
+		}
+		return _RandomizeMoveIndex;
+	}
+	public void FillDatainReel()
+	{
+		// Only active objects are searched. The first match in hierarchy order wins.
+		CSymbolFlamingFruit[] dataTransfer = gameObject.transform.parent.GetComponentsInChildren<CSymbolFlamingFruit>();
+		for(int i = 0; i < PrefixSymbols.Length;i++)
+		{
+			CSymbolFlamingFruit FinisheData = null;
+			for(int j = 0; j < dataTransfer.Length;j++)
+			{
+				if(dataTransfer[j].Prefix == PrefixSymbols[i])
+				{
+					FinisheData = dataTransfer[j];
+					break;
+				}
+			}
+			// An unmatched prefix leaves BaseSymbols[i] unchanged. Only a later Init uses new
+			// entries.
+			if(FinisheData != null)
+			{
+				BaseSymbols[i] = FinisheData;
+			}else{
+				Debug.LogError("Не найден символ с префиксом " + PrefixSymbols[i]);
+			}
+		}
+	}
+}

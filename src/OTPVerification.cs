@@ -1,0 +1,5 @@
+public class OTPVerification
+{
+    public string mobile;
+    public string otp;
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class Padding
+{
+    public float left;
+    public float right;
+    public float bottom;
+    public float top;
+}
