@@ -1,0 +1,240 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// Plays the host's part: builds scenes from the scene table, steps frames of 1/30 s, takes command
+    /// lines and prints what changed after each (texts, objects shown or hidden, scene loads, log lines).
+    /// Commands:
+    ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
+    ///                              has it, as a button, an animation event or an engine message would;
+    ///                              the selected object is @Button, else one named after the method
+    ///   wait &lt;seconds&gt;             runs frames
+    ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
+    ///   key &lt;KeyCode&gt;              presses a key for one frame
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   scene &lt;Name&gt;               loads a scene
+    ///   quit                       ends
+    /// </summary>
+    public static partial class Host
+    {
+        public const float FrameTime = 1f / 30f;
+        public static TextWriter Out = TextWriter.Null;
+        /// <summary>The part of the program the start scene belongs to: build indices are read in it.</summary>
+        public static string Part;
+        static readonly HashSet<GameObject> s_HostObjects = new HashSet<GameObject>();
+        static Dictionary<UnityEngine.Object, string> s_Texts = new Dictionary<UnityEngine.Object, string>();
+        static Dictionary<GameObject, bool> s_Active = new Dictionary<GameObject, bool>();
+        static int s_SceneLoads;
+
+        static partial void StartServices();
+
+        /// <summary>Sets the engine up (settings, services, scene builder) and loads the start scene.</summary>
+        public static void Start(string scene, TextWriter output)
+        {
+            Out = output ?? TextWriter.Null;
+            SceneDef def = SceneTable.Find(scene) ?? throw new ArgumentException("No scene " + scene + " in the scene table.");
+            Part = def.Part;
+            if (Environment.GetEnvironmentVariable("GAMESPARKS_DATA") == null)
+                Environment.SetEnvironmentVariable("GAMESPARKS_DATA", Path.Combine(AppContext.BaseDirectory, "data", "gamesparks.json"));
+            Debug.Sink = (t, m) => Out.WriteLine((t == LogType.Log ? "log: " : t.ToString().ToLowerInvariant() + ": ") + m);
+            SceneManager.SceneBuilder = Build;
+            SceneManager.SceneNames = i => SceneTable.ByIndex(i, Part)?.Name ?? i.ToString();
+            SceneManager.BuildIndexOf = n => SceneTable.Find(n, Part)?.BuildIndex ?? -1;
+            StartServices();
+            Snapshot();
+            SceneManager.LoadNow(def.Name);
+            Frame();
+            PrintChanges();
+        }
+
+        static void Build(string name)
+        {
+            SceneDef def = SceneTable.Find(name, Part);
+            if (def == null) { Out.WriteLine("error: no scene " + name + " in the scene table"); return; }
+            var build = new SceneBuild(def);
+            foreach (Type t in def.Components) build.Shared(t, t.Name);
+            def.Setup?.Invoke(build);
+        }
+
+        /// <summary>One frame of 1/30 s.</summary>
+        public static void Frame()
+        {
+            EngineLoop.Step(FrameTime);
+            Input.EndFrame();
+        }
+
+        public static void Run(float seconds)
+        {
+            int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
+            for (int i = 0; i < frames; i++) Frame();
+        }
+
+        /// <summary>The first active component of type T in the scene.</summary>
+        public static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+        /// <summary>Runs one command line; false when the line asks to quit.</summary>
+        public static bool Command(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            Out.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (words[0])
+                {
+                    case "quit": case "exit": return false;
+                    case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                    case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
+                    case "key":
+                        Input.KeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                        Frame();
+                        break;
+                    case "click":
+                        Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(x => x.name == words[1]);
+                        if (b == null) Out.WriteLine("error: no active button " + words[1]);
+                        else { b.Click(); Frame(); }
+                        break;
+                    case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    default:
+                        string button = words.Skip(1).FirstOrDefault(w => w.StartsWith("@"))?.Substring(1);
+                        Call(words[0], button, words.Skip(1).Where(w => !w.StartsWith("@")).ToArray());
+                        Frame();
+                        break;
+                }
+            }
+            catch (Exception e) { Out.WriteLine("error: " + e.Message); }
+            PrintChanges();
+            return true;
+        }
+
+        /// <summary>Calls a method by name on the first active component that has it, with its
+        /// parameters parsed from the words; a returned IEnumerator runs as a coroutine of that component.</summary>
+        public static object Call(string method, string button, params string[] args)
+        {
+            foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy))
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                {
+                    MethodInfo m = FindMethod(mb.GetType(), method, args.Length);
+                    if (m == null) continue;
+                    Select(button ?? method);
+                    object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : Default(p.ParameterType)).ToArray();
+                    object r;
+                    try { r = m.Invoke(mb, values); }
+                    catch (TargetInvocationException e) { EngineLoop.Exceptions.Add(e.InnerException); Out.WriteLine("exception: " + e.InnerException); return null; }
+                    if (r is IEnumerator routine) return mb.StartCoroutine(routine);
+                    return r;
+                }
+            Out.WriteLine("error: no active component has " + method);
+            return null;
+        }
+
+        /// <summary>The method of that name taking exactly the words given, else the one taking fewest more (defaults fill the rest).</summary>
+        static MethodInfo FindMethod(Type type, string name, int argCount)
+        {
+            return type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(m => m.Name == name && !m.IsGenericMethod && m.GetParameters().Length >= argCount)
+                .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+        }
+
+        /// <summary>Selects the clicked button: the named object, else one named after the action.</summary>
+        public static void Select(string name)
+        {
+            GameObject go = GameObject.Find(name);
+            if (go == null)
+            {
+                go = new GameObject(name);
+                s_HostObjects.Add(go);
+            }
+            EventSystem.current.SetSelectedGameObject(go);
+        }
+
+        static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(t) ? Activator.CreateInstance(t) : null; }
+
+        public static object Parse(string word, Type t)
+        {
+            if (t == typeof(string)) return word;
+            if (t == typeof(int)) return int.Parse(word, CultureInfo.InvariantCulture);
+            if (t == typeof(long)) return long.Parse(word, CultureInfo.InvariantCulture);
+            if (t == typeof(float)) return float.Parse(word, CultureInfo.InvariantCulture);
+            if (t == typeof(double)) return double.Parse(word, CultureInfo.InvariantCulture);
+            if (t == typeof(bool)) return word == "1" || word.Equals("true", StringComparison.OrdinalIgnoreCase);
+            if (t.IsEnum) return Enum.Parse(t, word);
+            if (typeof(Component).IsAssignableFrom(t)) return GameObject.Find(word)?.GetComponent(t);
+            if (t == typeof(GameObject)) return GameObject.Find(word);
+            var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
+            if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
+            return Default(t);
+        }
+
+        static void Set(string target, string value)
+        {
+            string[] parts = target.Split('.');
+            foreach (GameObject go in EngineLoop.AllGameObjects())
+                foreach (Component c in go.GetComponents<Component>())
+                {
+                    if (c.GetType().Name != parts[0]) continue;
+                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (f == null) continue;
+                    f.SetValue(c, Parse(value, f.FieldType));
+                    return;
+                }
+            Out.WriteLine("error: no field " + target);
+        }
+
+        // --- what changed ---
+        static string PathOf(GameObject go)
+        {
+            string p = go.name;
+            for (Transform t = go.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
+            return p;
+        }
+
+        static void Snapshot()
+        {
+            s_Texts = new Dictionary<UnityEngine.Object, string>();
+            s_Active = new Dictionary<GameObject, bool>();
+            foreach (GameObject go in EngineLoop.AllGameObjects())
+            {
+                if (s_HostObjects.Contains(go)) continue;
+                s_Active[go] = go.activeInHierarchy;
+                foreach (Text t in go.GetComponents<Text>()) s_Texts[t] = t.text;
+                foreach (InputField f in go.GetComponents<InputField>()) s_Texts[f] = f.text;
+            }
+            s_SceneLoads = SceneManager.LoadedScenes.Count;
+        }
+
+        /// <summary>Prints the scene loads, texts changed and objects shown or hidden since the last print.</summary>
+        public static void PrintChanges()
+        {
+            var oldTexts = s_Texts;
+            var oldActive = s_Active;
+            int oldLoads = s_SceneLoads;
+            Snapshot();
+            foreach (string s in SceneManager.LoadedScenes.Skip(oldLoads)) Out.WriteLine("scene: " + s);
+            bool loaded = SceneManager.LoadedScenes.Count > oldLoads;
+            foreach (var kv in s_Texts)
+            {
+                if (!(kv.Key is Component c) || !c.gameObject.activeInHierarchy) continue;
+                oldTexts.TryGetValue(kv.Key, out string was);
+                if (was != kv.Value && !(was == null && kv.Value == "")) Out.WriteLine("  " + PathOf(c.gameObject) + ": \"" + kv.Value + "\"" + (was != null ? " (was \"" + was + "\")" : ""));
+            }
+            foreach (var kv in s_Active)
+            {
+                bool had = oldActive.TryGetValue(kv.Key, out bool was);
+                if (had && was != kv.Value) Out.WriteLine("  " + (kv.Value ? "shown: " : "hidden: ") + PathOf(kv.Key));
+            }
+            if (loaded) Out.WriteLine("  (" + s_Active.Count(kv => kv.Value) + " objects active)");
+        }
+    }
+}
