@@ -8,15 +8,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 
 /// <summary>
-/// Sets the direction pay lines are evaluated in and the order reels start in.
-/// </summary>
-public enum ECheckPayLinesType
-{
-	CPT_LeftToRight	=	0,
-	CPT_RightToLeft =	1
-};
-
-/// <summary>
 /// Main slot screen: spins, line and scatter payouts, free-spin bonus, risk game, autoplay and
 /// tournament mode. Progress values are ObscuredInt/ObscuredBool, which the Anti-Cheat Toolkit
 /// keeps encrypted in memory.
