@@ -286,7 +286,7 @@ namespace UnityEngine
                 .SelectMany(g => g.m_Components.OfType<MonoBehaviour>().ToList());
         }
 
-        /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds of real time.</summary>
+        /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds of real time; cameras' scripts get OnPreRender before the frame ends.</summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -299,6 +299,10 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (MonoBehaviour mb in LiveScripts())
                 if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "LateUpdate", null);
+            foreach (GameObject g in s_Objects.ToList())
+                if (!g.m_Destroyed && g.activeInHierarchy && g.m_Components.OfType<Camera>().Any(c => c.enabled))
+                    foreach (MonoBehaviour mb in g.m_Components.OfType<MonoBehaviour>().ToList())
+                        if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "OnPreRender", null);
             RunCoroutines(true);
             EndOfFrame();
         }
