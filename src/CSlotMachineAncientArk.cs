@@ -347,7 +347,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 		{
 			// In right-to-left mode the rightmost reel starts first, so the ReelDelayTime * i
 			// stagger follows the checking direction.
-			int reelNum = (CheckType == ECheckPayLinesType.CPT_Right_To_Left) ? reelCount - 1 - i : i;
+			int reelNum = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? reelCount - 1 - i : i;
 
 			// Integer Random.Range excludes the maximum, so -5 and 5 give offsets -5 to 4.
 			int spinOffset = Random.Range (RandMin, RandMax);
@@ -1126,7 +1126,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 			Vector2[] cells = PayLinesConfig.GetLineCells(i);
 
-			int firstStepIndex = (CheckType == ECheckPayLinesType.CPT_Right_To_Left) ? cells.Length - 1 : 0;
+			int firstStepIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? cells.Length - 1 : 0;
 			CSymbolAncientArk firstSymbol = m_Symbols[(int)cells[firstStepIndex].x, (int)cells[firstStepIndex].y];
 			ESymbolTypeAncientArk firstIconType = firstSymbol.GetSymbolType();
 			// A leading wild leaves the line type open (ST_INVALID), so the first non-wild symbol
@@ -1143,7 +1143,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 			for (int j = 1; j < cells.Length; ++j)
 			{
-				int stepIndex = (CheckType == ECheckPayLinesType.CPT_Right_To_Left) ? firstStepIndex - j : j;
+				int stepIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? firstStepIndex - j : j;
 
 				CSymbolAncientArk symbol = m_Symbols[(int)cells[stepIndex].x, (int)cells[stepIndex].y];
 				ESymbolTypeAncientArk currentIconType = symbol.GetSymbolType();
@@ -1514,7 +1514,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 	void SetDarkColor()
 	{
-		if (m_CheatEffectType == EEffectType.ET_Darking)
+		if (m_CheatEffectType == EEffectType.ET_DarkColor)
 		{
 			CSymbolAncientArk[,] icons = m_Symbols;
 			int reelCount = icons.GetLength(0);

@@ -342,7 +342,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
         {
             // Right to left reverses the order, so the reel checked first also gets delay 0 and
             // stops first.
-            int reelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ? reelsCount - 1 - I : I;
+            int reelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? reelsCount - 1 - I : I;
 
             // Random.Range with int bounds excludes the maximum, so -5 and 5 give offsets -5..4.
             int spinOffset = Random.Range(RandMin, RandMax);
@@ -1177,7 +1177,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
 
             Vector2[] Cells = PayLinesConfig.GetLineCells(I);
 
-            int ReelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ? Cells.Length - 1 : 0;
+            int ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? Cells.Length - 1 : 0;
             // Relies on every visible cell of m_Symbols having been filled by OnSymbolFinished;
             // this holds because evaluation runs only after all symbols stopped.
             CSymbolBookOfAztec FirstSymbol = m_Symbols[(int)Cells[ReelIndex].x, (int)Cells[ReelIndex].y];
@@ -1198,7 +1198,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
             {
                 // Right to left walks the cells array backwards from its last entry, so Cells must
                 // hold one cell per reel in reel order.
-                ReelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ? ReelIndex - 1 : J;
+                ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelIndex - 1 : J;
 
                 CSymbolBookOfAztec CurrentIcon = m_Symbols[(int)Cells[ReelIndex].x, (int)Cells[ReelIndex].y];
                 ESymbolTypeBookOfAztec CurrentType = CurrentIcon.GetSymbolType();
@@ -1625,7 +1625,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
     private void SetDarkColor()
     {
         // Icons darken only in default effect mode; labels always do.
-        if (m_CheatEffectType == EEffectType.ET_Default)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolBookOfAztec[,] m_Icons = m_Symbols;
             int width = m_Icons.GetLength(0);

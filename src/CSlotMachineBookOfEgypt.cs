@@ -315,7 +315,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 		{
 			// Right-to-left checking starts the reels from the last one, so the reel checked first
 			// has no delay. With 5 reels, reel 4 starts at 0 s and reel 0 at 1.6 s.
-			int ReelIndex = (CheckType == ECheckPayLinesType.CPT_LEFT_TO_RIGHT) ? i : ReelsCount - 1 - i;
+			int ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : ReelsCount - 1 - i;
 
 			// The int overload excludes the maximum, so -5 and 5 give offsets from -5 to 4.
 			int SpinOffset = Random.Range(RandMin, RandMax);
@@ -705,10 +705,10 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 	public void OnCheatBonusButtonClick()
 	{
         m_BonusSpinCount = 1;
-        m_BonusGame.ShowPanel(m_IsBonusGameActive);
+        m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
         if (m_IsTournamentActive && !m_IsBonusGameActive)
         {
-            m_TournamentGame.SetUIVisible(false);
+            m_TournamentGame.SetUIVisible(false, true);
         }
         m_IsBonusGameActive = true;
 	}
@@ -1080,7 +1080,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 			Vector2[] Cells = PayLinesConfig.GetLineCells(i);
 			// For right-to-left checking the walk starts at the last cell and goes backwards
 			// through Index - j.
-			int Index = (CheckType == ECheckPayLinesType.CPT_LEFT_TO_RIGHT) ? 0 : Cells.Length - 1;
+			int Index = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : Cells.Length - 1;
 			CSymbolBookOfEgypt Icon = m_Symbols[(int)Cells[Index].x, (int)Cells[Index].y];
 			ESymbolTypeBookOfEgypt FirstIconType = Icon.GetSymbolType();
 			// A leading wild leaves the line type open as ST_INVALID. The first non-wild symbol
@@ -1097,7 +1097,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 
 			for (int j = 1; j < Cells.Length; ++j)
 			{
-				int ElementIndex = (CheckType == ECheckPayLinesType.CPT_LEFT_TO_RIGHT) ? j : Index - j;
+				int ElementIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? j : Index - j;
 				CSymbolBookOfEgypt NewSymbol = m_Symbols[(int)Cells[ElementIndex].x, (int)Cells[ElementIndex].y];
 				ESymbolTypeBookOfEgypt NewType = NewSymbol.GetSymbolType();
 
@@ -1432,10 +1432,10 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 					m_BonusSpinCount += (int)BonusSpinCount;
 				}
 
-				m_BonusGame.ShowPanel(m_IsBonusGameActive);
+				m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
                 if (m_IsTournamentActive && !m_IsBonusGameActive)
                 {
-                    m_TournamentGame.SetUIVisible(false);
+                    m_TournamentGame.SetUIVisible(false, true);
                 }
 				m_IsBonusGameActive = true;
 

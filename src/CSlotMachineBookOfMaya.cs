@@ -13,7 +13,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 public class CSlotMachineBookOfMaya : CSlotMachineBase
 {
 // UI Control
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CT_RIGHT_TO_LEFT;	// Как проверять через какие ячейки проходит линия
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;	// Как проверять через какие ячейки проходит линия
 	public int DefaultCredits = 1000;											// Сколько денег получит игрок при первом открытии игры
 	public int DefaultBetIndex = 0;												// Какую ставку поставит игрок при первом открытии игры
 	public CReelBookOfMaya[] BaseReel;													// Примитивы с анимациями для базовых барабанов
@@ -310,7 +310,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		{
 			// Reel j stops after a delay of ReelDelayTime × i, so stopping follows the check
 			// direction.
-			int j = (CheckType == ECheckPayLinesType.CT_LEFT_TO_RIGHT ? k - 1 - i : i);
+			int j = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? k - 1 - i : i);
 			// Random.Range with ints excludes the maximum, so -5 and 5 give -5..4.
 			int StepCount						= UnityEngine.Random.Range(RandMin, RandMax);
 			// Roll is 0..99, so a scatter offset is kept with ChanceGetScatterInBonusGame percent
@@ -345,7 +345,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 			// Only reels without a bonus icon spin again; m_SpinedSymbolsCount counts just those.
 			if (!IndexReelWithBonusIcon[i])
 			{
-				int j = (CheckType == ECheckPayLinesType.CT_LEFT_TO_RIGHT ? k - 1 - i : i);
+				int j = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? k - 1 - i : i);
 				int StepCount						= UnityEngine.Random.Range(RandMin, RandMax);
 				if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
 				{
@@ -1156,7 +1156,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				Vector2[] LineCells					= PayLinesConfig.GetLineCells(i);
 				// CT_LEFT_TO_RIGHT starts at the last cell of the line and walks backwards (x = k
 				// - j). The other type walks forward from cell 0.
-				int k									= CheckType == ECheckPayLinesType.CT_LEFT_TO_RIGHT ? LineCells.Length - 1 : 0;
+				int k									= CheckType == ECheckPayLinesType.CPT_RightToLeft ? LineCells.Length - 1 : 0;
 
 				CSymbolBookOfMaya Icon				= m_Symbols[(int)LineCells[k].x, (int)LineCells[k].y];
 				ESymbolTypeBookOfMaya CurSymbolType	= Icon.GetSymbolType();
@@ -1177,7 +1177,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				
 				for (int j = 1; j < LineCells.Length; ++j)
 				{
-					int x							= (CheckType == ECheckPayLinesType.CT_LEFT_TO_RIGHT ? k - j : j);
+					int x							= (CheckType == ECheckPayLinesType.CPT_RightToLeft ? k - j : j);
 					CSymbolBookOfMaya Icon2			= m_Symbols[(int)LineCells[x].x, (int)LineCells[x].y];
 					ESymbolTypeBookOfMaya SymbolType= Icon2.GetSymbolType();
 					// Chain ends at the first symbol that is neither ST_WILD nor the established

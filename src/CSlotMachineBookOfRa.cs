@@ -18,7 +18,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
     /// </summary>
     public static int LabelOnSymbol = 5;
 
-    public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LeftToRight;
+    public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;
 
     public int DefaultCredits = 1000;
 
@@ -388,7 +388,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
             // For right-to-left checking the reels start from the right, so the reel evaluated
             // first always starts first. Start delays are ReelDelayTime * i: 0, 0.4, 0.8, 1.2 and
             // 1.6 s with the defaults.
-            int ReelIndex = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? i : ReelsCount - 1 - i;
+            int ReelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : ReelsCount - 1 - i;
 
             // Random.Range with ints excludes the max, so the defaults give offsets from -5 to 4.
             int Offset = Random.Range(RandMin, RandMax);
@@ -1253,7 +1253,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
             Vector2[] LineCells = PayLinesConfig.GetLineCells(i);
 
-            int StartIndex = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? 0 : LineCells.Length - 1;
+            int StartIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : LineCells.Length - 1;
 
             CSymbolBookOfRa Symbol = m_Symbols[(int)LineCells[StartIndex].x, (int)LineCells[StartIndex].y];
             ESymbolTypeBookOfRa LastSymbolType = Symbol.GetSymbolType();
@@ -1273,7 +1273,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
             for (int j = 1; j < LineCells.Length; ++j)
             {
-                int SymbolIndex = CheckType == ECheckPayLinesType.CPLT_LeftToRight ? StartIndex + j : StartIndex - j;
+                int SymbolIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? StartIndex + j : StartIndex - j;
 
                 CSymbolBookOfRa CurentSymbol = m_Symbols[(int)LineCells[SymbolIndex].x, (int)LineCells[SymbolIndex].y];
                 ESymbolTypeBookOfRa CurentSymbolType = CurentSymbol.GetSymbolType();

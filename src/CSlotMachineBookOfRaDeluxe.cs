@@ -330,7 +330,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
 			// When CheckType is not ZeroIndex the reels run right to left, but the start delay
 			// still follows loop order. With 0.4 s per step, the five reels start at 0, 0.4 … 1.6
 			// s.
-			int reelIndex = CheckType == ECheckPayLinesType.ECPT_ZeroIndex ? i : reelsCount - 1 - i;
+			int reelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : reelsCount - 1 - i;
 			// Unity's integer Random.Range excludes the max, so the defaults give -5..4.
 			int offsetPositionY = Random.Range(RandMin, RandMax);
 			// Random.Range(0, 100) gives 0..99. With ChanceGetScatterInBonusGame = 2, the rolled
@@ -1110,7 +1110,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
             Vector2[] paylineCells = PayLinesConfig.GetLineCells(i);
             int cellsCount = paylineCells.Length;
 
-            int startReelIndex = CheckType == ECheckPayLinesType.ECPT_ZeroIndex ? 0 : cellsCount - 1;
+            int startReelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : cellsCount - 1;
 
             CSymbolBookOfRaDeluxe startForwardSymbol =  m_Symbols[(int)paylineCells[startReelIndex].x, (int)paylineCells[startReelIndex].y];
             ESymbolTypeBookOfRaDeluxe currentType = startForwardSymbol.GetSymbolType();
@@ -1132,7 +1132,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
             // wild.
             for (int j = 1; j < cellsCount; ++j)
             {
-                int currentCellIndex = CheckType == ECheckPayLinesType.ECPT_ZeroIndex ? j : startReelIndex - j;
+                int currentCellIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? j : startReelIndex - j;
 
                 CSymbolBookOfRaDeluxe currentSymbol = m_Symbols[(int)paylineCells[currentCellIndex].x, (int)paylineCells[currentCellIndex].y];
                 ESymbolTypeBookOfRaDeluxe currentSymbolType = currentSymbol.GetSymbolType();
@@ -1525,7 +1525,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Darkness)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolBookOfRaDeluxe[,] currentSymbols = m_Symbols;
             int rowsCnt = currentSymbols.GetLength(0);

@@ -397,7 +397,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
         // loop position, and every entry is reset.
         for (int i = 0, imax = m_Reels.Length; i < imax; i++)
         {
-            int l = CheckType == ECheckPayLinesType.ECPL_LeftToRight ? i : imax - 1 - i;
+            int l = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : imax - 1 - i;
             // The integer Random.Range excludes its upper bound. With -5 and 5 the offset is -5 to
             // 4.
             int randSpeed = Random.Range(RandMin, RandMax);
@@ -1235,7 +1235,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             List<CSymbolBookOfStars> WildSymbols = new List<CSymbolBookOfStars>();
             Vector2[] PayLineCells = PayLinesConfig.GetLineCells(i);
 
-            int StartIndex = CheckType == ECheckPayLinesType.ECPL_LeftToRight ? 0 : PayLineCells.Length - 1;
+            int StartIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : PayLineCells.Length - 1;
             CSymbolBookOfStars CurSymbol = m_Symbols[(int)PayLineCells[StartIndex].x, (int)PayLineCells[StartIndex].y];
             ESymbolTypeBookOfStars FirstType = CurSymbol.GetSymbolType();
             // A leading wild leaves the line type open (ST_INVALID), so the first non-wild cell
@@ -1251,7 +1251,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
 
             for (int j = 1; j < PayLineCells.Length; j++)
             {
-                int CurIndex = CheckType == ECheckPayLinesType.ECPL_LeftToRight ? j : StartIndex - j;
+                int CurIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? j : StartIndex - j;
                 CSymbolBookOfStars CurSymbol2 = m_Symbols[(int)PayLineCells[CurIndex].x, (int)PayLineCells[CurIndex].y];
                 ESymbolTypeBookOfStars CurType = CurSymbol2.GetSymbolType();
 

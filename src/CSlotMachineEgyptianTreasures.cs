@@ -293,7 +293,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
         {
             // For right-to-left pay checking the reels start in reverse, so the reel that is
             // checked first also stops first. The start delay grows by ReelDelayTime per step.
-            int I = ((CheckType == ECheckPayLinesType.CPT_Left) ? Index : (Count - 1 - Index));
+            int I = ((CheckType == ECheckPayLinesType.CPT_LeftToRight) ? Index : (Count - 1 - Index));
             // Unity's integer Random.Range excludes the maximum, so -5 and 5 give -5 to 4.
             int SpinOffset = UnityEngine.Random.Range(RandMin, RandMax);
             // In the bonus game the scatter-free offset is used unless the 0 to 99 roll falls
@@ -1026,7 +1026,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             List<int> IndexesRange_Special = new List<int>();
             List<CSymbolEgyptianTreasures> SymbolsRange_Special = new List<CSymbolEgyptianTreasures>();
             Vector2[] LineCells = PayLinesConfig.GetLineCells(LineIndex);
-            int Index = (CheckType == ECheckPayLinesType.CPT_Left ? 0 : LineCells.Length - 1);
+            int Index = (CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : LineCells.Length - 1);
             CSymbolEgyptianTreasures FirstSymbol = m_Symbols[(int)LineCells[Index].x, (int)LineCells[Index].y];
             ESymbolTypeEgyptianTreasures OtherSymbolType = FirstSymbol.GetSymbolType();
             ESymbolTypeEgyptianTreasures OtherSymbolType_WithoutSpecial = OtherSymbolType != ESymbolTypeEgyptianTreasures.ST_WILD ? OtherSymbolType : ESymbolTypeEgyptianTreasures.ST_INVALID;
@@ -1039,7 +1039,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             }
             for (int LineCellIndex = 1; LineCellIndex < LineCells.Length; ++LineCellIndex)
             {
-                int SymbolIndex = (CheckType == ECheckPayLinesType.CPT_Left) ? (Index + LineCellIndex) : (Index - LineCellIndex);
+                int SymbolIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? (Index + LineCellIndex) : (Index - LineCellIndex);
                 CSymbolEgyptianTreasures Symbol = m_Symbols[(int)LineCells[SymbolIndex].x, (int)LineCells[SymbolIndex].y];
                 ESymbolTypeEgyptianTreasures OtherSymbolType_Head = Symbol.GetSymbolType();
                 // A run ends at the first symbol that is neither wild nor the type fixed by an
@@ -1378,7 +1378,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
     private void SetDarkColor()
     {
         // Symbols are darkened only in this effect mode; labels are darkened in every mode.
-        if (m_CheatEffectType == EEffectType.ET_NoneOfThem)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolEgyptianTreasures[,] Symbols = m_Symbols;
             int ReelsCount = Symbols.GetLength(0);

@@ -394,7 +394,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         for (int ReelIndex = 0; ReelIndex < ReelCount; ++ReelIndex)
         {
             //Reverse spin for revers pay lines
-            int CurrentReelIndex = (CheckType == ECheckPayLinesType.PLCT_RightToLeft) ? ReelCount - 1 - ReelIndex : ReelIndex;
+            int CurrentReelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? ReelCount - 1 - ReelIndex : ReelIndex;
             // Unity's integer Random.Range excludes the maximum, so offsets run from RandMin to
             // RandMax - 1, which is -5 to 4 with the defaults.
             int Offset = Random.Range(RandMin, RandMax);
@@ -1235,7 +1235,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             List<int> WildReelIndexes = new List<int>();
             List<CSymbolPharaohsRing> WildLineSymbols = new List<CSymbolPharaohsRing>();
             Vector2[] Cells = PayLinesConfig.GetLineCells(LineIndex);
-            int FirstReelIndex = (CheckType == ECheckPayLinesType.PLCT_RightToLeft) ? Cells.Length - 1 : 0;
+            int FirstReelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? Cells.Length - 1 : 0;
             CSymbolPharaohsRing FirstSymbol = m_Symbols[(int)Cells[FirstReelIndex].x, (int)Cells[FirstReelIndex].y];
             ESymbolTypePharaohsRing CurrentConcreteIconType = FirstSymbol.GetSymbolType();
             // While only wilds have been seen, the line has no concrete type yet (ST_INVALID). The
@@ -1253,7 +1253,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             //Check reel
             for (int CellIndex = 1; CellIndex < Cells.Length; ++CellIndex)
             {
-                int ReelCellIndex = (CheckType == ECheckPayLinesType.PLCT_RightToLeft) ? FirstReelIndex - CellIndex : CellIndex;
+                int ReelCellIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? FirstReelIndex - CellIndex : CellIndex;
                 CSymbolPharaohsRing Symbol = m_Symbols[(int)Cells[ReelCellIndex].x, (int)Cells[ReelCellIndex].y];
                 ESymbolTypePharaohsRing SymbolType = Symbol.GetSymbolType();
                 // A wild never ends the line. It stands in for whatever type the line already has
@@ -1628,7 +1628,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
     //------------------------------------
     private void SetDarkColor()
     {
-        if (m_CheatEffectType != EEffectType.ET_WhiteLover)
+        if (m_CheatEffectType != EEffectType.ET_DarkColor)
         {
             CSymbolPharaohsRing[,] Symbols = m_Symbols;
             int ReelCount = Symbols.GetLength(0);

@@ -346,7 +346,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
         {
             // Right-to-left checking also reverses the start order, so the delay ReelDelayTime × i
             // begins at the rightmost reel.
-            var ReelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ? ReelsCount - 1 - i : i;
+            var ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - 1 - i : i;
             // The integer overload of Random.Range excludes the max value, so -5..5 yields -5 to
             // 4.
             var SpinOffset = Random.Range(RandMin, RandMax);
@@ -1201,7 +1201,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 			List<CSymbolPoseidonsTreasures> WildSymbolList = new List<CSymbolPoseidonsTreasures>();
 			Vector2[] LineCells = PayLinesConfig.GetLineCells(l);
 
-			var StartReelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ?LineCells.Length - 1 : 0;
+			var StartReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ?LineCells.Length - 1 : 0;
 			CSymbolPoseidonsTreasures SymbolBase = m_Symbols[(int)LineCells [StartReelIndex].x, (int)LineCells [StartReelIndex].y];
 			ESymbolTypePoseidonsTreasures SymbolBaseType = SymbolBase.GetSymbolType();
 			// SymbolDiffType holds the first non-wild type on the line. It stays ST_INVALID while
@@ -1220,7 +1220,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
 			for (var i = 1; i < LineCells.Length; i++) 
 			{
-                var ReelIndex = CheckType == ECheckPayLinesType.CPLT_RIGHT_TO_LEFT ? StartReelIndex - i : i;
+                var ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? StartReelIndex - i : i;
                 var Symbol = m_Symbols[(int)LineCells [ReelIndex].x, (int)LineCells [ReelIndex].y];
                 var SymbolType = Symbol.GetSymbolType();
 

@@ -318,7 +318,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
         {
             // With CPT_LeftFirst reels start from the highest index. Loop position i sets the
             // start delay: ReelDelayTime × i gives 0, 0.4, … 1.6 s for 5 reels.
-            var ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftFirst ? ReelsCount - 1 - i : i);
+            var ReelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - 1 - i : i);
             // The int overload of Random.Range excludes the upper bound, so the defaults give
             // offsets -5..4.
             int SpinOffset = Random.Range(RandMin, RandMax);
@@ -1179,7 +1179,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
             var LineCells = PayLinesConfig.GetLineCells(LineIndex);
             // With CPT_LeftFirst the line is walked from its last cell back to its first.
             // Otherwise it is walked from cell 0.
-            int Index = (CheckType == ECheckPayLinesType.CPT_LeftFirst ? LineCells.Length - 1 : 0);
+            int Index = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? LineCells.Length - 1 : 0);
             CSymbolRedLady Symbol = m_Symbols[(int)LineCells[Index].x, (int)LineCells[Index].y];
             ESymbolTypeRedLady SymbolType = Symbol.GetSymbolType();
             // A leading ST_WILD leaves the line type open as ST_INVALID. The first non-wild cell
@@ -1195,7 +1195,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
 
             for (int CellIndex = 1; CellIndex < LineCells.Length; CellIndex++)
             {
-                int NextIndex = (CheckType == ECheckPayLinesType.CPT_LeftFirst ? Index - CellIndex : CellIndex);
+                int NextIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? Index - CellIndex : CellIndex);
 
                 CSymbolRedLady NewSymbol = m_Symbols[(int)LineCells[NextIndex].x, (int)LineCells[NextIndex].y];
                 ESymbolTypeRedLady NewSymbolType = NewSymbol.GetSymbolType();

@@ -345,7 +345,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
         {
             // In right-to-left mode the rightmost reel starts first. The start delay still grows
             // with i, so the reels start in the order they are read.
-            int CurrentReel = (CheckType == ECheckPayLinesType.CPLT_RightToLeft) ? (ReelsCount - 1 - i) : i;
+            int CurrentReel = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (ReelsCount - 1 - i) : i;
             // Random.Range with int arguments excludes the maximum, so the defaults give offsets
             // from -5 to 4.
             int Offset = Random.Range(RandMin, RandMax);
@@ -1113,7 +1113,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
             var SpinedSymbolInInActiveLineList = new List<CSymbolScrollOfAdventure>();
 
             Vector2[] LineCells = PayLinesConfig.GetLineCells(i);
-            int Index = (CheckType == ECheckPayLinesType.CPLT_RightToLeft) ? (LineCells.Length - 1) : 0;
+            int Index = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (LineCells.Length - 1) : 0;
             CSymbolScrollOfAdventure Symbol = m_Symbols[(int)LineCells[Index].x, (int)LineCells[Index].y];
             ESymbolTypeScrollOfAdventure PrecType = Symbol.GetSymbolType();
             // A leading ST_WILD leaves Type as ST_INVALID, meaning "not fixed yet". The first
@@ -1131,7 +1131,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
 
             for (int j = 1; j < LineCells.Length; j++)
             {
-                int Index2 = CheckType == ECheckPayLinesType.CPLT_RightToLeft ? (Index - j) : j;
+                int Index2 = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (Index - j) : j;
                 var Symbol2 = m_Symbols[(int)LineCells[Index2].x, (int)LineCells[Index2].y];
                 var Type2 = Symbol2.GetSymbolType();
 
