@@ -52,7 +52,7 @@ public class CSingleton<T> : MonoBehaviour
     /// Static, so each T keeps its own flag.
     /// </summary>
     private static bool applicationIsQuitting = false;
-    public void OnApplicationQuitting()
+    public void OnApplicationQuit()
     {
         applicationIsQuitting = true;
     }

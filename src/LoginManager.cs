@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 using System;
+using System.Collections.Generic;
+using Facebook.Unity;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -41,6 +43,17 @@ public class LoginManager : MonoBehaviour
 
 	public void CallFBInit(Action<bool> _Callback, bool NeedInit)
 	{
+		m_Callback = _Callback;
+		if (!NeedInit)
+		{
+			m_Callback(false);
+			return;
+		}
+
+		if (!FB.IsInitialized)
+			FB.Init(OnInitComplete, OnHideUnity);
+		else
+			OnInitComplete();
 	}
 
 	private void OnInitComplete()
@@ -56,6 +69,15 @@ public class LoginManager : MonoBehaviour
 
 	void CallFBLogin()
 	{
+		FB.LogInWithReadPermissions(new List<string>() { "public_profile" }, (ILoginResult result) => {
+			if (!FB.IsLoggedIn || result.AccessToken == null)
+			{
+				m_Callback(false);
+				return;
+			}
+
+			SendFacebookConnectRequest(result.AccessToken.TokenString);
+		});
 	}
 
 	//Sending a request to GameSparks

@@ -23,6 +23,9 @@ namespace UnityEngine
         /// <summary>Plug-ins driven every frame after Update (tweens).</summary>
         public static readonly List<Action> FrameHooks = new List<Action>();
 
+        /// <summary>Plug-ins cleared by Reset (answers still pending from a previous run).</summary>
+        public static readonly List<Action> ResetHooks = new List<Action>();
+
         class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Due; public float Repeat; }
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
@@ -327,6 +330,7 @@ namespace UnityEngine
             foreach (GameObject g in AllGameObjects().Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroy.Clear(); Exceptions.Clear();
             s_Suspended = 0;
+            foreach (Action hook in ResetHooks.ToList()) hook();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
         }

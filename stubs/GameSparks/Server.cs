@@ -1,0 +1,54 @@
+// Stand-in for the GameSparks backend (the service itself): answers each request in process, on a
+// later frame, from the JSON server-data file named by the setting GAMESPARKS_DATA:
+//   "account":      { "userId", "displayName", "externalIds" }  the player device sign-in gives;
+//   "properties":   short code -> property object;
+//   "events":       event key -> the event's scriptData;
+//   "leaderboards": short code -> entries [{ "rank", "userName", "userId", <score fields> }];
+//   "downloadables": short code -> URL.
+// A request the file has no entry for answers with errors, as the service does.
+using System;
+using System.IO;
+using GameSparks.Core;
+using Newtonsoft.Json.Linq;
+
+namespace GameSparks
+{
+    internal static class GSServer
+    {
+        static bool s_Hooked;
+
+        /// <summary>The player signed in on this device, null before device authentication.</summary>
+        internal static GSData Player;
+
+        internal static void Answer(Action answer)
+        {
+            if (!s_Hooked)
+            {
+                s_Hooked = true;
+                UnityEngine.EngineLoop.ResetHooks.Add(() => Player = null);
+            }
+            StubSupport.Later.Run(answer);
+        }
+
+        /// <summary>The server data, read again for each answer (empty when the file is missing).</summary>
+        internal static JObject Data()
+        {
+            string path = Environment.GetEnvironmentVariable("GAMESPARKS_DATA");
+            if (string.IsNullOrEmpty(path) || !File.Exists(path)) return new JObject();
+            return JObject.Parse(File.ReadAllText(path));
+        }
+
+        /// <summary>An entry of one section of the server data, null when absent.</summary>
+        internal static JToken Entry(string section, string key)
+        {
+            return key == null ? null : (Data()[section] as JObject)?[key];
+        }
+
+        internal static GSData Error(string field, string reason)
+        {
+            var e = new GSData();
+            e.BaseData[field] = reason;
+            return e;
+        }
+    }
+}
