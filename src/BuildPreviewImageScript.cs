@@ -40,8 +40,8 @@ public class BuildPreviewImageScript : MonoBehaviour
 
 
         UserManager.Instance.SlotSpinRandMin = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SpinRandMin", 5);
-        UserManager.Instance.SlotSpinRandMin = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SpinRandMax", 5);
-        UserManager.Instance.SlotSpinRandMin = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ChanceScatterInBonus", 25);
+        UserManager.Instance.SlotSpinRandMax = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("SpinRandMax", 5);
+        UserManager.Instance.SlotChanceGetScatterInBonusGame = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("ChanceScatterInBonus", 25);
 
         // The real scene stays off unless the "ShowReal" key has been stored as true.
         UserManager.Instance.ShowRealScene = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("ShowReal", false);

@@ -51,7 +51,20 @@ public class CLeaderboard : MonoBehaviour
 
     private List<string>        m_LeaderboardTypes              = new List<string>();
 
+    [HideInInspector]
+    public MenuControllerScript MenuController                  = null;
+
 	////////////////////
+
+    public void InitLeaderboardController(MenuControllerScript Delegate)
+    {
+        MenuController = Delegate;
+    }
+
+    public void LeaderboardBuild()
+    {
+        SelectLeaderboardGroupByIndex(0);
+    }
 
 	void Start()
 	{

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 public class CTournamentInfo : MonoBehaviour
 {
-    public LobbyControllerScript LobbyController;
+    public CLobby LobbyController;
     AudioSource m_Audio;
 
     public Image UserAvatarImage;

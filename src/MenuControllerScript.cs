@@ -42,7 +42,7 @@ public class MenuControllerScript : MonoBehaviour
 	//Debug parameters
 	public Transform DebugRootObject = null;
 	public BuildPreviewImageScript SlotsController = null;
-	public LeaderboardScript LeaderboardController = null;
+	public CLeaderboard LeaderboardController = null;
 	public TournamentHistoryControllerScript TournamentHistoryController = null;
 	public TournamentControllerScript TournamentSelectController = null;
 	public MoreCreditsControllerScript MoreCreditsController = null;

@@ -61,7 +61,6 @@ public class UserManager : CSingleton<UserManager>
 	private int m_CurrentTournamentEntryCost = 0;
 	private int m_CurrentTournamentBet = 0;
 	//*************************************************************
-	private const int MsecInSec = 1000;
 	private const string FBAvatarUrl = "https://graph.facebook.com/{0}/picture?width={1}&height={1}";
 	//*************************************************************
 	public void CheckInternetConnection()
@@ -287,22 +286,16 @@ public class UserManager : CSingleton<UserManager>
 		}
 
 		new LogEventRequest().SetEventKey("USER_MATCH_GET_DATA").Send((response) => {
-			if (response.HasErrors || !response.ScriptData.ContainsKey("Matches") || !response.ScriptData.ContainsKey("SrvTime"))
+			if (response.HasErrors || !response.ScriptData.ContainsKey("Matches"))
 			{
 				_Callback(0);
 				return;
 			}
 
-			long SrvTime = response.ScriptData.GetLong("SrvTime").Value;
 			int Count = 0;
 			foreach (GSData MatchData in response.ScriptData.GetGSDataList("Matches"))
 			{
-				if (MatchData.GetInt("IsPrizeGot").Value == 1)
-					continue;
-
-				bool IsComplete = MatchData.GetInt("IsComplete").Value == 1 ||
-					SrvTime - MatchData.GetLong("StartTime").Value > (long)m_TournamentTime * MsecInSec;
-				if (IsComplete)
+				if (MatchData.GetInt("IsComplete").Value == 1 && MatchData.GetInt("IsPrizeGot").Value != 1)
 					Count++;
 			}
 			_Callback(Count);

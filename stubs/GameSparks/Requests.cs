@@ -37,7 +37,7 @@ namespace GameSparks.Api.Requests
 
         internal override LogEventResponse Answer()
         {
-            if (!(GSServer.Entry("events", m_Key) is JObject data))
+            if (!(GSServer.EventAnswer(m_Key) is JObject data))
                 return new LogEventResponse { Errors = GSServer.Error("eventKey", "INVALID") };
             return new LogEventResponse { ScriptData = GSData.FromJson(data) };
         }

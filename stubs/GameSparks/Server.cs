@@ -2,11 +2,13 @@
 // later frame, from the JSON server-data file named by the setting GAMESPARKS_DATA:
 //   "account":      { "userId", "displayName", "externalIds" }  the player device sign-in gives;
 //   "properties":   short code -> property object;
-//   "events":       event key -> the event's scriptData;
+//   "events":       event key -> the event's scriptData, or a list of them given in turn (the last
+//                   repeating), as the server's answers change over time;
 //   "leaderboards": short code -> entries [{ "rank", "userName", "userId", <score fields> }];
 //   "downloadables": short code -> URL.
 // A request the file has no entry for answers with errors, as the service does.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using GameSparks.Core;
 using Newtonsoft.Json.Linq;
@@ -20,12 +22,15 @@ namespace GameSparks
         /// <summary>The player signed in on this device, null before device authentication.</summary>
         internal static GSData Player;
 
+        /// <summary>How many times each event key was answered.</summary>
+        static readonly Dictionary<string, int> s_EventCounts = new Dictionary<string, int>();
+
         internal static void Answer(Action answer)
         {
             if (!s_Hooked)
             {
                 s_Hooked = true;
-                UnityEngine.EngineLoop.ResetHooks.Add(() => Player = null);
+                UnityEngine.EngineLoop.ResetHooks.Add(() => { Player = null; s_EventCounts.Clear(); });
             }
             StubSupport.Later.Run(answer);
         }
@@ -42,6 +47,16 @@ namespace GameSparks
         internal static JToken Entry(string section, string key)
         {
             return key == null ? null : (Data()[section] as JObject)?[key];
+        }
+
+        /// <summary>The answer to an event: its entry, or the entry's next one when it is a list.</summary>
+        internal static JObject EventAnswer(string key)
+        {
+            JToken entry = Entry("events", key);
+            if (!(entry is JArray list)) return entry as JObject;
+            s_EventCounts.TryGetValue(key, out int n);
+            s_EventCounts[key] = n + 1;
+            return list.Count == 0 ? null : list[Math.Min(n, list.Count - 1)] as JObject;
         }
 
         internal static GSData Error(string field, string reason)
