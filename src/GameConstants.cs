@@ -88,6 +88,7 @@ public class GameConstants : MonoBehaviour
     #endregion
 
     public const float NEXT_SCREEN_COME_DELAY = 0.2f;
+    public static float POS_VALIDATE_DELAY;
 
 
 

@@ -111,7 +111,7 @@ public class Loadassetsbundle : MonoBehaviour
 	}
 
 
-	public IEnumerator loadassets_and_wait(string bundleurl, string assetsname, GameObject loadingparent, bool isteenpatti, Teenpatti_Games teenpattigames, bool ispool)
+	public IEnumerator loadassets_and_wait(string bundleurl, string assetsname, GameObject loadingparent, bool isteenpatti, Teenpatti_Games teenpattigames, bool ispool = false)
 	{
 		WWW web_2 = WWW.LoadFromCacheOrDownload(bundleurl, 0);
 		loadingparent.transform.Find("download/downloading").gameObject.SetActive(true);

@@ -9,6 +9,7 @@ using DG.Tweening;
 using System.Linq;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using fruit_dagger;
 
 // <summary>
 /// This class controlls the all main menu ui events, also is links backend server services with the UI
@@ -828,7 +829,7 @@ public class MainMenuController : MonoBehaviour
                             if (MainMenuRoomHandller.instance != null)
                             {
                                 GlobalGameManager.instance.gameScensPrefabs[1] = global_all_scene_manager.instance.assetsbundlelistgameobject[0];
-                                MainMenuRoomHandller.instance.OnlineClickOnPlay();
+                                MainMenuRoomHandller.instance.OnlineClickOnPlay(false);
                             }
                         }
                     }
@@ -1617,6 +1618,7 @@ public class MainMenuController : MonoBehaviour
                 }
                 PlayerPersonalDetails playerProfile = GlobalGameManager.instance.GetPlayerPersonalDetails();
                 GlobalGameManager.USER_ID = int.Parse(responseData["result"]["userId"].ToString());
+                playerProfile.userId = GlobalGameManager.USER_ID.ToString();
                 if (!string.IsNullOrEmpty(GlobalGameManager.instance.firebasetoken))
                 {
                     StartCoroutine(savetocken(GlobalGameManager.instance.firebasetoken));
@@ -2170,7 +2172,7 @@ public class MainMenuController : MonoBehaviour
     /// <param name="onClickOnMessageNoButton"></param>
     /// <param name="messagePopUpYesButtonText"></param>
     /// <param name="messagePopUpNoButtonText"></param>
-    public void ToggleScreen(ScreenType screenType, bool isShow, bool isLockScreen = true, string messageToShow = "",
+    public void ToggleScreen(ScreenType screenType, bool isShow = true, bool isLockScreen = true, string messageToShow = "",
         bool isAvoidDestroy = false, bool isShowSingleButtonPopUp = true, Action onClickOnMessageOkButton = null,
         Action onClickOnMessageYesButton = null, Action onClickOnMessageNoButton = null, string messagePopUpYesButtonText = "",
         string messagePopUpNoButtonText = "", bool iswithdraw = false)
@@ -2252,11 +2254,11 @@ public class MainMenuController : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.C))
         {
             PlayerPrefs.DeleteAll();
-            Debug.Log(PlayerPrefsData.HasKey(PrefsKey.Settings));
+            Debug.Log(PlayerPrefsData.HasKey(PrefsKey.SettingsData));
         }
         if (Application.platform == RuntimePlatform.Android && Input.GetKey(KeyCode.Escape))
         {
-            string sceneName = GlobalGameManager.instance.GetSceneName();
+            GameScenes sceneName = GlobalGameManager.instance.GetSceneName();
         }
     }
     #endregion
@@ -2347,7 +2349,7 @@ public class MainMenuController : MonoBehaviour
             return;
         }
 
-        int[] userLevel = Utility.GetUserLevel(GlobalGameManager.instance.GetPlayerPrgressData());
+        int[] userLevel = Utility.GetUserLevel(GlobalGameManager.instance.GetPlayerProgressData());
         levelBar.transform.Find("Text").GetComponent<Text>().text = "Level : " + userLevel[0];
         levelBar.transform.Find("Bar").GetComponent<Image>().fillAmount = ((float)userLevel[1] / (float)userLevel[2]);
     }

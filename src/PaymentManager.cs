@@ -261,9 +261,9 @@ public class PaymentManager : MonoBehaviour
             PlayerPersonalDetails playerPersonalDetails = GlobalGameManager.instance.GetPlayerPersonalDetails();
             LoginData loginData = new LoginData();
             LoginType loginType = GlobalGameManager.instance.GetLoginType();
-            loginData.email = loginType == LoginType.NUMBER ? playerPersonalDetails.mobileNo : playerPersonalDetails.socialId;
-            loginData.password = loginType == LoginType.NUMBER ? playerPersonalDetails.password : playerPersonalDetails.socialId;
-            loginData.LoginType = loginType == LoginType.NUMBER ? "phone" : "Facebook";
+            loginData.email = loginType == LoginType.MobileNo ? playerPersonalDetails.mobileNo : playerPersonalDetails.socialId;
+            loginData.password = loginType == LoginType.MobileNo ? playerPersonalDetails.password : playerPersonalDetails.socialId;
+            loginData.LoginType = loginType == LoginType.MobileNo ? "phone" : "Facebook";
             loginData.deviceId = GlobalGameManager.instance.GetDeviceId();
             string json = JsonMapper.ToJson(loginData);
             MainMenuController.instance.ToggleScreen(ScreenType.LOADING, true,true,"");

@@ -365,7 +365,7 @@ namespace Ludo2
 
             MainMenuController.instance.ShowScreen(MainMenuScreens.LoadingScreen);
 
-            Debug.Log(GameConstant.GAME_URLS[(int)RequestType.SetKycDetails]);
+            Debug.Log(GameConstants.GAME_URLS[(int)RequestType.SetKycDetails]);
 
             WebServices.instance.SendRequest(RequestType.SetKycDetails, jsonData, true, true, OnServerResponseFound);
 

@@ -130,8 +130,8 @@ namespace Ludo2
                 StartMoving();
                 parentPlayerScript.ToggleMovableToken(false, 0);
                 // send event to server
-                if (GlobalGameManager.instance.GetMatchDetails().gameMode != GameMode.OFFLINE &&
-                    GlobalGameManager.instance.GetMatchDetails().gameMode != GameMode.LOCAL_PLAYER
+                if (GlobalGameManager.instance.GetRoomDetails().gameMode != GameMode.OFFLINE &&
+                    GlobalGameManager.instance.GetRoomDetails().gameMode != GameMode.LOCAL_PLAYER
                     && parentPlayerScript.IsMe())
                 {
                     // Sent only in online modes and only for this device's own player, so moves of
@@ -169,7 +169,7 @@ namespace Ludo2
         {
 
             GlobalGameManager.instance.tokenmoving = true;
-            GameConstant.POS_VALIDATE_DELAY = (0.9f);
+            GameConstants.POS_VALIDATE_DELAY = (0.9f);
             // Leaving home always takes exactly one step, whatever the roll.
             if (currentPos==0)
             {

@@ -59,8 +59,8 @@ namespace fruit_dagger
             playerData.bonus = "000";
             playerData.winWallet = "000";
             playerData.mainWallet = "000";
-            playerData.isKycApproved = playerData.isMobileVerified = false;
-            playerData.loginType = LoginType.phone;
+            playerData.isKycApproved = playerData.IsOtpVerified = false;
+            playerData.loginType = LoginType.MobileNo;
 
             if (jsonData.Length > 0)
             {
@@ -103,8 +103,8 @@ namespace fruit_dagger
                     if (playerDetailsJson["isKycApproved"] != null)
                         playerData.isKycApproved = playerDetailsJson["isKycApproved"].Equals(true);
 
-                    if (playerDetailsJson["isMobileVerified"] != null)
-                        playerData.isMobileVerified = playerDetailsJson["isMobileVerified"].Equals(true);
+                    if (playerDetailsJson["IsOtpVerified"] != null)
+                        playerData.IsOtpVerified = playerDetailsJson["IsOtpVerified"].Equals(true);
 
                     if (playerDetailsJson["loginType"] != null && playerDetailsJson["loginType"].ToString().Length > 0)
                         playerData.loginType = (LoginType)int.Parse(playerDetailsJson["loginType"].ToString());

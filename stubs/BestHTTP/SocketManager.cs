@@ -1,0 +1,19 @@
+// Stand-in for the BestHTTP plug-in's socket.io client (BestHTTP.SocketIO), as far as the code
+// reaches it: a manager's socket, which it disconnects. No connection is made here.
+using UnityEngine;
+
+namespace BestHTTP.SocketIO
+{
+    public class SocketManager
+    {
+        public Socket Socket { get; } = new Socket();
+    }
+
+    public class Socket
+    {
+        public void Disconnect()
+        {
+            Debug.Log("socket disconnected");
+        }
+    }
+}
