@@ -23,6 +23,9 @@ namespace UnityEngine
         /// <summary>Plug-ins driven every frame after Update (tweens).</summary>
         public static readonly List<Action> FrameHooks = new List<Action>();
 
+        /// <summary>Plug-ins cleared by Reset (answers still pending from a previous run).</summary>
+        public static readonly List<Action> ResetHooks = new List<Action>();
+
         class InvokeEntry { public MonoBehaviour Owner; public string Method; public float Due; public float Repeat; }
 
         internal static void Register(GameObject go) { s_Objects.Add(go); }
@@ -286,7 +289,7 @@ namespace UnityEngine
                 .SelectMany(g => g.m_Components.OfType<MonoBehaviour>().ToList());
         }
 
-        /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds of real time.</summary>
+        /// <summary>Runs one frame of <paramref name="deltaTime"/> seconds of real time; cameras' scripts get OnPreRender before the frame ends.</summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -299,6 +302,10 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (MonoBehaviour mb in LiveScripts())
                 if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "LateUpdate", null);
+            foreach (GameObject g in s_Objects.ToList())
+                if (!g.m_Destroyed && g.activeInHierarchy && g.m_Components.OfType<Camera>().Any(c => c.enabled))
+                    foreach (MonoBehaviour mb in g.m_Components.OfType<MonoBehaviour>().ToList())
+                        if (mb.m_Live && mb.m_Started && !mb.m_Destroyed) CallMessage(mb, "OnPreRender", null);
             RunCoroutines(true);
             EndOfFrame();
         }
@@ -327,6 +334,7 @@ namespace UnityEngine
             foreach (GameObject g in AllGameObjects().Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroy.Clear(); Exceptions.Clear();
             s_Suspended = 0;
+            foreach (Action hook in ResetHooks.ToList()) hook();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
         }
