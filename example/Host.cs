@@ -17,9 +17,11 @@ namespace Example
     /// lines and prints what changed after each (texts, objects shown or hidden, scene loads, log lines).
     /// Commands:
     ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
-    ///                              has it, as a button, an animation event or an engine message would;
-    ///                              the selected object is @Button, else one named after the method
+    ///                              has it (@Button's own first), as a button, an animation event or an
+    ///                              engine message would; the selected object is @Button, else one
+    ///                              named after the method
     ///   wait &lt;seconds&gt;             runs frames
+    ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key for one frame
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
@@ -95,6 +97,7 @@ namespace Example
                 {
                     case "quit": case "exit": return false;
                     case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                    case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
                     case "key":
                         Input.KeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
@@ -118,11 +121,12 @@ namespace Example
             return true;
         }
 
-        /// <summary>Calls a method by name on the first active component that has it, with its
-        /// parameters parsed from the words; a returned IEnumerator runs as a coroutine of that component.</summary>
+        /// <summary>Calls a method by name on the first active component that has it (the named
+        /// button's own first), with its parameters parsed from the words; a returned IEnumerator runs
+        /// as a coroutine of that component.</summary>
         public static object Call(string method, string button, params string[] args)
         {
-            foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy))
+            foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy).OrderBy(g => g.name == button ? 0 : 1))
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                 {
                     MethodInfo m = FindMethod(mb.GetType(), method, args.Length);

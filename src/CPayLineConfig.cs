@@ -18,7 +18,7 @@ public class CPayLineConfig : MonoBehaviour {
 
 	public int GetLinesCount()
 	{
-		return 10;
+		return LinesCount;
 	}
 
 	// Получить цвет для нужной линии
