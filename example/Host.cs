@@ -35,6 +35,7 @@ namespace Example
         static readonly HashSet<GameObject> s_HostObjects = new HashSet<GameObject>();
         static Dictionary<UnityEngine.Object, string> s_Texts = new Dictionary<UnityEngine.Object, string>();
         static Dictionary<GameObject, bool> s_Active = new Dictionary<GameObject, bool>();
+        static Dictionary<GameObject, string> s_Paths = new Dictionary<GameObject, string>();
         static int s_SceneLoads;
 
         static partial void StartServices();
@@ -157,6 +158,7 @@ namespace Example
                 s_HostObjects.Add(go);
             }
             EventSystem.current.SetSelectedGameObject(go);
+            s_HostObjects.Add(EventSystem.current.gameObject);
         }
 
         static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(t) ? Activator.CreateInstance(t) : null; }
@@ -174,6 +176,7 @@ namespace Example
             if (t == typeof(GameObject)) return GameObject.Find(word);
             var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
             if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
+            if (word.StartsWith("{")) return JsonUtility.FromJson(word, t);
             return Default(t);
         }
 
@@ -204,10 +207,12 @@ namespace Example
         {
             s_Texts = new Dictionary<UnityEngine.Object, string>();
             s_Active = new Dictionary<GameObject, bool>();
+            s_Paths = new Dictionary<GameObject, string>();
             foreach (GameObject go in EngineLoop.AllGameObjects())
             {
                 if (s_HostObjects.Contains(go)) continue;
                 s_Active[go] = go.activeInHierarchy;
+                s_Paths[go] = PathOf(go);
                 foreach (Text t in go.GetComponents<Text>()) s_Texts[t] = t.text;
                 foreach (InputField f in go.GetComponents<InputField>()) s_Texts[f] = f.text;
             }
@@ -219,6 +224,7 @@ namespace Example
         {
             var oldTexts = s_Texts;
             var oldActive = s_Active;
+            var oldPaths = s_Paths;
             int oldLoads = s_SceneLoads;
             Snapshot();
             foreach (string s in SceneManager.LoadedScenes.Skip(oldLoads)) Out.WriteLine("scene: " + s);
@@ -233,6 +239,16 @@ namespace Example
             {
                 bool had = oldActive.TryGetValue(kv.Key, out bool was);
                 if (had && was != kv.Value) Out.WriteLine("  " + (kv.Value ? "shown: " : "hidden: ") + PathOf(kv.Key));
+                // A new object (a spawned screen or copy) is shown once, at the top of its new tree.
+                else if (!had && kv.Value && !loaded && (kv.Key.transform.parent == null || oldActive.ContainsKey(kv.Key.transform.parent.gameObject)))
+                    Out.WriteLine("  shown: " + PathOf(kv.Key));
+            }
+            // An active object destroyed is hidden, printed once, at the top of the tree that went.
+            if (!loaded)
+            {
+                var gone = oldActive.Where(kv => kv.Value && !s_Active.ContainsKey(kv.Key)).Select(kv => oldPaths[kv.Key]).ToList();
+                foreach (string path in gone)
+                    if (!gone.Contains(path.Substring(0, Math.Max(0, path.LastIndexOf('/'))))) Out.WriteLine("  hidden: " + path);
             }
             if (loaded) Out.WriteLine("  (" + s_Active.Count(kv => kv.Value) + " objects active)");
         }
