@@ -12,15 +12,20 @@ namespace Example
     /// - the symbol type S is the component type holding a field of the machine's ESymbolType* enum E;
     ///   each value of E from 0 up gets one symbol prefab (kept under an inactive object, as prefabs
     ///   are not in the scene) carrying that value, pay data (3, 4, 5 of a kind pay (value + 1) × 1,
-    ///   5, 20) and, for a value named ST_RINGOFF, the ring flag;
+    ///   5, 20); the one for a value named ST_RINGOFF is the ring: the ring flag set, a wild as the
+    ///   machine starts with the extra bet on;
     /// - each reel set (an array or list field of the machine whose element type holds an array or
-    ///   list of S) gets ReelsCount reels, each with the whole strip of prefabs in the enum's order;
+    ///   list of S) gets ReelsCount reels, each with a strip of every prefab in the enum's order and
+    ///   the plain ones (not the wild, scatter or ring) twice more, each reel starting it elsewhere;
     /// - any other empty list of S in the scene (the bonus game's choice of symbols) gets the plain
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
     ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
     ///   rank order and four player cards, a scroll view its content, a button its image; the four
-    ///   cameras and the canvas the machines look up by name are made.</summary>
+    ///   cameras and the canvas the machines look up by name are made; the per-frame spin speeds are
+    ///   scaled from 60 frames a second to the host's;
+    /// - a component type of the machine's family (named with its name) holding one of the machine's
+    ///   own parts (the bonus game's animation-event relays) gets an object.</summary>
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
@@ -38,6 +43,10 @@ namespace Example
         {
             Component machine = b.Shared(machineType, machineType.Name);
             foreach (string camera in SlotCameras) b.NewObject(camera).AddComponent<Camera>();
+            // The reels move by SpinSpeed each frame (not each second): the scene's value is for the
+            // 60 frames a second the machines run at, the host's frames are longer.
+            foreach (FieldInfo speed in SceneBuild.SceneFields(machineType).Where(f => f.FieldType == typeof(float) && f.Name.EndsWith("SpinSpeed")))
+                speed.SetValue(machine, (float)speed.GetValue(machine) * 60f * Host.FrameTime);
             b.NewObject("Canvas").AddComponent<Canvas>();
 
             // Reel sets, the reel's symbol array and the symbol's enum field, found by their types.
@@ -50,9 +59,19 @@ namespace Example
 
             GameObject prefabs = b.NewObject("Prefabs");
             prefabs.SetActive(false);
-            var strip = Enum.GetValues(symbolEnum).Cast<object>().Where(v => Convert.ToInt32(v) >= 0)
+            // The animation-event relays (on the objects whose clips call them) hold one of the
+            // machine's own components, like its bonus game: each gets an object.
+            var parts = SceneBuild.SceneFields(machineType).Select(f => f.FieldType).Where(t => typeof(MonoBehaviour).IsAssignableFrom(t)).ToList();
+            string family = machineType.Name.Substring("CSlotMachine".Length);
+            foreach (Type relay in machineType.Assembly.GetTypes().Where(t => t.Name.EndsWith(family) && typeof(MonoBehaviour).IsAssignableFrom(t) && !typeof(CSlotMachineBase).IsAssignableFrom(t)
+                         && SceneBuild.SceneFields(t).Any(f => parts.Contains(f.FieldType))))
+                b.Shared(relay, relay.Name);
+
+            var symbols = Enum.GetValues(symbolEnum).Cast<object>().Where(v => Convert.ToInt32(v) >= 0)
                 .Select(v => MakeSymbol(b, symbolType, typeField, v, prefabs.transform)).ToList();
-            int symbolsCount = strip.Count;
+            var plain = symbols.Where(s => !IsSpecial(typeField.GetValue(s).ToString())).ToList();
+            // Every symbol, then the plain ones twice more, so the special ones are rarer.
+            var strip = symbols.Concat(plain).Concat(plain).ToList();
 
             foreach (FieldInfo set in reelSets)
             {
@@ -64,13 +83,16 @@ namespace Example
                 {
                     Component reel = b.NewObject(set.Name + i, setObject.transform).AddComponent(reelType);
                     b.Fill(reel);
-                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, strip));
+                    // Unity serializes a public [HideInInspector] array too: it starts empty, not null.
+                    foreach (FieldInfo hidden in reelType.GetFields().Where(f => f.IsDefined(typeof(HideInInspector), false) && ElementType(f.FieldType) != null && f.GetValue(reel) == null))
+                        hidden.SetValue(reel, ListOf(hidden.FieldType, ElementType(hidden.FieldType), new object[0]));
+                    // Each reel starts the strip at another symbol.
+                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, strip.Skip(4 * i % strip.Count).Concat(strip.Take(4 * i % strip.Count)).ToList()));
                     reels.Add(reel);
                 }
                 set.SetValue(machine, ListOf(set.FieldType, reelType, reels));
             }
 
-            var plain = strip.Where(s => !IsSpecial(s.GetType().GetField(typeField.Name).GetValue(s).ToString())).ToList();
             foreach (GameObject go in EngineLoop.AllGameObjects().ToList())
                 foreach (Component c in go.GetComponents<Component>())
                 {
@@ -78,13 +100,13 @@ namespace Example
                         scroll.content = b.NewObject("Content", scroll.transform).AddComponent<RectTransform>();
                     if (c is UnityEngine.UI.Selectable button && button.targetGraphic == null)
                         button.targetGraphic = button.GetComponent<UnityEngine.UI.Image>();
-                    if (c.GetType().Assembly != machineType.Assembly || strip.Contains(c)) continue;
+                    if (c.GetType().Assembly != machineType.Assembly || symbols.Contains(c)) continue;
                     foreach (FieldInfo f in SceneBuild.SceneFields(c.GetType()))
                     {
                         Type e = ElementType(f.FieldType);
                         if (e == null || !IsEmpty(f.GetValue(c))) continue;
                         if (e == symbolType && !(c is CSlotMachineBase)) f.SetValue(c, ListOf(f.FieldType, symbolType, plain));
-                        else if (e == typeof(AudioClip) && c == machine) f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(0, symbolsCount).Select(i => new AudioClip { name = f.Name + i }).ToList()));
+                        else if (e == typeof(AudioClip) && c == machine) f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(0, symbols.Count).Select(i => new AudioClip { name = f.Name + i }).ToList()));
                         else if (e == typeof(int) && f.Name.Contains("Bet") && f.FieldType.IsArray) f.SetValue(c, BetLadder.ToArray());
                         else if (e == typeof(CCardData))
                             f.SetValue(c, ListOf(f.FieldType, e, Enum.GetValues(typeof(ECardType)).Cast<ECardType>().SelectMany(t => Enumerable.Range(0, 4).Select(s => new CCardData { m_Type = t, m_Sprite = new Sprite { name = t + "_" + s } })).ToList()));
@@ -113,7 +135,12 @@ namespace Example
                 else if (f.FieldType == typeof(CPayData[]))
                     f.SetValue(symbol, new[] { 1, 5, 20 }.Select((m, i) => new CPayData { Count = 3 + i, Cost = (v + 1) * m }).ToArray());
                 else if (f.FieldType == typeof(string) && f.Name == "Prefix") f.SetValue(symbol, value.ToString());
-                else if (f.FieldType == typeof(bool) && f.Name == "IsRingType") f.SetValue(symbol, value.ToString() == "ST_RINGOFF");
+                else if (f.FieldType == typeof(bool) && f.Name == "IsRingType" && value.ToString() == "ST_RINGOFF")
+                {
+                    // The ring: a wild while the extra bet is on, which it is when the machine starts.
+                    f.SetValue(symbol, true);
+                    typeField.SetValue(symbol, Enum.Parse(typeField.FieldType, "ST_WILD"));
+                }
             }
             go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { name = value + "Controller" };
             return symbol;

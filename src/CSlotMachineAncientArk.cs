@@ -880,6 +880,25 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 	void TakeWin()
 	{
+		m_IsWonEffectEnabled = false;
+		m_WonLinesIndex      = 0;
+		HideAllWonEffects();
+
+		m_Credits = m_Credits + m_WinSum;
+		if (m_WinSum > 0 && m_Credits > 0)
+		{
+			m_Audio.PlayOneShot(TakeWon);
+			CreditsText.text = m_Credits.ToString();
+			AddTournamentsScore((int) m_WinSum);
+
+			m_WinSum = 0;
+			WinText.text = m_WinSum.ToString();
+			SetTournamentsWin((int) m_WinSum);
+			SavePlayerStates();
+		}
+
+		CheckCredits();
+		CheckTournamentsGame();
 	}
 
 	bool CheckCredits()

@@ -1,0 +1,308 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using CodeStage.AntiCheat.ObscuredTypes;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The book family of slot machines, each started from its scene of the example and
+    /// driven the way the player and the scene's animation clips drive it.</summary>
+    public class BookSlotTests : EngineTest
+    {
+        public static readonly TheoryData<string> Machines = new TheoryData<string>
+        {
+            "AncientArk", "BookOfAztec", "BookOfEgypt", "BookOfMaya", "BookOfRa", "BookOfRaDeluxe", "BookOfStars",
+            "EgyptianTreasures", "PharaohsRing", "PoseidonsTreasures", "RedLady", "ScrollOfAdventure",
+        };
+
+        /// <summary>The clip events that carry the bonus game's book on, where clips do: those the
+        /// first clip calls, then those each page's clip calls.</summary>
+        static readonly Dictionary<string, string[][]> BookClips = new Dictionary<string, string[][]>
+        {
+            ["AncientArk"] = new[] { new string[0], new[] { "AnimationStart", "AnimatopnCompleted" } },
+            ["BookOfStars"] = new[] { new[] { "AnimationStart", "AnimationFirstCompleted" }, new[] { "AnimationStart", "AnimatopnCompleted" } },
+            ["RedLady"] = new[] { new[] { "AnimationStart", "AnimationFirstCompleted" }, new[] { "AnimationStart", "AnimatopnCompleted" } },
+            ["BookOfMaya"] = new[] { new[] { "AnimationOpenBookCompleted" }, new[] { "AnimationOpenPageCompleted" } },
+            ["BookOfRaDeluxe"] = new[] { new[] { "AnimationOpenBookCompleted" }, new[] { "AnimationOpenPageCompleted" } },
+            ["PharaohsRing"] = new[] { new[] { "AnimationOpenBookCompleted" }, new[] { "AnimationOpenPageStart", "AnimationOpenPageCompleted" } },
+        };
+
+        const float SpinTime = 18f;
+        int m_Credits, m_Bet;
+
+        public BookSlotTests() { NewPlayer(); }
+
+        static void NewPlayer()
+        {
+            // The last test's teardown destroyed the singletons; a new run of the game starts.
+            typeof(CSingleton<UserManager>).GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        }
+
+        /// <summary>A fresh engine and saved data: the game as first installed.</summary>
+        void StartOver()
+        {
+            Dispose();
+            Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            NewPlayer();
+        }
+
+        static CSlotMachineBase Machine => Host.Find<CSlotMachineBase>();
+        static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
+        static T Get<T>(string field) => Get<T>(Machine, field);
+        static int Shown(string text) => int.Parse(Get<Text>(text).text);
+        static int BonusIcon => Convert.ToInt32(Machine.GetType().GetMethod("GetBonusIconType").Invoke(Machine, null));
+        static int BonusSpinsLeft => (int)Machine.GetType().GetMethod("GetBonusSpinCount").Invoke(Machine, null);
+        static bool SpinButtonUp => Get<Button>("SpinButton").interactable;
+
+        /// <summary>The symbols on the reels in play, with their types.</summary>
+        static IEnumerable<(Component Symbol, int Type)> ReelSymbols()
+        {
+            Array grid = Get<Array>("m_Symbols");
+            foreach (Component s in grid)
+                if (s != null) yield return (s, Convert.ToInt32(s.GetType().GetMethod("GetSymbolType").Invoke(s, null)));
+        }
+
+        /// <summary>A player with plenty of credits starts the machine and spins (taking each win)
+        /// until a spin lands as wanted. Keeps the credits before that spin and its cost.</summary>
+        void SpinUntil(string machine, Func<bool> landed)
+        {
+            UnityEngine.Random.InitState(1);
+            ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+            ObscuredPrefs.SetInt("Credits", 100000);
+            Start(machine);
+            for (int spin = 0; spin < 1000; spin++)
+            {
+                Host.Run(0.5f);
+                Host.Command("OnTakeButtonClick");
+                Host.Run(0.5f);
+                m_Credits = Shown("CreditsText");
+                m_Bet = Shown("BetText");
+                Host.Command("StartSpin");
+                Host.Run(8);
+                if (landed()) return;
+            }
+            throw new Exception(machine + ": no spin of 1000 landed as wanted");
+        }
+
+        /// <summary>What the last spin won (shown, or already taken as AncientArk takes it).</summary>
+        int Won => Shown("WinText") + Shown("CreditsText") - (m_Credits - m_Bet);
+        bool LineWin() => Won > 0 && !Machine.IsBonusGameActive();
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void ASpinCostsBetTimesLinesItsLineWinIsPaidOnTakeAndTheCreditsAreKeptOverAReload(string machine)
+        {
+            SpinUntil(machine, LineWin);
+            int win = Won;
+
+            Host.Command("OnTakeButtonClick");
+            Assert.Equal(m_Credits - m_Bet + win, Shown("CreditsText"));
+            Assert.Equal(0, Shown("WinText"));
+
+            Start(machine);
+            Host.Run(0.5f);
+            Assert.Equal(m_Credits - m_Bet + win, Shown("CreditsText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void BetAndLineButtonsChangeTheStakeAndTheBetIsKeptOverAReload(string machine)
+        {
+            Start(machine);
+            Host.Run(0.5f);
+            int betLine = Shown("BetLineText"), stake = Shown("BetText");
+
+            Host.Command("IncBetLine");
+            Host.Run(0.5f);
+            int higher = Shown("BetLineText");
+            Assert.True(higher > betLine);
+            Assert.Equal(stake * higher / betLine, Shown("BetText"));
+
+            Host.Command("DecActivePayLines");
+            Host.Run(0.5f);
+            int fewer = Shown("BetText");
+            Assert.True(fewer < stake * higher / betLine);
+            Host.Command("IncActivePayLines");
+            Host.Run(0.5f);
+            Assert.Equal(stake * higher / betLine, Shown("BetText"));
+
+            Start(machine);
+            Host.Run(0.5f);
+            Assert.Equal(higher, Shown("BetLineText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void AutoSpinSpinsOnUntilStoppedAndStopSpinLandsTheReelsEarly(string machine)
+        {
+            Start(machine);
+            Host.Run(0.5f);
+            // A spin takes over three seconds; stopped after half a second it is done two later.
+            Host.Command("StartSpin");
+            Host.Run(2.8f);
+            Assert.False(SpinButtonUp);
+            Host.Run(SpinTime);
+            Host.Command("OnTakeButtonClick");
+            Host.Run(0.5f);
+            Host.Command("StartSpin");
+            Host.Run(0.5f);
+            Host.Command("StopSpin");
+            Host.Run(2.3f);
+            Assert.True(SpinButtonUp);
+
+            // Auto spin, from a start where five spins come before any bonus.
+            for (int seed = 1, spins = 0; spins < 5; seed++)
+            {
+                StartOver();
+                UnityEngine.Random.InitState(seed);
+                ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+                ObscuredPrefs.SetInt("Credits", 100000);
+                Start(machine);
+                Host.Run(0.5f);
+                int stake = Shown("BetText"), credits = Shown("CreditsText");
+                Host.Command("OnAutoButtonClick");
+                Host.Command("StartSpin");
+                for (spins = 0; spins < 5 && !Machine.IsBonusGameActive() && Time.time < 60; )
+                {
+                    Host.Run(0.5f);
+                    if (Shown("CreditsText") == credits - stake) spins++;
+                    credits = Shown("CreditsText");
+                }
+            }
+
+            Host.Command("OnStopAutoButtonClick");
+            Host.Run(SpinTime);
+            int kept = Shown("CreditsText");
+            Host.Run(SpinTime);
+            Assert.Equal(kept, Shown("CreditsText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        /// <summary>Plays the book's clips, where clips carry it on, until the bonus symbol is picked.</summary>
+        static void PlayBookClips(string machine)
+        {
+            if (!BookClips.TryGetValue(machine, out string[][] clips)) return;
+            foreach (string clipEvent in clips[0]) { Host.Command(clipEvent); Host.Run(0.2f); }
+            for (int page = 0; page < 30 && BonusIcon < 0; page++)
+                foreach (string clipEvent in clips[1]) { Host.Command(clipEvent); Host.Run(0.2f); }
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void EnoughBooksStartFreeSpinsWhoseSymbolExpandsAndPaysAndTheBonusGoesOnAfterAReload(string machine)
+        {
+            SpinUntil(machine, () => Machine.IsBonusGameActive());
+            Host.Run(10);
+            int credits = Shown("CreditsText");
+            Assert.Equal(m_Credits - m_Bet + Won - Shown("WinText"), credits);
+            Assert.InRange(BonusSpinsLeft, Get<int>("BonusSpinCount") - 1, Get<int>("BonusSpinCount"));
+
+            PlayBookClips(machine);
+            Host.Run(5);
+            int icon = BonusIcon, left = BonusSpinsLeft;
+            Assert.True(icon > 0, machine + " picked no bonus symbol");
+            Assert.True(left < Get<int>("BonusSpinCount"), machine + " spun no free spin");
+
+            Start(machine);
+            Assert.True(Machine.IsBonusGameActive());
+            Assert.Equal(icon, BonusIcon);
+            Assert.True(BonusSpinsLeft < left);
+
+            bool expanded = false;
+            int total = Shown("WinText") + Shown("CreditsText");
+            for (int i = 0; i < 1200 && Machine.IsBonusGameActive(); i++)
+            {
+                Host.Run(0.5f);
+                // Free spins cost nothing (AncientArk takes each win as it lands).
+                Assert.True(Shown("CreditsText") >= credits);
+                credits = Shown("CreditsText");
+                // An expanded cell shows the bonus symbol in a cell of another symbol.
+                expanded |= ReelSymbols().Any(s => s.Type != icon && s.Symbol.GetComponent<Animator>().CurrentState?.StartsWith("Bonus") == true);
+            }
+            Assert.True(expanded, machine + ": the bonus symbol never expanded");
+            Assert.False(Machine.IsBonusGameActive());
+            Host.Run(10);
+            Assert.True(Shown("WinText") + Shown("CreditsText") > total);
+
+            int win = Shown("WinText");
+            credits = Shown("CreditsText");
+            Host.Command("OnTakeButtonClick");
+            Assert.Equal(credits + win, Shown("CreditsText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        /// <summary>Deals until a player card ranks as wanted against the dealer's, and picks it.</summary>
+        static void PickCard(Func<ECardType, ECardType, bool> wanted)
+        {
+            CRiskGameBase risk = Get<CRiskGameBase>("m_RiskGame");
+            for (int deal = 0; deal < 100; deal++)
+            {
+                Host.Command("OnRiskButtonClick");
+                Host.Run(2);
+                ECardType dealer = Get<CCard>(risk, "DealerCard").GetCardType();
+                CCard card = Get<List<CCard>>(risk, "PlayerCards").FirstOrDefault(c => wanted(c.GetCardType(), dealer));
+                if (card == null) continue;
+                Host.Command("OnMouseUp @" + card.name);
+                Host.Run(2);
+                return;
+            }
+            throw new Exception("no deal of 100 had the card wanted");
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void TheRiskGameDoublesTheWinOnAHigherCardKeepsItOnTheSameRankAndLosesItOnALowerOne(string machine)
+        {
+            SpinUntil(machine, LineWin);
+            int win = Shown("WinText"), credits = Shown("CreditsText");
+
+            PickCard((player, dealer) => player > dealer);
+            Assert.Equal(2 * win, Shown("WinText"));
+            PickCard((player, dealer) => player == dealer);
+            Assert.Equal(2 * win, Shown("WinText"));
+            PickCard((player, dealer) => player < dealer);
+            Assert.Equal(0, Shown("WinText"));
+
+            Host.Command("OnCloseRiskButtonClick");
+            Host.Run(2);
+            Assert.Equal(credits, Shown("CreditsText"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void TheInfoPagesTurnAndTheMenuLeadsToTheLobbyFreeCreditsAndTournaments(string machine)
+        {
+            Start(machine);
+            Host.Run(0.5f);
+            CMenuInfo info = Get<CMenuInfo>("m_MenuInfo");
+            Host.Command("OnInfoButtonClick");
+            Host.Run(1);
+            Assert.True(info.NextButton.interactable);
+            Host.Command("OnNextButtonClick");
+            Assert.Equal(-1006, info.ScrollRect.content.anchoredPosition.x);
+            Host.Run(1);
+            Host.Command("HideMenu");
+            Host.Run(1);
+            Assert.False(info.NextButton.gameObject.activeSelf);
+
+            foreach (var exit in new[] { ("OnMenuButtonClick", "Lobby"), ("OnGetMoreCreditsButtonClick", "FreeCredits"), ("OnTournamentsButtonClick", "TournamentsMenu") })
+            {
+                Start(machine);
+                Host.Run(0.5f);
+                Host.Command(exit.Item1);
+                Host.Run(1.5f);
+                Assert.Equal(exit.Item2, SceneManager.GetActiveScene().name);
+            }
+        }
+    }
+}
