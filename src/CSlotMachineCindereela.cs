@@ -334,7 +334,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
             // In backward check mode the reels start from the last one, so the start delay follows
             // the order lines are read. With ReelDelayTime 0.4 the delays are 0, 0.4, 0.8, 1.2 and
             // 1.6 s.
-            Index = CheckType == ECheckPayLinesType.CPLT_Backward ? ReelCount - 1 - i : i;
+            Index = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelCount - 1 - i : i;
             // Random.Range with ints excludes the maximum, so the defaults give an offset from -5
             // to 4.
             SpinOffset = UnityEngine.Random.Range(RandMin, RandMax);
@@ -1126,7 +1126,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
             List<CSymbolCindereela> WildSymbolsList = new List<CSymbolCindereela>();
 
             Vector2[] Cells = PayLinesConfig.GetLineCells(i);
-            int StartIndex = CheckType == ECheckPayLinesType.CPLT_Backward ? Cells.Length - 1 : 0;
+            int StartIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? Cells.Length - 1 : 0;
             CSymbolCindereela CheckSymbol = m_Symbols[(int)Cells[StartIndex].x, (int)Cells[StartIndex].y];
             ESymbolTypeCindereela CheckSymbolType = CheckSymbol.GetSymbolType();
             ESymbolTypeCindereela LastFilledSymbolType = CheckSymbolType == ESymbolTypeCindereela.ST_WILD ? ESymbolTypeCindereela.ST_INVALID : CheckSymbolType;
@@ -1141,7 +1141,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
 
             for (int j = 1; j < Cells.Length; j++)
             {
-                int CellsIndex = CheckType == ECheckPayLinesType.CPLT_Backward ? StartIndex - j : j;
+                int CellsIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? StartIndex - j : j;
                 CSymbolCindereela Symbol = m_Symbols[(int)Cells[CellsIndex].x, (int)Cells[CellsIndex].y];
                 ESymbolTypeCindereela SymbolType = Symbol.GetSymbolType();
 

@@ -453,7 +453,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
             // In C_INVERSE mode the reels start from the last one, so the reel scored first is
             // also the first to start. The delay ReelDelayTime * i follows loop order, not reel
             // index.
-            int reelIndex   = CheckType == ECheckPayLinesType.C_INVERSE ? (reelCount - 1) - i : i;
+            int reelIndex   = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (reelCount - 1) - i : i;
 
             // Random.Range with int arguments excludes the maximum, so the defaults -5 and 5 give
             // offsets from -5 to 4.
@@ -1369,7 +1369,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
             
             Vector2[]   paylinesCells                       = PayLinesConfig.GetLineCells(payLineIndex);
 
-            int         startSymbolIndex                    = CheckType == ECheckPayLinesType.C_INVERSE ? paylinesCells.Length - 1 : 0;
+            int         startSymbolIndex                    = CheckType == ECheckPayLinesType.CPT_RightToLeft ? paylinesCells.Length - 1 : 0;
             
             bool        withWild                            = false;
 
@@ -1392,7 +1392,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
             for (int symbolIndex = 1; symbolIndex < paylinesCells.Length; ++symbolIndex)
             {
-                int payLineSymbolIndex                  = CheckType == ECheckPayLinesType.C_INVERSE ? startSymbolIndex - symbolIndex : symbolIndex;
+                int payLineSymbolIndex                  = CheckType == ECheckPayLinesType.CPT_RightToLeft ? startSymbolIndex - symbolIndex : symbolIndex;
 
                 CSymbolCloverOfFortune  symbolToCheck   = m_Symbols[(int)paylinesCells[payLineSymbolIndex].x, (int)paylinesCells[payLineSymbolIndex].y];
 
@@ -1890,7 +1890,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
     void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Normal)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             int width   = m_Symbols.GetLength(0);
             int height  = m_Symbols.GetLength(1);

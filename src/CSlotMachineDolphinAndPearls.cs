@@ -281,7 +281,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
       {
          // For right-to-left checking the reels start in reverse, so the reel read first gets the
          // smallest delay (ReelDelayTime * i).
-         int j = CheckType == ECheckPayLinesType.ECPLT_LEFT_RIGHT ? (ReelCount - 1 - i) : i;
+         int j = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (ReelCount - 1 - i) : i;
          // Random.Range with ints excludes the maximum, so the defaults of -5 and 5 give an offset
          // from -5 to 4.
          int SpinOffset = Random.Range(RandMin, RandMax);
@@ -1078,7 +1078,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
          List<CSymbolDolphinAndPearls> WonLinesSymbolsWild = new List<CSymbolDolphinAndPearls>();
 
          Vector2[] Path = PayLinesConfig.GetLineCells(i);
-         int OffsetIndex = CheckType == ECheckPayLinesType.ECPLT_LEFT_RIGHT ? Path.Length - 1 : 0;
+         int OffsetIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? Path.Length - 1 : 0;
          bool bHasWild = false;
 
          CSymbolDolphinAndPearls CurrentSymbol = m_Symbols[(int)Path[OffsetIndex].x, (int)Path[OffsetIndex].y];
@@ -1099,7 +1099,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
          for (int j = 1; j < Path.Length; j++)
          {
-            int NewOffsetIndex = CheckType == ECheckPayLinesType.ECPLT_LEFT_RIGHT ? OffsetIndex - j : j;
+            int NewOffsetIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? OffsetIndex - j : j;
             CSymbolDolphinAndPearls NewSymbol = m_Symbols[(int)Path[NewOffsetIndex].x, (int)Path[NewOffsetIndex].y];
             ESymbolTypeDolphinAndPearls NewSymbolType = NewSymbol.GetSymbolType();
 
@@ -1510,7 +1510,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
    private void SetDarkColor()
    {
-      if (m_CheatEffectType == EEffectType.ET_Dark)
+      if (m_CheatEffectType == EEffectType.ET_DarkColor)
       {
          CSymbolDolphinAndPearls[,] LsymbolArray = m_Symbols;
          int Width = LsymbolArray.GetLength(0);

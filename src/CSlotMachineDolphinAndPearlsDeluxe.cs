@@ -15,7 +15,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 	public static Vector2 CellSize = new Vector2(1.4f, 1.29f);
 	public static int LabelOnSymbol = 5;
 
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LEFT_RIGHT;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;
 	public int DefaultCredits = 1000;
 	public int DefaultBetIndex = 0;
 
@@ -309,7 +309,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		{
 			// Reels start in the checking direction, each ReelDelayTime after the previous one.
 			// With 0.4 s that gives 0, 0.4, 0.8, 1.2 and 1.6 s.
-			int ReelIndex = CheckType == ECheckPayLinesType.CPLT_LEFT_RIGHT ? i : c - 1 - i;
+			int ReelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : c - 1 - i;
 			// Random.Range with int arguments excludes the maximum, so -5..5 yields -5 to 4.
 			int Offset = Random.Range(RandMin, RandMax);
 
@@ -1176,7 +1176,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			Vector2[] PayLineCells = PayLinesConfig.GetLineCells(i);
 			// Right-to-left checking starts at the last cell of the line and walks backwards
 			// through CheckIndex = k - j.
-			int k = CheckType == ECheckPayLinesType.CPLT_LEFT_RIGHT ? 0 : PayLineCells.Length - 1;
+			int k = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : PayLineCells.Length - 1;
 			bool IsWildFirst = false;
 			CSymbolDolphinAndPearlsDeluxe OldSymbol = m_Symbols[(int)PayLineCells[k].x, (int)PayLineCells[k].y];
 			ESymbolTypeDolphinAndPearlsDeluxe OldSymbolType = OldSymbol.GetSymbolType();
@@ -1193,7 +1193,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 
 			for (int j = 1; j < PayLineCells.Length; ++j)
 			{
-				int CheckIndex = CheckType == ECheckPayLinesType.CPLT_LEFT_RIGHT ? j : k - j;
+				int CheckIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? j : k - j;
 				CSymbolDolphinAndPearlsDeluxe Symbol = m_Symbols[(int)PayLineCells[CheckIndex].x, (int)PayLineCells[CheckIndex].y];
 				ESymbolTypeDolphinAndPearlsDeluxe SymbolType = Symbol.GetSymbolType();
 

@@ -14,7 +14,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 {
     public int DefaultCredits = 1000;
 
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.TypeL2R;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;
     public float SpinSpeed = 0.5f;
 	public float SpinTime = 2;
 
@@ -373,7 +373,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 		{
 			// For right-to-left checking, the reels are started in reverse. The delay still uses
 			// i, so the reel where line checking begins is the first to stop.
-			int CurReel = CheckType == ECheckPayLinesType.TypeL2R ? i : ReelCount - i - 1;
+			int CurReel = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : ReelCount - i - 1;
 			int RandSpin = Random.Range(RandMin, RandMax);
 
             // Random.Range(0, 100) gives 0 to 99, so scatters are kept only when the roll is below
@@ -1199,7 +1199,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 
             Vector2[] PayLineCells = PayLinesConfig.GetLineCells(IPayLine);
 
-            int First = CheckType == ECheckPayLinesType.TypeL2R ? 0 : PayLineCells.Length - 1;
+            int First = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : PayLineCells.Length - 1;
             CSymbolDragonsDeep FirstSymbol = m_Symbols[(int)PayLineCells[First].x, (int)PayLineCells[First].y];
 
             ESymbolTypeDragonsDeep PreviousIconType = FirstSymbol.GetSymbolType();
@@ -1217,7 +1217,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 
 			for (int Reel = 1; Reel < PayLineCells.Length; ++Reel)
 			{
-				int CurReel = CheckType == ECheckPayLinesType.TypeL2R ? Reel : First - Reel;
+				int CurReel = CheckType == ECheckPayLinesType.CPT_LeftToRight ? Reel : First - Reel;
 
 				CSymbolDragonsDeep CurrentSymbol = m_Symbols[(int)PayLineCells[CurReel].x, (int)PayLineCells[CurReel].y];
 				ESymbolTypeDragonsDeep PreCurType = CurrentSymbol.GetSymbolType();

@@ -352,7 +352,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
         {
             // Reels start in check order, so for right-to-left play the rightmost reel starts
             // first.
-            int _ReelIndex = ( CheckType != ECheckPayLinesType.CPLT_LeftToRight ? _ReelCount - 1 - _Index : _Index );
+            int _ReelIndex = ( CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelCount - 1 - _Index : _Index );
             // Random.Range with ints excludes the maximum, so the defaults give offsets -5 to 4.
             int _Offset = UnityEngine.Random.Range( RandMin, RandMax );
 
@@ -1218,7 +1218,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
             int _ReelsCount = _WinCells.Length;
 
             // For a right-to-left check the walk starts at the line's last cell and counts down.
-            int _FirstSymbolIndex = ( CheckType != ECheckPayLinesType.CPLT_LeftToRight ? _ReelsCount - 1 : 0 );
+            int _FirstSymbolIndex = ( CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelsCount - 1 : 0 );
 			bool _IsFindWild = false;
 			CSymbolGryphonTreasures _FirstSymbol = m_Symbols[ ( int )_WinCells[ _FirstSymbolIndex ].x, ( int )_WinCells[ _FirstSymbolIndex ].y ];
 			ESymbolTypeGryphonTreasures _FirstSymbolType = _FirstSymbol.GetSymbolType( );
@@ -1238,7 +1238,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
 			for( int _Index1 = 1; _Index1 < _WinCells.Length; _Index1++ )
             {
-                int _CellIndex = ( CheckType != ECheckPayLinesType.CPLT_LeftToRight ? _FirstSymbolIndex - _Index1 : _Index1 );
+                int _CellIndex = ( CheckType != ECheckPayLinesType.CPT_LeftToRight ? _FirstSymbolIndex - _Index1 : _Index1 );
                 CSymbolGryphonTreasures _Symbol = m_Symbols[ ( int )_WinCells[ _CellIndex ].x, ( int )_WinCells[ _CellIndex ].y ];
 				ESymbolTypeGryphonTreasures _SymbolType = _Symbol.GetSymbolType( );
 
@@ -1737,7 +1737,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
     /// </summary>
     private void SetDarkColor()
     {
-        if( m_CheatEffectType == EEffectType.ET_None )
+        if( m_CheatEffectType == EEffectType.ET_DarkColor )
         {
             CSymbolGryphonTreasures[ , ] _Symbols = m_Symbols;
             int _Width = _Symbols.GetLength(0);

@@ -307,7 +307,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
         {
             // With right-to-left checking the reels start from the last one, each ReelDelayTime
             // after the previous one.
-            int ReelIndex = (CheckType == ECheckPayLinesType.CPLT_LeftToRight ? i : ReelsCount - 1 - i);
+            int ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : ReelsCount - 1 - i);
             // Random.Range with ints excludes RandMax, so the offset lies in RandMin..RandMax-1,
             // which is -5..4 by default.
             int spinOffset = Random.Range(RandMin, RandMax);
@@ -1086,7 +1086,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
             List<int> wildCellsSlotIndexList = new List<int>();
             List<CSymbolGryphonTreasuresDeluxe> wildSymbolsList = new List<CSymbolGryphonTreasuresDeluxe>();
             Vector2[] lineCells = PayLinesConfig.GetLineCells(i);
-            int firstIndex = (CheckType == ECheckPayLinesType.CPLT_LeftToRight ? 0 : lineCells.Length - 1);
+            int firstIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : lineCells.Length - 1);
             bool hasWilds = false;
             CSymbolGryphonTreasuresDeluxe symbol = m_Symbols[(int)lineCells[firstIndex].x, (int)lineCells[firstIndex].y];
             ESymbolTypeGryphonTreasuresDeluxe type = symbol.GetSymbolType();
@@ -1106,7 +1106,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
             for (int j = 1; j < lineCells.Length; j++)
             {
-                int jj = (CheckType == ECheckPayLinesType.CPLT_LeftToRight ? j : firstIndex - j);
+                int jj = (CheckType == ECheckPayLinesType.CPT_LeftToRight ? j : firstIndex - j);
                 CSymbolGryphonTreasuresDeluxe symbol2 = m_Symbols[(int)lineCells[jj].x, (int)lineCells[jj].y];
                 ESymbolTypeGryphonTreasuresDeluxe type2 = symbol2.GetSymbolType();
 

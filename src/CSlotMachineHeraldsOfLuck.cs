@@ -414,7 +414,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
         {
             // Reels are started in checking order, and ReelDelayTime * i makes the first checked
             // reel stop first.
-            int reelIndex = CheckType == ECheckPayLinesType.CPLT_FROM_LEFT ? i : reelsCount - 1 - i;
+            int reelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : reelsCount - 1 - i;
             // Integer Random.Range excludes its upper bound, so offsets fall in
             // RandMin..RandMax-1.
             int randValue = Random.Range(RandMin, RandMax);
@@ -1179,7 +1179,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             Vector2[] payLineCells = PayLinesConfig.GetLineCells(i);
 
             // Checking starts at the first or the last cell of the line, depending on CheckType.
-            int reelIndex = CheckType == ECheckPayLinesType.CPLT_FROM_LEFT ? 0 : payLineCells.Length - 1;
+            int reelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : payLineCells.Length - 1;
             bool isContainWildSymbol = false;
 
             // Cells hold (reel, row). reelIndex is a position in payLineCells.
@@ -1201,7 +1201,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             // Left list
             for (int j = 1; j < payLineCells.Length; ++j)
             {
-                int curReelIndex = (CheckType == ECheckPayLinesType.CPLT_FROM_LEFT) ? reelIndex + j : reelIndex - j;
+                int curReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? reelIndex + j : reelIndex - j;
                 CSymbolHeraldsOfLuck nextSymbol = m_Symbols[(int)payLineCells[curReelIndex].x, (int)payLineCells[curReelIndex].y];
                 ESymbolTypeHeraldsOfLuck nextSymbolType = nextSymbol.GetSymbolType();
 
@@ -1629,7 +1629,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
     private void SetDarkColor()
     {
         // Для эффектов отладки
-        if (m_CheatEffectType == EEffectType.ET_Brightness)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             for (int i = 0; i < m_Symbols.GetLength(0); ++i)
             {

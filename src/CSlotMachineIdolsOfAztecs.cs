@@ -378,7 +378,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
         {
             // In reverse check mode the reels start from the last one. The start delay still grows
             // with i, so reels stop in checking order.
-            int index = (CheckType == ECheckPayLinesType.CPLT_FORWARD) ? i : e - 1 - i;
+            int index = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : e - 1 - i;
             int rand = UnityEngine.Random.Range(RandMin, RandMax);
             // For ChanceGetScatterInBonusGame = 2, rolls 2..99 (98 of 100) replace the offset;
             // only rolls 0 and 1 keep the raw one.
@@ -1174,7 +1174,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
             Vector2[] lineCells = PayLinesConfig.GetLineCells(lineIndex);
 
             // In reverse mode a line is read from its last cell backwards.
-            int cellBeginIndexX = CheckType == ECheckPayLinesType.CPLT_FORWARD ? 0 : lineCells.Length - 1;
+            int cellBeginIndexX = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : lineCells.Length - 1;
             bool containWild = false;
             CSymbolIdolsOfAztecs firstSymbol = m_Symbols[(int)lineCells[cellBeginIndexX].x, (int)lineCells[cellBeginIndexX].y];
             ESymbolTypeIdolsOfAztecs lastType = firstSymbol.GetSymbolType();
@@ -1196,7 +1196,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
 
             for (int i = 1; i < lineCells.Length; i++)
             {
-                int cellIndexX = CheckType == ECheckPayLinesType.CPLT_FORWARD ? i : cellBeginIndexX - i;
+                int cellIndexX = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : cellBeginIndexX - i;
 
                 CSymbolIdolsOfAztecs newSymbol = m_Symbols[(int)lineCells[cellIndexX].x, (int)lineCells[cellIndexX].y];
                 ESymbolTypeIdolsOfAztecs newType = newSymbol.GetSymbolType();
@@ -1615,7 +1615,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Darkification)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolIdolsOfAztecs[,] icons = m_Symbols;
 

@@ -352,7 +352,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         {
             // With CPLT_Left the reels start from the last one. The delay uses the start order i,
             // so whichever reel starts first has no delay.
-            int reelsIndex = CheckType == ECheckPayLinesType.CPLT_Left ? reelsCount - 1 - i : i; // Вращаем барабаны слева на право, делаем крутым
+            int reelsIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? reelsCount - 1 - i : i; // Вращаем барабаны слева на право, делаем крутым
 
             // Integer Random.Range excludes the max, so the offset lies in RandMin..RandMax-1,
             // which is -5..4 with the defaults.
@@ -1026,7 +1026,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
             Vector2[] points = PayLinesConfig.GetLineCells(i);
 
             // With CPLT_Left the line is read from its last cell backwards.
-            int firstCheckIndex = CheckType == ECheckPayLinesType.CPLT_Left ? points.Length - 1 : 0;
+            int firstCheckIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? points.Length - 1 : 0;
 
             bool haveWild = false;
             CSymbolLuckyCoin firstSymbol = m_Symbols[(int)points[firstCheckIndex].x, (int)points[firstCheckIndex].y];
@@ -1048,7 +1048,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
 
             for (int j = 1; j < points.Length; ++j)
             {
-                int checkIndex = CheckType == ECheckPayLinesType.CPLT_Left ? firstCheckIndex - j : j;
+                int checkIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? firstCheckIndex - j : j;
                 CSymbolLuckyCoin calculatedSymbol = m_Symbols[(int)points[checkIndex].x, (int)points[checkIndex].y]; // [линия][индекс барабана]
                 ESymbolTypeLuckyCoin calculatedSymbolType = calculatedSymbol.GetSymbolType();
                 
@@ -1506,7 +1506,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_ColorBlend) // Если тип эффекта ET_ColorBlend то перекрашиваем изображения в цвет
+        if (m_CheatEffectType == EEffectType.ET_DarkColor) // Если тип эффекта ET_DarkColor то перекрашиваем изображения в цвет
         {
             CSymbolLuckyCoin[,] symbols = m_Symbols;
             int lenght1 = symbols.GetLength(0);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// Start reads this AudioSource for reel sounds and win clips, so it must sit on the same object.
@@ -388,7 +389,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
         {
             // Reels start in the order the paylines are read. Reel _Index waits ReelDelayTime ×
             // position, so with 0.4 s the last of five reels waits 1.6 s.
-            int _Index = (CheckType == ECheckPayLinesType.PLT_FromLeft) ? _ReelIndex : (ReelCount - 1) - _ReelIndex;
+            int _Index = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex : (ReelCount - 1) - _ReelIndex;
             int RandomValue = Random.Range(RandMin, RandMax);
 
             // Random.Range(0, 100) gives 0..99. With a chance of 2, 98 rolls in 100 move the stop
@@ -1254,7 +1255,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 
             Vector2[] _Cells = PayLinesConfig.GetLineCells(_Index);
 
-            int _FirstIndex = (CheckType == ECheckPayLinesType.PLT_FromLeft) ? 0 : _Cells.Length - 1;
+            int _FirstIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : _Cells.Length - 1;
 
             bool IsExistWildSymbol = false;
 
@@ -1277,7 +1278,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 
             for (int _PayLineCellIndex = 1; _PayLineCellIndex < _Cells.Length; _PayLineCellIndex++)
             {
-                int _Index2 = (CheckType == ECheckPayLinesType.PLT_FromLeft) ? _PayLineCellIndex : (_FirstIndex - _PayLineCellIndex);
+                int _Index2 = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _PayLineCellIndex : (_FirstIndex - _PayLineCellIndex);
 
                 CSymbolLuckyLadysCharm _CellSymbol = m_Symbols[(int)_Cells[_Index2].x, (int)_Cells[_Index2].y];
                 ESymbolTypeLuckyLadysCharm _SymbolType = _CellSymbol.GetSymbolType();

@@ -323,7 +323,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		{
 			// With BACK_TO_FORWARD the reels start from the last one. The start delay uses the
 			// loop position, so the reel read first by the pay-line check always starts first.
-			int ReelIndex = CheckType == ECheckPayLinesType.BACK_TO_FORWARD ? ReelsCount - 1 - i : i;
+			int ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - 1 - i : i;
 			// The integer Random.Range excludes the upper bound, so the offset runs from RandMin
 			// to RandMax - 1. The defaults give -5 to 4.
 			int SpinOffset = Random.Range(RandMin, RandMax);
@@ -1084,7 +1084,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			List<CSymbolMagicKingdom>			DefaultScatters = new List<CSymbolMagicKingdom>();
 			
 			Vector2[]							Cells = PayLinesConfig.GetLineCells(i);
-			int									StartIndex = CheckType == ECheckPayLinesType.BACK_TO_FORWARD ? Cells.Length - 1 : 0;
+			int									StartIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? Cells.Length - 1 : 0;
 			bool								HasWildInLine = false;
 			CSymbolMagicKingdom					Item = m_Symbols[(int)Cells[StartIndex].x, (int)Cells[StartIndex].y];
 			ESymbolTypeMagicKingdom				PrevSymbolType = Item.GetSymbolType();
@@ -1105,7 +1105,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			
 			for(int j = 1; j < Cells.Length; ++j)
 			{
-				int Index								 = CheckType == ECheckPayLinesType.BACK_TO_FORWARD ? StartIndex - j : j;
+				int Index								 = CheckType == ECheckPayLinesType.CPT_RightToLeft ? StartIndex - j : j;
 				CSymbolMagicKingdom CurrentItem			 = m_Symbols[(int)Cells[Index].x, (int)Cells[Index].y];
 				ESymbolTypeMagicKingdom CurrentSymbolType				 = CurrentItem.GetSymbolType();
 				// The line ends at a scatter, after a scatter start, or at a non-wild symbol whose
@@ -1246,7 +1246,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			}
 		}
 		
-		List<Vector2>	Cells							= new List<Vector2>();
+		List<Vector2>	ScatterCells							= new List<Vector2>();
 		List<int> 		Indexes							= new List<int>();
 		List<CSymbolMagicKingdom>	Scatters							= new List<CSymbolMagicKingdom>();
 		int				SymbolCounter					= 0;
@@ -1259,7 +1259,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 				CSymbolMagicKingdom Symbol					= m_Symbols[i, j];
 				if(Symbol.GetSymbolType() == ESymbolTypeMagicKingdom.ST_SCATTER)
 				{
-					Cells.Add(new Vector2(i, j));
+					ScatterCells.Add(new Vector2(i, j));
 					Scatters.Add(Symbol);
 					Indexes.Add(SymbolCounter++);
 				}
@@ -1269,7 +1269,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		if(Scatters.Count > 0 && Scatters[0].GetMinSize() <= SymbolCounter)
 		{
 			SetGreyscaleIconMode();
-			CPayLine ScatterLine						= CreateScatterLine(Cells);
+			CPayLine ScatterLine						= CreateScatterLine(ScatterCells);
 			// The scatter win is scaled by the number of active lines. Example: cost 2, bet 5, 20
 			// lines, bonus active gives 2 * 5 * 20 * 3 = 600.
 			int WinSum									= Scatters[0].GetCost(SymbolCounter) * GetBet() * m_ActivePayLinesCount * BonusGameWoinMul;
@@ -1545,7 +1545,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 	
 	private void SetDarkColor()
 	{
-		if(m_CheatEffectType == EEffectType.ET_Darking)
+		if(m_CheatEffectType == EEffectType.ET_DarkColor)
 		{
 			CSymbolMagicKingdom[,] Symbols = m_Symbols;
 			int Row = Symbols.GetLength(0);
