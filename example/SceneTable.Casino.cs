@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -15,15 +16,32 @@ namespace Example
         static partial void AddCasinoScenes()
         {
             Add(Casino, "Loading", 0, new[] { typeof(CLoading) }, b => { Camera(b); Slot(); });
-            Add(Casino, "Lobby", 1, new[] { typeof(CLobby), typeof(MenuControllerScript) }, b =>
-            {
-                Camera(b);
-                Slot();
-                LeaderboardPages(b);
-            });
+            // The lobby, with its free-credits and tournaments panels: the scenes the slots return to.
+            foreach (string lobby in new[] { "Lobby", "FreeCredits", "TournamentsMenu" })
+                Add(Casino, lobby, lobby == "Lobby" ? 1 : -1, new[] { typeof(CLobby), typeof(MenuControllerScript) }, b =>
+                {
+                    Camera(b);
+                    Slot();
+                    LeaderboardPages(b);
+                });
             // The code's route to a slot: the scene that brings in the slot UserManager names.
             Add(Casino, "LoadingAssetBundleScene", 2, new Type[0], b => SceneManager.LoadScene(UserManager.Instance.SlotSceneName));
-            Add(Casino, "FortuneWheel", -1, new[] { typeof(CFortuneWheelArrow) });
+            Add(Casino, "FortuneWheel", -1, new[] { typeof(CFortuneWheel), typeof(CFortuneWheelArrow) }, b =>
+            {
+                CFortuneWheel wheel = b.Get<CFortuneWheel>();
+                wheel.SpinButton.onClick.AddListener(wheel.OnSpinButtonClick);
+                wheel.StopButton.onClick.AddListener(wheel.OnStopButtonClick);
+                for (int day = 1; day <= 7; day++) wheel.RewardDays.Add(b.NewObject("Day" + day, wheel.transform));
+            });
+            Add(Casino, "Leaderboard", -1, new[] { typeof(CLeaderboard) }, b => { Camera(b); LeaderboardPages(b); });
+            Add(Casino, "MoreSlots", -1, new[] { typeof(CMoreSlots) }, b => Camera(b));
+            Add(Casino, "TournamentInfo", -1, new[] { typeof(CTournamentInfo) }, b =>
+            {
+                Camera(b);
+                CTournamentInfo info = b.Get<CTournamentInfo>();
+                info.PrizePoolPage.content = b.NewObject("Content", info.PrizePoolPage.transform).AddComponent<RectTransform>();
+                Template(info.PrizePoolPanelBase);
+            });
         }
 
         static void Camera(SceneBuild b) { b.NewObject("MainCamera"); }
@@ -42,6 +60,18 @@ namespace Example
                 ScrollRect scroll = b.Make<ScrollRect>(page + "Page", board.transform);
                 scroll.content = b.NewObject("Content", scroll.transform).AddComponent<RectTransform>();
                 board.LeaderboardPages.Add(scroll);
+            }
+            Template(board.LeaderboardPanelBase);
+        }
+
+        /// <summary>Makes a component a template the code clones (a prefab): the objects its fields
+        /// hold become its children, so each clone gets its own.</summary>
+        static void Template(Component template)
+        {
+            foreach (var f in SceneBuild.SceneFields(template.GetType()))
+            {
+                Transform t = f.GetValue(template) is GameObject go ? go.transform : (f.GetValue(template) as Component)?.transform;
+                if (t != null && t != template.transform && t.parent == null && t.GetComponents<MonoBehaviour>().All(m => m.GetType().Assembly == typeof(GameObject).Assembly)) t.SetParent(template.transform, false);
             }
         }
     }

@@ -10,32 +10,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Boot, sign-in and lobby of the slot casino.</summary>
-    public class LobbyTests : EngineTest
+    public class LobbyTests : CasinoTest
     {
-        /// <summary>Boots to the lobby the way a player starts the game.</summary>
-        void BootToLobby()
-        {
-            Start("Loading");
-            Host.Run(3);
-            Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
-        }
-
-        /// <summary>Points the backend stand-in at this test's own server data.</summary>
-        void ServerData(string json)
-        {
-            string path = Path.Combine(Application.persistentDataPath, "gamesparks.json");
-            Directory.CreateDirectory(Application.persistentDataPath);
-            File.WriteAllText(path, json);
-            Environment.SetEnvironmentVariable("GAMESPARKS_DATA", path);
-        }
-
-        public override void Dispose()
-        {
-            Environment.SetEnvironmentVariable("GAMESPARKS_DATA", null);
-            typeof(CSingleton<UserManager>).GetField("applicationIsQuitting", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
-            base.Dispose();
-        }
-
         [Theory]
         [InlineData(false)]
         [InlineData(true)]
@@ -95,7 +71,7 @@ namespace Game.Tests
         [Fact]
         public void TheTournamentBadgeCountsFinishedMatchesWithPrizesNotTaken()
         {
-            JObject data = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "gamesparks.json")));
+            JObject data = ExampleServerData();
             data["events"]["USER_MATCH_GET_DATA"] = JObject.Parse(@"{ ""SrvTime"": 5000, ""Matches"": [
                 { ""IsComplete"": 1, ""IsPrizeGot"": 0 }, { ""IsComplete"": 1, ""IsPrizeGot"": 1 }, { ""IsComplete"": 0, ""IsPrizeGot"": 0 } ] }");
             ServerData(data.ToString());

@@ -2,8 +2,8 @@
 // later frame, from the JSON server-data file named by the setting GAMESPARKS_DATA:
 //   "account":      { "userId", "displayName", "externalIds" }  the player device sign-in gives;
 //   "properties":   short code -> property object;
-//   "events":       event key -> the event's scriptData, or a list of them given in turn (the last
-//                   repeating), as the server's answers change over time;
+//   "events":       event key -> the event's scriptData; an entry's "_sets" object replaces, from
+//                   then on, the answers of the events it names (the server records the event);
 //   "leaderboards": short code -> entries [{ "rank", "userName", "userId", <score fields> }];
 //   "downloadables": short code -> URL.
 // A request the file has no entry for answers with errors, as the service does.
@@ -22,15 +22,15 @@ namespace GameSparks
         /// <summary>The player signed in on this device, null before device authentication.</summary>
         internal static GSData Player;
 
-        /// <summary>How many times each event key was answered.</summary>
-        static readonly Dictionary<string, int> s_EventCounts = new Dictionary<string, int>();
+        /// <summary>Event answers replaced by earlier events' "_sets".</summary>
+        static readonly Dictionary<string, JObject> s_Recorded = new Dictionary<string, JObject>();
 
         internal static void Answer(Action answer)
         {
             if (!s_Hooked)
             {
                 s_Hooked = true;
-                UnityEngine.EngineLoop.ResetHooks.Add(() => { Player = null; s_EventCounts.Clear(); });
+                UnityEngine.EngineLoop.ResetHooks.Add(() => { Player = null; s_Recorded.Clear(); });
             }
             StubSupport.Later.Run(answer);
         }
@@ -49,14 +49,16 @@ namespace GameSparks
             return key == null ? null : (Data()[section] as JObject)?[key];
         }
 
-        /// <summary>The answer to an event: its entry, or the entry's next one when it is a list.</summary>
+        /// <summary>The answer to an event: its recorded answer, else its entry, whose "_sets" are recorded.</summary>
         internal static JObject EventAnswer(string key)
         {
-            JToken entry = Entry("events", key);
-            if (!(entry is JArray list)) return entry as JObject;
-            s_EventCounts.TryGetValue(key, out int n);
-            s_EventCounts[key] = n + 1;
-            return list.Count == 0 ? null : list[Math.Min(n, list.Count - 1)] as JObject;
+            if (key != null && s_Recorded.TryGetValue(key, out JObject recorded)) return recorded;
+            if (!(Entry("events", key) is JObject entry)) return null;
+            entry = (JObject)entry.DeepClone();
+            if (entry["_sets"] is JObject sets)
+                foreach (var p in sets.Properties()) s_Recorded[p.Name] = p.Value as JObject;
+            entry.Remove("_sets");
+            return entry;
         }
 
         internal static GSData Error(string field, string reason)
