@@ -126,6 +126,10 @@ namespace Game.Tests
             Assert.Equal(15, UserManager.Instance.SlotSpinRandMax);
             Assert.Equal(5, UserManager.Instance.SlotChanceGetScatterInBonusGame);
             Assert.Contains("LoadingAssetBundleScene", SceneManager.LoadedScenes);
+
+            Host.Run(0.2f);
+            Assert.Equal("BookOfEgypt", SceneManager.GetActiveScene().name);
+            Assert.Equal(15, Host.Find<CSlotMachineBookOfEgypt>().RandMax);
         }
 
         [Fact]
