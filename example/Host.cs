@@ -17,9 +17,11 @@ namespace Example
     /// lines and prints what changed after each (texts, objects shown or hidden, scene loads, log lines).
     /// Commands:
     ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
-    ///                              has it, as a button, an animation event or an engine message would;
-    ///                              the selected object is @Button, else one named after the method
+    ///                              has it (@Button's own first), as a button, an animation event or an
+    ///                              engine message would; the selected object is @Button, else one
+    ///                              named after the method
     ///   wait &lt;seconds&gt;             runs frames
+    ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key for one frame
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
@@ -35,6 +37,7 @@ namespace Example
         static readonly HashSet<GameObject> s_HostObjects = new HashSet<GameObject>();
         static Dictionary<UnityEngine.Object, string> s_Texts = new Dictionary<UnityEngine.Object, string>();
         static Dictionary<GameObject, bool> s_Active = new Dictionary<GameObject, bool>();
+        static Dictionary<GameObject, string> s_Paths = new Dictionary<GameObject, string>();
         static int s_SceneLoads;
 
         static partial void StartServices();
@@ -95,6 +98,7 @@ namespace Example
                 {
                     case "quit": case "exit": return false;
                     case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+                    case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
                     case "key":
                         Input.KeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
@@ -118,11 +122,12 @@ namespace Example
             return true;
         }
 
-        /// <summary>Calls a method by name on the first active component that has it, with its
-        /// parameters parsed from the words; a returned IEnumerator runs as a coroutine of that component.</summary>
+        /// <summary>Calls a method by name on the first active component that has it (the named
+        /// button's own first), with its parameters parsed from the words; a returned IEnumerator runs
+        /// as a coroutine of that component.</summary>
         public static object Call(string method, string button, params string[] args)
         {
-            foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy))
+            foreach (GameObject go in EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy).OrderBy(g => g.name == button ? 0 : 1))
                 foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
                 {
                     MethodInfo m = FindMethod(mb.GetType(), method, args.Length);
@@ -157,6 +162,7 @@ namespace Example
                 s_HostObjects.Add(go);
             }
             EventSystem.current.SetSelectedGameObject(go);
+            s_HostObjects.Add(EventSystem.current.gameObject);
         }
 
         static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : t.GetConstructor(Type.EmptyTypes) != null && !typeof(UnityEngine.Object).IsAssignableFrom(t) ? Activator.CreateInstance(t) : null; }
@@ -174,6 +180,7 @@ namespace Example
             if (t == typeof(GameObject)) return GameObject.Find(word);
             var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
             if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
+            if (word.StartsWith("{")) return JsonUtility.FromJson(word, t);
             return Default(t);
         }
 
@@ -204,10 +211,12 @@ namespace Example
         {
             s_Texts = new Dictionary<UnityEngine.Object, string>();
             s_Active = new Dictionary<GameObject, bool>();
+            s_Paths = new Dictionary<GameObject, string>();
             foreach (GameObject go in EngineLoop.AllGameObjects())
             {
                 if (s_HostObjects.Contains(go)) continue;
                 s_Active[go] = go.activeInHierarchy;
+                s_Paths[go] = PathOf(go);
                 foreach (Text t in go.GetComponents<Text>()) s_Texts[t] = t.text;
                 foreach (InputField f in go.GetComponents<InputField>()) s_Texts[f] = f.text;
             }
@@ -219,6 +228,7 @@ namespace Example
         {
             var oldTexts = s_Texts;
             var oldActive = s_Active;
+            var oldPaths = s_Paths;
             int oldLoads = s_SceneLoads;
             Snapshot();
             foreach (string s in SceneManager.LoadedScenes.Skip(oldLoads)) Out.WriteLine("scene: " + s);
@@ -233,6 +243,16 @@ namespace Example
             {
                 bool had = oldActive.TryGetValue(kv.Key, out bool was);
                 if (had && was != kv.Value) Out.WriteLine("  " + (kv.Value ? "shown: " : "hidden: ") + PathOf(kv.Key));
+                // A new object (a spawned screen or copy) is shown once, at the top of its new tree.
+                else if (!had && kv.Value && !loaded && (kv.Key.transform.parent == null || oldActive.ContainsKey(kv.Key.transform.parent.gameObject)))
+                    Out.WriteLine("  shown: " + PathOf(kv.Key));
+            }
+            // An active object destroyed is hidden, printed once, at the top of the tree that went.
+            if (!loaded)
+            {
+                var gone = oldActive.Where(kv => kv.Value && !s_Active.ContainsKey(kv.Key)).Select(kv => oldPaths[kv.Key]).ToList();
+                foreach (string path in gone)
+                    if (!gone.Contains(path.Substring(0, Math.Max(0, path.LastIndexOf('/'))))) Out.WriteLine("  hidden: " + path);
             }
             if (loaded) Out.WriteLine("  (" + s_Active.Count(kv => kv.Value) + " objects active)");
         }
