@@ -14,7 +14,7 @@ namespace Example
 {
     /// <summary>
     /// Plays the host's part: builds scenes from the scene table, steps frames of 1/30 s, takes command
-    /// lines and prints what changed after each (texts, objects shown or hidden, scene loads, log lines).
+    /// lines and prints what changed after each (texts, toggles, objects shown or hidden, scene loads, log lines).
     /// Commands:
     ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
     ///                              has it (@Button's own first), as a button, an animation event or an
@@ -24,7 +24,10 @@ namespace Example
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key for one frame
+    ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
+    ///                              slash path), then ends the edit
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
     /// </summary>
@@ -109,7 +112,19 @@ namespace Example
                         if (b == null) Out.WriteLine("error: no active button " + words[1]);
                         else { b.Click(); Frame(); }
                         break;
+                    case "type":
+                        InputField[] fields = UnityEngine.Object.FindObjectsOfType<InputField>();
+                        InputField field = fields.FirstOrDefault(x => PathOf(x.gameObject) == words[1]) ?? fields.FirstOrDefault(x => x.name == words[1]);
+                        if (field == null) Out.WriteLine("error: no active input field " + words[1]);
+                        else { field.text = string.Join(" ", words.Skip(2)); field.onEndEdit.Invoke(field.text); }
+                        break;
                     case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    case "pref":
+                        string value = string.Join(" ", words.Skip(3));
+                        if (words[1] == "int") PlayerPrefs.SetInt(words[2], int.Parse(value, CultureInfo.InvariantCulture));
+                        else if (words[1] == "float") PlayerPrefs.SetFloat(words[2], float.Parse(value, CultureInfo.InvariantCulture));
+                        else PlayerPrefs.SetString(words[2], value);
+                        break;
                     default:
                         string button = words.Skip(1).FirstOrDefault(w => w.StartsWith("@"))?.Substring(1);
                         Call(words[0], button, words.Skip(1).Where(w => !w.StartsWith("@")).ToArray());
@@ -219,6 +234,7 @@ namespace Example
                 s_Paths[go] = PathOf(go);
                 foreach (Text t in go.GetComponents<Text>()) s_Texts[t] = t.text;
                 foreach (InputField f in go.GetComponents<InputField>()) s_Texts[f] = f.text;
+                foreach (Toggle t in go.GetComponents<Toggle>()) s_Texts[t] = t.isOn ? "on" : "off";
             }
             s_SceneLoads = SceneManager.LoadedScenes.Count;
         }

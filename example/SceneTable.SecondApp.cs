@@ -13,6 +13,49 @@ namespace Example
         {
             Add(SecondApp, "MainMenu", 0, new[] { typeof(GlobalGameManager), typeof(global_all_scene_manager), typeof(WebServices),
                 typeof(SoundManager), typeof(Loadassetsbundle), typeof(tp.DataManager), typeof(casino_roulette.DataManager), typeof(MainMenuController) }, MainMenu);
+
+            // The teen patti tables: splash, home screen (1) and table (2), each with the managers they keep across scenes.
+            Type[] managers = { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.MusicManager), typeof(tp.TestSocketIO) };
+            Add(SecondApp, "Splash_tp", -1, managers.Append(typeof(tp.SlpashScrrenScript)).ToArray(), TeenPatti);
+            Add(SecondApp, "Home_screen_tp", 1, managers.Concat(new[] { typeof(tp.Login_Screen_Management), typeof(tp.TextClear), typeof(tp.HomeScreenManager),
+                typeof(tp.UIManager), typeof(tp.ProfileUpdate), typeof(tp.SettingScreen), typeof(tp.ToggleSwitch) }).ToArray(), TeenPatti);
+            Add(SecondApp, "Game_screen_tp", 2, managers.Concat(new[] { typeof(tp.GameManage), typeof(tp.TableScreenManager), typeof(tp.TIPWindow),
+                typeof(tp.SendGift), typeof(tp.VariationManager), typeof(tp.SecondManage), typeof(tp.SelfDestroy) }).ToArray(), TeenPatti);
+        }
+
+        /// <summary>The tables' scenes: the socket component on the socket object and, when the tables start here,
+        /// the player signed in and seated in a room; the avatars, the log-in form's fields in its object, the settings' switches on, the panels that open
+        /// on demand hidden, the table's five seats, the room code's label and the gift buttons.</summary>
+        static void TeenPatti(SceneBuild b)
+        {
+            if (tp.TestSocketIO.Instance == null) b.Get<tp.TestSocketIO>().gameObject.AddComponent<SocketIO_tp.SocketIOComponent>();
+            if (tp.DataManager.Instance == null)
+            {
+                tp.DataManager player = b.Get<tp.DataManager>();
+                (player.userId, player.userName, player.token, player.roomId, player.roomPrice, player.amount) = ("101", "Asha", "tok-101", "room-7", 5, 250);
+            }
+            Sprite[] avatars = Enumerable.Range(1, 4).Select(i => new Sprite { name = "avatar" + i }).ToArray();
+            if (b.Def.Name == "Home_screen_tp")
+            {
+                tp.ProfileUpdate profile = b.Get<tp.ProfileUpdate>();
+                b.Get<tp.UIManager>().avtars = profile.profileSprites = avatars;
+                Hide(profile.HistoryPanel, profile.EditPanel, profile.ErrorMsg);
+                tp.Login_Screen_Management login = b.Get<tp.Login_Screen_Management>();
+                foreach (InputField field in new[] { login.name_txt, login.email_txt, login.mobile_txt, login.password_txt, login.confirm_txt })
+                    field.transform.SetParent(login.transform, false);
+                tp.SettingScreen settings = b.Get<tp.SettingScreen>();
+                settings.tmusic.isOn = settings.tsound.isOn = settings.tvibration.isOn = true;
+            }
+            if (b.Def.Name == "Game_screen_tp")
+            {
+                tp.GameManage game = b.Get<tp.GameManage>();
+                game.AllUsers = Enumerable.Range(1, 5).Select(i => b.Make<tp.PlayerDataList>("Player" + i).gameObject).ToList();
+                b.NewObject("Code", b.Get<tp.TableScreenManager>().RoomCode.transform).AddComponent<Text>();
+                Hide(game.pleaseWaitWin, b.Get<tp.SendGift>().GiftWin);
+                foreach (Type t in new[] { typeof(tp.TableScreenManager), typeof(tp.TIPWindow) })
+                    Hide(t.GetFields().Where(f => f.FieldType == typeof(GameObject)).Select(f => (GameObject)f.GetValue(b.Shared(t, t.Name))).ToArray());
+                b.Get<tp.SendGift>().btn = Enumerable.Range(1, 5).Select(i => b.NewObject("Gift" + i).AddComponent<Button>()).ToArray();
+            }
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the
@@ -53,6 +96,12 @@ namespace Example
                 Child(b, downloading, "fill/Text").AddComponent<Text>();
                 downloading.SetActive(false);
             }
+        }
+
+        /// <summary>Panels that open on demand start hidden.</summary>
+        static void Hide(params GameObject[] panels)
+        {
+            foreach (GameObject panel in panels) panel.SetActive(false);
         }
 
         /// <summary>Adds the script to a prefab; the GameObjects and engine components its fields name are made inside it.</summary>

@@ -343,7 +343,7 @@ namespace tp
                     {
                         if (GameManage.Instance.AllUsers[i].GetComponent<PlayerDataList>().userId == DataManager.Instance.userId)
                         {
-                            GameManager.Instance.SeeBtn.SetActive(false);
+                            GameManage.Instance.SeeBtn.SetActive(false);
                             GameManage.Instance.ActionPanel.SetActive(false);
                         }
                     }

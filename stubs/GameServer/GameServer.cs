@@ -2,8 +2,9 @@
 // from): a plain local HTTP server on a free loopback port, which WebSettings.ServerUrl points at.
 // It answers each path from a JSON data file: { "/path": [ { "when": {field: value, ...},
 // "answer": ... }, ... ] }. The first entry whose "when" fields the request carries (in its JSON
-// body, form or query) answers; an entry without "when" answers any request. An answer that is
-// a JSON string is sent as plain text (a bundle's asset names, a picture), anything else as JSON.
+// body, form or query, or its Authorization header) answers; an entry without "when" answers
+// any request. An answer that is a JSON string is sent as plain text (a bundle's asset names, a
+// picture), anything else as JSON.
 // A path with no entry answers 404. No rules of the game are kept here.
 using System;
 using System.Collections.Generic;
@@ -77,6 +78,7 @@ namespace GameServerStub
             lock (m_Requests) m_Requests.Add((path, body));
 
             Dictionary<string, string> fields = Fields(body, context.Request.Url.Query);
+            if (context.Request.Headers["Authorization"] != null) fields["Authorization"] = context.Request.Headers["Authorization"];
             JToken entry = (m_Data[path] as JArray)?.FirstOrDefault(e => Matches(e["when"] as JObject, fields));
             if (entry == null)
             {

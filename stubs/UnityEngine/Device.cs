@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's device access: the camera (one blank camera) and the Android
-// Java bridge (calls are logged; nothing runs on a device here).
+// Java bridge (calls are logged with their text and number arguments; nothing runs on a device
+// here).
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -32,12 +34,19 @@ namespace UnityEngine
     {
         public string ClassName { get; }
         public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
-        public void Call(string methodName, params object[] args) { Debug.Log("Android: " + ClassName + "." + methodName); }
-        public T Call<T>(string methodName, params object[] args) { Debug.Log("Android: " + ClassName + "." + methodName); return Make<T>(methodName); }
+        public void Call(string methodName, params object[] args) { Log(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Make<T>(methodName); }
         public T Get<T>(string fieldName) { return Make<T>(fieldName); }
         public T GetStatic<T>(string fieldName) { return Make<T>(fieldName); }
-        public void CallStatic(string methodName, params object[] args) { Debug.Log("Android: " + ClassName + "." + methodName); }
-        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("Android: " + ClassName + "." + methodName); return Make<T>(methodName); }
+        public void CallStatic(string methodName, params object[] args) { Log(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Log(methodName, args); return Make<T>(methodName); }
+        /// <summary>Logs the call with its text and number arguments; a runnable passed on is run, as the activity would.</summary>
+        void Log(string methodName, object[] args)
+        {
+            string shown = string.Join(", ", args.Where(a => a is string || a is int || a is float).Select(a => Convert.ToString(a, System.Globalization.CultureInfo.InvariantCulture)));
+            Debug.Log("Android: " + ClassName + "." + methodName + (shown.Length > 0 ? "(" + shown + ")" : ""));
+            foreach (AndroidJavaRunnable run in args.OfType<AndroidJavaRunnable>()) run();
+        }
         static T Make<T>(string name)
         {
             if (typeof(T) == typeof(string)) return (T)(object)name;
