@@ -13,6 +13,9 @@ namespace Example
         {
             Add(SecondApp, "MainMenu", 0, new[] { typeof(GlobalGameManager), typeof(global_all_scene_manager), typeof(WebServices),
                 typeof(SoundManager), typeof(Loadassetsbundle), typeof(tp.DataManager), typeof(casino_roulette.DataManager), typeof(MainMenuController) }, MainMenu);
+            Add(SecondApp, "Ludo", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(InGameManager), typeof(Ludo2.AIManager), typeof(SocketController) }, Ludo);
+            Add(SecondApp, "OpenCardHistory", -1, new[] { typeof(GlobalGameManager), typeof(SocketController), typeof(InGameManager), typeof(CardsManager),
+                typeof(DiscardedCardHistoryManager), typeof(InGameUiManager), typeof(OpenCardHistoryUIManager) }, OpenCardHistory);
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the
@@ -53,6 +56,82 @@ namespace Example
                 Child(b, downloading, "fill/Text").AddComponent<Text>();
                 downloading.SetActive(false);
             }
+        }
+
+        /// <summary>The ludo board with two players: Blue (this device's, path from shared square 1) and Red (from
+        /// square 14), four tokens each at home; the 52 shared squares on a ring, each with a splash dot, every
+        /// path's last 5 squares a lane to the centre, where a token finishes.</summary>
+        static void Ludo(SceneBuild b)
+        {
+            b.NewObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+            InGameManager game = b.Get<InGameManager>();
+            game.tokenWinAnimation.SetActive(false);
+            game.home_partical_animnation.SetActive(false);
+            game.home_plus_point_animnation.AddComponent<Animator>();
+            game.home_plus_point_animnation.AddComponent<AudioSource>();
+            game.home_plus_point_animnation.SetActive(false);
+            Vector3 Ring(int square, float radius) { float a = (square - 1) * Mathf.PI * 2 / 52; return new Vector3(Mathf.Cos(a) * radius, Mathf.Sin(a) * radius, 0); }
+            GameObject board = b.NewObject("Board");
+            SpriteRenderer[] dots = Enumerable.Range(1, 52).Select(g =>
+            {
+                GameObject dot = Child(b, board, "Square" + g + "/Dot");
+                dot.AddComponent<Ludo2.self_hide_dot>();
+                dot.SetActive(false);
+                return dot.AddComponent<SpriteRenderer>();
+            }).ToArray();
+            game.players = new[] { (Ludo2.BoardColors.BLUE, 0), (Ludo2.BoardColors.RED, 13) }.Select(p =>
+            {
+                Ludo2.PlayerScript player = b.Make<Ludo2.PlayerScript>(p.Item1.ToString());
+                (player.boardColor, player.globalValue, player.isMe) = (p.Item1, p.Item2, p.Item2 == 0);
+                (player.playerData.userId, player.playerData.userName) = (101 + p.Item2 / 13, p.Item1 == Ludo2.BoardColors.BLUE ? "Asha" : "Ravi");
+                int Square(int pos) { return (pos + p.Item2 - 1) % 52 + 1; }
+                player.wayPoints = Enumerable.Range(1, Ludo2.TokenScript.END_POS).Select(pos => new Ludo2.WayPoint
+                {
+                    pos = pos <= 51 ? Ring(Square(pos), 6) : pos < Ludo2.TokenScript.END_POS ? Ring(Square(51), 6 - (pos - 51)) : Vector3.zero,
+                    layer = 11,
+                    splash_dot = pos <= 51 ? dots[Square(pos) - 1] : null
+                }).ToArray();
+                player.quickModeWayPoints = Enumerable.Range(1, 52).Select(pos => new Ludo2.WayPoint { pos = Ring(Square(pos), 6), layer = 11 }).ToArray();
+                player.tokens = Enumerable.Range(1, 4).Select(i =>
+                {
+                    Ludo2.TokenScript token = b.Make<Ludo2.TokenScript>(p.Item1.ToString().Substring(0, 1) + p.Item1.ToString().Substring(1).ToLower() + i, player.transform);
+                    token.transform.position = Ring(Square(1), 8) + new Vector3(i % 2, i / 2, 0) * 0.5f;
+                    Child(b, token.gameObject, "Token/ActiveTokenEffect").AddComponent<SpriteRenderer>();
+                    token.transform.Find("Token").gameObject.AddComponent<SpriteRenderer>();
+                    return token;
+                }).ToArray();
+                return player;
+            }).ToArray();
+        }
+
+        /// <summary>A card table with two players (Asha 101, Ravi 102), the 52 card faces, and the history kept on
+        /// this device: Asha threw the ace of spades and picked the seven of hearts, Ravi threw the king of clubs.</summary>
+        static void OpenCardHistory(SceneBuild b)
+        {
+            OpenCardHistoryUIManager history = b.Get<OpenCardHistoryUIManager>();
+            b.Get<InGameUiManager>().screens = new[] { b.NewObject("MessageScreen"), history.gameObject };
+            b.Get<InGameManager>().players = new[] { (101, "Asha"), (102, "Ravi") }.Select(p =>
+            {
+                Ludo2.PlayerScript player = b.Make<Ludo2.PlayerScript>(p.Item2);
+                (player.playerData.userId, player.playerData.userName) = p;
+                return player;
+            }).ToArray();
+            GameObject prefabs = b.NewObject("Prefabs");
+            prefabs.SetActive(false);
+            history.playerRecordsPrefab.transform.SetParent(prefabs.transform, false);
+            Child(b, history.playerRecordsPrefab, "Name").AddComponent<Text>();
+            Child(b, history.playerRecordsPrefab, "Profile/Photo").AddComponent<RawImage>();
+            Child(b, history.playerRecordsPrefab, "ScrollRect/Cards");
+            history.cardsRecordPrefab.transform.SetParent(prefabs.transform, false);
+            history.cardsRecordPrefab.AddComponent<Image>();
+            CardsManager cards = b.Get<CardsManager>();
+            cards.cardSprites = Enumerable.Range(0, 52).Select(i => new Sprite { name = (CardIcon)(i / 13) + "_" + (CardNumber)(i % 13) }).ToArray();
+            CardData Card(CardIcon icon, CardNumber number, bool discarded) { return new CardData { cardIcon = icon, cardNumber = number, isDiscarded = discarded, cardsSprite = cards.cardSprites[(int)icon * 13 + (int)number] }; }
+            b.Get<DiscardedCardHistoryManager>().discardedCardHistoryData.playerDiscardedCardHistory.AddRange(new[]
+            {
+                new PlayerDiscardedCardHistory { userId = 101, cards = { Card(CardIcon.SPADES, CardNumber.ACE, true), Card(CardIcon.HEARTS, CardNumber.SEVEN, false) } },
+                new PlayerDiscardedCardHistory { userId = 102, cards = { Card(CardIcon.CLUBS, CardNumber.KING, true) } }
+            });
         }
 
         /// <summary>Adds the script to a prefab; the GameObjects and engine components its fields name are made inside it.</summary>

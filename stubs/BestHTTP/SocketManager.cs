@@ -1,5 +1,6 @@
 // Stand-in for the BestHTTP plug-in's socket.io client (BestHTTP.SocketIO), as far as the code
-// reaches it: a manager's socket, which it disconnects. No connection is made here.
+// reaches it: a manager's socket, which it disconnects or emits events on. No connection is made
+// here: an emitted event is logged.
 using UnityEngine;
 
 namespace BestHTTP.SocketIO
@@ -14,6 +15,12 @@ namespace BestHTTP.SocketIO
         public void Disconnect()
         {
             Debug.Log("socket disconnected");
+        }
+
+        public Socket Emit(string eventName, params object[] args)
+        {
+            Debug.Log("socket emit: " + eventName + " " + string.Join(" ", args));
+            return this;
         }
     }
 }
