@@ -363,7 +363,7 @@ namespace Ludo2
 
             string jsonData = JsonMapper.ToJson(updateKYCData);
 
-            MainMenuController.instance.ShowScreen(MainMenuScreens.LoadingScreen);
+            MainMenuController.instance.ToggleScreen(ScreenType.LOADING);
 
             Debug.Log(GameConstants.GAME_URLS[(int)RequestType.SetKycDetails]);
 
@@ -390,13 +390,13 @@ namespace Ludo2
                     }
                     MainMenuController.instance.ShowMessage(errorMessage);
                 }
-                MainMenuController.instance.DestroyScreen(MainMenuScreens.LoadingScreen);
+                MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING);
             }
             else
             {
                 if (string.IsNullOrEmpty(serverResponse))
                 {
-                    MainMenuController.instance.DestroyScreen(MainMenuScreens.LoadingScreen);
+                    MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING);
                     MainMenuController.instance.ShowMessage("Server response not found.");
                     return;
                 }
@@ -405,7 +405,7 @@ namespace Ludo2
                     switch (requestCode)
                     {
                         case RequestType.SetKycDetails:
-                            MainMenuController.instance.DestroyScreen(MainMenuScreens.LoadingScreen);
+                            MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING);
                             JsonData jsonRes = JsonMapper.ToObject(serverResponse);
                             MainMenuController.instance.ShowMessage(jsonRes["message"].ToString(),(() => {
                                 OnClickOnClose(); }));

@@ -39,7 +39,7 @@ namespace Ludo2
 
             if (eventName == "back")
             {
-                MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement);
+                MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE);
             }
             else if (eventName == "closeView")
             {
@@ -53,8 +53,8 @@ namespace Ludo2
             Debug.Log("Button is back");
             SoundManager.instance.PlaySound(Sounds.Click);
             MainMenuController.instance.ToggleButtonLock(true);
-            MainMenuController.instance.FetchUserData();
-            MainMenuController.instance.ShowScreen(MainMenuScreens.MainMenu);
+            MainMenuController.instance.FetchUserRecords();
+            MainMenuController.instance.ToggleScreen(ScreenType.MAIN_MENU);
 
         }
         public void ToggleHistoryPopUp(bool isShow, int historyIndex = 0)
@@ -66,7 +66,7 @@ namespace Ludo2
 
             if (isShow)
             {
-                MainMenuController.instance.ShowScreen(MainMenuScreens.FetchingData);
+                MainMenuController.instance.ToggleScreen(ScreenType.FETCHING_DATA);
                 StartCoroutine(transaction_data());
             }
         }
@@ -83,7 +83,7 @@ namespace Ludo2
 
 
             List<user_details_refered> tr = JsonConvert.DeserializeObject<List<user_details_refered>>(requist.downloadHandler.text);
-            MainMenuController.instance.DestroyScreen(MainMenuScreens.FetchingData);
+            MainMenuController.instance.DestroyOldScreens(ScreenType.FETCHING_DATA);
 
             if (tr.Count > 0)
             {
@@ -93,7 +93,7 @@ namespace Ludo2
             {
                 MainMenuController.instance.ShowMessage("No record found", () =>
                 {
-                    MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement);
+                    MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE);
                 });
                 ToggleHistoryPopUp(false, 0);
             }
@@ -147,7 +147,7 @@ namespace Ludo2
         void SpawnHistoryData_(List<user_details_refered> _data)
         {
             Debug.Log("transaction lenth  =  " + _data.Count);
-            MainMenuController.instance.DestroyScreen(MainMenuScreens.FetchingData);
+            MainMenuController.instance.DestroyOldScreens(ScreenType.FETCHING_DATA);
             for (int i = 0; i < _data.Count; i++)
             {
                 user_details_refered data = _data[i];
@@ -203,12 +203,12 @@ namespace Ludo2
 
            
             MainMenuController.instance.ShowMessage(requist.downloadHandler.text, () => {
-                MainMenuController.instance.FetchUserData();
-                MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement); });
+                MainMenuController.instance.FetchUserRecords();
+                MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE); });
         }
         public void OnServerResponseFound(RequestType requestType, string serverResponse, bool isShowErrorMessage, string errorMessage)
         {
-            MainMenuController.instance.DestroyScreen(MainMenuScreens.LoadingScreen);
+            MainMenuController.instance.DestroyOldScreens(ScreenType.LOADING);
 
             if (requestType == RequestType.GetTransactionHistoryData)
             {
@@ -217,14 +217,14 @@ namespace Ludo2
                     if (errorMessage.Length > 0)
                     {
                         currentHistoryPageIndex = 0;
-                        MainMenuController.instance.ShowMessage(errorMessage, () => { MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement); });
+                        MainMenuController.instance.ShowMessage(errorMessage, () => { MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE); });
 
                         return;
                     }
                     else if (serverResponse.Length <= 0)
                     {
                         currentHistoryPageIndex = 0;
-                        MainMenuController.instance.ShowMessage("Server response not found.", () => { MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement); });
+                        MainMenuController.instance.ShowMessage("Server response not found.", () => { MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE); });
 
                         return;
                     }
@@ -241,7 +241,7 @@ namespace Ludo2
                     {
                         MainMenuController.instance.ShowMessage("No record found", () =>
                         {
-                            MainMenuController.instance.ShowScreen(MainMenuScreens.PayoutManagement);
+                            MainMenuController.instance.ToggleScreen(ScreenType.PLAYER_PROFILE);
                         });
                         ToggleHistoryPopUp(false, 0);
                     }

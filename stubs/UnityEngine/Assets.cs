@@ -32,6 +32,7 @@ namespace UnityEngine
         public void Resize(int w, int h) { width = w; height = h; }
         public Color GetPixel(int x, int y) { return Color.white; }
         public Color[] GetPixels() { return new Color[width * height]; }
+        public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight) { return new Color[blockWidth * blockHeight]; }
         public void SetPixel(int x, int y, Color c) { }
         public void SetPixels(Color[] c) { }
         public void ReadPixels(Rect source, int x, int y) { }
@@ -43,6 +44,17 @@ namespace UnityEngine
     {
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return new RenderTexture(width, height, depthBuffer); }
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
+    public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+
+    /// <summary>Nothing is drawn: a copy between textures keeps nothing.</summary>
+    public static class Graphics
+    {
+        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public class Sprite : Object
