@@ -23,7 +23,7 @@ namespace Example
     ///   wait &lt;seconds&gt;             runs frames
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
-    ///   key &lt;KeyCode&gt;              presses a key for one frame
+    ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
@@ -101,7 +101,10 @@ namespace Example
                     case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
                     case "key":
-                        Input.KeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
+                        Input.KeysDown.Add(key);
+                        Frame();
+                        Input.KeysUp.Add(key);
                         Frame();
                         break;
                     case "click":

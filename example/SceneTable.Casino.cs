@@ -15,10 +15,10 @@ namespace Example
 
         static partial void AddCasinoScenes()
         {
-            Add(Casino, "Loading", 0, new[] { typeof(CLoading) }, b => { Camera(b); Slot(); });
+            Add(Casino, "Loading", 0, new[] { typeof(CLoading), typeof(CDotsAnim), typeof(FendaVexSparkManager) }, b => { Camera(b); Slot(); });
             // The lobby, with its free-credits and tournaments panels: the scenes the slots return to.
             foreach (string lobby in new[] { "Lobby", "FreeCredits", "TournamentsMenu" })
-                Add(Casino, lobby, lobby == "Lobby" ? 1 : -1, new[] { typeof(CLobby), typeof(MenuControllerScript) }, b =>
+                Add(Casino, lobby, lobby == "Lobby" ? 1 : -1, new[] { typeof(CLobby), typeof(MenuControllerScript), typeof(StartAppBackPlugin) }, b =>
                 {
                     Camera(b);
                     Slot();

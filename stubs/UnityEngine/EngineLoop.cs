@@ -334,6 +334,7 @@ namespace UnityEngine
             foreach (GameObject g in AllGameObjects().Where(g => g.transform.parent == null).ToList()) DestroyNow(g);
             s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroy.Clear(); Exceptions.Clear();
             s_Suspended = 0;
+            Application.HasQuit = false;
             foreach (Action hook in ResetHooks.ToList()) hook();
             Time.Reset();
             SceneManagement.SceneManager.Reset();

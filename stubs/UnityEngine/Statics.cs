@@ -71,7 +71,7 @@ namespace UnityEngine
         public static bool runInBackground { get; set; }
 
         /// <summary>True once the project asked to quit.</summary>
-        public static bool HasQuit { get; internal set; }
+        public static bool HasQuit { get; set; }
         public static readonly List<string> OpenedUrls = new List<string>();
 
         public static void Quit() { HasQuit = true; Debug.Log("Application.Quit"); EngineLoop.Broadcast("OnApplicationQuit"); }
