@@ -306,7 +306,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
         {
             // In right-to-left mode the reels start in reverse order, so the start delay grows
             // away from the end that pays first.
-            int _CheckReelIndex = CheckType == ECheckPayLinesType.CPLT_RightToLeft ? _ReelsCount - _ReelIndex - 1 : _ReelIndex;
+            int _CheckReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelsCount - _ReelIndex - 1 : _ReelIndex;
             // Random.Range with ints excludes the maximum. With -5 and 5 the offset is -5 to 4.
             int _BaseOffset = Random.Range(RandMin, RandMax);
 
@@ -1116,7 +1116,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
             Vector2[] _LineCells = PayLinesConfig.GetLineCells(_ActiveLinesIndex);
             int _LineCellsLength = _LineCells.Length;
 
-            int _StartIndex = CheckType == ECheckPayLinesType.CPLT_RightToLeft ? _LineCellsLength - 1 : 0;
+            int _StartIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _LineCellsLength - 1 : 0;
             bool _IsWilcdCardsRulesUsed = false;
             // The first cell is taken from the end that pays first, so right-to-left checking
             // starts at the last cell of the line. The grid is indexed [reel, row] by the cell's x
@@ -1138,7 +1138,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
             for(int _LineIndex = 1; _LineIndex < _LineCellsLength; _LineIndex++)
             {
-                int _CheckIndex = CheckType == ECheckPayLinesType.CPLT_RightToLeft ? _StartIndex - _LineIndex : _LineIndex;
+                int _CheckIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _StartIndex - _LineIndex : _LineIndex;
                 CSymbolPharaohsGold _NextSymbol = m_Symbols[(int)_LineCells[_CheckIndex].x, (int)_LineCells[_CheckIndex].y];
                 ESymbolTypePharaohsGold _NextSymbolTitleIndex = _NextSymbol.GetSymbolType();
 
@@ -1595,7 +1595,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
     private void SetDarkColor()
     {
         // Symbols are darkened only when no effect mode is set. Labels are always darkened.
-        if(m_CheatEffectType == EEffectType.ET_None)
+        if(m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolPharaohsGold[,] _AllSymbols = m_Symbols;
             int _ReelsLen = _AllSymbols.GetLength(0);

@@ -404,7 +404,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		for (int i = 0; i < reelsCount; i++)
 		{
 			// Calculate the index of the reel from which to start scrolling
-			reelStartIndex = (CheckType == ECheckPayLinesType.CPLT_STARTLEFT) ? i : reelsCount - 1 - i;
+			reelStartIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : reelsCount - 1 - i;
 
 			// Get offset value to the symbol from which you want to start the wheel
 			int nStartOffset = Random.Range(RandMin, RandMax);
@@ -1316,7 +1316,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 
 			var cells = PayLinesConfig.GetLineCells(i);
 			// The scan starts at the first or the last cell of the line, according to CheckType.
-			var ReelIndex = (CheckType == ECheckPayLinesType.CPLT_STARTLEFT) ? 0 : cells.Length - 1;
+			var ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : cells.Length - 1;
 
 			// If the symbol at the end of the wild line is also a wild
 			var _IsSpecialSymbol = false;
@@ -1348,7 +1348,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 			for (int j = 1; j < cells.Length; j++)
 			{
 				// Calculate the index for checking icons on the reel			
-				var _SymbolIndex = (CheckType == ECheckPayLinesType.CPLT_STARTLEFT) ? j : ReelIndex - j;
+				var _SymbolIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? j : ReelIndex - j;
 				var _Symbol = m_Symbols[(int)cells[_SymbolIndex].x, (int)cells[_SymbolIndex].y];
 				// The run ends at the first scatter, right after a leading scatter, or at a symbol
 				// that is neither wild nor the type already set. While only wilds have been seen
@@ -1806,7 +1806,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 	private void SetDarkColor()
 	{
 		// If enabled effects shutdown, then shading symbols
-		if (m_CheatEffectType == EEffectType.ET_DARKEN)
+		if (m_CheatEffectType == EEffectType.ET_DarkColor)
 		{
 			// Assumes a finished spin has filled every cell.
 			var m_SymbolArray = m_Symbols;

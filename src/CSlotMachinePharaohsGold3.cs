@@ -1571,7 +1571,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
     /// установить темный цвет
     /// </summary>
     private void SetDarkColor() {
-        if (m_CheatEffectType == EEffectType.ET_Cheat) {
+        if (m_CheatEffectType == EEffectType.ET_DarkColor) {
             CSymbolPharaohsGold3[,] Symbols = m_Symbols;
             int ReelCount = Symbols.GetLength(0);
             int SymbolCount = Symbols.GetLength(1);

@@ -28,7 +28,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 	public float AutoSpinTimeout = 0.5f;
 	public float ExitTimeout = 1;
 
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LEFT_TO_RIGHT;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;
 	public int DefaultBetIndex = 0;
 	public CReelRamses2[] BaseReel;
 	public CReelRamses2[] BonusReel;
@@ -303,7 +303,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 		{
 			// Reels start in checking order, so the reel that is checked first also stops first.
 			// The start delay is based on the loop position, not the reel index.
-			int reelIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? i : ReelCount - 1 - i;
+			int reelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : ReelCount - 1 - i;
 			// Random.Range with ints excludes the maximum, so -5 and 5 give offsets from -5 to 4.
 			int spinOffset = Random.Range(RandMin, RandMax);
 			// Random.Range(0, 100) returns 0 to 99. With a chance of 2, only 2 in 100 bonus spins
@@ -1061,7 +1061,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 			Vector2[] _LineCells = PayLinesConfig.GetLineCells(i);
 			// Right-to-left checking starts from the last cell of the line, and the loop below
 			// walks backwards from it with _ReelIndex - j.
-			int _ReelIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? 0 : _LineCells.Length - 1;
+			int _ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : _LineCells.Length - 1;
 
 			bool IsAnyWilds = false;
 			CSymbolRamses2 _Symbol = m_Symbols[(int)_LineCells[_ReelIndex].x, (int)_LineCells[_ReelIndex].y];
@@ -1082,7 +1082,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 
 			for (int j = 1; j < _LineCells.Length; ++j)
 			{
-				int ReelIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT_TO_RIGHT) ? j : _ReelIndex - j;
+				int ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? j : _ReelIndex - j;
 
 				CSymbolRamses2 Symbol = m_Symbols[(int)_LineCells[ReelIndex].x, (int)_LineCells[ReelIndex].y];
 				ESymbolTypeRamses2 NextType = Symbol.GetSymbolType();
@@ -1485,7 +1485,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 
 	private void SetDarkColor()
 	{
-		if (m_CheatEffectType == EEffectType.ET_SymbolAlphaColoring)
+		if (m_CheatEffectType == EEffectType.ET_DarkColor)
 		{
 			for (int x = 0; x < m_Symbols.GetLength(0); ++x)
 				for (int y = 0; y < m_Symbols.GetLength(1); ++y)

@@ -33,7 +33,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 	public float AutoSpinTimeout = 0.5f;
 	public float ExitTimeout = 1.0f;
 
-	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPLT_LEFT;
+	public ECheckPayLinesType CheckType = ECheckPayLinesType.CPT_LeftToRight;
 	public int DefaultBetIndex = 0;
 	// Game components
 	public CReelSilverFox[] BaseReel;
@@ -334,7 +334,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 		{
 			// For right-to-left pay checks the reels start from the right. The start delay uses i,
 			// so the first reel checked always starts first.
-			int ReelIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT) ? i : ReelsCount - 1 - i;
+			int ReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : ReelsCount - 1 - i;
 			
 			// Random.Range with ints excludes the maximum, so the defaults give -5 to 4.
 			int SpinOffset = Random.Range(RandMin, RandMax);
@@ -1134,7 +1134,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 			
 			Vector2[] Line = PayLinesConfig.GetLineCells(i);
 			
-			int StartIndex = (CheckType == ECheckPayLinesType.CPLT_LEFT) ? 0 : Line.Length-1;
+			int StartIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? 0 : Line.Length-1;
 			bool UsedWild = false;
 			
 			CSymbolSilverFox StartIconCell = m_Symbols[(int)Line[StartIndex].x, (int)Line[StartIndex].y];
@@ -1152,7 +1152,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 
 			for(int k = 1; k < Line.Length; k++)
 			{
-				int Index = (CheckType == ECheckPayLinesType.CPLT_LEFT) ? k : StartIndex - k;
+				int Index = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? k : StartIndex - k;
 
 				CSymbolSilverFox CurrIconCell = m_Symbols[(int)Line[Index].x, (int)Line[Index].y];
 
@@ -1586,8 +1586,8 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 
 	void SetDarkColor()
 	{
-		// ET_Light leaves icons lit and darkens only the line labels.
-		if(m_CheatEffectType != EEffectType.ET_Light)
+		// ET_DarkColor leaves icons lit and darkens only the line labels.
+		if(m_CheatEffectType != EEffectType.ET_DarkColor)
 		{
 			CSymbolSilverFox[,] AllIcons = m_Symbols;
 			int cols = AllIcons.GetLength(0);

@@ -339,7 +339,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         {
             // In left-to-right mode reels start from the highest index down. ReelDelayTime * i
             // staggers them by start order, so the first reel started has no delay.
-            int reelIndex = CheckType == ECheckPayLinesType.PLCT_LEFT_TO_RIGHT ? reelsCount - 1 - i : i;
+            int reelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? reelsCount - 1 - i : i;
             // Unity's integer Random.Range excludes its maximum, so the defaults give offsets -5
             // to 4.
             int _RandomOffset = UnityEngine.Random.Range(RandMin, RandMax);
@@ -1236,7 +1236,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             List<CSymbolSimba> _WildsSymbols = new List<CSymbolSimba>();
 
             Vector2[] _Cells = PayLinesConfig.GetLineCells(i);
-            int _OutLineIndex = CheckType == ECheckPayLinesType.PLCT_LEFT_TO_RIGHT ? _Cells.Length - 1 : 0;
+            int _OutLineIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _Cells.Length - 1 : 0;
             
             bool _IsHaveWild = false;
             CSymbolSimba _CheckSymbol = m_Symbols[(int)_Cells[_OutLineIndex].x, (int)_Cells[_OutLineIndex].y];
@@ -1256,7 +1256,7 @@ public class CSlotMachineSimba : CSlotMachineBase
 
             for (int j = 1; j < _Cells.Length; ++j)
             {
-                int _Index = CheckType == ECheckPayLinesType.PLCT_LEFT_TO_RIGHT ? _OutLineIndex - j : j;
+                int _Index = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _OutLineIndex - j : j;
                 CSymbolSimba _Symbol = m_Symbols[(int)_Cells[_Index].x, (int)_Cells[_Index].y];
                 ESymbolTypeSimba _SymbolType = _Symbol.GetSymbolType();
                 // The run ends at a scatter, when the run's substitute type is scatter, or when a
@@ -1703,7 +1703,7 @@ public class CSlotMachineSimba : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Brightness)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolSimba[,] _Symbols = m_Symbols;
             int _X = _Symbols.GetLength(0);

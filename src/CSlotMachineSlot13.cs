@@ -323,7 +323,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             // In ray mode reels start right to left. The delay still uses i, so the first reel
             // started has no delay and each next one waits ReelDelayTime more (0, 0.4, 0.8 s and
             // so on).
-            int reelNumber = CheckType == ECheckPayLinesType.CPT_RAY ? length - 1 - i : i;
+            int reelNumber = CheckType == ECheckPayLinesType.CPT_RightToLeft ? length - 1 - i : i;
             // Random.Range with ints excludes the maximum, so the defaults give offsets from -5 to
             // 4.
             int randMinMax = Random.Range(RandMin, RandMax);
@@ -1162,7 +1162,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             List<CSymbolSlot13> _WildSymbols = new List<CSymbolSlot13>();
             var _PayLineCells = PayLinesConfig.GetLineCells(_PayLineIndex);
 
-            int _StartIndex = CheckType == ECheckPayLinesType.CPT_RAY ? _PayLineCells.Length - 1 : 0;
+            int _StartIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _PayLineCells.Length - 1 : 0;
             //Устанавливаем начальный символ
             CSymbolSlot13 _StartSymbol = m_Symbols[(int)_PayLineCells[_StartIndex].x, (int)_PayLineCells[_StartIndex].y];
 
@@ -1181,7 +1181,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             //Перебираем символы
             for (int _SymbolOffset = 1; _SymbolOffset < _PayLineCells.Length; ++_SymbolOffset)
             {
-                int _SymbolIndex = CheckType == ECheckPayLinesType.CPT_RAY ? _StartIndex - _SymbolOffset : _SymbolOffset;
+                int _SymbolIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _StartIndex - _SymbolOffset : _SymbolOffset;
                 CSymbolSlot13 _NextSymbol = m_Symbols[(int)_PayLineCells[_SymbolIndex].x, (int)_PayLineCells[_SymbolIndex].y];
                 ESymbolTypeSlot13 _NextSymbolType = _NextSymbol.GetSymbolType();
 

@@ -1482,7 +1482,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 
 	private void SetDarkColor()
 	{
-		if(m_CheatEffectType == EEffectType.ET_DarkBackground)
+		if(m_CheatEffectType == EEffectType.ET_DarkColor)
 		{
 			CSymbolTheMoneysTime[,] Symbols = m_Symbols;
 			int RowsCount = Symbols.GetLength(0);

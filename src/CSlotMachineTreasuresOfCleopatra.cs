@@ -347,7 +347,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         for (int i = 0; i < len; ++i)
         {
             //Select reel spin side of machine type
-            int reelIndex = (CheckType == ECheckPayLinesType.CPT_Right) ? (len - 1 - i) : i;
+            int reelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (len - 1 - i) : i;
 
             //Random spin offset
             int SpinOffset = Random.Range(RandMin, RandMax);
@@ -1280,7 +1280,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             Vector2[] PayLineCells = PayLinesConfig.GetLineCells(i);
 
             //Find start column index
-            int ReelIndexStart = (CheckType == ECheckPayLinesType.CPT_Right) ? (PayLineCells.Length - 1) : 0;
+            int ReelIndexStart = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (PayLineCells.Length - 1) : 0;
 
             bool IsWild = false;
 
@@ -1304,7 +1304,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             for (int j = 1; j < PayLineCells.Length; ++j)
             {
                 //Select reel index to machine type
-                int ReelCorrectedIndex = (CheckType == ECheckPayLinesType.CPT_Right) ? (ReelIndexStart - j) : j;
+                int ReelCorrectedIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (ReelIndexStart - j) : j;
 
                 CSymbolTreasuresOfCleopatra Symbol = m_Symbols[(int)(PayLineCells[ReelCorrectedIndex].x), (int)(PayLineCells[ReelCorrectedIndex].y)];
                 ESymbolTypeTreasuresOfCleopatra SymbolType = Symbol.GetSymbolType();

@@ -294,10 +294,10 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
     m_SpinedSymbolsCount = 0;
     for (int ReelIndex = m_Reels.Length, I = 0; I < ReelIndex; ++I)
     {
-      // PLT_LTR reverses the start order, but the delay is taken from I. Reels therefore start one
+      // CPT_RightToLeft reverses the start order, but the delay is taken from I. Reels therefore start one
       // after another in check order: with 5 reels and 0.4 s, reel 4 starts at 0, reel 3 at 0.4
       // and reel 0 at 1.6.
-      int ReelI = CheckType == ECheckPayLinesType.PLT_LTR ? ReelIndex - 1 - I : I;
+      int ReelI = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelIndex - 1 - I : I;
 
       // Integer Random.Range excludes its maximum, so the defaults give offsets from -5 to 4.
       int SpinOffset = Random.Range(RandMin, RandMax);
@@ -701,7 +701,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
   public void OnCheatBonusButtonClick()
   {
     m_BonusSpinCount = 5;
-    m_BonusGame.ShowPanel(m_IsBonusGameActive);
+    m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
     if (m_IsTournamentActive && !m_IsBonusGameActive)
     {
       m_TournamentGame.SetUIVisible(false, true);
@@ -1055,7 +1055,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
       List<CSymbolUnicornMagic> WonSymbols = new List<CSymbolUnicornMagic>();
 
       Vector2[] PLC = PayLinesConfig.GetLineCells(LineI);
-      int SymbolI = CheckType == ECheckPayLinesType.PLT_LTR ? PLC.Length - 1 : 0;
+      int SymbolI = CheckType == ECheckPayLinesType.CPT_RightToLeft ? PLC.Length - 1 : 0;
       bool HasWild = false;
 
       CSymbolUnicornMagic ContinueSymbol = m_Symbols[(int)PLC[SymbolI].x, (int)PLC[SymbolI].y];
@@ -1076,7 +1076,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
 
       for (int i = 1; i < PLC.Length; ++i)
       {
-        int NextSymbolI = CheckType == ECheckPayLinesType.PLT_LTR ? SymbolI - i : i;
+        int NextSymbolI = CheckType == ECheckPayLinesType.CPT_RightToLeft ? SymbolI - i : i;
         CSymbolUnicornMagic NextSymbol = m_Symbols[(int)PLC[NextSymbolI].x, (int)PLC[NextSymbolI].y];
         ESymbolTypeUnicornMagic NextSymboltype = NextSymbol.GetSymbolType();
         // A scatter anywhere ends a line. So does a non-wild that differs from the type already
@@ -1462,7 +1462,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
 
         // ShowPanel receives the old flag before it is set to true, which keeps a first start
         // distinguishable from a retrigger. The debug bonus button keeps the same order.
-        m_BonusGame.ShowPanel(m_IsBonusGameActive);
+        m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
         if (m_IsTournamentActive && !m_IsBonusGameActive)
         {
           m_TournamentGame.SetUIVisible(false, true);

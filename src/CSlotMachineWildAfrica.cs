@@ -322,7 +322,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
             int _ReelIndex = i;
             // For right-to-left checking the reels are started from the last one, so the per-reel
             // delay makes the right end start first.
-            if (CheckType != ECheckPayLinesType.CPLT_LeftRight)
+            if (CheckType != ECheckPayLinesType.CPT_LeftToRight)
             {
                 _ReelIndex = _ReelArrayLength - 1 - i;
             }
@@ -1162,7 +1162,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
             List<int> _WildSymbolIndex = new List<int>();
             List<CSymbolWildAfrica> _WildSymbol = new List<CSymbolWildAfrica>();
             Vector2[] _PayLineCells = PayLinesConfig.GetLineCells(_PayLineIndex);
-            int _FirstPayLinePos = CheckType == ECheckPayLinesType.CPLT_LeftRight ? 0 : _PayLineCells.Length - 1;
+            int _FirstPayLinePos = CheckType == ECheckPayLinesType.CPT_LeftToRight ? 0 : _PayLineCells.Length - 1;
             
             bool _CellWithregularExistence = false;
 
@@ -1637,7 +1637,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_None)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolWildAfrica[,] _Symbols = m_Symbols;
             int _ReelsLen = _Symbols.GetLength(0);

@@ -275,7 +275,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         {
             // In right-to-left mode the reels start from the last one. The delay still grows with
             // i, so reels stop in checking order.
-            int CurrReelNumber = CheckType == ECheckPayLinesType.CLT_Right ? ReelsCount - (1 + i) : i;
+            int CurrReelNumber = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - (1 + i) : i;
             // The integer overload of Random.Range excludes the upper bound. The defaults give an
             // offset from -5 to 4.
             int SpinOffset = UnityEngine.Random.Range(RandMin, RandMax);
@@ -1023,7 +1023,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             List<CSymbolWildNightHunter> WonWildSymbols = new List<CSymbolWildNightHunter>();
 
             Vector2[] CurrLineCells = PayLinesConfig.GetLineCells(CurrLineIndex);
-            int StartIndex = CheckType == ECheckPayLinesType.CLT_Right ? CurrLineCells.Length - 1 : 0;
+            int StartIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? CurrLineCells.Length - 1 : 0;
             bool IsExtraMultiEnabled = false;
             CSymbolWildNightHunter CurrSymbol = m_Symbols[(int)CurrLineCells[StartIndex].x
                 , (int)CurrLineCells[StartIndex].y];
@@ -1042,7 +1042,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 
             for (int i = 1; i < CurrLineCells.Length; i++)
             {
-                int CurrWonSymbolIdx = CheckType == ECheckPayLinesType.CLT_Right ? StartIndex - i : i;
+                int CurrWonSymbolIdx = CheckType == ECheckPayLinesType.CPT_RightToLeft ? StartIndex - i : i;
                 CSymbolWildNightHunter WonSymbol = m_Symbols[(int)CurrLineCells[CurrWonSymbolIdx].x
                     , (int)CurrLineCells[CurrWonSymbolIdx].y];
                 ESymbolTypeWildNightHunter WonSymbolType = WonSymbol.GetSymbolType();
