@@ -172,7 +172,7 @@ namespace Game.Tests
             Host.Command("OntMusic");
             Host.Command("OnPointerDown");
             Host.Command("privacyBTN");
-            Assert.Contains("InAppBrowser: open http://cardgame.example/", Log);
+            Assert.Contains("InAppBrowser.OpenURL http://cardgame.example/", Log);
             Assert.Equal(1, PlayerPrefs.GetInt("is_BG_Music_On"));
 
             Host.Command("scene Home_screen_tp");
