@@ -26,7 +26,8 @@ namespace Example
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
     ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
     ///                              slash path), then ends the edit
-    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field (or static field) of the scene's component of that
+    ///                              type; a list's items are separated by commas
     ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
@@ -99,7 +100,7 @@ namespace Example
             {
                 switch (words[0])
                 {
-                    case "quit": case "exit": return false;
+                    case "quit": return false;
                     case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
@@ -199,6 +200,17 @@ namespace Example
             var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
             if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
             if (word.StartsWith("{")) return JsonUtility.FromJson(word, t);
+            // A list or array: its items separated by commas, each read as the item type.
+            Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (item != null)
+            {
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+                foreach (string w in word.Split(',', StringSplitOptions.RemoveEmptyEntries)) list.Add(Parse(w, item));
+                if (!t.IsArray) return list;
+                Array array = Array.CreateInstance(item, list.Count);
+                list.CopyTo(array, 0);
+                return array;
+            }
             return Default(t);
         }
 
@@ -209,7 +221,7 @@ namespace Example
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;
-                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null) continue;
                     f.SetValue(c, Parse(value, f.FieldType));
                     return;

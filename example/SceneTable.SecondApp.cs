@@ -24,14 +24,19 @@ namespace Example
                 typeof(tp.UIManager), typeof(tp.ProfileUpdate), typeof(tp.SettingScreen), typeof(tp.ToggleSwitch) }).ToArray(), TeenPatti);
             Add(SecondApp, "Game_screen_tp", 2, managers.Concat(new[] { typeof(tp.GameManage), typeof(tp.TableScreenManager), typeof(tp.TIPWindow),
                 typeof(tp.SendGift), typeof(tp.VariationManager), typeof(tp.SecondManage), typeof(tp.SelfDestroy) }).ToArray(), TeenPatti);
+            Add(SecondApp, "Roulette", GameConstants.roulette_scene_splace, new[] { typeof(casino_roulette.DataManager), typeof(tp.TestSocketIO),
+                typeof(casino_roulette.MakeBet), typeof(casino_roulette.TableScreenManager), typeof(casino_roulette.WinnerWinManager) }, Roulette);
+            Add(SecondApp, "Zhandimundi", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.TestSocketIO),
+                typeof(Socket_Controller_zhandimundi), typeof(GameManager_zhandimundi) }, Zhandimundi);
         }
 
         /// <summary>The tables' scenes: the socket component on the socket object and, when the tables start here,
-        /// the player signed in and seated in a room; the avatars, the log-in form's fields in its object, the settings' switches on, the panels that open
-        /// on demand hidden, the table's five seats, the room code's label and the gift buttons.</summary>
+        /// the player signed in and seated in a room; the avatars, the log-in form's fields in its object, the
+        /// settings' switches on, the panels that open on demand hidden, the table's five seats, the room code's
+        /// label and the gift buttons.</summary>
         static void TeenPatti(SceneBuild b)
         {
-            if (tp.TestSocketIO.Instance == null) b.Get<tp.TestSocketIO>().gameObject.AddComponent<SocketIO_tp.SocketIOComponent>();
+            Socket(b);
             if (tp.DataManager.Instance == null)
             {
                 tp.DataManager player = b.Get<tp.DataManager>();
@@ -175,6 +180,58 @@ namespace Example
                 new PlayerDiscardedCardHistory { userId = 101, cards = { Card(CardIcon.SPADES, CardNumber.ACE, true), Card(CardIcon.HEARTS, CardNumber.SEVEN, false) } },
                 new PlayerDiscardedCardHistory { userId = 102, cards = { Card(CardIcon.CLUBS, CardNumber.KING, true) } }
             });
+        }
+
+        /// <summary>The socket component on the tables' socket object, when the socket starts in this scene.</summary>
+        static void Socket(SceneBuild b)
+        {
+            if (tp.TestSocketIO.Instance == null) b.Get<tp.TestSocketIO>().gameObject.AddComponent<SocketIO_tp.SocketIOComponent>();
+        }
+
+        /// <summary>The 36-number roulette table (with "00"), as the main menu opens it, for player 101 in room-7 with
+        /// 250 in the wallet when the table starts here: a spot per number, per outside bet and for 0-2-1, each
+        /// with a laid chip ("Table/17/chip"); the gain or loss popup (a Text and an Image); the coin window.</summary>
+        static void Roulette(SceneBuild b)
+        {
+            Socket(b);
+            if (casino_roulette.DataManager.Instance == null)
+            {
+                casino_roulette.DataManager player = b.Get<casino_roulette.DataManager>();
+                (player.GameType, player.userId, player.roomId, player.amount) = (casino_roulette.eBettingType.AmericanRoulette, "101", "room-7", 250);
+            }
+            GameObject table = b.NewObject("Table");
+            string[] outside = { "0_2_1", "1to18", "19to36", "Even", "ODD", "Red", "Black", "1st12", "2nd12", "3rd12", "2to1Up", "2to1Middle", "2to1Down" };
+            foreach (string spot in Enumerable.Range(0, 37).Select(n => n.ToString()).Append("00").Concat(outside))
+                b.NewObject("chip", b.NewObject(spot, table.transform).transform);
+            GameObject popup = b.Get<casino_roulette.WinnerWinManager>().LossPrefab;
+            popup.AddComponent<Image>();
+            b.NewObject("Text", popup.transform).AddComponent<Text>();
+            casino_roulette.TableScreenManager screen = b.Get<casino_roulette.TableScreenManager>();
+            screen.CoinWindows = new[] { b.NewObject("CoinWindow") };
+            b.NewObject("Text", screen.CoinWindows[0].transform).AddComponent<Text>();
+        }
+
+        /// <summary>The dice game: six spots (faces 1 to 6, each with its "active" mark and bet total), the six dice,
+        /// the player's seat and the bank's, five opponents (201 to 205), the chip images, the win popup (its
+        /// Text, coin and crown); the dice and the panels that slide in start hidden.</summary>
+        static void Zhandimundi(SceneBuild b)
+        {
+            Socket(b);
+            GameManager_zhandimundi game = b.Get<GameManager_zhandimundi>();
+            GameObject board = b.NewObject("Board");
+            game.type_bets_transform = Enumerable.Range(1, 6).Select(i => b.NewObject("Spot" + i, board.transform).transform).ToArray();
+            foreach (Transform spot in game.type_bets_transform) b.NewObject("active", spot).SetActive(false);
+            game.TotalTexes = Enumerable.Range(1, 6).Select(i => b.NewObject("Total" + i, board.transform).AddComponent<Text>()).ToArray();
+            foreach (Text total in game.TotalTexes) total.text = "0";
+            game.dices_animation_object = Enumerable.Range(1, 6).Select(i => b.NewObject("Dice" + i).AddComponent<Animator>()).ToArray();
+            game.users = new[] { b.NewObject("Player").transform, b.NewObject("Bank").transform };
+            game.players_opppent_profile = Enumerable.Range(1, 5).Select(i => b.Make<opponenet_player_scripts>("Opponent" + i)).ToList();
+            for (int i = 0; i < 5; i++) game.players_opppent_profile[i].userid = (201 + i).ToString();
+            game.betsimages = new[] { 10, 50, 100, 1000, 5000 }.Select(v => new Sprite { name = "chip" + v }).ToArray();
+            foreach (string part in new[] { "Text", "coin", "crown" }) b.NewObject(part, game.win_amount_animation.transform);
+            game.win_amount_animation.transform.Find("Text").gameObject.AddComponent<Text>();
+            foreach (GameObject panel in new[] { game.exact_7_win_prefab, game.startbetting, game.stopbetting }) panel.AddComponent<AnimatableObject>();
+            Hide(game.dices_animation_object.Select(d => d.gameObject).Append(game.startbetting).Append(game.stopbetting).Append(game.message_pnl).ToArray());
         }
 
         /// <summary>Panels that open on demand start hidden.</summary>

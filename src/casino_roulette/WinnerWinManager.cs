@@ -2955,7 +2955,7 @@ namespace casino_roulette
                 Debug.Log("room Id Winner = " + DataManager.Instance.roomId);
                 jsonObject.AddField("userId", DataManager.Instance.userId);
                 jsonObject.AddField("roomId", DataManager.Instance.roomId);
-                TestSocketIO.instance.SendData("winAmount", jsonObject);
+                tp.TestSocketIO.Instance.SendData("winAmount", jsonObject, "");
             }
 
             PlayerPrefs.SetInt("totalbetamount", 0);
@@ -5903,7 +5903,7 @@ namespace casino_roulette
                 Debug.Log("room Id Winner = " + DataManager.Instance.roomId);
                 jsonObject.AddField("userId", DataManager.Instance.userId);
                 jsonObject.AddField("roomId", DataManager.Instance.roomId);
-                TestSocketIO.instance.SendData("winAmount", jsonObject);
+                tp.TestSocketIO.Instance.SendData("winAmount", jsonObject, "");
             }
 
             PlayerPrefs.SetInt("totalbetamount", 0);
