@@ -24,6 +24,7 @@ namespace Example
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
+    ///   mouse &lt;x&gt; &lt;y&gt; | mouse up  holds the left mouse button at that screen point, or lets it go
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
@@ -105,6 +106,15 @@ namespace Example
                         Input.KeysDown.Add(key);
                         Frame();
                         Input.KeysUp.Add(key);
+                        Frame();
+                        break;
+                    case "mouse":
+                        if (words[1] == "up") { Input.MouseButtons.Remove(0); Input.MouseButtonsUp.Add(0); }
+                        else
+                        {
+                            Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0);
+                            if (Input.MouseButtons.Add(0)) Input.MouseButtonsDown.Add(0);
+                        }
                         Frame();
                         break;
                     case "click":

@@ -28,6 +28,7 @@ namespace UnityEngine
     }
 
     public sealed class MeshRenderer : Renderer { }
+    public sealed class MeshFilter : Component { public Mesh sharedMesh; public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } } }
     public sealed class ParticleSystemRenderer : Renderer { }
 
     public sealed class LineRenderer : Renderer
