@@ -24,7 +24,8 @@ namespace Example
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
-    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type (an active one first)
+    ///   show &lt;Object&gt;              shows that hidden object, as a button wired to its SetActive would
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
     /// </summary>
@@ -113,6 +114,11 @@ namespace Example
                         else { b.Click(); Frame(); }
                         break;
                     case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    case "show":
+                        GameObject hidden = EngineLoop.AllGameObjects().FirstOrDefault(g => g.name == words[1] && !g.activeSelf && (g.transform.parent == null || g.transform.parent.gameObject.activeInHierarchy));
+                        if (hidden == null) Out.WriteLine("error: no hidden object " + words[1]);
+                        else { hidden.SetActive(true); Frame(); }
+                        break;
                     default:
                         string button = words.Skip(1).FirstOrDefault(w => w.StartsWith("@"))?.Substring(1);
                         Call(words[0], button, words.Skip(1).Where(w => !w.StartsWith("@")).ToArray());
@@ -190,7 +196,7 @@ namespace Example
         static void Set(string target, string value)
         {
             string[] parts = target.Split('.');
-            foreach (GameObject go in EngineLoop.AllGameObjects())
+            foreach (GameObject go in EngineLoop.AllGameObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1))
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;

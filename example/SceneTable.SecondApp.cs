@@ -45,6 +45,9 @@ namespace Example
             Transform wheel = Prefab<FortuneWheelScript>(b, menu.screens[(int)ScreenType.FORTUNE_WHEEL]).wheel;
             for (int i = 0; i < 15; i++) Child(b, Child(b, wheel.gameObject, "Column" + i), "Text").AddComponent<Text>();
 
+            PaymentScreen(b, menu.screens[(int)ScreenType.PAYMENT]);
+            ProfilePages(b, menu.screens[(int)ScreenType.PLAYER_PROFILE]);
+
             MainMenuRoomHandller rooms = Prefab<MainMenuRoomHandller>(b, menu.screens[(int)ScreenType.MAIN_MENU]);
             foreach (FieldInfo f in typeof(MainMenuRoomHandller).GetFields().Where(f => f.Name.EndsWith("_gameicon")))
             {
@@ -53,6 +56,66 @@ namespace Example
                 Child(b, downloading, "fill/Text").AddComponent<Text>();
                 downloading.SetActive(false);
             }
+        }
+
+        /// <summary>Add cash: a coin package with the parts the code fills, the packages' five pictures,
+        /// the manual UPI panel hidden.</summary>
+        static void PaymentScreen(SceneBuild b, GameObject screen)
+        {
+            PaymentManager pay = Prefab<PaymentManager>(b, screen);
+            GameObject package = pay.Prefab_coinpacjage;
+            package.AddComponent<Button>();
+            foreach (string part in new[] { "offer/Text", "coin", "amount" }) Child(b, package, part).AddComponent<Text>();
+            Child(b, package, "Image").AddComponent<Image>();
+            Template(b, screen, package);
+            pay.coin_huze_sprite = Enumerable.Range(0, 5).Select(i => Picture("coin" + i)).ToArray();
+            pay.menualpaymentgateway_pnl.SetActive(false);
+        }
+
+        /// <summary>The profile screen's pages: the profile (its name and avatar popups); the KYC page with
+        /// its Aadhaar/PAN screen (hidden) and the camera; the referred users, hidden until shown.</summary>
+        static void ProfilePages(SceneBuild b, GameObject screen)
+        {
+            GameObject profile = Child(b, screen, "profile");
+            Prefab<Ludo2.ProfileManager>(b, profile);
+            Prefab<avatar_controller>(b, Child(b, profile, "avatars")).avatar_sprites = Enumerable.Range(0, 3).Select(i => Picture("avatar" + i)).ToArray();
+            Transform avatars = Prefab<Ludo2.save_profile_name>(b, Child(b, profile, "editName")).profilecontext;
+            for (int i = 0; i < 3; i++)
+            {
+                Child(b, avatars.gameObject, "Avatar" + i + "/Toggle").AddComponent<Toggle>();
+                Child(b, avatars.gameObject, "Avatar" + i + "/Toggle/Frame/Image").AddComponent<Image>().sprite = Picture("avatar" + i);
+            }
+            Child(b, avatars.gameObject, "BtnUploadPicture");
+
+            GameObject edit = Prefab<Ludo2.KYCScreenScript>(b, Child(b, screen, "kyc")).editAadharPanScreen;
+            Ludo2.KYCVerification kyc = Prefab<Ludo2.KYCVerification>(b, edit);
+            kyc.screens = new[] { "SelectID", "FieldPopup", "CaptureType", "CaptureScreen", "Preview" }.Select(n => Child(b, edit, n)).ToArray();
+            Child(b, kyc.screens[2], "Heading").AddComponent<Text>();
+            Child(b, kyc.screens[3], "Camera/Preview");
+            Child(b, kyc.screens[4], "Photos/Back");
+            kyc.fieldInput.placeholder = Child(b, kyc.fieldInput.gameObject, "Placeholder").AddComponent<Text>();
+            Prefab<Ludo2.WebCamera>(b, edit).rawimage.material = new Material((Shader)null);
+            edit.SetActive(false);
+
+            GameObject referrals = Child(b, screen, "referrals");
+            GameObject row = Prefab<Ludo2.Refered_Users_>(b, referrals).historyElementPrefabs;
+            foreach (string part in new[] { "Header_", "Date" }) Child(b, row, part).AddComponent<Text>();
+            Child(b, row, "view").AddComponent<Button>();
+            Template(b, referrals, row);
+            referrals.SetActive(false);
+        }
+
+        /// <summary>Keeps a prefab the code copies out of the live screen: in a hidden holder, itself active.</summary>
+        static void Template(SceneBuild b, GameObject screen, GameObject template)
+        {
+            GameObject holder = Child(b, screen, "Prefabs");
+            template.transform.SetParent(holder.transform, false);
+            holder.SetActive(false);
+        }
+
+        static Sprite Picture(string name)
+        {
+            return Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         }
 
         /// <summary>Adds the script to a prefab; the GameObjects and engine components its fields name are made inside it.</summary>

@@ -9,15 +9,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The second app's main menu: sign-in, game launcher, screens, rooms and spin wheel,
-    /// against this test's own server data.</summary>
-    public class SecondAppTests : EngineTest
+    /// <summary>The second app's tests' setup: the saved player, the test's own server data, the main menu.</summary>
+    public abstract class SecondAppTest : EngineTest
     {
-        const string Asha = "{\"success\":1,\"status\":true,\"message\":\"ok\",\"result\":{\"userId\":101,\"userName\":\"Asha\",\"emailId\":\"a@example.com\",\"mobile\":\"9000000001\",\"countryName\":\"India\",\"socialId\":\"\",\"userProfile\":\"\",\"referalCode\":\"ASHA101\",\"mainWallet\":\"250.50\",\"winWallet\":\"120.75\",\"referredAmt\":\"0\",\"gullak_wallet\":\"15\",\"lastSpinDate\":\"\"}}";
-        const string UpToDate = "{\"status\":true,\"result\":[{\"version\":\"1.0\",\"maintainance\":\"No\",\"maintainanceMsg\":\"\"}]}";
-        GameServer m_Server;
+        protected const string Asha = "{\"success\":1,\"status\":true,\"message\":\"ok\",\"result\":{\"userId\":101,\"userName\":\"Asha\",\"emailId\":\"a@example.com\",\"mobile\":\"9000000001\",\"countryName\":\"India\",\"socialId\":\"\",\"userProfile\":\"\",\"referalCode\":\"ASHA101\",\"mainWallet\":\"250.50\",\"winWallet\":\"120.75\",\"referredAmt\":\"0\",\"gullak_wallet\":\"15\",\"lastSpinDate\":\"\"}}";
+        protected const string UpToDate = "{\"status\":true,\"result\":[{\"version\":\"1.0\",\"maintainance\":\"No\",\"maintainanceMsg\":\"\"}]}";
+        protected GameServer m_Server;
 
-        public SecondAppTests()
+        protected SecondAppTest()
         {
             GlobalGameManager.isFirstTimeLoading = true;
             GlobalGameManager.USER_ID = 0;
@@ -30,7 +29,7 @@ namespace Game.Tests
         }
 
         /// <summary>Starts the server stand-in with one answer per path.</summary>
-        void Serve(params (string path, string answer)[] answers)
+        protected void Serve(params (string path, string answer)[] answers)
         {
             var data = new JObject();
             foreach (var (path, answer) in answers)
@@ -39,26 +38,31 @@ namespace Game.Tests
         }
 
         /// <summary>The player saved on the device (as the app saves it), signed in with a verified number.</summary>
-        static void SavedPlayer(bool verified = true)
+        protected static void SavedPlayer(bool verified = true)
         {
             var player = new PlayerPersonalDetails { userName = "Asha", mobileNo = "9000000001", password = "pass123", IsOtpVerified = verified };
             PlayerPrefs.SetString("PlayerPersonalDetails", LitJson.JsonMapper.ToJson(player));
         }
 
         /// <summary>Starts the main menu and waits for the splash and the log-in.</summary>
-        void StartMenu()
+        protected void StartMenu()
         {
             Start("MainMenu");
             Host.Run(3.5f);
         }
 
-        static List<ScreenType> Screens()
+        protected static List<ScreenType> Screens()
         {
             return Object.FindObjectsOfType<ScreenScript>().Where(s => !s.IsHiding()).Select(s => s.GetScreenType()).ToList();
         }
 
-        static string Message() { return Host.Find<MessageScript>()?.descText.text; }
+        protected static string Message() { return Host.Find<MessageScript>()?.descText.text; }
+    }
 
+    /// <summary>The second app's main menu: sign-in, game launcher, screens, rooms and spin wheel,
+    /// against this test's own server data.</summary>
+    public class SecondAppTests : SecondAppTest
+    {
         [Fact]
         public void ASavedPlayerSignsInAndTheMainMenuShowsTheWallets()
         {
