@@ -13,6 +13,52 @@ namespace Example
         {
             Add(SecondApp, "MainMenu", 0, new[] { typeof(GlobalGameManager), typeof(global_all_scene_manager), typeof(WebServices),
                 typeof(SoundManager), typeof(Loadassetsbundle), typeof(tp.DataManager), typeof(casino_roulette.DataManager), typeof(MainMenuController) }, MainMenu);
+            Add(SecondApp, "Ludo", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(InGameManager), typeof(Ludo2.AIManager), typeof(SocketController) }, Ludo);
+            Add(SecondApp, "OpenCardHistory", -1, new[] { typeof(GlobalGameManager), typeof(SocketController), typeof(InGameManager), typeof(CardsManager),
+                typeof(DiscardedCardHistoryManager), typeof(InGameUiManager), typeof(OpenCardHistoryUIManager) }, OpenCardHistory);
+
+            // The teen patti tables: splash, home screen (1) and table (2), each with the managers they keep across scenes.
+            Type[] managers = { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.MusicManager), typeof(tp.TestSocketIO) };
+            Add(SecondApp, "Splash_tp", -1, managers.Append(typeof(tp.SlpashScrrenScript)).ToArray(), TeenPatti);
+            Add(SecondApp, "Home_screen_tp", 1, managers.Concat(new[] { typeof(tp.Login_Screen_Management), typeof(tp.TextClear), typeof(tp.HomeScreenManager),
+                typeof(tp.UIManager), typeof(tp.ProfileUpdate), typeof(tp.SettingScreen), typeof(tp.ToggleSwitch) }).ToArray(), TeenPatti);
+            Add(SecondApp, "Game_screen_tp", 2, managers.Concat(new[] { typeof(tp.GameManage), typeof(tp.TableScreenManager), typeof(tp.TIPWindow),
+                typeof(tp.SendGift), typeof(tp.VariationManager), typeof(tp.SecondManage), typeof(tp.SelfDestroy) }).ToArray(), TeenPatti);
+        }
+
+        /// <summary>The tables' scenes: the socket component on the socket object and, when the tables start here,
+        /// the player signed in and seated in a room; the avatars, the log-in form's fields in its object, the settings' switches on, the panels that open
+        /// on demand hidden, the table's five seats, the room code's label and the gift buttons.</summary>
+        static void TeenPatti(SceneBuild b)
+        {
+            if (tp.TestSocketIO.Instance == null) b.Get<tp.TestSocketIO>().gameObject.AddComponent<SocketIO_tp.SocketIOComponent>();
+            if (tp.DataManager.Instance == null)
+            {
+                tp.DataManager player = b.Get<tp.DataManager>();
+                (player.userId, player.userName, player.token, player.roomId, player.roomPrice, player.amount) = ("101", "Asha", "tok-101", "room-7", 5, 250);
+            }
+            Sprite[] avatars = Enumerable.Range(1, 4).Select(i => new Sprite { name = "avatar" + i }).ToArray();
+            if (b.Def.Name == "Home_screen_tp")
+            {
+                tp.ProfileUpdate profile = b.Get<tp.ProfileUpdate>();
+                b.Get<tp.UIManager>().avtars = profile.profileSprites = avatars;
+                Hide(profile.HistoryPanel, profile.EditPanel, profile.ErrorMsg);
+                tp.Login_Screen_Management login = b.Get<tp.Login_Screen_Management>();
+                foreach (InputField field in new[] { login.name_txt, login.email_txt, login.mobile_txt, login.password_txt, login.confirm_txt })
+                    field.transform.SetParent(login.transform, false);
+                tp.SettingScreen settings = b.Get<tp.SettingScreen>();
+                settings.tmusic.isOn = settings.tsound.isOn = settings.tvibration.isOn = true;
+            }
+            if (b.Def.Name == "Game_screen_tp")
+            {
+                tp.GameManage game = b.Get<tp.GameManage>();
+                game.AllUsers = Enumerable.Range(1, 5).Select(i => b.Make<tp.PlayerDataList>("Player" + i).gameObject).ToList();
+                b.NewObject("Code", b.Get<tp.TableScreenManager>().RoomCode.transform).AddComponent<Text>();
+                Hide(game.pleaseWaitWin, b.Get<tp.SendGift>().GiftWin);
+                foreach (Type t in new[] { typeof(tp.TableScreenManager), typeof(tp.TIPWindow) })
+                    Hide(t.GetFields().Where(f => f.FieldType == typeof(GameObject)).Select(f => (GameObject)f.GetValue(b.Shared(t, t.Name))).ToArray());
+                b.Get<tp.SendGift>().btn = Enumerable.Range(1, 5).Select(i => b.NewObject("Gift" + i).AddComponent<Button>()).ToArray();
+            }
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the
@@ -116,6 +162,88 @@ namespace Example
         static Sprite Picture(string name)
         {
             return Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+        }
+
+        /// <summary>The ludo board with two players: Blue (this device's, path from shared square 1) and Red (from
+        /// square 14), four tokens each at home; the 52 shared squares on a ring, each with a splash dot, every
+        /// path's last 5 squares a lane to the centre, where a token finishes.</summary>
+        static void Ludo(SceneBuild b)
+        {
+            b.NewObject("Main Camera").AddComponent<Camera>().tag = "MainCamera";
+            InGameManager game = b.Get<InGameManager>();
+            game.tokenWinAnimation.SetActive(false);
+            game.home_partical_animnation.SetActive(false);
+            game.home_plus_point_animnation.AddComponent<Animator>();
+            game.home_plus_point_animnation.AddComponent<AudioSource>();
+            game.home_plus_point_animnation.SetActive(false);
+            Vector3 Ring(int square, float radius) { float a = (square - 1) * Mathf.PI * 2 / 52; return new Vector3(Mathf.Cos(a) * radius, Mathf.Sin(a) * radius, 0); }
+            GameObject board = b.NewObject("Board");
+            SpriteRenderer[] dots = Enumerable.Range(1, 52).Select(g =>
+            {
+                GameObject dot = Child(b, board, "Square" + g + "/Dot");
+                dot.AddComponent<Ludo2.self_hide_dot>();
+                dot.SetActive(false);
+                return dot.AddComponent<SpriteRenderer>();
+            }).ToArray();
+            game.players = new[] { (Ludo2.BoardColors.BLUE, 0), (Ludo2.BoardColors.RED, 13) }.Select(p =>
+            {
+                Ludo2.PlayerScript player = b.Make<Ludo2.PlayerScript>(p.Item1.ToString());
+                (player.boardColor, player.globalValue, player.isMe) = (p.Item1, p.Item2, p.Item2 == 0);
+                (player.playerData.userId, player.playerData.userName) = (101 + p.Item2 / 13, p.Item1 == Ludo2.BoardColors.BLUE ? "Asha" : "Ravi");
+                int Square(int pos) { return (pos + p.Item2 - 1) % 52 + 1; }
+                player.wayPoints = Enumerable.Range(1, Ludo2.TokenScript.END_POS).Select(pos => new Ludo2.WayPoint
+                {
+                    pos = pos <= 51 ? Ring(Square(pos), 6) : pos < Ludo2.TokenScript.END_POS ? Ring(Square(51), 6 - (pos - 51)) : Vector3.zero,
+                    layer = 11,
+                    splash_dot = pos <= 51 ? dots[Square(pos) - 1] : null
+                }).ToArray();
+                player.quickModeWayPoints = Enumerable.Range(1, 52).Select(pos => new Ludo2.WayPoint { pos = Ring(Square(pos), 6), layer = 11 }).ToArray();
+                player.tokens = Enumerable.Range(1, 4).Select(i =>
+                {
+                    Ludo2.TokenScript token = b.Make<Ludo2.TokenScript>(p.Item1.ToString().Substring(0, 1) + p.Item1.ToString().Substring(1).ToLower() + i, player.transform);
+                    token.transform.position = Ring(Square(1), 8) + new Vector3(i % 2, i / 2, 0) * 0.5f;
+                    Child(b, token.gameObject, "Token/ActiveTokenEffect").AddComponent<SpriteRenderer>();
+                    token.transform.Find("Token").gameObject.AddComponent<SpriteRenderer>();
+                    return token;
+                }).ToArray();
+                return player;
+            }).ToArray();
+        }
+
+        /// <summary>A card table with two players (Asha 101, Ravi 102), the 52 card faces, and the history kept on
+        /// this device: Asha threw the ace of spades and picked the seven of hearts, Ravi threw the king of clubs.</summary>
+        static void OpenCardHistory(SceneBuild b)
+        {
+            OpenCardHistoryUIManager history = b.Get<OpenCardHistoryUIManager>();
+            b.Get<InGameUiManager>().screens = new[] { b.NewObject("MessageScreen"), history.gameObject };
+            b.Get<InGameManager>().players = new[] { (101, "Asha"), (102, "Ravi") }.Select(p =>
+            {
+                Ludo2.PlayerScript player = b.Make<Ludo2.PlayerScript>(p.Item2);
+                (player.playerData.userId, player.playerData.userName) = p;
+                return player;
+            }).ToArray();
+            GameObject prefabs = b.NewObject("Prefabs");
+            prefabs.SetActive(false);
+            history.playerRecordsPrefab.transform.SetParent(prefabs.transform, false);
+            Child(b, history.playerRecordsPrefab, "Name").AddComponent<Text>();
+            Child(b, history.playerRecordsPrefab, "Profile/Photo").AddComponent<RawImage>();
+            Child(b, history.playerRecordsPrefab, "ScrollRect/Cards");
+            history.cardsRecordPrefab.transform.SetParent(prefabs.transform, false);
+            history.cardsRecordPrefab.AddComponent<Image>();
+            CardsManager cards = b.Get<CardsManager>();
+            cards.cardSprites = Enumerable.Range(0, 52).Select(i => new Sprite { name = (CardIcon)(i / 13) + "_" + (CardNumber)(i % 13) }).ToArray();
+            CardData Card(CardIcon icon, CardNumber number, bool discarded) { return new CardData { cardIcon = icon, cardNumber = number, isDiscarded = discarded, cardsSprite = cards.cardSprites[(int)icon * 13 + (int)number] }; }
+            b.Get<DiscardedCardHistoryManager>().discardedCardHistoryData.playerDiscardedCardHistory.AddRange(new[]
+            {
+                new PlayerDiscardedCardHistory { userId = 101, cards = { Card(CardIcon.SPADES, CardNumber.ACE, true), Card(CardIcon.HEARTS, CardNumber.SEVEN, false) } },
+                new PlayerDiscardedCardHistory { userId = 102, cards = { Card(CardIcon.CLUBS, CardNumber.KING, true) } }
+            });
+        }
+
+        /// <summary>Panels that open on demand start hidden.</summary>
+        static void Hide(params GameObject[] panels)
+        {
+            foreach (GameObject panel in panels) panel.SetActive(false);
         }
 
         /// <summary>Adds the script to a prefab; the GameObjects and engine components its fields name are made inside it.</summary>

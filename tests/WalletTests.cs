@@ -24,7 +24,7 @@ namespace Game.Tests
             return System.Web.HttpUtility.ParseQueryString(body)[name];
         }
 
-        void Type(string field, string text) { Host.Command("set_text " + text + " @" + field); }
+        static void Type(string field, string text) { Host.Command("type " + field + " " + text); }
 
         void OpenAddCash(string gateway)
         {
@@ -133,7 +133,7 @@ namespace Game.Tests
             Host.Command("OnClickOnOk");
             Host.Run(1);
 
-            foreach (string line in new[] { "set_text 234567890123 @fieldInput", "OnFieldSubmit", "set_text Asha @fieldInput", "OnFieldSubmit",
+            foreach (string line in new[] { "type fieldInput 234567890123", "OnFieldSubmit", "type fieldInput Asha", "OnFieldSubmit",
                 "OnSelectCaptureType true", "OnClickOnCapture", "OnClickOnContinue", "OnClickOnCapture", "OnClickOnContinue", "OnSubmitDetails" })
                 Host.Command(line);
             Host.Run(0.5f);
