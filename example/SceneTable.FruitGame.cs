@@ -6,17 +6,26 @@ using UnityEngine.UI;
 
 namespace Example
 {
-    /// <summary>The fruit-cutting game: its menu (scene 1) and the rounds it loads: arcade and classic (2),
+    /// <summary>The fruit-cutting game: its menu (scene 1), which holds the withdraw panel, and the rounds it loads: arcade and classic (2),
     /// two players on a split screen (3), multiplayer and tournament (4).</summary>
     public static partial class SceneTable
     {
         static partial void AddFruitGameScenes()
         {
-            Add(FruitGame, "FruitMenu", 1, new[] { typeof(GlobalGameManager), typeof(MenuManager) }, b => b.Get<MenuManager>().StorePanel.SetActive(false));
+            Add(FruitGame, "FruitMenu", 1, new[] { typeof(GlobalGameManager), typeof(MenuManager), typeof(withdrow_request) }, FruitMenu);
             Type[] round = { typeof(GlobalGameManager), typeof(SocketController), typeof(GameManager), typeof(FroutSpawner), typeof(CutterFinger), typeof(Floor) };
             Add(FruitGame, "FruitRound", 2, round, FruitRound);
             Add(FruitGame, "FruitSplitScreen", 3, round, FruitRound);
             Add(FruitGame, "FruitMultiplayer", 4, round, FruitRound);
+        }
+
+        /// <summary>The store panel starts hidden; the withdraw panel's UPI toggle switches the fields; its message panel starts hidden.</summary>
+        static void FruitMenu(SceneBuild b)
+        {
+            b.Get<MenuManager>().StorePanel.SetActive(false);
+            withdrow_request withdraw = b.Get<withdrow_request>();
+            withdraw.upi.onValueChanged.AddListener(on => withdraw.upi_behavior());
+            withdraw.error_pnl.SetActive(false);
         }
 
         /// <summary>A round: the screen (UiManager) beside the GameManager, a camera per player that shakes,

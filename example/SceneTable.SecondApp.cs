@@ -16,6 +16,49 @@ namespace Example
             Add(SecondApp, "Ludo", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(InGameManager), typeof(Ludo2.AIManager), typeof(SocketController) }, Ludo);
             Add(SecondApp, "OpenCardHistory", -1, new[] { typeof(GlobalGameManager), typeof(SocketController), typeof(InGameManager), typeof(CardsManager),
                 typeof(DiscardedCardHistoryManager), typeof(InGameUiManager), typeof(OpenCardHistoryUIManager) }, OpenCardHistory);
+
+            // The teen patti tables: splash, home screen (1) and table (2), each with the managers they keep across scenes.
+            Type[] managers = { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.MusicManager), typeof(tp.TestSocketIO) };
+            Add(SecondApp, "Splash_tp", -1, managers.Append(typeof(tp.SlpashScrrenScript)).ToArray(), TeenPatti);
+            Add(SecondApp, "Home_screen_tp", 1, managers.Concat(new[] { typeof(tp.Login_Screen_Management), typeof(tp.TextClear), typeof(tp.HomeScreenManager),
+                typeof(tp.UIManager), typeof(tp.ProfileUpdate), typeof(tp.SettingScreen), typeof(tp.ToggleSwitch) }).ToArray(), TeenPatti);
+            Add(SecondApp, "Game_screen_tp", 2, managers.Concat(new[] { typeof(tp.GameManage), typeof(tp.TableScreenManager), typeof(tp.TIPWindow),
+                typeof(tp.SendGift), typeof(tp.VariationManager), typeof(tp.SecondManage), typeof(tp.SelfDestroy) }).ToArray(), TeenPatti);
+        }
+
+        /// <summary>The tables' scenes: the socket component on the socket object and, when the tables start here,
+        /// the player signed in and seated in a room; the avatars, the log-in form's fields in its object, the settings' switches on, the panels that open
+        /// on demand hidden, the table's five seats, the room code's label and the gift buttons.</summary>
+        static void TeenPatti(SceneBuild b)
+        {
+            if (tp.TestSocketIO.Instance == null) b.Get<tp.TestSocketIO>().gameObject.AddComponent<SocketIO_tp.SocketIOComponent>();
+            if (tp.DataManager.Instance == null)
+            {
+                tp.DataManager player = b.Get<tp.DataManager>();
+                (player.userId, player.userName, player.token, player.roomId, player.roomPrice, player.amount) = ("101", "Asha", "tok-101", "room-7", 5, 250);
+            }
+            Sprite[] avatars = Enumerable.Range(1, 4).Select(i => new Sprite { name = "avatar" + i }).ToArray();
+            if (b.Def.Name == "Home_screen_tp")
+            {
+                tp.ProfileUpdate profile = b.Get<tp.ProfileUpdate>();
+                b.Get<tp.UIManager>().avtars = profile.profileSprites = avatars;
+                Hide(profile.HistoryPanel, profile.EditPanel, profile.ErrorMsg);
+                tp.Login_Screen_Management login = b.Get<tp.Login_Screen_Management>();
+                foreach (InputField field in new[] { login.name_txt, login.email_txt, login.mobile_txt, login.password_txt, login.confirm_txt })
+                    field.transform.SetParent(login.transform, false);
+                tp.SettingScreen settings = b.Get<tp.SettingScreen>();
+                settings.tmusic.isOn = settings.tsound.isOn = settings.tvibration.isOn = true;
+            }
+            if (b.Def.Name == "Game_screen_tp")
+            {
+                tp.GameManage game = b.Get<tp.GameManage>();
+                game.AllUsers = Enumerable.Range(1, 5).Select(i => b.Make<tp.PlayerDataList>("Player" + i).gameObject).ToList();
+                b.NewObject("Code", b.Get<tp.TableScreenManager>().RoomCode.transform).AddComponent<Text>();
+                Hide(game.pleaseWaitWin, b.Get<tp.SendGift>().GiftWin);
+                foreach (Type t in new[] { typeof(tp.TableScreenManager), typeof(tp.TIPWindow) })
+                    Hide(t.GetFields().Where(f => f.FieldType == typeof(GameObject)).Select(f => (GameObject)f.GetValue(b.Shared(t, t.Name))).ToArray());
+                b.Get<tp.SendGift>().btn = Enumerable.Range(1, 5).Select(i => b.NewObject("Gift" + i).AddComponent<Button>()).ToArray();
+            }
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the
@@ -48,6 +91,9 @@ namespace Example
             Transform wheel = Prefab<FortuneWheelScript>(b, menu.screens[(int)ScreenType.FORTUNE_WHEEL]).wheel;
             for (int i = 0; i < 15; i++) Child(b, Child(b, wheel.gameObject, "Column" + i), "Text").AddComponent<Text>();
 
+            PaymentScreen(b, menu.screens[(int)ScreenType.PAYMENT]);
+            ProfilePages(b, menu.screens[(int)ScreenType.PLAYER_PROFILE]);
+
             MainMenuRoomHandller rooms = Prefab<MainMenuRoomHandller>(b, menu.screens[(int)ScreenType.MAIN_MENU]);
             foreach (FieldInfo f in typeof(MainMenuRoomHandller).GetFields().Where(f => f.Name.EndsWith("_gameicon")))
             {
@@ -56,6 +102,66 @@ namespace Example
                 Child(b, downloading, "fill/Text").AddComponent<Text>();
                 downloading.SetActive(false);
             }
+        }
+
+        /// <summary>Add cash: a coin package with the parts the code fills, the packages' five pictures,
+        /// the manual UPI panel hidden.</summary>
+        static void PaymentScreen(SceneBuild b, GameObject screen)
+        {
+            PaymentManager pay = Prefab<PaymentManager>(b, screen);
+            GameObject package = pay.Prefab_coinpacjage;
+            package.AddComponent<Button>();
+            foreach (string part in new[] { "offer/Text", "coin", "amount" }) Child(b, package, part).AddComponent<Text>();
+            Child(b, package, "Image").AddComponent<Image>();
+            Template(b, screen, package);
+            pay.coin_huze_sprite = Enumerable.Range(0, 5).Select(i => Picture("coin" + i)).ToArray();
+            pay.menualpaymentgateway_pnl.SetActive(false);
+        }
+
+        /// <summary>The profile screen's pages: the profile (its name and avatar popups); the KYC page with
+        /// its Aadhaar/PAN screen (hidden) and the camera; the referred users, hidden until shown.</summary>
+        static void ProfilePages(SceneBuild b, GameObject screen)
+        {
+            GameObject profile = Child(b, screen, "profile");
+            Prefab<Ludo2.ProfileManager>(b, profile);
+            Prefab<avatar_controller>(b, Child(b, profile, "avatars")).avatar_sprites = Enumerable.Range(0, 3).Select(i => Picture("avatar" + i)).ToArray();
+            Transform avatars = Prefab<Ludo2.save_profile_name>(b, Child(b, profile, "editName")).profilecontext;
+            for (int i = 0; i < 3; i++)
+            {
+                Child(b, avatars.gameObject, "Avatar" + i + "/Toggle").AddComponent<Toggle>();
+                Child(b, avatars.gameObject, "Avatar" + i + "/Toggle/Frame/Image").AddComponent<Image>().sprite = Picture("avatar" + i);
+            }
+            Child(b, avatars.gameObject, "BtnUploadPicture");
+
+            GameObject edit = Prefab<Ludo2.KYCScreenScript>(b, Child(b, screen, "kyc")).editAadharPanScreen;
+            Ludo2.KYCVerification kyc = Prefab<Ludo2.KYCVerification>(b, edit);
+            kyc.screens = new[] { "SelectID", "FieldPopup", "CaptureType", "CaptureScreen", "Preview" }.Select(n => Child(b, edit, n)).ToArray();
+            Child(b, kyc.screens[2], "Heading").AddComponent<Text>();
+            Child(b, kyc.screens[3], "Camera/Preview");
+            Child(b, kyc.screens[4], "Photos/Back");
+            kyc.fieldInput.placeholder = Child(b, kyc.fieldInput.gameObject, "Placeholder").AddComponent<Text>();
+            Prefab<Ludo2.WebCamera>(b, edit).rawimage.material = new Material((Shader)null);
+            edit.SetActive(false);
+
+            GameObject referrals = Child(b, screen, "referrals");
+            GameObject row = Prefab<Ludo2.Refered_Users_>(b, referrals).historyElementPrefabs;
+            foreach (string part in new[] { "Header_", "Date" }) Child(b, row, part).AddComponent<Text>();
+            Child(b, row, "view").AddComponent<Button>();
+            Template(b, referrals, row);
+            referrals.SetActive(false);
+        }
+
+        /// <summary>Keeps a prefab the code copies out of the live screen: in a hidden holder, itself active.</summary>
+        static void Template(SceneBuild b, GameObject screen, GameObject template)
+        {
+            GameObject holder = Child(b, screen, "Prefabs");
+            template.transform.SetParent(holder.transform, false);
+            holder.SetActive(false);
+        }
+
+        static Sprite Picture(string name)
+        {
+            return Sprite.Create(new Texture2D(64, 64) { name = name }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         }
 
         /// <summary>The ludo board with two players: Blue (this device's, path from shared square 1) and Red (from
@@ -132,6 +238,12 @@ namespace Example
                 new PlayerDiscardedCardHistory { userId = 101, cards = { Card(CardIcon.SPADES, CardNumber.ACE, true), Card(CardIcon.HEARTS, CardNumber.SEVEN, false) } },
                 new PlayerDiscardedCardHistory { userId = 102, cards = { Card(CardIcon.CLUBS, CardNumber.KING, true) } }
             });
+        }
+
+        /// <summary>Panels that open on demand start hidden.</summary>
+        static void Hide(params GameObject[] panels)
+        {
+            foreach (GameObject panel in panels) panel.SetActive(false);
         }
 
         /// <summary>Adds the script to a prefab; the GameObjects and engine components its fields name are made inside it.</summary>
