@@ -23,9 +23,12 @@ namespace Example
                     Camera(b);
                     Slot();
                     LeaderboardPages(b);
+                    TournamentPanels(b);
                 });
-            // The code's route to a slot: the scene that brings in the slot UserManager names.
+            // The code's route to a slot: the scene that brings in the slot UserManager names, and
+            // "Slot1", the slot's own scene in a build of one slot.
             Add(Casino, "LoadingAssetBundleScene", 2, new Type[0], b => SceneManager.LoadScene(UserManager.Instance.SlotSceneName));
+            Add(Casino, "Slot1", -1, new Type[0], b => SceneManager.LoadScene(UserManager.Instance.SlotSceneName));
             Add(Casino, "FortuneWheel", -1, new[] { typeof(CFortuneWheel), typeof(CFortuneWheelArrow) }, b =>
             {
                 CFortuneWheel wheel = b.Get<CFortuneWheel>();
@@ -35,12 +38,21 @@ namespace Example
             });
             Add(Casino, "Leaderboard", -1, new[] { typeof(CLeaderboard) }, b => { Camera(b); LeaderboardPages(b); });
             Add(Casino, "MoreSlots", -1, new[] { typeof(CMoreSlots) }, b => Camera(b));
+            // The info scene's lobby controller brings the lobby in with it.
             Add(Casino, "TournamentInfo", -1, new[] { typeof(CTournamentInfo) }, b =>
             {
                 Camera(b);
+                LeaderboardPages(b);
                 CTournamentInfo info = b.Get<CTournamentInfo>();
                 info.PrizePoolPage.content = b.NewObject("Content", info.PrizePoolPage.transform).AddComponent<RectTransform>();
                 Template(info.PrizePoolPanelBase);
+            });
+            Add(Casino, "TournamentHistory", -1, new[] { typeof(CTournamentHistory) }, b =>
+            {
+                Camera(b);
+                CTournamentHistory history = b.Get<CTournamentHistory>();
+                history.HistoryPage.content = b.NewObject("Content", history.HistoryPage.transform).AddComponent<RectTransform>();
+                Template(history.HistoryPanelBase);
             });
         }
 
@@ -62,6 +74,23 @@ namespace Example
                 board.LeaderboardPages.Add(scroll);
             }
             Template(board.LeaderboardPanelBase);
+        }
+
+        /// <summary>The lobby's tournament panels: the prize-pool and history scroll views' content, and
+        /// the tournament plank, prize-pool row and history row kept as prefabs (under an inactive object).</summary>
+        static void TournamentPanels(SceneBuild b)
+        {
+            TournamentControllerScript list = b.Get<TournamentControllerScript>();
+            TournamentHistoryControllerScript history = b.Get<TournamentHistoryControllerScript>();
+            list.PrizePoolPage.content = b.NewObject("Content", list.PrizePoolPage.transform).AddComponent<RectTransform>();
+            history.HistoryPage.content = b.NewObject("Content", history.HistoryPage.transform).AddComponent<RectTransform>();
+            GameObject prefabs = b.NewObject("Prefabs");
+            prefabs.SetActive(false);
+            foreach (Component prefab in new Component[] { list.TournamentPlayPlankBase, list.PrizePoolPanelBase, history.HistoryPanelBase })
+            {
+                Template(prefab);
+                prefab.transform.SetParent(prefabs.transform, false);
+            }
         }
 
         /// <summary>Makes a component a template the code clones (a prefab): the objects its fields

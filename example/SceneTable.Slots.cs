@@ -19,8 +19,9 @@ namespace Example
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
     ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
-    ///   rank order and four player cards, a scroll view its content, a button its image; the four
-    ///   cameras and the canvas the machines look up by name are made.</summary>
+    ///   rank order and four player cards, the tournament's participant list six rows, a scroll view
+    ///   its content, a button its image; the four cameras and the canvas the machines look up by
+    ///   name are made.</summary>
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
@@ -90,6 +91,8 @@ namespace Example
                             f.SetValue(c, ListOf(f.FieldType, e, Enum.GetValues(typeof(ECardType)).Cast<ECardType>().SelectMany(t => Enumerable.Range(0, 4).Select(s => new CCardData { m_Type = t, m_Sprite = new Sprite { name = t + "_" + s } })).ToList()));
                         else if (e == typeof(CCard))
                             f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(1, 4).Select(i => (object)b.Make<CCard>("PlayerCard" + i, c.transform)).ToList()));
+                        else if (e == typeof(CTournamentParticipantUI))
+                            f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(1, 6).Select(i => (object)b.Make<CTournamentParticipantUI>("Participant" + i, c.transform)).ToList()));
                     }
                     if (c is CPayLineConfig lines) SetPayLines(lines);
                 }

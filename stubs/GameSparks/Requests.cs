@@ -37,6 +37,7 @@ namespace GameSparks.Api.Requests
 
         internal override LogEventResponse Answer()
         {
+            UnityEngine.Debug.Log("gamesparks: " + m_Key + (Attributes.Count > 0 ? " " + string.Join(", ", Attributes.Select(a => a.Key + "=" + a.Value)) : ""));
             if (!(GSServer.EventAnswer(m_Key) is JObject data))
                 return new LogEventResponse { Errors = GSServer.Error("eventKey", "INVALID") };
             return new LogEventResponse { ScriptData = GSData.FromJson(data) };

@@ -4,6 +4,8 @@
 //   "properties":   short code -> property object;
 //   "events":       event key -> the event's scriptData; an entry's "_sets" object replaces, from
 //                   then on, the answers of the events it names (the server records the event);
+//                   an entry's "_matchFound" ({ "MatchId" }) is sent as the match-found message
+//                   on the frame after the answer (the matchmaking the event starts finds a match);
 //   "leaderboards": short code -> entries [{ "rank", "userName", "userId", <score fields> }];
 //   "downloadables": short code -> URL.
 // A request the file has no entry for answers with errors, as the service does.
@@ -58,6 +60,12 @@ namespace GameSparks
             if (entry["_sets"] is JObject sets)
                 foreach (var p in sets.Properties()) s_Recorded[p.Name] = p.Value as JObject;
             entry.Remove("_sets");
+            if (entry["_matchFound"] is JObject found)
+            {
+                string id = (string)found["MatchId"];
+                Answer(() => GameSparks.Api.Messages.MatchFoundMessage.Listener?.Invoke(new GameSparks.Api.Messages.MatchFoundMessage { MatchId = id }));
+            }
+            entry.Remove("_matchFound");
             return entry;
         }
 
