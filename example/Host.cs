@@ -26,7 +26,8 @@ namespace Example
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
     ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
     ///                              slash path), then ends the edit
-    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type (an active one first)
+    ///   show &lt;Object&gt;              shows that hidden object, as a button wired to its SetActive would
     ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
@@ -122,6 +123,11 @@ namespace Example
                         else { field.text = string.Join(" ", words.Skip(2)); field.onEndEdit.Invoke(field.text); }
                         break;
                     case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    case "show":
+                        GameObject hidden = EngineLoop.AllGameObjects().FirstOrDefault(g => g.name == words[1] && !g.activeSelf && (g.transform.parent == null || g.transform.parent.gameObject.activeInHierarchy));
+                        if (hidden == null) Out.WriteLine("error: no hidden object " + words[1]);
+                        else { hidden.SetActive(true); Frame(); }
+                        break;
                     case "pref":
                         string value = string.Join(" ", words.Skip(3));
                         if (words[1] == "int") PlayerPrefs.SetInt(words[2], int.Parse(value, CultureInfo.InvariantCulture));
@@ -205,7 +211,7 @@ namespace Example
         static void Set(string target, string value)
         {
             string[] parts = target.Split('.');
-            foreach (GameObject go in EngineLoop.AllGameObjects())
+            foreach (GameObject go in EngineLoop.AllGameObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1))
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;
