@@ -24,10 +24,12 @@ namespace Example
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
+    ///   mouse &lt;x&gt; &lt;y&gt; | mouse up  holds the left mouse button at that screen point, or lets it go
     ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
     ///                              slash path), then ends the edit
     ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field (or static field) of the scene's component of that
-    ///                              type; a list's items are separated by commas
+    ///                              type (an active one first); a list's items are separated by commas
+    ///   show &lt;Object&gt;              shows that hidden object, as a button wired to its SetActive would
     ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
@@ -111,6 +113,15 @@ namespace Example
                         Input.KeysUp.Add(key);
                         Frame();
                         break;
+                    case "mouse":
+                        if (words[1] == "up") { Input.MouseButtons.Remove(0); Input.MouseButtonsUp.Add(0); }
+                        else
+                        {
+                            Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0);
+                            if (Input.MouseButtons.Add(0)) Input.MouseButtonsDown.Add(0);
+                        }
+                        Frame();
+                        break;
                     case "click":
                         Button b = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(x => x.name == words[1]);
                         if (b == null) Out.WriteLine("error: no active button " + words[1]);
@@ -123,6 +134,11 @@ namespace Example
                         else { field.text = string.Join(" ", words.Skip(2)); field.onEndEdit.Invoke(field.text); }
                         break;
                     case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    case "show":
+                        GameObject hidden = EngineLoop.AllGameObjects().FirstOrDefault(g => g.name == words[1] && !g.activeSelf && (g.transform.parent == null || g.transform.parent.gameObject.activeInHierarchy));
+                        if (hidden == null) Out.WriteLine("error: no hidden object " + words[1]);
+                        else { hidden.SetActive(true); Frame(); }
+                        break;
                     case "pref":
                         string value = string.Join(" ", words.Skip(3));
                         if (words[1] == "int") PlayerPrefs.SetInt(words[2], int.Parse(value, CultureInfo.InvariantCulture));
@@ -217,7 +233,7 @@ namespace Example
         static void Set(string target, string value)
         {
             string[] parts = target.Split('.');
-            foreach (GameObject go in EngineLoop.AllGameObjects())
+            foreach (GameObject go in EngineLoop.AllGameObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1))
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;
