@@ -30,7 +30,7 @@ public class CRiskGameFruitsAndStars : CRiskGameBase
 
         DealerCard.Init(this, BackCardSprite, true);
         foreach (CCard Card in PlayerCards)
-            Card.Init(this, BackCardSprite);
+            Card.Init(this, BackCardSprite, false);
     }
 
     public void ShowPanel()

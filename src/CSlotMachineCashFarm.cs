@@ -330,7 +330,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         {
             // With left-right checking the reels are started from the last one, so the stagger
             // delay runs in the other direction.
-            int lActiveReelIndex = CheckType == ECheckPayLinesType.CPLT_LeftRight ? (lReelsCount - 1 - lReelIndex) : lReelIndex;
+            int lActiveReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (lReelsCount - 1 - lReelIndex) : lReelIndex;
             // The int overload of Random.Range excludes the upper bound. With -5 and 5 the offset
             // is -5 to 4.
             int lSpinOffset = UnityEngine.Random.Range(RandMin, RandMax);
@@ -1046,7 +1046,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
             List<CSymbolCashFarm> lWildSymbols = new List<CSymbolCashFarm>();
             Vector2[] lLineConfig = PayLinesConfig.GetLineCells(lLineIndex);
             // With left-right checking, a line is read from its last cell backwards.
-            int lStartIndex = (CheckType == ECheckPayLinesType.CPLT_LeftRight) ? lLineConfig.Length - 1 : 0;
+            int lStartIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? lLineConfig.Length - 1 : 0;
             bool lIsWilds = false;
 
             CSymbolCashFarm lStatrSymbol = m_Symbols[(int)lLineConfig[lStartIndex].x, (int)lLineConfig[lStartIndex].y];
@@ -1065,7 +1065,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
 
             for (int lLineConfigIndex = 1; lLineConfigIndex < lLineConfig.Length; ++lLineConfigIndex)
             {
-                int lReelIndex = CheckType == ECheckPayLinesType.CPLT_LeftRight ? lStartIndex - lLineConfigIndex : lLineConfigIndex;
+                int lReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? lStartIndex - lLineConfigIndex : lLineConfigIndex;
                 CSymbolCashFarm lCurrSymbol = m_Symbols[(int)lLineConfig[lReelIndex].x, (int)lLineConfig[lReelIndex].y];
                 ESymbolTypeCashFarm lNewSymbolType = lCurrSymbol.GetSymbolType();
                 // A scatter anywhere ends the line. After that, a different non-wild symbol ends

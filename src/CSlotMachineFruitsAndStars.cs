@@ -283,7 +283,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 
 		m_SpinedSymbolsCount = 0;
 		for (int i = 0, reelsCount = m_Reels.Length; i < reelsCount; i++) {
-			int index = (CheckType == ECheckPayLinesType.CPLT_L2R) ? reelsCount - 1 - i : i;
+			int index = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? reelsCount - 1 - i : i;
 			// Random.Range with ints excludes the maximum, so -5..5 yields offsets -5 to 4.
 			int spinOffset = UnityEngine.Random.Range(RandMin, RandMax);
             // During a bonus, a scatter is kept only when a roll of 0..99 falls below
@@ -901,7 +901,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 			List<CSymbolFruitsAndStars> wildWonSymbols = new List<CSymbolFruitsAndStars>();
 
 			Vector2[] lineCoords = PayLinesConfig.GetLineCells(lineIndex);
-			int baseCoordIndex = (CheckType == ECheckPayLinesType.CPLT_L2R) ? lineCoords.Length - 1 : 0;
+			int baseCoordIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? lineCoords.Length - 1 : 0;
 			bool isContainsWild = false;
 
 			CSymbolFruitsAndStars baseSymbol = m_Symbols[(int)lineCoords[baseCoordIndex].x, (int)lineCoords[baseCoordIndex].y];
@@ -919,7 +919,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 
 			for (int cellIndex = 1; cellIndex < lineCoords.Length; cellIndex ++)
 			{
-				int coordIndex = (CheckType == ECheckPayLinesType.CPLT_L2R) ? baseCoordIndex - cellIndex : cellIndex;
+				int coordIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? baseCoordIndex - cellIndex : cellIndex;
 				CSymbolFruitsAndStars symbol = m_Symbols[(int)lineCoords[coordIndex].x, (int)lineCoords[coordIndex].y];
 				ESymbolTypeFruitsAndStars currntSymbolType = symbol.GetSymbolType();
 

@@ -315,7 +315,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             // In right-to-left mode reels start from the last one, since the start delay grows
             // with iReel, not reelIndex. Every m_SpinedReels entry is still cleared because iReel
             // covers all reels.
-            int reelIndex = (CheckType == ECheckPayLinesType.CPL_LEFT_RIGHT_TOP_BOTTOM) ? reelsCount - 1 - iReel : iReel;
+            int reelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? reelsCount - 1 - iReel : iReel;
 
             // Random.Range with ints excludes the maximum, so the defaults give offsets from -5 to
             // 4.
@@ -1044,7 +1044,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             List<CSymbolFruitsOfRa> wildsymbols = new List<CSymbolFruitsOfRa>();
 
             Vector2[] cells = PayLinesConfig.GetLineCells(line);
-            int index = ((CheckType == ECheckPayLinesType.CPL_LEFT_RIGHT_TOP_BOTTOM)) ? cells.Length - 1 : 0;
+            int index = ((CheckType == ECheckPayLinesType.CPT_RightToLeft)) ? cells.Length - 1 : 0;
             bool hasWild = false;
 
             CSymbolFruitsOfRa firstSymbol = m_Symbols[(int)cells[index].x, (int)cells[index].y];
@@ -1065,7 +1065,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             {
                 // In right-to-left mode the walk counts down from the last cell, so symbolIndex is
                 // index - i, not i.
-                int symbolIndex = (CheckType == ECheckPayLinesType.CPL_LEFT_RIGHT_TOP_BOTTOM) ? index - i : i;
+                int symbolIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? index - i : i;
                 CSymbolFruitsOfRa symbol = m_Symbols[(int)cells[symbolIndex].x, (int)cells[symbolIndex].y];
                 ESymbolTypeFruitsOfRa symbolType = symbol.GetSymbolType();
                 // A run ends at any scatter, or at a non-wild that differs from the last non-wild

@@ -332,7 +332,7 @@ public class CSlotMachineKefa : CSlotMachineBase
             // When lines are checked from the right, reels start in reverse index order. The
             // ReelDelayTime * i delay then staggers them in checking order, for example 0, 0.4,
             // 0.8, 1.2, 1.6 s on five reels.
-            int _ReelIndex = CheckType != ECheckPayLinesType.CPLT_ToRight ? (_ReelsCount - 1 - i) : i;
+            int _ReelIndex = CheckType != ECheckPayLinesType.CPT_LeftToRight ? (_ReelsCount - 1 - i) : i;
 
             // Unity's integer Random.Range excludes the maximum, so -5..5 yields offsets -5 to 4.
             int _OffsetValue = Random.Range(RandMin, RandMax);
@@ -1190,7 +1190,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
             Vector2[] _PayLineCells = PayLinesConfig.GetLineCells(i);
 
-            int _StartIndex = CheckType != ECheckPayLinesType.CPLT_ToRight ? (_PayLineCells.Length - 1) : 0;
+            int _StartIndex = CheckType != ECheckPayLinesType.CPT_LeftToRight ? (_PayLineCells.Length - 1) : 0;
 
             bool _HasWild = false;
 
@@ -1212,7 +1212,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
             for (int j = 1; j < _PayLineCells.Length; j++)
             {
-                int _Index = (CheckType != ECheckPayLinesType.CPLT_ToRight ? _StartIndex - j : j);
+                int _Index = (CheckType != ECheckPayLinesType.CPT_LeftToRight ? _StartIndex - j : j);
 
                 CSymbolKefa _Symbol = m_Symbols[(int)_PayLineCells[_Index].x, (int)_PayLineCells[_Index].y];
                 ESymbolTypeKefa _SymbolType = _Symbol.GetSymbolType();
@@ -1717,7 +1717,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        if (m_CheatEffectType == EEffectType.ET_Default)
+        if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolKefa[,] _Symbols = m_Symbols;
             int _ReelsCount = _Symbols.GetLength(0);

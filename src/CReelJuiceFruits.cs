@@ -1,0 +1,119 @@
+using UnityEngine;
+
+public class CReelJuiceFruits : MonoBehaviour
+{
+	private int SymbolShiftedOnMove = 44;
+	public CSymbolJuiceFruits[] BaseSymbols;
+	public string[] PrefixSymbols;
+	private CSlotMachineJuiceFruits m_SlotMachine;
+
+	private CSymbolJuiceFruits[] m_Symbols;
+
+	public void Init(CSlotMachineJuiceFruits _SlotMachine, int _ReelIndex)
+	{
+		m_SlotMachine = _SlotMachine;
+
+		Vector2 CellSize = m_SlotMachine.GetCellSize();
+		int ReelsCount = m_SlotMachine.GetReelsCount();
+		// Integer halving centres the reels. With 5 reels, reel 0 sits at -2 cells and reel 4 at
+		// +2.
+		transform.position = new Vector3((_ReelIndex - ReelsCount / 2) * CellSize.x, transform.position.y, transform.position.z);
+
+		int SymbolsCount = BaseSymbols.GetLength(0);
+
+		// Truncates toward zero: 9 symbols give -4, so the column spans -4 to 4 cells.
+		int SymbolInitialIndex = -SymbolsCount / 2;
+
+		// Create slot reel
+		m_Symbols = new CSymbolJuiceFruits[SymbolsCount];
+
+		for (int SymbolIndex = 0; SymbolIndex < SymbolsCount; ++SymbolIndex)
+		{
+			CSymbolJuiceFruits NewSymbol = GameObject.Instantiate(BaseSymbols[SymbolIndex]);
+			NewSymbol.Init(m_SlotMachine, _ReelIndex, CellSize.y * (SymbolsCount + SymbolInitialIndex), CellSize.y * SymbolInitialIndex);
+			NewSymbol.SetPosition(new Vector2(transform.position.x, (SymbolIndex + SymbolInitialIndex) * CellSize.y));
+			NewSymbol.GetComponent<Transform>().SetParent(transform);
+			m_Symbols[SymbolIndex] = NewSymbol;
+		}
+	}
+
+	/// <summary>
+	/// Init must run first, because m_Symbols stays null until then. Returns the number of symbols
+	/// started.
+	/// </summary>
+	public int StartSpin(float _MaxSpinTime, float _ScrollSpeed, float _SpinDelay, int _RandomIndex)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.StartSpin(_MaxSpinTime, _ScrollSpeed,_SpinDelay, _RandomIndex); 
+		}
+		return m_Symbols.Length;
+	}
+
+	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.СontinueSpin(_ScrollTime, _ScrollSpeed);
+		}
+	}
+
+	public void StopSpin()
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.StopSpin();
+		}
+	}
+
+	public void MoveOn(int _Index)
+	{
+		foreach (var symbol in m_Symbols)
+		{
+			symbol.MoveOn(_Index);
+		}
+	}
+	// метод проверки уникальных символов
+	public int GetSpinOffsetWithoutScatter(int _RandomizeMoveIndex)
+	{
+		foreach(var symbol in m_Symbols)
+		{
+			if(symbol.GetSymbolType() == ESymbolTypeJuiceFruits.ST_SCATTER)
+			{
+				int EnteredValue = symbol.GetIndexOnReel() - SymbolShiftedOnMove - _RandomizeMoveIndex;
+				// Index 50 with offset 3 gives 3, which is returned as 4. Only the first scatter
+				// in range decides.
+				if(EnteredValue >= 0 && EnteredValue < CSlotMachineBase.SymbolsCount)
+				{
+					return EnteredValue + 1;
+				}
+			}
+		}
+		return _RandomizeMoveIndex;
+	}
+	public void FillDatainReel()
+	{
+		// Inactive objects are skipped. With duplicate prefixes, the first found wins.
+		CSymbolJuiceFruits[] dataTransfer = gameObject.transform.parent.GetComponentsInChildren<CSymbolJuiceFruits>();
+		for(int i = 0; i < PrefixSymbols.Length;i++)
+		{
+			CSymbolJuiceFruits FinisheData = null;
+			for(int j = 0; j < dataTransfer.Length;j++)
+			{
+				if(dataTransfer[j].Prefix == PrefixSymbols[i])
+				{
+					FinisheData = dataTransfer[j];
+					break;
+				}
+			}
+			// A missing prefix keeps the old entry. New entries only reach symbols spawned by a
+			// later Init.
+			if(FinisheData != null)
+			{
+				BaseSymbols[i] = FinisheData;
+			}else{
+				Debug.LogError("Не найден символ с префиксом " + PrefixSymbols[i]);
+			}
+		}
+	}
+}
