@@ -24,9 +24,11 @@ namespace Example
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
     ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
+    ///   mouse &lt;x&gt; &lt;y&gt; | mouse up  holds the left mouse button at that screen point, or lets it go
     ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
     ///                              slash path), then ends the edit
-    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type (an active one first)
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field (or static field) of the scene's component of that
+    ///                              type (an active one first); a list's items are separated by commas
     ///   show &lt;Object&gt;              shows that hidden object, as a button wired to its SetActive would
     ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
@@ -100,7 +102,7 @@ namespace Example
             {
                 switch (words[0])
                 {
-                    case "quit": case "exit": return false;
+                    case "quit": return false;
                     case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
@@ -109,6 +111,15 @@ namespace Example
                         Input.KeysDown.Add(key);
                         Frame();
                         Input.KeysUp.Add(key);
+                        Frame();
+                        break;
+                    case "mouse":
+                        if (words[1] == "up") { Input.MouseButtons.Remove(0); Input.MouseButtonsUp.Add(0); }
+                        else
+                        {
+                            Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0);
+                            if (Input.MouseButtons.Add(0)) Input.MouseButtonsDown.Add(0);
+                        }
                         Frame();
                         break;
                     case "click":
@@ -205,6 +216,17 @@ namespace Example
             var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
             if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
             if (word.StartsWith("{")) return JsonUtility.FromJson(word, t);
+            // A list or array: its items separated by commas, each read as the item type.
+            Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (item != null)
+            {
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+                foreach (string w in word.Split(',', StringSplitOptions.RemoveEmptyEntries)) list.Add(Parse(w, item));
+                if (!t.IsArray) return list;
+                Array array = Array.CreateInstance(item, list.Count);
+                list.CopyTo(array, 0);
+                return array;
+            }
             return Default(t);
         }
 
@@ -215,7 +237,7 @@ namespace Example
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;
-                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null) continue;
                     f.SetValue(c, Parse(value, f.FieldType));
                     return;
