@@ -21,7 +21,8 @@ namespace Example
     ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
     ///   rank order and four player cards, the tournament's participant list six rows, a scroll view
     ///   its content, a button its image; the four cameras and the canvas the machines look up by
-    ///   name are made.</summary>
+    ///   name are made;
+    /// - a machine's IsScatterSupported flag (its free-spin bonus on) is set.</summary>
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
@@ -38,6 +39,8 @@ namespace Example
         static void SetupSlot(SceneBuild b, Type machineType)
         {
             Component machine = b.Shared(machineType, machineType.Name);
+            // A machine that can switch its free-spin bonus off has it on in its scene.
+            machineType.GetField("IsScatterSupported")?.SetValue(machine, true);
             foreach (string camera in SlotCameras) b.NewObject(camera).AddComponent<Camera>();
             b.NewObject("Canvas").AddComponent<Canvas>();
 

@@ -183,6 +183,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
         GameObject.Find("UICamera").GetComponent<Camera>().aspect = DisplayAspect;
 
         m_Audio = GetComponent<AudioSource>();
+        m_BonusBackAudio = BonusBackgroundGroup.GetComponent<AudioSource>();
         m_ButtonsAudio = ButtonsAudio.GetComponent<AudioSource>();
 
         RandMin = UserManager.Instance.SlotSpinRandMin;
@@ -1405,7 +1406,19 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             if (m_IsBonusGameActive)
                 m_BonusBackAudio.Play();
 
-            if (m_IsBonusGameActive)
+            // A scatter win starts a bonus with BonusSpinCount spins, or adds that many to a
+            // running bonus.
+            if (isScatter)
+            {
+                SetDarkColor();
+                m_BonusSpinCount = m_IsBonusGameActive ? m_BonusSpinCount + BonusSpinCount : BonusSpinCount;
+                m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
+                if (m_IsTournamentActive && !m_IsBonusGameActive)
+                    m_TournamentGame.SetUIVisible(false, true);
+                m_IsBonusGameActive = true;
+                SavePlayerStates();
+            }
+            else if (m_IsBonusGameActive)
             {
                 float iconActionTimeout = CheckBonusGameIcon();
                 StartCoroutine(DelayAction(iconActionTimeout, () =>

@@ -1389,6 +1389,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
     private void HideWonEffect()
     {
         m_WonEffectTime = 0;
+        bool isScatter = m_WonLines[m_WonLinesIndex].IsScatter();
         m_WonLines[m_WonLinesIndex].HideWonEffect(false);
         m_WonLinesIndex++;
 
@@ -1409,7 +1410,19 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
             if (m_IsBonusGameActive && m_BonusBackAudio != null)
                 m_BonusBackAudio.Play();
 
-            if (m_IsBonusGameActive)
+            // A scatter win starts a bonus with BonusSpinCount spins, or adds that many to a
+            // running bonus.
+            if (isScatter)
+            {
+                SetDarkColor();
+                m_BonusSpinCount = m_IsBonusGameActive ? m_BonusSpinCount + BonusSpinCount : BonusSpinCount;
+                m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
+                if (m_IsTournamentActive && !m_IsBonusGameActive)
+                    m_TournamentGame.SetUIVisible(false, true);
+                m_IsBonusGameActive = true;
+                SavePlayerStates();
+            }
+            else if (m_IsBonusGameActive)
             {
                 float time = CheckBonusGameIcon();
                 StartCoroutine(DelayAction(time, () => { OnBonusEffectFinished(); }));
