@@ -21,7 +21,7 @@ namespace Example
     ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
     ///   rank order and four player cards, the tournament's participant list six rows, a scroll view
     ///   its content, a button its image; the four cameras and the canvas the machines look up by
-    ///   name are made;
+    ///   name are made; the info pages' pay table gets each symbol with a text for 3, 4 and 5 of it;
     /// - a machine's IsScatterSupported flag (its free-spin bonus on) is set.</summary>
     public static partial class SceneTable
     {
@@ -98,6 +98,8 @@ namespace Example
                             f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(1, 6).Select(i => (object)b.Make<CTournamentParticipantUI>("Participant" + i, c.transform)).ToList()));
                     }
                     if (c is CPayLineConfig lines) SetPayLines(lines);
+                    if (c is CPayTableInfo table && table.m_PayInfoObjects.Count == 0)
+                        table.m_PayInfoObjects = strip.Select(s => new CPayTableInfo.CPayTableInfoObgect { m_Symbol = (CSymbolBase)s, m_PayDataTexts = Enumerable.Range(3, 3).Select(n => b.NewObject(s.name + n, table.transform).AddComponent<UnityEngine.UI.Text>()).ToList() }).ToList();
                 }
         }
 
