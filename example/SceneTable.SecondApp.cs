@@ -26,6 +26,12 @@ namespace Example
                 typeof(tp.SendGift), typeof(tp.VariationManager), typeof(tp.SecondManage), typeof(tp.SelfDestroy) }).ToArray(), TeenPatti);
             Add(SecondApp, "Roulette", GameConstants.roulette_scene_splace, new[] { typeof(casino_roulette.DataManager), typeof(tp.TestSocketIO),
                 typeof(casino_roulette.MakeBet), typeof(casino_roulette.TableScreenManager), typeof(casino_roulette.WinnerWinManager) }, Roulette);
+            // The fruit line game is the slot machine FlamingFruit played for the app's wallet: its scene is the app's (scene 0,
+            // which it exits to, is the main menu), with the managers it reaches and its win celebration.
+            SceneDef fruitLine = Find("FlamingFruit");
+            Action<SceneBuild> slot = fruitLine.Setup;
+            (fruitLine.Part, fruitLine.Components) = (SecondApp, managers.Append(typeof(win_animation)).Concat(fruitLine.Components).ToArray());
+            fruitLine.Setup = b => { FruitLine(b); slot(b); };
             Add(SecondApp, "Zhandimundi", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.TestSocketIO),
                 typeof(Socket_Controller_zhandimundi), typeof(GameManager_zhandimundi) }, Zhandimundi);
         }
@@ -64,6 +70,15 @@ namespace Example
                     Hide(t.GetFields().Where(f => f.FieldType == typeof(GameObject)).Select(f => (GameObject)f.GetValue(b.Shared(t, t.Name))).ToArray());
                 b.Get<tp.SendGift>().btn = Enumerable.Range(1, 5).Select(i => b.NewObject("Gift" + i).AddComponent<Button>()).ToArray();
             }
+        }
+
+        /// <summary>The fruit line game (opened from the main menu, where the player signed in): the socket, the panels
+        /// that open on demand hidden.</summary>
+        static void FruitLine(SceneBuild b)
+        {
+            Socket(b);
+            CSlotMachineFlamingFruit machine = b.Get<CSlotMachineFlamingFruit>();
+            Hide(machine.error_pnl, machine.winninganimation);
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the

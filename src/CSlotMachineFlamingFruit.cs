@@ -341,7 +341,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         int tReelCount = m_Reels.Length;
         for (int i = 0; i < tReelCount; i++)
         {
-            int tReelIndex = (CheckType == ECheckPayLinesType.CPL_LeftToRight) ? i : tReelCount - 1 - i;
+            int tReelIndex = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? i : tReelCount - 1 - i;
             int tEndOffset = UnityEngine.Random.Range(RandMin, RandMax);
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
             {
@@ -1053,7 +1053,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             List<CSymbolFlamingFruit> tWildSymbols = new List<CSymbolFlamingFruit>();
 
             Vector2[] tCells = PayLinesConfig.GetLineCells(j);
-            int tFirstIndex = CheckType != ECheckPayLinesType.CPL_LeftToRight ? tCells.Length - 1 : 0;
+            int tFirstIndex = CheckType != ECheckPayLinesType.CPT_LeftToRight ? tCells.Length - 1 : 0;
             bool tHasWild = false;
 
             CSymbolFlamingFruit tFirstSymbol = m_Symbols[(int)tCells[tFirstIndex].x, (int)tCells[tFirstIndex].y];
@@ -1070,7 +1070,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
             for (int i = 1; i < tCells.Length; i++)
             {
-                int Index = CheckType != ECheckPayLinesType.CPL_LeftToRight ? tFirstIndex - i : i;
+                int Index = CheckType != ECheckPayLinesType.CPT_LeftToRight ? tFirstIndex - i : i;
                 CSymbolFlamingFruit tSymbol = m_Symbols[(int)tCells[Index].x, (int)tCells[Index].y];
                 ESymbolTypeFlamingFruit tStepIconType = tSymbol.GetSymbolType();
 
