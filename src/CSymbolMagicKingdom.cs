@@ -145,8 +145,7 @@ public class CSymbolMagicKingdom : CSymbolBase
         transform.position = (new Vector3(transform.position.x, targetPositionY, transform.position.z));
         CheckVisibleState();
 
-        // Any bonus controller is cleared on every jump. HideWonEffect at the end plays Base with
-        // the base controller.
+        // The base controller is put back on every jump, and HideWonEffect at the end plays Base.
         SetDefaultMode();
         SetBaseAnimatorController();
 
