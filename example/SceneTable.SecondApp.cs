@@ -31,7 +31,7 @@ namespace Example
             SceneDef fruitLine = Find("FlamingFruit");
             Action<SceneBuild> slot = fruitLine.Setup;
             (fruitLine.Part, fruitLine.Components) = (SecondApp, managers.Append(typeof(win_animation)).Concat(fruitLine.Components).ToArray());
-            fruitLine.Setup = b => { FruitLine(b); slot(b); };
+            fruitLine.Setup = b => { FruitLine(b); slot(b); LongReels(b); };
             Add(SecondApp, "Zhandimundi", -1, new[] { typeof(GlobalGameManager), typeof(SoundManager), typeof(tp.DataManager), typeof(tp.TestSocketIO),
                 typeof(Socket_Controller_zhandimundi), typeof(GameManager_zhandimundi) }, Zhandimundi);
         }
@@ -79,6 +79,14 @@ namespace Example
             Socket(b);
             CSlotMachineFlamingFruit machine = b.Get<CSlotMachineFlamingFruit>();
             Hide(machine.error_pnl, machine.winninganimation);
+        }
+
+        /// <summary>The fruit line's reels lay their strip out from a tenth of its length below the screen (CReelFlamingFruit):
+        /// each strip goes round twice, so the reel's seam is off the screen.</summary>
+        static void LongReels(SceneBuild b)
+        {
+            foreach (CReelFlamingFruit reel in b.Get<CSlotMachineFlamingFruit>().BaseReel)
+                reel.BaseSymbols = reel.BaseSymbols.Concat(reel.BaseSymbols).ToArray();
         }
 
         /// <summary>The menu's screen layers, and one prefab per ScreenType holding its ScreenScript and the

@@ -174,7 +174,7 @@ namespace Game.Tests
         /// <summary>Opens a risk round and picks a player card that ranks above (1), level with (0)
         /// or below (-1) the dealer's card as wanted, else one above, else one level; returns the
         /// comparison picked.</summary>
-        static int Risk(int wanted)
+        internal static int Risk(int wanted)
         {
             Host.Command("OnRiskButtonClick");
             Host.Run(1.5f);
