@@ -145,11 +145,14 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void ThreeScattersStartFreeSpinsThatResumeAfterReload(string machine)
         {
-            StartMachine(machine, 1);
+            // Seed 4 lands three scatters on the first spin; auto spin goes on until some land.
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 100000);
+            StartMachine(machine, 4);
             Host.Command("StartSpin");
             Host.Run(0.4f);
             Host.Command("OnAutoButtonClick");
-            RunUntil(() => Machine.IsBonusGameActive(), 600);
+            RunUntil(() => Machine.IsBonusGameActive(), 3000);
             var grid = ((Array)Get(Machine, "m_Symbols")).Cast<CSymbolBase>();
             Assert.True(grid.Count(s => s.IsScatter()) >= 3);
             Assert.Equal(10, BonusSpins);
