@@ -114,6 +114,28 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ThreeScattersStartFreeSpinsThatTakeNothingFromTheWallet()
+        {
+            // Seed 14 lands three scatters within a few spins.
+            OpenFruitLine(14, "100000");
+            Host.Command("OnAutoButtonClick");
+            RunUntil(() => Machine.IsBonusGameActive(), 3000);
+            Assert.True(((Array)Get(Machine, "m_Symbols")).Cast<CSymbolBase>().Count(s => s.IsScatter()) >= 3);
+            Assert.Equal(10, BonusSpins);
+
+            int bets = History().Count(h => h.type == "1"), credits = Number(Machine.CreditsText);
+            for (int step = 0; BonusSpins > 7; step++)
+            {
+                Assert.True(step < 600);
+                Host.Run(0.1f);
+                Assert.True(Number(Machine.CreditsText) >= credits);
+                credits = Number(Machine.CreditsText);
+            }
+            Assert.Equal(bets, History().Count(h => h.type == "1"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
         public void RiskDoublesTheWinOnAHigherCardKeepsItOnEqualAndClearsItOnLower()
         {
             OpenFruitLine(2);

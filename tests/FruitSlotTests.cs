@@ -171,6 +171,14 @@ namespace Game.Tests
             Assert.Equal(win, Number("WinText"));
             Assert.Equal(credits, Number("CreditsText"));
 
+            // At the end the bonus win waits for Take.
+            RunUntil(() => !Machine.IsBonusGameActive(), 1500);
+            Host.Run(1);
+            win = Number("WinText");
+            Assert.True(win > 0);
+            Assert.Equal(credits, Number("CreditsText"));
+            Host.Command("OnTakeButtonClick");
+            Assert.Equal(credits + win, Number("CreditsText"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
