@@ -73,6 +73,24 @@ namespace Game.Tests
         }
         [Theory]
         [MemberData(nameof(Machines))]
+        public void LinesPayRunsOfOneSymbolFromTheLeftmostReel(string machine)
+        {
+            StartMachine(machine, 5);
+            SpinUntilWin();
+            var lines = ((System.Collections.IEnumerable)Get(Machine, "m_WonLines")).Cast<object>().ToList();
+            Assert.Equal(Number("WinText"), lines.Sum(l => (int)Get(l, "m_ScoreValue")));
+            foreach (object line in lines.Where(l => (EWonType)Get(l, "m_WonType") != EWonType.WT_SCATTER))
+            {
+                // The scene's lines are read left to right: a run starts on the first reel.
+                var cells = (List<int>)Get(line, "m_OutLineCells");
+                Assert.Equal(Enumerable.Range(0, cells.Count), cells);
+                var kinds = ((System.Collections.IEnumerable)Get(line, "m_Symbols")).Cast<CSymbolBase>().Where(x => !x.IsWild()).Select(x => Get(x, "Type")).Distinct();
+                Assert.True(kinds.Count() <= 1);
+            }
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
         public void BetLinesStopSpinAndAutoSpin(string machine)
         {
             StartMachine(machine, 3);
@@ -114,6 +132,25 @@ namespace Game.Tests
             Host.Run(10);
             Assert.Equal(credits, Number("CreditsText"));
             Assert.True(Button("SpinButton").interactable);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void RunningOutOfCreditsLowersTheLinesThenEndsTheGame(string machine)
+        {
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+            CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 20);
+            StartMachine(machine, 10);
+            Host.Command("StartSpin");
+            Host.Run(8);
+            Assert.Equal((5, 0), (Number("CreditsText"), Number("WinText")));
+            Assert.Equal(5, Number("LinesText"));
+            Host.Command("StartSpin");
+            Host.Run(8);
+            Assert.Equal((0, 0), (Number("CreditsText"), Number("WinText")));
+            Assert.True(Host.Find<CMenuInfo>().GameOverMenuPanel.activeSelf);
+            Assert.False(Button("SpinButton").interactable);
             Assert.Empty(EngineLoop.Exceptions);
         }
 
