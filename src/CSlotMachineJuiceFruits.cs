@@ -1382,9 +1382,9 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
     }
 
     /// <summary>
-    /// After the last won line: a bonus continues to the next spin, auto-spin collects and spins
-    /// again, and otherwise the lines loop until a button is clicked. The take/risk blinking starts
-    /// after the first full pass.
+    /// After the last won line: a scatter win starts the free spins (or adds to them), a bonus
+    /// continues to the next spin, auto-spin collects and spins again, and otherwise the lines loop
+    /// until a button is clicked. The take/risk blinking starts after the first full pass.
     /// </summary>
     private void HideWonEffect()
     {
