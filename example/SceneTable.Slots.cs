@@ -21,9 +21,11 @@ namespace Example
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
     ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
-    ///   rank order and four player cards, a scroll view its content, a button its image; the four
-    ///   cameras and the canvas the machines look up by name are made; the per-frame spin speeds are
-    ///   scaled from 60 frames a second to the host's;
+    ///   rank order and four player cards, the tournament's participant list six rows, a scroll view
+    ///   its content, a button its image; the four cameras and the canvas the machines look up by
+    ///   name are made; the info pages' pay table gets each symbol with a text for 3, 4 and 5 of it;
+    ///   the per-frame spin speeds are scaled from 60 frames a second to the host's;
+    /// - a machine's IsScatterSupported flag (its free-spin bonus on) is set;
     /// - a component type of the machine's family (named with its name) holding one of the machine's
     ///   own parts (the bonus game's animation-event relays) gets an object.</summary>
     public static partial class SceneTable
@@ -42,6 +44,8 @@ namespace Example
         static void SetupSlot(SceneBuild b, Type machineType)
         {
             Component machine = b.Shared(machineType, machineType.Name);
+            // A machine that can switch its free-spin bonus off has it on in its scene.
+            machineType.GetField("IsScatterSupported")?.SetValue(machine, true);
             foreach (string camera in SlotCameras) b.NewObject(camera).AddComponent<Camera>();
             // The reels move by SpinSpeed each frame (not each second): the scene's value is for the
             // 60 frames a second the machines run at, the host's frames are longer.
@@ -112,8 +116,12 @@ namespace Example
                             f.SetValue(c, ListOf(f.FieldType, e, Enum.GetValues(typeof(ECardType)).Cast<ECardType>().SelectMany(t => Enumerable.Range(0, 4).Select(s => new CCardData { m_Type = t, m_Sprite = new Sprite { name = t + "_" + s } })).ToList()));
                         else if (e == typeof(CCard))
                             f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(1, 4).Select(i => (object)b.Make<CCard>("PlayerCard" + i, c.transform)).ToList()));
+                        else if (e == typeof(CTournamentParticipantUI))
+                            f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(1, 6).Select(i => (object)b.Make<CTournamentParticipantUI>("Participant" + i, c.transform)).ToList()));
                     }
                     if (c is CPayLineConfig lines) SetPayLines(lines);
+                    if (c is CPayTableInfo table && table.m_PayInfoObjects.Count == 0)
+                        table.m_PayInfoObjects = symbols.Select(s => new CPayTableInfo.CPayTableInfoObgect { m_Symbol = (CSymbolBase)s, m_PayDataTexts = Enumerable.Range(3, 3).Select(n => b.NewObject(s.name + n, table.transform).AddComponent<UnityEngine.UI.Text>()).ToList() }).ToList();
                 }
         }
 
