@@ -15,8 +15,7 @@ namespace Example
     ///   5, 20); the one for a value named ST_RINGOFF is the ring: the ring flag set, a wild as the
     ///   machine starts with the extra bet on;
     /// - each reel set (an array or list field of the machine whose element type holds an array or
-    ///   list of S) gets ReelsCount reels, each with a strip of every prefab in the enum's order and
-    ///   the plain ones (not the wild, scatter or ring) twice more, each reel starting it elsewhere;
+    ///   list of S) gets ReelsCount reels, each with the whole strip of prefabs in the enum's order;
     /// - any other empty list of S in the scene (the bonus game's choice of symbols) gets the plain
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
@@ -24,7 +23,6 @@ namespace Example
     ///   rank order and four player cards, the tournament's participant list six rows, a scroll view
     ///   its content, a button its image; the four cameras and the canvas the machines look up by
     ///   name are made; the info pages' pay table gets each symbol with a text for 3, 4 and 5 of it;
-    ///   the per-frame spin speeds are scaled from 60 frames a second to the host's;
     /// - a machine's IsScatterSupported flag (its free-spin bonus on) is set;
     /// - a component type of the machine's family (named with its name) holding one of the machine's
     ///   own parts (the bonus game's animation-event relays) gets an object.</summary>
@@ -47,10 +45,6 @@ namespace Example
             // A machine that can switch its free-spin bonus off has it on in its scene.
             machineType.GetField("IsScatterSupported")?.SetValue(machine, true);
             foreach (string camera in SlotCameras) b.NewObject(camera).AddComponent<Camera>();
-            // The reels move by SpinSpeed each frame (not each second): the scene's value is for the
-            // 60 frames a second the machines run at, the host's frames are longer.
-            foreach (FieldInfo speed in SceneBuild.SceneFields(machineType).Where(f => f.FieldType == typeof(float) && f.Name.EndsWith("SpinSpeed")))
-                speed.SetValue(machine, (float)speed.GetValue(machine) * 60f * Host.FrameTime);
             b.NewObject("Canvas").AddComponent<Canvas>();
 
             // Reel sets, the reel's symbol array and the symbol's enum field, found by their types.
@@ -74,8 +68,6 @@ namespace Example
             var symbols = Enum.GetValues(symbolEnum).Cast<object>().Where(v => Convert.ToInt32(v) >= 0)
                 .Select(v => MakeSymbol(b, symbolType, typeField, v, prefabs.transform)).ToList();
             var plain = symbols.Where(s => !IsSpecial(typeField.GetValue(s).ToString())).ToList();
-            // Every symbol, then the plain ones twice more, so the special ones are rarer.
-            var strip = symbols.Concat(plain).Concat(plain).ToList();
 
             foreach (FieldInfo set in reelSets)
             {
@@ -90,8 +82,7 @@ namespace Example
                     // Unity serializes a public [HideInInspector] array too: it starts empty, not null.
                     foreach (FieldInfo hidden in reelType.GetFields().Where(f => f.IsDefined(typeof(HideInInspector), false) && ElementType(f.FieldType) != null && f.GetValue(reel) == null))
                         hidden.SetValue(reel, ListOf(hidden.FieldType, ElementType(hidden.FieldType), new object[0]));
-                    // Each reel starts the strip at another symbol.
-                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, strip.Skip(4 * i % strip.Count).Concat(strip.Take(4 * i % strip.Count)).ToList()));
+                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, symbols));
                     reels.Add(reel);
                 }
                 set.SetValue(machine, ListOf(set.FieldType, reelType, reels));

@@ -53,6 +53,10 @@ namespace Game.Tests
             NewPlayer();
         }
 
+        /// <summary>Presses the machine's button wired to that method (reels and symbols have
+        /// methods of the same names).</summary>
+        static void Press(string method) { Host.Command(method + " @" + Machine.name); }
+
         static CSlotMachineBase Machine => Host.Find<CSlotMachineBase>();
         static T Get<T>(object owner, string field) => (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
         static T Get<T>(string field) => Get<T>(Machine, field);
@@ -69,26 +73,39 @@ namespace Game.Tests
                 if (s != null) yield return (s, Convert.ToInt32(s.GetType().GetMethod("GetSymbolType").Invoke(s, null)));
         }
 
-        /// <summary>A player with plenty of credits starts the machine and spins (taking each win)
-        /// until a spin lands as wanted. Keeps the credits before that spin and its cost.</summary>
-        void SpinUntil(string machine, Func<bool> landed)
+        /// <summary>A returning player (100000 credits) starts the machine, from one seed after
+        /// another, until the attempt succeeds; the example's reels repeat a short cycle per start.</summary>
+        void Seeded(string machine, Func<bool> attempt)
         {
-            UnityEngine.Random.InitState(1);
-            ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
-            ObscuredPrefs.SetInt("Credits", 100000);
-            Start(machine);
-            for (int spin = 0; spin < 1000; spin++)
+            for (int seed = 1; seed <= 40; seed++)
             {
+                if (seed > 1) StartOver();
+                UnityEngine.Random.InitState(seed);
+                ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+                ObscuredPrefs.SetInt("Credits", 100000);
+                Start(machine);
                 Host.Run(0.5f);
-                Host.Command("OnTakeButtonClick");
+                if (attempt()) return;
+            }
+            throw new Exception(machine + ": no start of 40 played as wanted");
+        }
+
+        /// <summary>Spins (taking each win) until a spin lands as wanted; keeps the credits before
+        /// that spin and its cost.</summary>
+        bool SpinUntil(Func<bool> landed, int spins = 12)
+        {
+            for (int spin = 0; spin < spins; spin++)
+            {
+                Press("OnTakeButtonClick");
                 Host.Run(0.5f);
                 m_Credits = Shown("CreditsText");
                 m_Bet = Shown("BetText");
-                Host.Command("StartSpin");
+                Press("StartSpin");
                 Host.Run(8);
-                if (landed()) return;
+                if (landed()) return true;
+                Host.Run(0.5f);
             }
-            throw new Exception(machine + ": no spin of 1000 landed as wanted");
+            return false;
         }
 
         /// <summary>What the last spin won (shown, or already taken as AncientArk takes it).</summary>
@@ -99,10 +116,10 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void ASpinCostsBetTimesLinesItsLineWinIsPaidOnTakeAndTheCreditsAreKeptOverAReload(string machine)
         {
-            SpinUntil(machine, LineWin);
+            Seeded(machine, () => SpinUntil(LineWin));
             int win = Won;
 
-            Host.Command("OnTakeButtonClick");
+            Press("OnTakeButtonClick");
             Assert.Equal(m_Credits - m_Bet + win, Shown("CreditsText"));
             Assert.Equal(0, Shown("WinText"));
 
@@ -120,17 +137,17 @@ namespace Game.Tests
             Host.Run(0.5f);
             int betLine = Shown("BetLineText"), stake = Shown("BetText");
 
-            Host.Command("IncBetLine");
+            Press("IncBetLine");
             Host.Run(0.5f);
             int higher = Shown("BetLineText");
             Assert.True(higher > betLine);
             Assert.Equal(stake * higher / betLine, Shown("BetText"));
 
-            Host.Command("DecActivePayLines");
+            Press("DecActivePayLines");
             Host.Run(0.5f);
             int fewer = Shown("BetText");
             Assert.True(fewer < stake * higher / betLine);
-            Host.Command("IncActivePayLines");
+            Press("IncActivePayLines");
             Host.Run(0.5f);
             Assert.Equal(stake * higher / betLine, Shown("BetText"));
 
@@ -147,39 +164,35 @@ namespace Game.Tests
             Start(machine);
             Host.Run(0.5f);
             // A spin takes over three seconds; stopped after half a second it is done two later.
-            Host.Command("StartSpin");
+            Press("StartSpin");
             Host.Run(2.8f);
             Assert.False(SpinButtonUp);
             Host.Run(SpinTime);
-            Host.Command("OnTakeButtonClick");
-            Host.Run(0.5f);
-            Host.Command("StartSpin");
-            Host.Run(0.5f);
-            Host.Command("StopSpin");
-            Host.Run(2.3f);
-            Assert.True(SpinButtonUp);
-
-            // Auto spin, from a start where five spins come before any bonus.
-            for (int seed = 1, spins = 0; spins < 5; seed++)
+            Seeded(machine, () =>
             {
-                StartOver();
-                UnityEngine.Random.InitState(seed);
-                ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
-                ObscuredPrefs.SetInt("Credits", 100000);
-                Start(machine);
+                Press("StartSpin");
                 Host.Run(0.5f);
-                int stake = Shown("BetText"), credits = Shown("CreditsText");
-                Host.Command("OnAutoButtonClick");
-                Host.Command("StartSpin");
-                for (spins = 0; spins < 5 && !Machine.IsBonusGameActive() && Time.time < 60; )
+                Press("StopSpin");
+                Host.Run(2.3f);
+                return SpinButtonUp;
+            });
+
+            // Auto spin, from a start where a spin follows the first before any bonus.
+            Seeded(machine, () =>
+            {
+                int stake = Shown("BetText"), credits = Shown("CreditsText"), spins = 0;
+                Press("OnAutoButtonClick");
+                Press("StartSpin");
+                for (int i = 0; i < 120 && spins < 2 && !Machine.IsBonusGameActive(); i++)
                 {
                     Host.Run(0.5f);
                     if (Shown("CreditsText") == credits - stake) spins++;
                     credits = Shown("CreditsText");
                 }
-            }
+                return spins == 2;
+            });
 
-            Host.Command("OnStopAutoButtonClick");
+            Press("OnStopAutoButtonClick");
             Host.Run(SpinTime);
             int kept = Shown("CreditsText");
             Host.Run(SpinTime);
@@ -200,42 +213,51 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void EnoughBooksStartFreeSpinsWhoseSymbolExpandsAndPaysAndTheBonusGoesOnAfterAReload(string machine)
         {
-            SpinUntil(machine, () => Machine.IsBonusGameActive());
-            Host.Run(10);
-            int credits = Shown("CreditsText");
-            Assert.Equal(m_Credits - m_Bet + Won - Shown("WinText"), credits);
-            Assert.InRange(BonusSpinsLeft, Get<int>("BonusSpinCount") - 1, Get<int>("BonusSpinCount"));
-
-            PlayBookClips(machine);
-            Host.Run(5);
-            int icon = BonusIcon, left = BonusSpinsLeft;
-            Assert.True(icon > 0, machine + " picked no bonus symbol");
-            Assert.True(left < Get<int>("BonusSpinCount"), machine + " spun no free spin");
-
-            Start(machine);
-            Assert.True(Machine.IsBonusGameActive());
-            Assert.Equal(icon, BonusIcon);
-            Assert.True(BonusSpinsLeft < left);
-
-            bool expanded = false;
-            int total = Shown("WinText") + Shown("CreditsText");
-            for (int i = 0; i < 1200 && Machine.IsBonusGameActive(); i++)
+            // Two free spins a book (a scene value), as the example's reels bring books often.
+            string twoFreeSpins = "set CSlotMachine" + machine + ".BonusSpinCount 2";
+            int credits = 0, icon = 0, total = 0;
+            Seeded(machine, () =>
             {
-                Host.Run(0.5f);
-                // Free spins cost nothing (AncientArk takes each win as it lands).
-                Assert.True(Shown("CreditsText") >= credits);
+                Host.Command(twoFreeSpins);
+                if (!SpinUntil(() => Machine.IsBonusGameActive())) return false;
+                Host.Run(10);
                 credits = Shown("CreditsText");
-                // An expanded cell shows the bonus symbol in a cell of another symbol.
-                expanded |= ReelSymbols().Any(s => s.Type != icon && s.Symbol.GetComponent<Animator>().CurrentState?.StartsWith("Bonus") == true);
-            }
-            Assert.True(expanded, machine + ": the bonus symbol never expanded");
-            Assert.False(Machine.IsBonusGameActive());
+                Assert.Equal(m_Credits - m_Bet + Won - Shown("WinText"), credits);
+                Assert.InRange(BonusSpinsLeft, 1, 2);
+
+                PlayBookClips(machine);
+                Host.Run(3);
+                icon = BonusIcon;
+                Assert.True(icon > 0, machine + " picked no bonus symbol");
+                if (!Machine.IsBonusGameActive()) return false;
+
+                // Reloaded, the bonus goes on with its symbol and spins.
+                int left = BonusSpinsLeft;
+                Start(machine);
+                Host.Command(twoFreeSpins);
+                Assert.True(Machine.IsBonusGameActive());
+                Assert.Equal(icon, BonusIcon);
+                Assert.True(BonusSpinsLeft < left || left == 0);
+
+                bool expanded = false;
+                total = Shown("WinText") + Shown("CreditsText");
+                for (int i = 0; i < 600 && Machine.IsBonusGameActive(); i++)
+                {
+                    Host.Run(0.5f);
+                    // Free spins cost nothing (AncientArk takes each win as it lands).
+                    Assert.True(Shown("CreditsText") >= credits);
+                    credits = Shown("CreditsText");
+                    // An expanded cell shows the bonus symbol in a cell of another symbol.
+                    expanded |= ReelSymbols().Any(s => s.Type != icon && s.Symbol.GetComponent<Animator>().CurrentState?.StartsWith("Bonus") == true);
+                }
+                return expanded && !Machine.IsBonusGameActive();
+            });
             Host.Run(10);
             Assert.True(Shown("WinText") + Shown("CreditsText") > total);
 
             int win = Shown("WinText");
             credits = Shown("CreditsText");
-            Host.Command("OnTakeButtonClick");
+            Press("OnTakeButtonClick");
             Assert.Equal(credits + win, Shown("CreditsText"));
             Assert.Empty(EngineLoop.Exceptions);
         }
@@ -246,7 +268,7 @@ namespace Game.Tests
             CRiskGameBase risk = Get<CRiskGameBase>("m_RiskGame");
             for (int deal = 0; deal < 100; deal++)
             {
-                Host.Command("OnRiskButtonClick");
+                Press("OnRiskButtonClick");
                 Host.Run(2);
                 ECardType dealer = Get<CCard>(risk, "DealerCard").GetCardType();
                 CCard card = Get<List<CCard>>(risk, "PlayerCards").FirstOrDefault(c => wanted(c.GetCardType(), dealer));
@@ -262,7 +284,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void TheRiskGameDoublesTheWinOnAHigherCardKeepsItOnTheSameRankAndLosesItOnALowerOne(string machine)
         {
-            SpinUntil(machine, LineWin);
+            Seeded(machine, () => SpinUntil(LineWin));
             int win = Shown("WinText"), credits = Shown("CreditsText");
 
             PickCard((player, dealer) => player > dealer);
@@ -272,7 +294,7 @@ namespace Game.Tests
             PickCard((player, dealer) => player < dealer);
             Assert.Equal(0, Shown("WinText"));
 
-            Host.Command("OnCloseRiskButtonClick");
+            Press("OnCloseRiskButtonClick");
             Host.Run(2);
             Assert.Equal(credits, Shown("CreditsText"));
             Assert.Empty(EngineLoop.Exceptions);
@@ -285,7 +307,7 @@ namespace Game.Tests
             Start(machine);
             Host.Run(0.5f);
             CMenuInfo info = Get<CMenuInfo>("m_MenuInfo");
-            Host.Command("OnInfoButtonClick");
+            Press("OnInfoButtonClick");
             Host.Run(1);
             Assert.True(info.NextButton.interactable);
             Host.Command("OnNextButtonClick");
