@@ -18,9 +18,10 @@ namespace Example
     /// - any other empty list of S in the scene (the bonus game's choice of symbols) gets the plain
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
-    ///   bet ladder, its empty audio lists a clip per symbol, the risk game's card list the 52 cards in
-    ///   rank order and four player cards, a scroll view its content, a button its image; the four
-    ///   cameras and the canvas the machines look up by name are made.</summary>
+    ///   bet ladder, its empty audio lists a clip per symbol, an empty colour list ten line colours,
+    ///   the risk game's card list the 52 cards in rank order and four player cards, a scroll view
+    ///   its content, a button its image; the four cameras and the canvas the machines look up by
+    ///   name are made.</summary>
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
@@ -86,6 +87,7 @@ namespace Example
                         if (e == symbolType && !(c is CSlotMachineBase)) f.SetValue(c, ListOf(f.FieldType, symbolType, plain));
                         else if (e == typeof(AudioClip) && c == machine) f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(0, symbolsCount).Select(i => new AudioClip { name = f.Name + i }).ToList()));
                         else if (e == typeof(int) && f.Name.Contains("Bet") && f.FieldType.IsArray) f.SetValue(c, BetLadder.ToArray());
+                        else if (e == typeof(Color)) f.SetValue(c, ListOf(f.FieldType, e, Enumerable.Range(0, 10).Select(i => (object)new Color(1f, i / 10f, 0f, 1f)).ToList()));
                         else if (e == typeof(CCardData))
                             f.SetValue(c, ListOf(f.FieldType, e, Enum.GetValues(typeof(ECardType)).Cast<ECardType>().SelectMany(t => Enumerable.Range(0, 4).Select(s => new CCardData { m_Type = t, m_Sprite = new Sprite { name = t + "_" + s } })).ToList()));
                         else if (e == typeof(CCard))

@@ -1319,18 +1319,18 @@ public class CSlotMachineSimba : CSlotMachineBase
                 // The win sound lists are indexed by the symbol type value, so their order must
                 // follow ESymbolTypeSimba. Runs of 1-2 symbols use the short clip, 3-4 the middle
                 // clip, and 5 or more the long clip with the extra effect.
-                AudioClip _Sound = IconsWonShort[(int)_WildUsingSymbolType];
+                AudioClip _Sound = IconsWonShort[(int)_CheckSymbol.GetSymbolType()];
                 if (_OutLinesCount > ShortWonEffectIconCount && _OutLinesCount < ExtraWonEffectIconCount)
                 {
                     _WonTime = WonEffectTime;
                     _WonType = EWonType.WT_BASE;
-                    _Sound = IconsWonMiddle[(int)_WildUsingSymbolType];
+                    _Sound = IconsWonMiddle[(int)_CheckSymbol.GetSymbolType()];
                 }
                 else if (_OutLinesCount >= ExtraWonEffectIconCount)
                 {
                     _WonTime = ExtraWonEffectTime;
                     _WonType = EWonType.WT_EXTRA;
-                    _Sound = IconsWonLong[(int)_WildUsingSymbolType];
+                    _Sound = IconsWonLong[(int)_CheckSymbol.GetSymbolType()];
                 }
                 AddToWonLinesWithCheckDublicate(_ScoreValue, m_PayLines[i], _OutLineCells, _Symbols, _WonTime, _WonType, m_Audio, _Sound, _CheckSymbolType);
             }

@@ -19,10 +19,6 @@ public class CSymbolPharaohsGold : CSymbolBase
 
 	public CPayData[] PayData;
 
-	public Sprite BonusIconOnReeel;
-
-	public Sprite BonusIconOnHUD;
-
 	public Material DefaultMaterial;
 
 	public Material GrayScaleMaterial;
@@ -184,32 +180,10 @@ public class CSymbolPharaohsGold : CSymbolBase
 		return Mathf.CeilToInt(base.transform.position.y / m_CellHeight) + 1;
 	}
 
-	public RuntimeAnimatorController GetAnimatorController()
-	{
-		return m_BaseAnimatorController;
-	}
-
-	public void SetBonusAnimatorController(RuntimeAnimatorController _BonusAnimatorController)
-	{
-		m_Animator.runtimeAnimatorController = _BonusAnimatorController;
-		m_StateName = "Bonus";
-		HideWonEffect();
-	}
-
 	public void SetBaseAnimatorController()
 	{
 		m_Animator.runtimeAnimatorController = m_BaseAnimatorController;
 		HideWonEffect();
-	}
-
-	public Sprite GetBonusIconOnReeel()
-	{
-		return BonusIconOnReeel;
-	}
-
-	public Sprite GetBonusIconOnHUD()
-	{
-		return BonusIconOnHUD;
 	}
 
 	public override CPayData[] GetPayData()
