@@ -14,7 +14,7 @@ namespace Example
 {
     /// <summary>
     /// Plays the host's part: builds scenes from the scene table, steps frames of 1/30 s, takes command
-    /// lines and prints what changed after each (texts, objects shown or hidden, scene loads, log lines).
+    /// lines and prints what changed after each (texts, toggles, objects shown or hidden, scene loads, log lines).
     /// Commands:
     ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
     ///                              has it (@Button's own first), as a button, an animation event or an
@@ -23,8 +23,14 @@ namespace Example
     ///   wait &lt;seconds&gt;             runs frames
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
-    ///   key &lt;KeyCode&gt;              presses a key for one frame
-    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field of the scene's component of that type
+    ///   key &lt;KeyCode&gt;              presses a key: down for one frame, up the next
+    ///   mouse &lt;x&gt; &lt;y&gt; | mouse up  holds the left mouse button at that screen point, or lets it go
+    ///   type &lt;Object&gt; &lt;text&gt;       types the text into the InputField on that object (its name or
+    ///                              slash path), then ends the edit
+    ///   set &lt;Type&gt;.&lt;field&gt; &lt;value&gt;  sets a field (or static field) of the scene's component of that
+    ///                              type (an active one first); a list's items are separated by commas
+    ///   show &lt;Object&gt;              shows that hidden object, as a button wired to its SetActive would
+    ///   pref int|float|string &lt;key&gt; &lt;value&gt;  saves a PlayerPrefs value, as the app saved it before
     ///   scene &lt;Name&gt;               loads a scene
     ///   quit                       ends
     /// </summary>
@@ -96,12 +102,24 @@ namespace Example
             {
                 switch (words[0])
                 {
-                    case "quit": case "exit": return false;
+                    case "quit": return false;
                     case "wait": Run(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "seed": UnityEngine.Random.InitState(int.Parse(words[1], CultureInfo.InvariantCulture)); break;
                     case "scene": SceneManager.LoadScene(words[1]); Frame(); break;
                     case "key":
-                        Input.KeysDown.Add((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                        var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1]);
+                        Input.KeysDown.Add(key);
+                        Frame();
+                        Input.KeysUp.Add(key);
+                        Frame();
+                        break;
+                    case "mouse":
+                        if (words[1] == "up") { Input.MouseButtons.Remove(0); Input.MouseButtonsUp.Add(0); }
+                        else
+                        {
+                            Input.mousePosition = new Vector3(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture), 0);
+                            if (Input.MouseButtons.Add(0)) Input.MouseButtonsDown.Add(0);
+                        }
                         Frame();
                         break;
                     case "click":
@@ -109,7 +127,24 @@ namespace Example
                         if (b == null) Out.WriteLine("error: no active button " + words[1]);
                         else { b.Click(); Frame(); }
                         break;
+                    case "type":
+                        InputField[] fields = UnityEngine.Object.FindObjectsOfType<InputField>();
+                        InputField field = fields.FirstOrDefault(x => PathOf(x.gameObject) == words[1]) ?? fields.FirstOrDefault(x => x.name == words[1]);
+                        if (field == null) Out.WriteLine("error: no active input field " + words[1]);
+                        else { field.text = string.Join(" ", words.Skip(2)); field.onEndEdit.Invoke(field.text); }
+                        break;
                     case "set": Set(words[1], string.Join(" ", words.Skip(2))); break;
+                    case "show":
+                        GameObject hidden = EngineLoop.AllGameObjects().FirstOrDefault(g => g.name == words[1] && !g.activeSelf && (g.transform.parent == null || g.transform.parent.gameObject.activeInHierarchy));
+                        if (hidden == null) Out.WriteLine("error: no hidden object " + words[1]);
+                        else { hidden.SetActive(true); Frame(); }
+                        break;
+                    case "pref":
+                        string value = string.Join(" ", words.Skip(3));
+                        if (words[1] == "int") PlayerPrefs.SetInt(words[2], int.Parse(value, CultureInfo.InvariantCulture));
+                        else if (words[1] == "float") PlayerPrefs.SetFloat(words[2], float.Parse(value, CultureInfo.InvariantCulture));
+                        else PlayerPrefs.SetString(words[2], value);
+                        break;
                     default:
                         string button = words.Skip(1).FirstOrDefault(w => w.StartsWith("@"))?.Substring(1);
                         Call(words[0], button, words.Skip(1).Where(w => !w.StartsWith("@")).ToArray());
@@ -181,17 +216,28 @@ namespace Example
             var implicitOp = t.GetMethods(BindingFlags.Static | BindingFlags.Public).FirstOrDefault(m => m.Name == "op_Implicit" && m.ReturnType == t && m.GetParameters()[0].ParameterType == typeof(int));
             if (implicitOp != null) return implicitOp.Invoke(null, new object[] { int.Parse(word) });
             if (word.StartsWith("{")) return JsonUtility.FromJson(word, t);
+            // A list or array: its items separated by commas, each read as the item type.
+            Type item = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
+            if (item != null)
+            {
+                var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(item));
+                foreach (string w in word.Split(',', StringSplitOptions.RemoveEmptyEntries)) list.Add(Parse(w, item));
+                if (!t.IsArray) return list;
+                Array array = Array.CreateInstance(item, list.Count);
+                list.CopyTo(array, 0);
+                return array;
+            }
             return Default(t);
         }
 
         static void Set(string target, string value)
         {
             string[] parts = target.Split('.');
-            foreach (GameObject go in EngineLoop.AllGameObjects())
+            foreach (GameObject go in EngineLoop.AllGameObjects().OrderBy(g => g.activeInHierarchy ? 0 : 1))
                 foreach (Component c in go.GetComponents<Component>())
                 {
                     if (c.GetType().Name != parts[0]) continue;
-                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    FieldInfo f = c.GetType().GetField(parts[1], BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
                     if (f == null) continue;
                     f.SetValue(c, Parse(value, f.FieldType));
                     return;
@@ -219,6 +265,7 @@ namespace Example
                 s_Paths[go] = PathOf(go);
                 foreach (Text t in go.GetComponents<Text>()) s_Texts[t] = t.text;
                 foreach (InputField f in go.GetComponents<InputField>()) s_Texts[f] = f.text;
+                foreach (Toggle t in go.GetComponents<Toggle>()) s_Texts[t] = t.isOn ? "on" : "off";
             }
             s_SceneLoads = SceneManager.LoadedScenes.Count;
         }

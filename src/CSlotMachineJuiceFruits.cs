@@ -1382,13 +1382,14 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
     }
 
     /// <summary>
-    /// After the last won line: a bonus continues to the next spin, auto-spin collects and spins
-    /// again, and otherwise the lines loop until a button is clicked. The take/risk blinking starts
-    /// after the first full pass.
+    /// After the last won line: a scatter win starts the free spins (or adds to them), a bonus
+    /// continues to the next spin, auto-spin collects and spins again, and otherwise the lines loop
+    /// until a button is clicked. The take/risk blinking starts after the first full pass.
     /// </summary>
     private void HideWonEffect()
     {
         m_WonEffectTime = 0;
+        bool isScatter = m_WonLines[m_WonLinesIndex].IsScatter();
         m_WonLines[m_WonLinesIndex].HideWonEffect(false);
         m_WonLinesIndex++;
 
@@ -1409,7 +1410,19 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
             if (m_IsBonusGameActive && m_BonusBackAudio != null)
                 m_BonusBackAudio.Play();
 
-            if (m_IsBonusGameActive)
+            // A scatter win starts a bonus with BonusSpinCount spins, or adds that many to a
+            // running bonus.
+            if (isScatter)
+            {
+                SetDarkColor();
+                m_BonusSpinCount = m_IsBonusGameActive ? m_BonusSpinCount + BonusSpinCount : BonusSpinCount;
+                m_BonusGame.ShowPanel(m_IsBonusGameActive, false);
+                if (m_IsTournamentActive && !m_IsBonusGameActive)
+                    m_TournamentGame.SetUIVisible(false, true);
+                m_IsBonusGameActive = true;
+                SavePlayerStates();
+            }
+            else if (m_IsBonusGameActive)
             {
                 float time = CheckBonusGameIcon();
                 StartCoroutine(DelayAction(time, () => { OnBonusEffectFinished(); }));
