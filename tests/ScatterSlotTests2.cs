@@ -146,6 +146,7 @@ namespace Game.Tests
         public void StateIsRestoredWhenTheSceneLoadsAgain(string machine)
         {
             StartSeeded(machine, WinSeed);
+            Host.Command("IncBetLine");
             int credits = Credits, bet = Number("BetText");
             Spin();
             int win = Win;
@@ -153,9 +154,11 @@ namespace Game.Tests
 
             SceneManager.LoadScene(machine);
             Host.Run(1);
-            // The win left untaken is paid when the machine starts again.
+            // The win left untaken is paid when the machine starts again; Simba starts again from
+            // the lowest bet.
             Assert.Equal(credits - bet + win, Credits);
             Assert.Equal(0, Win);
+            Assert.Equal(machine == "Simba" ? 1 : 2, Number("BetLineText"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -278,6 +281,22 @@ namespace Game.Tests
                 Assert.Equal(exit.Item2, SceneManager.GetActiveScene().name);
             }
             Assert.Empty(EngineLoop.Exceptions);
+        }
+        /// <summary>A run of wilds alone (here in the free spins, 180 s in) pays without an error:
+        /// its win clip is the wild's.</summary>
+        [Fact]
+        public void SimbaPaysARunOfWildsAlone()
+        {
+            StartSeeded("Simba", 3);
+            Spin();
+            Host.Command("OnTakeButtonClick");
+            Host.Run(16);
+            Spin();
+            Assert.True(Machine.IsBonusGameActive());
+            int win = Win;
+            Host.Run(200);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(Win > win);
         }
     }
 }
