@@ -326,5 +326,51 @@ namespace Game.Tests
                 Assert.Equal(exit.Item2, SceneManager.GetActiveScene().name);
             }
         }
+
+        /// <summary>Whether the symbols of a base reel are still scrolling.</summary>
+        static bool Spinning(int reel) => Get<IEnumerable>("BaseReel").Cast<Component>().ElementAt(reel) is Component r
+            && Get<IEnumerable>(r, "m_Symbols").Cast<Component>().Any(s => Get<bool>(s, "m_IsScrollingActive"));
+
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void TheReelsStartFromTheSideThePayLinesAreReadFrom(string machine)
+        {
+            foreach (var (check, first, last) in new[] { ("CPT_LeftToRight", 0, 4), ("CPT_RightToLeft", 4, 0) })
+            {
+                StartOver();
+                Start(machine);
+                Host.Run(0.5f);
+                Host.Command("set CSlotMachine" + machine + ".CheckType " + check);
+                Press("StartSpin");
+                Host.Run(3);
+                Assert.False(Spinning(first), machine + " " + check);
+                Assert.True(Spinning(last), machine + " " + check);
+            }
+        }
+
+        [Theory]
+        [InlineData("BookOfStars")]
+        [InlineData("PharaohsRing")]
+        public void TheRingIsAWildOnlyWhileTheExtraBetDoublesTheStake(string machine)
+        {
+            Start(machine);
+            Host.Run(0.5f);
+            int stake = Shown("BetText");
+            IEnumerable<string> Rings() => new[] { "BaseReel", "BonusReel" }.SelectMany(set => Get<IEnumerable>(set).Cast<Component>())
+                .SelectMany(r => Get<IEnumerable>(r, "m_Symbols").Cast<Component>()).Where(s => Get<bool>(s, "IsRingType"))
+                .Select(s => s.GetType().GetMethod("GetSymbolType").Invoke(s, null).ToString()).ToList();
+            Assert.All(Rings(), t => Assert.Equal("ST_WILD", t));
+
+            Press("DecActivePayLines");
+            Host.Run(0.5f);
+            Assert.Equal(stake / 2, Shown("BetText"));
+            Assert.All(Rings(), t => Assert.Equal("ST_RINGOFF", t));
+
+            Press("IncActivePayLines");
+            Host.Run(0.5f);
+            Assert.Equal(stake, Shown("BetText"));
+            Assert.All(Rings(), t => Assert.Equal("ST_WILD", t));
+            Assert.NotEmpty(Rings());
+        }
     }
 }
