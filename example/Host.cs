@@ -76,17 +76,22 @@ namespace Example
             def.Setup?.Invoke(build);
         }
 
-        /// <summary>One frame of 1/30 s.</summary>
+        /// <summary>How long a frame lasts: 1/30 s (Android's default), or the rate the code asks for
+        /// with Application.targetFrameRate, which the engine keeps to.</summary>
+        public static float FrameLength { get { return Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : FrameTime; } }
+
+        /// <summary>One frame.</summary>
         public static void Frame()
         {
-            EngineLoop.Step(FrameTime);
+            EngineLoop.Step(FrameLength);
             Input.EndFrame();
         }
 
+        /// <summary>Runs frames for that many seconds (at least one frame).</summary>
         public static void Run(float seconds)
         {
-            int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
-            for (int i = 0; i < frames; i++) Frame();
+            float end = Time.unscaledTime + seconds;
+            do Frame(); while (Time.unscaledTime < end - FrameLength / 2);
         }
 
         /// <summary>The first active component of type T in the scene.</summary>

@@ -335,6 +335,7 @@ namespace UnityEngine
             s_Objects.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_Destroy.Clear(); Exceptions.Clear();
             s_Suspended = 0;
             Application.HasQuit = false;
+            Application.targetFrameRate = -1;
             foreach (Action hook in ResetHooks.ToList()) hook();
             Time.Reset();
             SceneManagement.SceneManager.Reset();
