@@ -20,6 +20,7 @@ namespace Example
     ///                              has it (@Button's own first), as a button, an animation event or an
     ///                              engine message would; the selected object is @Button, else one
     ///                              named after the method
+    ///   &lt;Type&gt;.&lt;Method&gt; [args]     calls a static method of the game (a JSON {...} word fills a class)
     ///   wait &lt;seconds&gt;             runs frames
     ///   seed &lt;n&gt;                   seeds the engine's Random, so a run can be repeated
     ///   click &lt;Object&gt;             clicks the Button on that object (its onClick listeners)
@@ -175,8 +176,30 @@ namespace Example
                     if (r is IEnumerator routine) return mb.StartCoroutine(routine);
                     return r;
                 }
+            if (method.Contains('.')) return CallStatic(method, args);
             Out.WriteLine("error: no active component has " + method);
             return null;
+        }
+
+        /// <summary>Calls a static method of the game (Type.Method), as the code that uses it would; a
+        /// returned IEnumerator runs as a coroutine of a host object.</summary>
+        static object CallStatic(string name, string[] args)
+        {
+            string typeName = name.Substring(0, name.LastIndexOf('.')), methodName = name.Substring(name.LastIndexOf('.') + 1);
+            Type type = typeof(CSlotMachineBase).Assembly.GetTypes().FirstOrDefault(t => t.FullName == typeName || t.Name == typeName);
+            MethodInfo m = type?.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => x.Name == methodName && !x.IsGenericMethod && x.GetParameters().Length >= args.Length)
+                .OrderBy(x => x.GetParameters().Length).FirstOrDefault();
+            if (m == null) { Out.WriteLine("error: no static method " + name); return null; }
+            object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.HasDefaultValue ? p.DefaultValue : Default(p.ParameterType)).ToArray();
+            object r;
+            try { r = m.Invoke(null, values); }
+            catch (TargetInvocationException e) { EngineLoop.Exceptions.Add(e.InnerException); Out.WriteLine("exception: " + e.InnerException); return null; }
+            if (!(r is IEnumerator routine)) return r;
+            var runner = new GameObject("HostRunner");
+            s_HostObjects.Add(runner);
+            UnityEngine.Object.DontDestroyOnLoad(runner);
+            return runner.AddComponent<MonoBehaviour>().StartCoroutine(routine);
         }
 
         /// <summary>The method of that name taking exactly the words given, else the one taking fewest more (defaults fill the rest).</summary>
