@@ -13,8 +13,8 @@ using UnityEngine.UI;
 namespace Example
 {
     /// <summary>
-    /// Plays the host's part: builds scenes from the scene table, steps frames of 1/30 s, takes command
-    /// lines and prints what changed after each (texts, toggles, objects shown or hidden, scene loads, log lines).
+    /// Plays the host's part: builds scenes from the scene table, steps frames of 1/30 s (or of the
+    /// rate the game asks for), takes command lines and prints what changed after each (texts, toggles, objects shown or hidden, scene loads, log lines).
     /// Commands:
     ///   &lt;Method&gt; [args] [@Button]  calls that method on the first active component of the scene that
     ///                              has it (@Button's own first), as a button, an animation event or an

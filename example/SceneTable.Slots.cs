@@ -15,7 +15,8 @@ namespace Example
     ///   5, 20); the one for a value named ST_RINGOFF is the ring: the ring flag set, a wild as the
     ///   machine starts with the extra bet on;
     /// - each reel set (an array or list field of the machine whose element type holds an array or
-    ///   list of S) gets ReelsCount reels, each with the whole strip of prefabs in the enum's order;
+    ///   list of S) gets ReelsCount reels, each with a strip of StripLength prefabs in the enum's order,
+    ///   round and round (the reels look for a scatter 44 cells plus the spin offset up the strip);
     /// - any other empty list of S in the scene (the bonus game's choice of symbols) gets the plain
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
@@ -30,6 +31,7 @@ namespace Example
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
+        const int StripLength = 64;
         static readonly string[] SlotCameras = { "MainCamera", "IconsCamera", "LinesCamera", "UICamera" };
 
         static partial void AddSlotScenes()
@@ -68,6 +70,7 @@ namespace Example
 
             var symbols = Enum.GetValues(symbolEnum).Cast<object>().Where(v => Convert.ToInt32(v) >= 0)
                 .Select(v => MakeSymbol(b, symbolType, typeField, v, prefabs.transform)).ToList();
+            var strip = Enumerable.Range(0, StripLength).Select(i => symbols[i % symbols.Count]).ToList();
             var plain = symbols.Where(s => !IsSpecial(typeField.GetValue(s).ToString())).ToList();
 
             foreach (FieldInfo set in reelSets)
@@ -83,7 +86,7 @@ namespace Example
                     // Unity serializes a public [HideInInspector] array too: it starts empty, not null.
                     foreach (FieldInfo hidden in reelType.GetFields().Where(f => f.IsDefined(typeof(HideInInspector), false) && ElementType(f.FieldType) != null && f.GetValue(reel) == null))
                         hidden.SetValue(reel, ListOf(hidden.FieldType, ElementType(hidden.FieldType), new object[0]));
-                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, symbols));
+                    stripField.SetValue(reel, ListOf(stripField.FieldType, symbolType, strip));
                     reels.Add(reel);
                 }
                 set.SetValue(machine, ListOf(set.FieldType, reelType, reels));
