@@ -11,9 +11,11 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The slot machines with a separate scatter (part 1), each started from its scene of
-    /// the example. Seed 5 lands a line win on the first spin; BonusSeed three scatters, and free
-    /// spins that end within a minute or two (the example's reels show a scatter on one reel in four,
-    /// so most bonus rounds are extended again and again).</summary>
+    /// the example. WinSeed lands a win on the first spin; NoWinSeed a first spin without any
+    /// win, at 20 credits and at 15; BonusSeed three scatters, and free spins that end within a minute
+    /// or two (the example's reels repeat the symbols in order, so a scatter shows on about one reel
+    /// in four, but in free spins the reels mostly spin to a place without one, so a bonus round is
+    /// seldom extended).</summary>
     public class ScatterSlotTests : CasinoTest
     {
         public static readonly TheoryData<string> Machines = new TheoryData<string>
@@ -22,9 +24,9 @@ namespace Game.Tests
             "GryphonTreasures", "GryphonTreasuresDeluxe", "HeraldsOfLuck", "IdolsOfAztecs", "LuckyCoin", "LuckyLadysCharm", "MagicKingdom",
         };
 
-        /// <summary>The machines that draw the reels' offsets alike share a seed.</summary>
-        static int BonusSeed(string machine) =>
-            new[] { "CloverOfFortune", "DolphinAndPearls", "DolphinAndPearlsDeluxe", "GryphonTreasuresDeluxe", "IdolsOfAztecs" }.Contains(machine) ? 44 : 113;
+        const int WinSeed = 1;
+        const int NoWinSeed = 2;
+        const int BonusSeed = 113;
 
         static CSlotMachineBase Machine => Host.Find<CSlotMachineBase>();
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
@@ -52,7 +54,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void BaseGame_SpinsPaysAndKeepsItsState(string machine)
         {
-            StartSeeded(machine, 5);
+            StartSeeded(machine, WinSeed);
             Assert.Equal(1000, Number("CreditsText"));
             Do("IncBetLine");
             Do("DecActivePayLines");
@@ -109,13 +111,13 @@ namespace Game.Tests
         {
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 20);
-            StartSeeded(machine, 1);
+            StartSeeded(machine, NoWinSeed);
             Host.Command("StartSpin");
             Host.Run(8);
             Assert.Equal((0, 5, 5), (Number("WinText"), Number("CreditsText"), Number("LinesText")));
 
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 15);
-            UnityEngine.Random.InitState(1);
+            UnityEngine.Random.InitState(NoWinSeed);
             Host.Command("scene " + machine);
             Host.Run(0.5f);
             Host.Command("StartSpin");
@@ -130,7 +132,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void FreeSpins_StartOnScattersCostNothingResumeAndEnd(string machine)
         {
-            StartSeeded(machine, BonusSeed(machine));
+            StartSeeded(machine, BonusSeed);
             Host.Command("StartSpin");
             for (int i = 0; i < 30 && !ReelsShown("BonusReel"); i++) Host.Run(1);
             Assert.True(Machine.IsBonusGameActive());
@@ -160,7 +162,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void RiskGame_WonDoublesLostClearsDeadHeatKeeps(string machine)
         {
-            StartSeeded(machine, 5);
+            StartSeeded(machine, WinSeed);
             Host.Command("StartSpin");
             Host.Run(8);
             int win = Number("WinText");
