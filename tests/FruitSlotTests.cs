@@ -56,7 +56,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void SpinTakesBetTimesLinesAndTakePaysTheWin(string machine)
         {
-            StartMachine(machine, 2);
+            StartMachine(machine, 1);
             Host.Command("IncBetLine");
             Assert.Equal(2, Number("BetLineText"));
             Assert.Equal(2 * 15, Number("BetText"));
@@ -93,7 +93,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void BetLinesStopSpinAndAutoSpin(string machine)
         {
-            StartMachine(machine, 3);
+            StartMachine(machine, 4);
             Host.Command("IncBetLine");
             Host.Run(0.4f);
             Host.Command("DecActivePayLines");
@@ -141,7 +141,7 @@ namespace Game.Tests
         {
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 20);
-            StartMachine(machine, 10);
+            StartMachine(machine, 1);
             Host.Command("StartSpin");
             Host.Run(8);
             Assert.Equal((5, 0), (Number("CreditsText"), Number("WinText")));
@@ -158,7 +158,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void ReloadRestoresBetAndPaysAnUntakenWin(string machine)
         {
-            StartMachine(machine, 2);
+            StartMachine(machine, 1);
             Host.Command("IncBetLine");
             int credits = SpinUntilWin();
             int win = Number("WinText");
@@ -182,10 +182,11 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void ThreeScattersStartFreeSpinsThatResumeAfterReload(string machine)
         {
-            // Seed 4 lands three scatters on the first spin; auto spin goes on until some land.
+            // Auto spin goes on until three scatters land (seed 1: after a few spins, and no scatters
+            // land again in the first free spins, so the count falls to 7).
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 100000);
-            StartMachine(machine, 4);
+            StartMachine(machine, 1);
             Host.Command("StartSpin");
             Host.Run(0.4f);
             Host.Command("OnAutoButtonClick");
@@ -238,7 +239,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void RiskDoublesOnAHigherCardKeepsOnEqualAndClearsOnLower(string machine)
         {
-            StartMachine(machine, 2);
+            StartMachine(machine, 1);
             SpinUntilWin();
             int win = Number("WinText"), credits = Number("CreditsText");
 
