@@ -1132,18 +1132,18 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                 {
                     float lWonEfectTime = WonEffectTime;
                     EWonType lWonType = EWonType.WT_BASE;
-                    AudioClip lWonClip = IconsWonShort[(int)lCurrSymbolType];
+                    AudioClip lWonClip = IconsWonShort[(int)lStatrSymbol.GetSymbolType()];
                     if ((lWinCount > ShortWonEffectIconCount) && (lWinCount < ExtraWonEffectIconCount))
                     {
                         lWonEfectTime = WonEffectTime;
                         lWonType = EWonType.WT_BASE;
-                        lWonClip = IconsWonMiddle[(int)lCurrSymbolType];
+                        lWonClip = IconsWonMiddle[(int)lStatrSymbol.GetSymbolType()];
                     }
                     else if (lWinCount >= ExtraWonEffectIconCount)
                     {
                         lWonEfectTime = ExtraWonEffectTime;
                         lWonType = EWonType.WT_EXTRA;
-                        lWonClip = IconsWonLong[(int)lCurrSymbolType];
+                        lWonClip = IconsWonLong[(int)lStatrSymbol.GetSymbolType()];
                     }
                     // Must run before this line is added to m_WonLines, because it greys the grid
                     // only while the list is still empty.

@@ -235,6 +235,22 @@ namespace Game.Tests
             return Math.Sign(pick.GetCardType() - dealer);
         }
 
+        /// <summary>A run of wilds alone (seed 49: in the free spins after the reload) pays without an
+        /// error: its win clip is the wild's.</summary>
+        [Fact]
+        public void CashFarmPaysARunOfWildsAlone()
+        {
+            StartMachine("CashFarm", 49);
+            Host.Command("IncBetLine");
+            Host.Command("StartSpin");
+            Host.Run(12);
+            int win = Number("WinText");
+            Host.Command("scene CashFarm");
+            Host.Run(12);
+            Assert.Empty(EngineLoop.Exceptions);
+            Assert.True(Number("WinText") > win);
+        }
+
         [Theory]
         [MemberData(nameof(Machines))]
         public void RiskDoublesOnAHigherCardKeepsOnEqualAndClearsOnLower(string machine)
