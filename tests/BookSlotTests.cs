@@ -35,6 +35,7 @@ namespace Game.Tests
         };
 
         const float SpinTime = 18f;
+        const int BonusSeed = 12;
         int m_Credits, m_Bet;
 
         public BookSlotTests() { NewPlayer(); }
@@ -74,12 +75,13 @@ namespace Game.Tests
         }
 
         /// <summary>A returning player (100000 credits) starts the machine, from one seed after
-        /// another, until the attempt succeeds; the example's reels repeat a short cycle per start.</summary>
-        void Seeded(string machine, Func<bool> attempt)
+        /// another (from the first given), until the attempt succeeds; each seed plays its own
+        /// spins.</summary>
+        void Seeded(string machine, Func<bool> attempt, int first = 1)
         {
-            for (int seed = 1; seed <= 40; seed++)
+            for (int seed = first; seed < first + 40; seed++)
             {
-                if (seed > 1) StartOver();
+                if (seed > first) StartOver();
                 UnityEngine.Random.InitState(seed);
                 ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
                 ObscuredPrefs.SetInt("Credits", 100000);
@@ -106,6 +108,18 @@ namespace Game.Tests
                 Host.Run(0.5f);
             }
             return false;
+        }
+
+        /// <summary>Whether the landed spin's wins are still shown for the first time: books start
+        /// the bonus only once that pass has shown each line, which many winning lines make longer
+        /// than the spin's wait.</summary>
+        static bool FirstWinShowRuns => Get<bool>("m_IsWonEffectEnabled") && Get<bool>("m_IsWonEffectShowFirstTime");
+
+        /// <summary>Whether the last spin started the bonus, once its wins have been shown.</summary>
+        static bool BonusStarted()
+        {
+            for (int i = 0; i < 60 && FirstWinShowRuns && !Machine.IsBonusGameActive(); i++) Host.Run(0.5f);
+            return Machine.IsBonusGameActive();
         }
 
         /// <summary>What the last spin won (shown, or already taken as AncientArk takes it).</summary>
@@ -213,13 +227,14 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void EnoughBooksStartFreeSpinsWhoseSymbolExpandsAndPaysAndTheBonusGoesOnAfterAReload(string machine)
         {
-            // Two free spins a book (a scene value), as the example's reels bring books often.
+            // Two free spins a book (a scene value) keep the bonus short. From seed 12 every machine
+            // lands books within a few spins and its two free spins show an expanded symbol.
             string twoFreeSpins = "set CSlotMachine" + machine + ".BonusSpinCount 2";
             int credits = 0, icon = 0, total = 0;
             Seeded(machine, () =>
             {
                 Host.Command(twoFreeSpins);
-                if (!SpinUntil(() => Machine.IsBonusGameActive())) return false;
+                if (!SpinUntil(BonusStarted)) return false;
                 Host.Run(10);
                 credits = Shown("CreditsText");
                 Assert.Equal(m_Credits - m_Bet + Won - Shown("WinText"), credits);
@@ -251,7 +266,7 @@ namespace Game.Tests
                     expanded |= ReelSymbols().Any(s => s.Type != icon && s.Symbol.GetComponent<Animator>().CurrentState?.StartsWith("Bonus") == true);
                 }
                 return expanded && !Machine.IsBonusGameActive();
-            });
+            }, BonusSeed);
             Host.Run(10);
             Assert.True(Shown("WinText") + Shown("CreditsText") > total);
 
