@@ -13,10 +13,11 @@ namespace Game.Tests
 {
     /// <summary>The slot machines with a separate scatter, part 2, each started from its scene of the
     /// example. The engine's Random is seeded before the scene loads, so the reels land the same way
-    /// every run: seed 5 gives a line win on every machine, seed 4 three scatters on the first spin.
-    /// At the host's 30 frames a second a symbol's fall never reaches the cell where it jumps to its
-    /// random stop, so each spin lands where the reels' start positions lead; many free-spin rounds
-    /// then retrigger for ever, and FreeSpinsSeed names seeds whose round ends.</summary>
+    /// every run: seed 3 gives a line win on the first spin on every machine. Each reel starts and
+    /// lands a random 10 to 13 cells on along a strip of the symbols in turn, so few stops can be
+    /// reached by the first spins and three scatters seldom come at once (on most machines never on
+    /// the first spin); the free-spin tests spin until they come, and FreeSpinsSeed names the seeds
+    /// whose spins reach three scatters within ten spins and whose free spins come to an end.</summary>
     public class ScatterSlotTests2 : EngineTest
     {
         public static readonly TheoryData<string> Machines = new TheoryData<string>
@@ -24,7 +25,7 @@ namespace Game.Tests
             "PharaohsGold", "PharaohsGold2", "PharaohsGold3", "Ramses2", "SilverFox", "Simba", "Slot13", "TheMoneysTime",
             "TheMoneysTimeDeluxe", "TreasuresOfCleopatra", "UnicornMagic", "WildAfrica", "WildNightHunter",
         };
-        const int WinSeed = 5, ScatterSeed = 4;
+        const int WinSeed = 3;
 
         static CSlotMachineBase Machine => Host.Find<CSlotMachineBase>();
         static object Field(string name) => Field(Machine, name);
@@ -50,10 +51,22 @@ namespace Game.Tests
             Host.Run(8);
         }
 
+        /// <summary>Spins (taking each win) until scatters start the free spins, at most ten times.</summary>
+        static void SpinUntilFreeSpins()
+        {
+            for (int spin = 0; spin < 10; spin++)
+            {
+                Spin();
+                if (Machine.IsBonusGameActive()) return;
+                Host.Command("OnTakeButtonClick");
+                Host.Run(16);
+            }
+        }
+
         /// <summary>Runs frames until the condition holds (at most the given seconds).</summary>
         static bool RunUntil(Func<bool> done, float seconds)
         {
-            for (int i = 0; i < seconds / Host.FrameTime; i++)
+            for (int i = 0; i < seconds / Host.FrameLength; i++)
             {
                 if (done()) return true;
                 Host.Frame();
@@ -103,12 +116,13 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void AutoSpinRepeatsUntilStopped(string machine)
         {
-            StartSeeded(machine, machine == "WildNightHunter" ? 11 : WinSeed);
+            // Seed 3's third spin brings the free spins, which go on spinning; seed 1's first spins do not.
+            StartSeeded(machine, 1);
             Host.Command("StartSpin");
             Host.Run(0.5f);
             Host.Command("OnAutoButtonClick");
             int spins = 1, last = Spinning;
-            for (int i = 0; i < 60 / Host.FrameTime && spins < 3; i++)
+            for (int i = 0; i < 60 / Host.FrameLength && spins < 3; i++)
             {
                 Host.Frame();
                 if (last <= 0 && Spinning > 0) spins++;
@@ -162,17 +176,16 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        /// <summary>Seeds whose spins reach three scatters and whose free spins come to an end.</summary>
-        static readonly System.Collections.Generic.Dictionary<string, int> FreeSpinsSeed = new System.Collections.Generic.Dictionary<string, int>
-        {
-            { "Simba", 5 }, { "Slot13", 36 }, { "WildNightHunter", 4 },
-        };
+        /// <summary>Seeds whose spins reach three scatters and whose free spins come to an end (3 on
+        /// most machines; Slot13's free spins add a spin for each scatter and show one a spin on
+        /// average, so few of its rounds end: seed 45's does).</summary>
+        static int FreeSpinsSeed(string machine) => machine == "WildNightHunter" ? 4 : machine == "Slot13" ? 45 : 3;
 
         [Theory]
         [MemberData(nameof(Machines))]
         public void ScattersStartFreeSpinsOnTheBonusReels(string machine)
         {
-            StartSeeded(machine, FreeSpinsSeed.TryGetValue(machine, out int seed) ? seed : 2);
+            StartSeeded(machine, FreeSpinsSeed(machine));
             for (int spin = 0; spin < 10 && !Machine.IsBonusGameActive(); spin++)
             {
                 Spin();
@@ -198,8 +211,8 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void FreeSpinsResumeAfterReload(string machine)
         {
-            StartSeeded(machine, ScatterSeed);
-            Spin();
+            StartSeeded(machine, FreeSpinsSeed(machine));
+            SpinUntilFreeSpins();
             Assert.True(RunUntil(() => Machine.IsBonusGameActive() && Spinning > 0, 30));
             int spinsLeft = BonusSpins, credits = Credits;
 
