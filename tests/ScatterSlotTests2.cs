@@ -295,21 +295,19 @@ namespace Game.Tests
             }
             Assert.Empty(EngineLoop.Exceptions);
         }
-        /// <summary>A run of wilds alone (here in the free spins, 180 s in) pays without an error:
-        /// its win clip is the wild's.</summary>
+        /// <summary>A run of wilds alone (a landed line turned to wilds, then checked as the landing
+        /// does) pays without an error: its win clip is the wild's.</summary>
         [Fact]
         public void SimbaPaysARunOfWildsAlone()
         {
-            StartSeeded("Simba", 3);
+            StartSeeded("Simba", WinSeed);
             Spin();
-            Host.Command("OnTakeButtonClick");
-            Host.Run(16);
-            Spin();
-            Assert.True(Machine.IsBonusGameActive());
-            int win = Win;
-            Host.Run(200);
-            Assert.Empty(EngineLoop.Exceptions);
-            Assert.True(Win > win);
+            var symbols = (CSymbolSimba[,])Field("m_Symbols");
+            foreach (Vector2 cell in ((CPayLineConfig)Field("PayLinesConfig")).GetLineCells(0))
+                symbols[(int)cell.x, (int)cell.y].Type = ESymbolTypeSimba.ST_WILD;
+            Machine.GetType().GetMethod("CheckPayLines", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Machine, null);
+            AudioClip wildClip = ((System.Collections.Generic.List<AudioClip>)Field("IconsWonLong"))[(int)ESymbolTypeSimba.ST_WILD];
+            Assert.Contains(((IEnumerable)Field("m_WonLines")).Cast<object>(), line => Field(line, "m_WonClip") == wildClip);
         }
     }
 }
