@@ -307,7 +307,7 @@ namespace Game.Tests
                 symbols[(int)cell.x, (int)cell.y].Type = ESymbolTypeSimba.ST_WILD;
             Machine.GetType().GetMethod("CheckPayLines", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Machine, null);
             AudioClip wildClip = ((System.Collections.Generic.List<AudioClip>)Field("IconsWonLong"))[(int)ESymbolTypeSimba.ST_WILD];
-            Assert.Contains(((IEnumerable)Field("m_WonLines")).Cast<object>(), line => Field(line, "m_WonClip") == wildClip);
+            Assert.Contains(((IEnumerable)Field("m_WonLines")).Cast<object>(), line => ReferenceEquals(Field(line, "m_WonClip"), wildClip));
         }
     }
 }
