@@ -1624,7 +1624,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        // Icons darken only in default effect mode; labels always do.
+        // Icons darken only in ET_DarkColor mode; labels always do.
         if (m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolBookOfAztec[,] m_Icons = m_Symbols;

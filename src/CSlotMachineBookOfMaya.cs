@@ -1154,7 +1154,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				List<CSymbolBookOfMaya> ScatterIcons	= new List<CSymbolBookOfMaya>();
 
 				Vector2[] LineCells					= PayLinesConfig.GetLineCells(i);
-				// CT_LEFT_TO_RIGHT starts at the last cell of the line and walks backwards (x = k
+				// CPT_RightToLeft starts at the last cell of the line and walks backwards (x = k
 				// - j). The other type walks forward from cell 0.
 				int k									= CheckType == ECheckPayLinesType.CPT_RightToLeft ? LineCells.Length - 1 : 0;
 

@@ -327,7 +327,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
         int reelsCount = m_Reels.Length;
 		for (int i = 0; i < reelsCount; ++i)
 		{
-			// When CheckType is not ZeroIndex the reels run right to left, but the start delay
+			// When CheckType is not CPT_LeftToRight the reels run right to left, but the start delay
 			// still follows loop order. With 0.4 s per step, the five reels start at 0, 0.4 … 1.6
 			// s.
 			int reelIndex = CheckType == ECheckPayLinesType.CPT_LeftToRight ? i : reelsCount - 1 - i;

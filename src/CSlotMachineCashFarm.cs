@@ -328,7 +328,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         int lReelsCount = m_Reels.Length;
         for (int lReelIndex = 0; lReelIndex < lReelsCount; ++lReelIndex)
         {
-            // With left-right checking the reels are started from the last one, so the stagger
+            // With right-to-left checking the reels are started from the last one, so the stagger
             // delay runs in the other direction.
             int lActiveReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (lReelsCount - 1 - lReelIndex) : lReelIndex;
             // The int overload of Random.Range excludes the upper bound. With -5 and 5 the offset
@@ -1045,7 +1045,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
             List<int> lWildIndexes = new List<int>();
             List<CSymbolCashFarm> lWildSymbols = new List<CSymbolCashFarm>();
             Vector2[] lLineConfig = PayLinesConfig.GetLineCells(lLineIndex);
-            // With left-right checking, a line is read from its last cell backwards.
+            // With right-to-left checking, a line is read from its last cell backwards.
             int lStartIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? lLineConfig.Length - 1 : 0;
             bool lIsWilds = false;
 

@@ -450,7 +450,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
         for (int i = 0; i < reelCount; ++i)
         {
-            // In C_INVERSE mode the reels start from the last one, so the reel scored first is
+            // In CPT_RightToLeft mode the reels start from the last one, so the reel scored first is
             // also the first to start. The delay ReelDelayTime * i follows loop order, not reel
             // index.
             int reelIndex   = CheckType == ECheckPayLinesType.CPT_RightToLeft ? (reelCount - 1) - i : i;

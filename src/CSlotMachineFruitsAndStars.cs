@@ -291,7 +291,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
             if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame) {
 				spinOffset = m_Reels[index].GetSpinOffsetWithoutScatter(spinOffset);
 			}
-			// Reels start staggered by ReelDelayTime * i. In CPLT_L2R the order is reversed, so
+			// Reels start staggered by ReelDelayTime * i. In CPT_RightToLeft the order is reversed, so
 			// the highest reel index starts first.
 			m_SpinedSymbolsCount += m_Reels[index].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * i, spinOffset);
 			m_SpinedReels[i] = 0;

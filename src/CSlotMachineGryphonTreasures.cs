@@ -1733,7 +1733,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
     }
 
     /// <summary>
-    /// Symbols darken only with ET_None; pay-line labels darken in every mode.
+    /// Symbols darken only with ET_DarkColor; pay-line labels darken in every mode.
     /// </summary>
     private void SetDarkColor()
     {

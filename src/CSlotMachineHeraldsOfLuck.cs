@@ -1640,7 +1640,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             }
         }
 
-        // Labels are always dimmed. Symbols are dimmed only in the brightness effect mode.
+        // Labels are always dimmed. Symbols are dimmed only in the ET_DarkColor effect mode.
         foreach (var payLine in m_PayLines)
         {
             payLine.SetLabelDarkColor();

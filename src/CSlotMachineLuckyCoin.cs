@@ -350,7 +350,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         var reelsCount = m_Reels.Length;
         for (int i = 0; i < reelsCount; i++)
         {
-            // With CPLT_Left the reels start from the last one. The delay uses the start order i,
+            // With CPT_RightToLeft the reels start from the last one. The delay uses the start order i,
             // so whichever reel starts first has no delay.
             int reelsIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? reelsCount - 1 - i : i; // Вращаем барабаны слева на право, делаем крутым
 
@@ -1025,7 +1025,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
 
             Vector2[] points = PayLinesConfig.GetLineCells(i);
 
-            // With CPLT_Left the line is read from its last cell backwards.
+            // With CPT_RightToLeft the line is read from its last cell backwards.
             int firstCheckIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? points.Length - 1 : 0;
 
             bool haveWild = false;

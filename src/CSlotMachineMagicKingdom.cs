@@ -321,7 +321,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		int ReelsCount = m_Reels.Length;
 		for(int i = 0; i < ReelsCount; ++i)
 		{
-			// With BACK_TO_FORWARD the reels start from the last one. The start delay uses the
+			// With CPT_RightToLeft the reels start from the last one. The start delay uses the
 			// loop position, so the reel read first by the pay-line check always starts first.
 			int ReelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - 1 - i : i;
 			// The integer Random.Range excludes the upper bound, so the offset runs from RandMin

@@ -1594,7 +1594,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
     private void SetDarkColor()
     {
-        // Symbols are darkened only when no effect mode is set. Labels are always darkened.
+        // Symbols are darkened only when ET_DarkColor mode is set. Labels are always darkened.
         if(m_CheatEffectType == EEffectType.ET_DarkColor)
         {
             CSymbolPharaohsGold[,] _AllSymbols = m_Symbols;

@@ -316,7 +316,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
 
         for (int i = 0; i < ReelsCount; i++)
         {
-            // With CPT_LeftFirst reels start from the highest index. Loop position i sets the
+            // With CPT_RightToLeft reels start from the highest index. Loop position i sets the
             // start delay: ReelDelayTime × i gives 0, 0.4, … 1.6 s for 5 reels.
             var ReelIndex = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? ReelsCount - 1 - i : i);
             // The int overload of Random.Range excludes the upper bound, so the defaults give
@@ -1177,7 +1177,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
             var WildSymbolList = new List<CSymbolRedLady>();
 
             var LineCells = PayLinesConfig.GetLineCells(LineIndex);
-            // With CPT_LeftFirst the line is walked from its last cell back to its first.
+            // With CPT_RightToLeft the line is walked from its last cell back to its first.
             // Otherwise it is walked from cell 0.
             int Index = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? LineCells.Length - 1 : 0);
             CSymbolRedLady Symbol = m_Symbols[(int)LineCells[Index].x, (int)LineCells[Index].y];

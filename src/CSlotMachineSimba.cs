@@ -337,7 +337,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         int reelsCount = m_Reels.Length;
         for (int i = 0; i < reelsCount; ++i)
         {
-            // In left-to-right mode reels start from the highest index down. ReelDelayTime * i
+            // In right-to-left mode reels start from the highest index down. ReelDelayTime * i
             // staggers them by start order, so the first reel started has no delay.
             int reelIndex = CheckType == ECheckPayLinesType.CPT_RightToLeft ? reelsCount - 1 - i : i;
             // Unity's integer Random.Range excludes its maximum, so the defaults give offsets -5

@@ -320,7 +320,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         
         for (int i = 0, length = m_Reels.Length; i < length; i++)
         {
-            // In ray mode reels start right to left. The delay still uses i, so the first reel
+            // In CPT_RightToLeft mode reels start right to left. The delay still uses i, so the first reel
             // started has no delay and each next one waits ReelDelayTime more (0, 0.4, 0.8 s and
             // so on).
             int reelNumber = CheckType == ECheckPayLinesType.CPT_RightToLeft ? length - 1 - i : i;

@@ -342,7 +342,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         //Start reels spin
         m_SpinedSymbolsCount = 0;
         int len = m_Reels.Length;
-        // For CPT_Right the reels start from the rightmost one, so i counts start order, not
+        // For CPT_RightToLeft the reels start from the rightmost one, so i counts start order, not
         // position.
         for (int i = 0; i < len; ++i)
         {
