@@ -275,8 +275,9 @@ namespace Example
         }
 
         /// <summary>The 36-number roulette table (with "00"), as the main menu opens it, for player 101 in room-7 with
-        /// 250 in the wallet when the table starts here: a spot per number, per outside bet and for 0-2-1, each
-        /// with a laid chip ("Table/17/chip"); the gain or loss popup (a Text and an Image); the coin window.</summary>
+        /// 250 in the wallet when the table starts here: a spot per number, per outside bet and per inside bet (split,
+        /// street, corner, six-line) that the payouts name, each with a laid chip ("Table/17/chip", "Table/16_17/chip");
+        /// the gain or loss popup (a Text and an Image); the coin window.</summary>
         static void Roulette(SceneBuild b)
         {
             Socket(b);
@@ -287,7 +288,20 @@ namespace Example
             }
             GameObject table = b.NewObject("Table");
             string[] outside = { "0_2_1", "1to18", "19to36", "Even", "ODD", "Red", "Black", "1st12", "2nd12", "3rd12", "2to1Up", "2to1Middle", "2to1Down" };
-            foreach (string spot in Enumerable.Range(0, 37).Select(n => n.ToString()).Append("00").Concat(outside))
+            // The inside bets, named as the payouts (WinnerWinManager) name them.
+            string[] inside =
+            {
+                "00_2", "00_3", "0_00", "00_2_3", "00_2_0", "0_2", "1_0", "1_2", "1_4", "1to3", "1to6", "2_5_1_4", "2_5", "2_3", "3_6_2_5", "3_6",
+                "4_7", "4_5", "4to6", "4to9", "5_8_4_7", "5_8", "5_6", "6_9_5_8", "6_9", "7_10", "7_8", "7to9", "7to12", "8_11_7_10", "8_11", "8_9",
+                "9_12_8_11", "9_12", "10_13", "10_11", "10to12", "10to15", "11_14_10_13", "11_14", "11_12", "12_15_11_14", "12_15", "13_16", "13_14",
+                "13to15", "13to18", "14_17_13_16", "14_17", "14_15", "15_18_14_17", "15_18", "16_19", "16_17", "16to18", "16to21", "17_20_16_19",
+                "17_20", "17_18", "18_21_17_20", "18_21", "19_22", "19_20", "19to21", "19to24", "20_23_19_22", "20_23", "20_21", "21_24_20_23",
+                "21_24", "22_25", "22_24", "22to24", "22to27", "23_26_22_25", "23_26", "23_24", "22_23", "24_27_23_26", "24_27", "25_28", "25_26",
+                "25to27", "25to30", "26_29_25_28", "26_29", "26_27", "27_30_26_29", "27_30", "28_31", "28_29", "28to30", "28to33", "29_32_28_31",
+                "29_32", "29_30", "30_33_29_32", "30_33", "31_34", "31_32", "31to33", "31to36", "32_35_31_34", "32_33", "32_35", "33_36_32_35",
+                "33_36", "34_35", "34to36", "35_36", "32_36_32_35", "1 to 6", "4 to 9", "9 to 12"
+            };
+            foreach (string spot in Enumerable.Range(0, 37).Select(n => n.ToString()).Append("00").Concat(outside).Concat(inside))
                 b.NewObject("chip", b.NewObject(spot, table.transform).transform);
             GameObject popup = b.Get<casino_roulette.WinnerWinManager>().LossPrefab;
             popup.AddComponent<Image>();

@@ -12,17 +12,13 @@ namespace Game.Tests
     /// 250 in the wallet; the bets are laid as chips on the table's spots.</summary>
     public class RouletteTests : EngineTest
     {
-        /// <summary>Lays each bet as a chip on its spot (made where the table has none) and keeps the total.</summary>
+        /// <summary>Lays each bet as the chip on its spot of the table and keeps the total.</summary>
         static void Lay(params (string spot, int amount)[] bets)
         {
             Transform table = GameObject.Find("Table").transform;
             foreach (var (spot, amount) in bets)
             {
-                Transform place = table.Find(spot) ?? new GameObject(spot).transform;
-                place.SetParent(table);
-                var chip = new GameObject("chip");
-                chip.transform.SetParent(place);
-                MakeBet.instance.Addedlist.Add(chip);
+                MakeBet.instance.Addedlist.Add(table.Find(spot + "/chip").gameObject);
                 MakeBet.instance.amountlist.Add(amount);
             }
             PlayerPrefs.SetInt("totalbetamount", bets.Sum(b => b.amount));
@@ -33,19 +29,19 @@ namespace Game.Tests
         string Log => Output.ToString();
 
         [Fact]
-        public void AStraightAndAnOutsideBetPayInFunModeAndTheBetsAreCleared()
+        public void AStraightAnOutsideAndAnInsideBetPayInFunModeAndTheBetsAreCleared()
         {
             PlayerPrefs.SetInt("game_mode", 1);
             PlayerPrefs.SetInt("casinoNo", 17);
             Start("Roulette");
-            Host.Command("set MakeBet.Addedlist Table/17/chip,Table/Red/chip");
-            Host.Command("set MakeBet.amountlist 10,20");
-            PlayerPrefs.SetInt("totalbetamount", 30);
+            Host.Command("set MakeBet.Addedlist Table/17/chip,Table/Red/chip,Table/16_17/chip");
+            Host.Command("set MakeBet.amountlist 10,20,10");
+            PlayerPrefs.SetInt("totalbetamount", 40);
 
             Host.Command("WinCheck");
-            Assert.Equal("+330₹", Popup());
-            Assert.Equal(360, PlayerPrefs.GetInt("silvercoin"));
-            Assert.Equal("360", TableScreenManager.instance.CoinWindows[0].transform.Find("Text").GetComponent<Text>().text);
+            Assert.Equal("+500₹", Popup());
+            Assert.Equal(540, PlayerPrefs.GetInt("silvercoin"));
+            Assert.Equal("540", TableScreenManager.instance.CoinWindows[0].transform.Find("Text").GetComponent<Text>().text);
             Assert.Equal("0", TableScreenManager.instance.TotalBetAmtTxt.text);
             Assert.Empty(MakeBet.instance.Addedlist);
             Assert.Empty(MakeBet.instance.amountlist);
