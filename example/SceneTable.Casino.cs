@@ -77,7 +77,8 @@ namespace Example
         }
 
         /// <summary>The lobby's tournament panels: the prize-pool and history scroll views' content, and
-        /// the tournament plank, prize-pool row and history row kept as prefabs (under an inactive object).</summary>
+        /// the tournament plank, prize-pool row and history row kept as prefabs (under an inactive object),
+        /// the history row's take button wired to the row's take.</summary>
         static void TournamentPanels(SceneBuild b)
         {
             TournamentControllerScript list = b.Get<TournamentControllerScript>();
@@ -91,6 +92,7 @@ namespace Example
                 Template(prefab);
                 prefab.transform.SetParent(prefabs.transform, false);
             }
+            history.HistoryPanelBase.TakeButton.onClick.AddPersistentListener(history.HistoryPanelBase, "OnTakePrizeButtonClick");
         }
 
         /// <summary>Makes a component a template the code clones (a prefab): the objects its fields

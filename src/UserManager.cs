@@ -84,7 +84,9 @@ public class UserManager : CSingleton<UserManager>
 	}
 	//*************************************************************
 	/// <summary>
-	/// Reads the signed-in account (name, id, Facebook id) and reports whether that worked.
+	/// Reads the signed-in account (name, id, Facebook id) and the tournaments' configuration, which
+	/// the lobby's tournament history reads before the tournament list is opened, and reports
+	/// whether the account was read.
 	/// </summary>
 	public void UpdateInformation(Action<bool> _Callback)
 	{
@@ -98,7 +100,21 @@ public class UserManager : CSingleton<UserManager>
 			m_Name = response.DisplayName ?? string.Empty;
 			m_ID = response.UserId ?? string.Empty;
 			m_FBId = response.ExternalIds.GetString("FB") ?? string.Empty;
-			_Callback(true);
+			new GetPropertyRequest().SetPropertyShortCode("Tournaments").Send((PropertyResponse) => {
+				if (!PropertyResponse.HasErrors)
+				{
+					GSData Tournaments = PropertyResponse.Property;
+					m_TournamentSpunCount = Tournaments.GetInt("TM_SpinCount").Value;
+					m_TournamentTime = Tournaments.GetInt("TM_Time").Value;
+					m_TournamentConnectTime = Tournaments.GetInt("TM_ConnectTime").Value;
+					foreach (GSData Tournament in Tournaments.GetGSDataList("TM_List"))
+					{
+						string Type = Tournament.GetString("ShortCode");
+						AddTournamentData(Type, new CTournamentData(Type, Tournament.GetInt("PlayersCount").Value, Tournament.GetFloatList("PrizePoolPercent"), Tournament.GetString("Name"), Tournament.GetString("Description")));
+					}
+				}
+				_Callback(true);
+			});
 		});
 	}
 	//*************************************************************

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Example;
 using Newtonsoft.Json.Linq;
@@ -19,6 +20,7 @@ namespace Game.Tests
         {
             ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
             ObscuredPrefs.SetBool("FacebookLoged", triedFacebookBefore);
+            ServerData(WithoutFacebookUser());
             BootToLobby();
 
             Assert.Equal(1000, ObscuredPrefs.GetInt("Credits"));
@@ -82,9 +84,36 @@ namespace Game.Tests
             Assert.Equal("1", lobby.TornamentNotificationText.text);
         }
 
-        [Fact]
-        public void LobbyPanelsSwitchAndFacebookLoginEndsWithTheDarkPanelHidden()
+        /// <summary>The example's server data with no Facebook user on the device: a Facebook log-in fails.</summary>
+        static string WithoutFacebookUser()
         {
+            JObject data = ExampleServerData();
+            data.Remove("facebook");
+            return data.ToString();
+        }
+
+        [Fact]
+        public void AFacebookLogInReloadsTheLobbyUnderTheFacebookNameAndTheNextStartSignsInWithFacebookAgain()
+        {
+            BootToLobby();
+            Host.Command("LoginToFacebookPressed");
+            Host.Run(3);
+            Assert.Equal(new[] { "Loading", "Lobby", "Loading", "Lobby" }, SceneManager.LoadedScenes);
+            Assert.Equal("Sam", Host.Find<MenuControllerScript>().AvatarText.text);
+            Assert.Equal("fb-1", UserManager.Instance.GetFBId());
+
+            EngineLoop.Reset();
+            typeof(CSingleton<UserManager>).GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            BootToLobby();
+            Assert.True(UserManager.Instance.IsFBLoggedIn());
+            Assert.Equal("Sam", Host.Find<MenuControllerScript>().AvatarText.text);
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void LobbyPanelsSwitchAndAFailedFacebookLoginEndsWithTheDarkPanelHidden()
+        {
+            ServerData(WithoutFacebookUser());
             BootToLobby();
             var menu = Host.Find<MenuControllerScript>();
 

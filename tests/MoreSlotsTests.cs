@@ -22,6 +22,8 @@ namespace Game.Tests
             var more = Host.Find<CMoreSlots>();
             Assert.Equal("1 / 2", more.ShowNumCurrentSlotText.text);
             Assert.Equal("BookOfRa", more.SelSlotNameText.text);
+            // Its picture, from the URL the backend names, is kept on the device.
+            Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "more_bookofra.pc")));
 
             Host.Command("OnNextButtonClick");
             Host.Run(0.2f);

@@ -137,24 +137,30 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithoutFacebookTheHistoryStaysEmptyAndATakenPrizeAddsCreditsAndClearsTheBadge()
+        public void AfterAFacebookSignInTheHistoryListsTheMatchesWithThePrizeTheCodeComputesAndTheTakeButtonPaysIt()
         {
+            // A start after the matches ended: the backend holds them; the tournament list is not opened.
             JObject data = ExampleServerData();
             data["events"]["USER_MATCH_GET_DATA"] = data["events"]["USER_MATCH_COMPLETE"]["_sets"]["USER_MATCH_GET_DATA"];
             ServerData(data.ToString());
-            OpenTournaments();
+            ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
+            ObscuredPrefs.SetBool("FacebookLoged", true);
+            BootToLobby();
             CLobby lobby = Host.Find<CLobby>();
             Assert.Equal("1", lobby.TornamentNotificationText.text);
 
             Host.Command("TournamentsHistoryButtonPressed");
             Host.Run(0.2f);
-            Assert.Equal(0, Host.Find<TournamentHistoryControllerScript>().HistoryPage.content.childCount);
-            Assert.DoesNotContain("GET_MATCH_DATA", Output.ToString());
+            // The finished match is second in the example's GET_MATCH_DATA of two players, for 100 each:
+            // 30% of the pool plus the unfilled third place's 20% shared by both, 80; the other counts down.
+            var rows = Object.FindObjectsOfType<CTournamentHistoryPanel>();
+            Assert.Equal(new[] { ("Pending", "00:19", false), ("2", "80", true) }, rows.Select(r => (r.PlaceText.text, r.PrizeText.text, r.TakeButton.gameObject.activeSelf)));
 
-            Host.Command("TakePrize match-1 80 2");
+            Host.Command("click TakeButton");
             Host.Run(0.2f);
             Assert.Equal(1080, Credits());
             Assert.False(lobby.TornamentNotification.gameObject.activeSelf);
+            Assert.Empty(EngineLoop.Exceptions);
         }
 
         [Theory]

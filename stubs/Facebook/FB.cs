@@ -1,7 +1,9 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises on a later frame and is
-// never logged in; a log-in answers on a later frame with no access token.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): initialises on a later frame; a log-in
+// answers on a later frame, with the access token of the Facebook user that the backend stand-in's
+// server data names ("facebook": { "userId", "accessToken", "name" }), else with none.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
 
 namespace Facebook.Unity
 {
@@ -24,7 +26,7 @@ namespace Facebook.Unity
     {
         public string TokenString { get; internal set; }
         public string UserId { get; internal set; }
-        /// <summary>The logged-in user's token; null, since no one logs in.</summary>
+        /// <summary>The logged-in user's token; null before a log-in.</summary>
         public static AccessToken CurrentAccessToken { get; internal set; }
     }
 
@@ -33,8 +35,15 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
+        static bool s_Hooked;
+
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
+            if (!s_Hooked)
+            {
+                s_Hooked = true;
+                UnityEngine.EngineLoop.ResetHooks.Add(() => { IsInitialized = false; AccessToken.CurrentAccessToken = null; });
+            }
             StubSupport.Later.Run(() =>
             {
                 IsInitialized = true;
@@ -46,14 +55,19 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            StubSupport.Later.Run(() => callback?.Invoke(new LoginResult()));
+            StubSupport.Later.Run(() =>
+            {
+                if (GameSparks.GSServer.Data()["facebook"] is JObject user)
+                    AccessToken.CurrentAccessToken = new AccessToken { TokenString = (string)user["accessToken"], UserId = (string)user["userId"] };
+                callback?.Invoke(new LoginResult());
+            });
         }
 
         class LoginResult : ILoginResult
         {
-            public AccessToken AccessToken => null;
+            public AccessToken AccessToken => AccessToken.CurrentAccessToken;
             public string Error => null;
-            public bool Cancelled => true;
+            public bool Cancelled => AccessToken == null;
         }
     }
 }

@@ -87,16 +87,26 @@ namespace GameSparks.Api.Requests
         }
     }
 
-    /// <summary>Facebook sign-in is not rebuilt: the connect answers with an error.</summary>
+    /// <summary>Signs in the Facebook user of the server data whose access token it is given, under
+    /// the Facebook name and id; any other token answers with an error.</summary>
     public class FacebookConnectRequest : GSTypedRequest<FacebookConnectRequest, AuthenticationResponse>
     {
-        public FacebookConnectRequest SetAccessToken(string token) { return this; }
+        string m_AccessToken;
+        public FacebookConnectRequest SetAccessToken(string token) { m_AccessToken = token; return this; }
         public FacebookConnectRequest SetSyncDisplayName(bool sync) { return this; }
         public FacebookConnectRequest SetSwitchIfPossible(bool value) { return this; }
 
         internal override AuthenticationResponse Answer()
         {
-            return new AuthenticationResponse { Errors = GSServer.Error("accessToken", "NOTAUTHORIZED") };
+            JObject data = GSServer.Data();
+            if (!(data["facebook"] is JObject user) || m_AccessToken == null || (string)user["accessToken"] != m_AccessToken)
+                return new AuthenticationResponse { Errors = GSServer.Error("accessToken", "NOTAUTHORIZED") };
+            GSData player = GSData.FromJson(data["account"] as JObject);
+            if (!player.ContainsKey("userId")) player.BaseData["userId"] = "device-player";
+            player.BaseData["displayName"] = (string)user["name"];
+            player.BaseData["externalIds"] = GSData.FromJson(new JObject { ["FB"] = user["userId"] });
+            GSServer.Player = player;
+            return new AuthenticationResponse { UserId = player.GetString("userId"), DisplayName = player.GetString("displayName") };
         }
     }
 

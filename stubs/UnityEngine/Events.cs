@@ -1,6 +1,8 @@
-// Stand-in for the Unity engine's events (UnityEngine.Events): working listener lists.
+// Stand-in for the Unity engine's events (UnityEngine.Events): working listener lists, and the
+// calls wired in the editor, which a copy made by Instantiate points at its own objects.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -20,9 +22,28 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
+        /// <summary>The calls wired in the editor (a target and its method's name), which
+        /// Instantiate points at the copy's own objects, as it does any serialized reference.</summary>
+        [SerializeField] List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
         public void AddListener(UnityAction call) { m_Listeners.Add(call); }
         public void RemoveListener(UnityAction call) { m_Listeners.Remove(call); }
-        public void Invoke() { foreach (UnityAction a in m_Listeners.ToArray()) a(); }
+        /// <summary>Wires a call the way a scene's author does in the editor (used by the host's scenes).</summary>
+        public void AddPersistentListener(Object target, string method) { m_PersistentCalls.Add(new PersistentCall { Target = target, Method = method }); }
+
+        public void Invoke()
+        {
+            foreach (UnityAction a in m_Listeners.ToArray()) a();
+            foreach (PersistentCall c in m_PersistentCalls.ToArray())
+                c.Target.GetType().GetMethod(c.Method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(c.Target, null);
+        }
+    }
+
+    [Serializable]
+    class PersistentCall
+    {
+        public Object Target;
+        public string Method;
     }
 
     [Serializable]
