@@ -16,7 +16,10 @@ namespace Example
     ///   machine starts with the extra bet on;
     /// - each reel set (an array or list field of the machine whose element type holds an array or
     ///   list of S) gets ReelsCount reels, each with a strip of StripLength prefabs in the enum's order,
-    ///   round and round (the reels look for a scatter 44 cells plus the spin offset up the strip);
+    ///   round and round: the reels keep scatters off free spins by looking for one 44 cells
+    ///   (SymbolShiftedOnMove) plus the spin's offset (up to 14) above the strip's centre, so the
+    ///   strip reaches past that, and the machine's SpinSpeed makes a spin of its SpinTime move those
+    ///   44 cells (plus the offset) at the 40 frames a second the machines ask for;
     /// - any other empty list of S in the scene (the bonus game's choice of symbols) gets the plain
     ///   symbols (not the wild, scatter or ring);
     /// - the pay line config gets CurrentMaxLinesCount lines, the machine's empty int[] bet fields a
@@ -31,7 +34,9 @@ namespace Example
     public static partial class SceneTable
     {
         static readonly int[] BetLadder = { 1, 2, 5, 10, 20, 50, 100 };
-        const int StripLength = 64;
+        const int StripLength = 120;
+        const float SpinCells = 44.5f;
+        const int SlotFrameRate = 40;
         static readonly string[] SlotCameras = { "MainCamera", "IconsCamera", "LinesCamera", "UICamera" };
 
         static partial void AddSlotScenes()
@@ -47,6 +52,9 @@ namespace Example
             Component machine = b.Shared(machineType, machineType.Name);
             // A machine that can switch its free-spin bonus off has it on in its scene.
             machineType.GetField("IsScatterSupported")?.SetValue(machine, true);
+            // A symbol moves sin(t / SpinTime × π) × SpinSpeed a frame: SpinSpeed × 2 / π × SpinTime × 40 in a spin.
+            float cellHeight = ((Vector2)machineType.GetField("CellSize").GetValue(null)).y, spinTime = (float)machineType.GetField("SpinTime").GetValue(machine);
+            machineType.GetField("SpinSpeed").SetValue(machine, SpinCells * cellHeight * MathF.PI / (2 * spinTime * SlotFrameRate));
             foreach (string camera in SlotCameras) b.NewObject(camera).AddComponent<Camera>();
             b.NewObject("Canvas").AddComponent<Canvas>();
 

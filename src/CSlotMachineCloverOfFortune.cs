@@ -1477,7 +1477,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
                 {
                     float			wonEffectTime	= WonEffectTime;
                     EWonType		wonType			= EWonType.WT_BASE;
-                    AudioClip       wonAudioClip    = IconsWonShort[(int)firstNoneWildType];
+                    AudioClip       wonAudioClip    = IconsWonShort[(int)firstSymbol.GetSymbolType()];
 
                     // Effect tiers use the defaults of 2 and 5: up to 2 symbols is short, 3 to 4
                     // is middle, and 5 or more is extra.
@@ -1485,13 +1485,13 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
                     {
                         wonEffectTime   = WonEffectTime;
                         wonType         = EWonType.WT_BASE;
-                        wonAudioClip    = IconsWonMiddle[(int)firstNoneWildType];
+                        wonAudioClip    = IconsWonMiddle[(int)firstSymbol.GetSymbolType()];
                     }
                     else if (symbolsCount >= ExtraWonEffectIconCount)
                     {
                         wonEffectTime   = ExtraWonEffectTime;
                         wonType		    = EWonType.WT_EXTRA;
-                        wonAudioClip    = IconsWonLong[(int)firstNoneWildType];
+                        wonAudioClip    = IconsWonLong[(int)firstSymbol.GetSymbolType()];
                     }
 
                     // This must run before the first m_WonLines.Add, because SetGreyscaleIconMode

@@ -1171,18 +1171,18 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
             {
                float WonEffectTime = this.WonEffectTime;
                EWonType WonEffectType = EWonType.WT_BASE;
-               AudioClip Sound = IconsWonShort[(int)ResultSymbolType];
+               AudioClip Sound = IconsWonShort[(int)CurrentSymbol.GetSymbolType()];
                if (IconCount > ShortWonEffectIconCount && IconCount < ExtraWonEffectIconCount)
                {
                   WonEffectTime = this.WonEffectTime;
                   WonEffectType = EWonType.WT_BASE;
-                  Sound = IconsWonMiddle[(int)ResultSymbolType];
+                  Sound = IconsWonMiddle[(int)CurrentSymbol.GetSymbolType()];
                }
                else if (IconCount >= ExtraWonEffectIconCount)
                {
                   WonEffectTime = ExtraWonEffectTime;
                   WonEffectType = EWonType.WT_EXTRA;
-                  Sound = IconsWonLong[(int)ResultSymbolType];
+                  Sound = IconsWonLong[(int)CurrentSymbol.GetSymbolType()];
                }
 
                SetGreyscaleIconMode();

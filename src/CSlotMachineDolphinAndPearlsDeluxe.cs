@@ -1275,18 +1275,18 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 					// Win clips are indexed by the symbol enum value, so each clip list must
 					// follow the enum order. Runs of 2 or fewer use the short clip, 3–4 the middle
 					// one, and 5 or more the long one with the longer ExtraWonEffectTime.
-					AudioClip IconsWonClip = IconsWonShort[(int)FirstSymbol];
+					AudioClip IconsWonClip = IconsWonShort[(int)OldSymbol.GetSymbolType()];
 					if (SymbolCount > ShortWonEffectIconCount && SymbolCount < ExtraWonEffectIconCount)
 					{
 						Timeout = WonEffectTime;
 						WonType = EWonType.WT_BASE;
-						IconsWonClip = IconsWonMiddle[(int)FirstSymbol];
+						IconsWonClip = IconsWonMiddle[(int)OldSymbol.GetSymbolType()];
 					}
 					else if (SymbolCount >= ExtraWonEffectIconCount)
 					{
 						Timeout = ExtraWonEffectTime;
 						WonType = EWonType.WT_EXTRA;
-						IconsWonClip = IconsWonLong[(int)FirstSymbol];
+						IconsWonClip = IconsWonLong[(int)OldSymbol.GetSymbolType()];
 					}
 
 					// Must run before the first m_WonLines.Add. It greys the grid only while the

@@ -984,7 +984,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 				{
 					float showTime = WonEffectTime;
 					EWonType wonType = EWonType.WT_BASE;
-					AudioClip clip = IconsWonShort[(int)prevSymbolType];
+					AudioClip clip = IconsWonShort[(int)baseSymbol.GetSymbolType()];
 					// With ShortWonEffectIconCount 3 and ExtraWonEffectIconCount 5, a run of 3
 					// uses the short clip, 4 the middle clip, and 5 or more the long clip with the
 					// extra effect.
@@ -992,13 +992,13 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 					{
 						showTime = WonEffectTime;
 						wonType = EWonType.WT_BASE;
-						clip = IconsWonMiddle[(int)prevSymbolType];
+						clip = IconsWonMiddle[(int)baseSymbol.GetSymbolType()];
 					}
 					else if (baseWinCount >= ExtraWonEffectIconCount)
 					{
 						showTime = ExtraWonEffectTime;
 						wonType = EWonType.WT_EXTRA;
-						clip = IconsWonLong[(int)prevSymbolType];
+						clip = IconsWonLong[(int)baseSymbol.GetSymbolType()];
 					}
 
 					SetGreyscaleIconMode();

@@ -1181,7 +1181,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
                 {
                     float time = WonEffectTime;
                     EWonType wonType = EWonType.WT_BASE;
-                    AudioClip audioClip = IconsWonShort[(int)firstSymbolType];
+                    AudioClip audioClip = IconsWonShort[(int)symbol.GetSymbolType()];
 
                     // With the default counts the effect tiers are: 1 or 2 cells get the short
                     // clip, 3 or 4 the middle clip, and 5 or more the long clip with WT_EXTRA and
@@ -1190,13 +1190,13 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
                     {
                         time = WonEffectTime;
                         wonType = EWonType.WT_BASE;
-                        audioClip = IconsWonMiddle[(int)firstSymbolType];
+                        audioClip = IconsWonMiddle[(int)symbol.GetSymbolType()];
                     }
                     else if (cellsCount >= ExtraWonEffectIconCount)
                     {
                         time = ExtraWonEffectTime;
                         wonType = EWonType.WT_EXTRA;
-                        audioClip = IconsWonLong[(int)firstSymbolType];
+                        audioClip = IconsWonLong[(int)symbol.GetSymbolType()];
                     }
 
                     // This greys the whole board only while m_WonLines is still empty, so it must

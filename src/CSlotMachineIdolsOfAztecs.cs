@@ -1269,18 +1269,18 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
                     // The win sound lists are indexed by symbol type and need an entry for each
                     // type. Runs of 2 or fewer get the short clip, 3–4 the middle one, and 5 or
                     // more the long clip with the longer effect.
-                    AudioClip WinClip = IconsWonShort[(int)bestType];
+                    AudioClip WinClip = IconsWonShort[(int)firstSymbol.GetSymbolType()];
                     if (symbolsSize > ShortWonEffectIconCount && symbolsSize < ExtraWonEffectIconCount)
                     {
                         addTime = WonEffectTime;
                         wonType = EWonType.WT_BASE;
-                        WinClip = IconsWonMiddle[(int)bestType];
+                        WinClip = IconsWonMiddle[(int)firstSymbol.GetSymbolType()];
                     }
                     else if (symbolsSize >= ExtraWonEffectIconCount)
                     {
                         addTime = ExtraWonEffectTime;
                         wonType = EWonType.WT_EXTRA;
-                        WinClip = IconsWonLong[(int)bestType];
+                        WinClip = IconsWonLong[(int)firstSymbol.GetSymbolType()];
                     }
                     // This greys the grid only on the first win found, because it does nothing
                     // once m_WonLines has entries. It must run before the Add.

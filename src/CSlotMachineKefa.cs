@@ -1291,7 +1291,7 @@ public class CSlotMachineKefa : CSlotMachineBase
                     EWonType _EffectType = EWonType.WT_BASE;
                     // The clip lists are indexed by symbol type value, so each list needs an entry
                     // per type.
-                    AudioClip _Clip = IconsWonShort[(int)_CheckedType];
+                    AudioClip _Clip = IconsWonShort[(int)_CurrentSymbol.GetSymbolType()];
 
                     // With the limits 3 and 5, runs of up to 3 use the short clip, 4 the middle
                     // clip, and 5 or more the extra effect and long clip.
@@ -1299,13 +1299,13 @@ public class CSlotMachineKefa : CSlotMachineBase
                     {
                         _Delay = WonEffectTime;
                         _EffectType = EWonType.WT_BASE;
-                        _Clip = IconsWonMiddle[(int)_CheckedType];
+                        _Clip = IconsWonMiddle[(int)_CurrentSymbol.GetSymbolType()];
                     }
                     else if (_TempCount >= ExtraWonEffectIconCount) 
                     {
                         _Delay = ExtraWonEffectTime;
                         _EffectType = EWonType.WT_EXTRA;
-                        _Clip = IconsWonLong[(int)_CheckedType];
+                        _Clip = IconsWonLong[(int)_CurrentSymbol.GetSymbolType()];
                     }
 
                     // This greys the grid only before the first won line of this check is

@@ -1141,7 +1141,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 				{
 					float EffectTime = WonEffectTime;
 					EWonType WonEffectType = EWonType.WT_BASE;
-					AudioClip Sound = IconsWonShort[(int)CurrentType];
+					AudioClip Sound = IconsWonShort[(int)LastSymbol.GetSymbolType()];
 
 					// With the thresholds 2 and 5, a run of up to 2 cells uses the short sound, 3
 					// or 4 cells the middle sound, and 5 or more the long sound with the longer
@@ -1150,13 +1150,13 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 					{
 						EffectTime = WonEffectTime;
 						WonEffectType = EWonType.WT_BASE;
-						Sound = IconsWonMiddle[(int)CurrentType];
+						Sound = IconsWonMiddle[(int)LastSymbol.GetSymbolType()];
 					}
 					else if(WinCellsCount >= ExtraWonEffectIconCount)
 					{
 						EffectTime = ExtraWonEffectTime;
 						WonEffectType = EWonType.WT_EXTRA;
-						Sound = IconsWonLong[(int)CurrentType];
+						Sound = IconsWonLong[(int)LastSymbol.GetSymbolType()];
 					}
 
 					SetGreyscaleIconMode();

@@ -1165,20 +1165,20 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
                 {
                     float ShowTime = WonEffectTime;               
                     EWonType WonType = EWonType.WT_BASE;
-                    AudioClip sound = IconsWonShort[(int)AccamulatedType];
+                    AudioClip sound = IconsWonShort[(int)LeftSymbol.GetSymbolType()];
                     // With the counts 2 and 5, runs of 1 or 2 symbols use the short effect, 3 or 4
                     // the middle one, and 5 or more the long WT_EXTRA effect.
                     if (Count > ShortWonEffectIconCount && Count < ExtraWonEffectIconCount)
                     {
                         ShowTime = WonEffectTime;
                         WonType = EWonType.WT_BASE;
-                        sound = IconsWonMiddle[(int)AccamulatedType];
+                        sound = IconsWonMiddle[(int)LeftSymbol.GetSymbolType()];
                     }
                     else if (Count >= ExtraWonEffectIconCount)
                     {
                         ShowTime = ExtraWonEffectTime;
                         WonType = EWonType.WT_EXTRA;
-                        sound = IconsWonLong[(int)AccamulatedType];
+                        sound = IconsWonLong[(int)LeftSymbol.GetSymbolType()];
                     }
 
                     // This must run before the first m_WonLines.Add. SetGreyscaleIconMode returns

@@ -1379,7 +1379,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
                 {
                     float showTimer = WonEffectTime;
                     EWonType WonType = EWonType.WT_BASE;
-                    AudioClip WonClip = IconsWonShort[(int)PrevNormalSymbolType];
+                    AudioClip WonClip = IconsWonShort[(int)SymbolStart.GetSymbolType()];
 
                     // With the constants 2 and 5, runs of 3-4 use the middle clip, 5 or more use
                     // the long clip and extra show time, and 2 or fewer keep the short clip.
@@ -1387,13 +1387,13 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
                     {
                         showTimer = WonEffectTime;
                         WonType = EWonType.WT_BASE;
-                        WonClip = IconsWonMiddle[(int)PrevNormalSymbolType];
+                        WonClip = IconsWonMiddle[(int)SymbolStart.GetSymbolType()];
                     }
                     else if (WonCount >= ExtraWonEffectIconCount)
                     {
                         showTimer = ExtraWonEffectTime;
                         WonType = EWonType.WT_EXTRA;
-                        WonClip = IconsWonLong[(int)PrevNormalSymbolType];
+                        WonClip = IconsWonLong[(int)SymbolStart.GetSymbolType()];
                     }
 
                     // Greys the whole grid only before the first won line is added, since the

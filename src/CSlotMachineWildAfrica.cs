@@ -1267,7 +1267,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 {
                     float _ShowTime = WonEffectTime;
                     EWonType _WonType = EWonType.WT_BASE;
-                    AudioClip _WonSoundEffect = IconsWonShort[(int)_StartSymbolType];
+                    AudioClip _WonSoundEffect = IconsWonShort[(int)_StartSymbol.GetSymbolType()];
                     // With the limits 2 and 5: up to 2 symbols plays the short clip, 3–4 the
                     // middle clip, and 5 or more plays the long clip with the extra effect and 4 s
                     // show time. The clip lists are indexed by the symbol type value.
@@ -1275,13 +1275,13 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                     {
                         _ShowTime = WonEffectTime;
                         _WonType = EWonType.WT_BASE;
-                        _WonSoundEffect = IconsWonMiddle[(int)_StartSymbolType];
+                        _WonSoundEffect = IconsWonMiddle[(int)_StartSymbol.GetSymbolType()];
                     }
                     else if (_SymbolCount >= ExtraWonEffectIconCount)
                     {
                         _ShowTime = ExtraWonEffectTime;
                         _WonType = EWonType.WT_EXTRA;
-                        _WonSoundEffect = IconsWonLong[(int)_StartSymbolType];
+                        _WonSoundEffect = IconsWonLong[(int)_StartSymbol.GetSymbolType()];
                     }
                     // This greys the grid only while m_WonLines is still empty, so it must run
                     // before the first Add. Later wins then leave the grid as it is.
