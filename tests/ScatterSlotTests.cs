@@ -11,11 +11,13 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>The slot machines with a separate scatter (part 1), each started from its scene of
-    /// the example. WinSeed lands a win on the first spin; NoWinSeed a first spin without any
-    /// win, at 20 credits and at 15; BonusSeed three scatters, and free spins that end within a minute
-    /// or two (the example's reels repeat the symbols in order, so a scatter shows on about one reel
-    /// in four, but in free spins the reels mostly spin to a place without one, so a bonus round is
-    /// seldom extended).</summary>
+    /// the example, whose reels repeat the twelve symbols in order (the same on all thirteen, so a
+    /// seed lands them alike). WinSeed lands a win on the first spin; NoWinSeed a first spin without
+    /// any win, at 20 credits and at 15; BonusSeed three scatters on the first spin, and free spins
+    /// at the scene's own count (ten, DragonsDeep five) that bring no more and end within about a
+    /// minute (a spin moves 44 cells plus 10 to 14, and in free spins the reels move off a scatter
+    /// found there, so free spins show fewer scatters than base spins; still, many seeds' rounds are
+    /// extended, some for minutes).</summary>
     public class ScatterSlotTests : CasinoTest
     {
         public static readonly TheoryData<string> Machines = new TheoryData<string>
@@ -24,9 +26,9 @@ namespace Game.Tests
             "GryphonTreasures", "GryphonTreasuresDeluxe", "HeraldsOfLuck", "IdolsOfAztecs", "LuckyCoin", "LuckyLadysCharm", "MagicKingdom",
         };
 
-        const int WinSeed = 1;
+        const int WinSeed = 3;
         const int NoWinSeed = 2;
-        const int BonusSeed = 113;
+        const int BonusSeed = 25;
 
         static CSlotMachineBase Machine => Host.Find<CSlotMachineBase>();
         static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
