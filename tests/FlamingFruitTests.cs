@@ -138,9 +138,9 @@ namespace Game.Tests
         [Fact]
         public void RiskDoublesTheWinOnAHigherCardKeepsItOnEqualAndClearsItOnLower()
         {
-            // Seed 3's first spin wins on a line (seed 2's lands three scatters, whose free spins
+            // Seed 7's first spin wins on a line (seed 13's lands three scatters, whose free spins
             // then replace the win while the risk rounds go on).
-            OpenFruitLine(3);
+            OpenFruitLine(7);
             int win = 0;
             for (int spin = 0; spin < 20 && win == 0; spin++)
             {

@@ -75,7 +75,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void LinesPayRunsOfOneSymbolFromTheLeftmostReel(string machine)
         {
-            StartMachine(machine, 5);
+            StartMachine(machine, 7);
             SpinUntilWin();
             var lines = ((System.Collections.IEnumerable)Get(Machine, "m_WonLines")).Cast<object>().ToList();
             Assert.Equal(Number("WinText"), lines.Sum(l => (int)Get(l, "m_ScoreValue")));
@@ -93,7 +93,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void BetLinesStopSpinAndAutoSpin(string machine)
         {
-            StartMachine(machine, 4);
+            StartMachine(machine, 2);
             Host.Command("IncBetLine");
             Host.Run(0.4f);
             Host.Command("DecActivePayLines");
@@ -182,7 +182,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void ThreeScattersStartFreeSpinsThatResumeAfterReload(string machine)
         {
-            // Auto spin goes on until three scatters land (seed 1: after a few spins, and no scatters
+            // Auto spin goes on until three scatters land (seed 1: after twelve spins, and no scatters
             // land again in the first free spins, so the count falls to 7).
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.CryptoKey = CSlotMachineBase.AntiCheatCryptoKey;
             CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetInt("Credits", 100000);
@@ -235,12 +235,12 @@ namespace Game.Tests
             return Math.Sign(pick.GetCardType() - dealer);
         }
 
-        /// <summary>A run of wilds alone (seed 49: in the free spins after the reload) pays without an
-        /// error: its win clip is the wild's.</summary>
+        /// <summary>A run of wilds alone (seed 23577: on the first spin, beside the three scatters that
+        /// start the free spins) pays without an error: its win clip is the wild's.</summary>
         [Fact]
         public void CashFarmPaysARunOfWildsAlone()
         {
-            StartMachine("CashFarm", 49);
+            StartMachine("CashFarm", 23577);
             Host.Command("IncBetLine");
             Host.Command("StartSpin");
             Host.Run(12);
