@@ -1214,7 +1214,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 
 					// The won-sound lists are indexed by symbol type, so they need an entry for
 					// every type used.
-					AudioClip ClipTmp = IconsWonShort[(int)SymbolType];
+					AudioClip ClipTmp = IconsWonShort[(int)FirstSymbol.GetSymbolType()];
 					// Two or fewer symbols play the short clip, three or four the middle clip,
 					// five or more the long clip with the extra effect.
 					if (SymbolsCount > ShortWonEffectIconCount && SymbolsCount < ExtraWonEffectIconCount)
@@ -1222,14 +1222,14 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 						ShowTime = WonEffectTime;
 						WonType = EWonType.WT_BASE;
 
-						ClipTmp = IconsWonMiddle[(int)SymbolType];
+						ClipTmp = IconsWonMiddle[(int)FirstSymbol.GetSymbolType()];
 					}
 					else if (SymbolsCount >= ExtraWonEffectIconCount)
 					{
 						ShowTime = ExtraWonEffectTime;
 						WonType = EWonType.WT_EXTRA;
 
-						ClipTmp = IconsWonLong[(int)SymbolType];
+						ClipTmp = IconsWonLong[(int)FirstSymbol.GetSymbolType()];
 					}
 					SetGreyscaleIconMode();
 					foreach (CSymbolEmperorOfChina Symbol in ApplyingSymbols)

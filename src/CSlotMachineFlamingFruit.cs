@@ -1136,18 +1136,18 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
                 {
                     float tShowTime = WonEffectTime;
                     EWonType tWonType = EWonType.WT_BASE;
-                    AudioClip tAudioClip = IconsWonShort[(int)tCompareIoconType];
+                    AudioClip tAudioClip = IconsWonShort[(int)tFirstSymbol.GetSymbolType()];
                     if (tIconCount > ShortWonEffectIconCount && tIconCount < ExtraWonEffectIconCount)
                     {
                         tShowTime = WonEffectTime;
                         tWonType = EWonType.WT_BASE;
-                        tAudioClip = IconsWonMiddle[(int)tCompareIoconType];
+                        tAudioClip = IconsWonMiddle[(int)tFirstSymbol.GetSymbolType()];
                     }
                     else if (tIconCount >= ExtraWonEffectIconCount)
                     {
                         tShowTime = ExtraWonEffectTime;
                         tWonType = EWonType.WT_EXTRA;
-                        tAudioClip = IconsWonLong[(int)tCompareIoconType];
+                        tAudioClip = IconsWonLong[(int)tFirstSymbol.GetSymbolType()];
                     }
 
                     SetGreyscaleIconMode();

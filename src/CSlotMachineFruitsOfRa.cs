@@ -1134,7 +1134,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
                 {
                     float wonEffectTime = WonEffectTime;
                     EWonType wonType = EWonType.WT_BASE;
-                    AudioClip symIconClip = IconsWonShort[(int)prevSymbolType];
+                    AudioClip symIconClip = IconsWonShort[(int)firstSymbol.GetSymbolType()];
 
                     // Up to two symbols get the short clip, three or four the middle clip, and
                     // five or more the long clip and the extra effect.
@@ -1142,13 +1142,13 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
                     {
                         wonEffectTime = WonEffectTime;
                         wonType = EWonType.WT_BASE;
-                        symIconClip = IconsWonMiddle[(int)prevSymbolType];
+                        symIconClip = IconsWonMiddle[(int)firstSymbol.GetSymbolType()];
                     }
                     else if (count >= ExtraWonEffectIconCount)
                     {
                         wonEffectTime = ExtraWonEffectTime;
                         wonType = EWonType.WT_EXTRA;
-                        symIconClip = IconsWonLong[(int)prevSymbolType];
+                        symIconClip = IconsWonLong[(int)firstSymbol.GetSymbolType()];
                     }
 
                     SetGreyscaleIconMode();

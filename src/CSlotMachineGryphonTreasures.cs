@@ -1316,7 +1316,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                     EWonType _WonType = EWonType.WT_BASE;
                     // Won-sound lists are indexed by the symbol type's int value, so each list
                     // needs an entry for every type that can win.
-                    AudioClip _WonAudio =  IconsWonShort[(int)_CurrentSymbolType];
+                    AudioClip _WonAudio =  IconsWonShort[(int)_FirstSymbol.GetSymbolType()];
 
                     // Runs of up to 2 use the short clip, 3 to 4 the middle clip, 5 or more the
                     // long clip with the extra effect time.
@@ -1324,13 +1324,13 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                     {
                         _EffectTime = WonEffectTime;
                         _WonType = EWonType.WT_BASE;
-                        _WonAudio = IconsWonMiddle[(int)_CurrentSymbolType];
+                        _WonAudio = IconsWonMiddle[(int)_FirstSymbol.GetSymbolType()];
                     }
                     else if( _CurrentSymbolCount >= m_ExtraWonEffectIconCount )
                     {
                         _EffectTime = m_ExtraWonEffectTime;
                         _WonType = EWonType.WT_EXTRA;
-                        _WonAudio = IconsWonLong[(int)_CurrentSymbolType];
+                        _WonAudio = IconsWonLong[(int)_FirstSymbol.GetSymbolType()];
                     }
 
                     // Only greys the grid before the first win is recorded; later calls return

@@ -1276,20 +1276,20 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
                 {
                     float symbolShowTime = WonEffectTime;
                     EWonType wonType = EWonType.WT_BASE;
-                    AudioClip wonSoundEffect = IconsWonShort[(int)matchType];
+                    AudioClip wonSoundEffect = IconsWonShort[(int)symbol.GetSymbolType()];
                     // Up to ShortWonEffectIconCount (2) symbols gives the short effect, 3 or 4 the
                     // middle one, and ExtraWonEffectIconCount (5) or more the long, extra effect.
                     if (leftSymbolCount > ShortWonEffectIconCount && leftSymbolCount < ExtraWonEffectIconCount)
                     {
                         symbolShowTime = WonEffectTime;
                         wonType = EWonType.WT_BASE;
-                        wonSoundEffect = IconsWonMiddle[(int)matchType];
+                        wonSoundEffect = IconsWonMiddle[(int)symbol.GetSymbolType()];
                     }
                     else if (leftSymbolCount >= ExtraWonEffectIconCount)
                     {
                         symbolShowTime = ExtraWonEffectTime;
                         wonType = EWonType.WT_EXTRA;
-                        wonSoundEffect = IconsWonLong[(int)matchType];
+                        wonSoundEffect = IconsWonLong[(int)symbol.GetSymbolType()];
                     }
 
                     SetGreyscaleIconMode();

@@ -1148,18 +1148,18 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
                     // The win sound lists are indexed by symbol type value. Wild wins use the
                     // fixed WildWonAudioIndex. A run of up to 2 uses the short clip, 3–4 the
                     // middle one, and 5 or more the long clip with the longer effect time.
-                    AudioClip wonAudio = IconsWonShort[(int)checkSymbolType];
+                    AudioClip wonAudio = IconsWonShort[(int)firstSymbol.GetSymbolType()];
                     if (checkedItemsCount > ShortWonEffectIconCount && checkedItemsCount < ExtraWonEffectIconCount)
                     {
                         time = WonEffectTime;
                         won = EWonType.WT_BASE;
-                        wonAudio = IconsWonMiddle[(int)checkSymbolType];
+                        wonAudio = IconsWonMiddle[(int)firstSymbol.GetSymbolType()];
                     }
                     else if (checkedItemsCount >= ExtraWonEffectIconCount)
                     {
                         time = ExtraWonEffectTime;
                         won = EWonType.WT_EXTRA;
-                        wonAudio = IconsWonLong[(int)checkSymbolType];
+                        wonAudio = IconsWonLong[(int)firstSymbol.GetSymbolType()];
                     }
 
                     // This turns the grid grey only while no won line has been recorded yet, so it

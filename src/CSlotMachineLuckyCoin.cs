@@ -1130,20 +1130,20 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
                     EWonType wonType = EWonType.WT_BASE;
                     // Sounds are indexed by the symbol type's enum value, so each list needs an
                     // entry for every type that can pay.
-                    AudioClip soundWon = IconsWonShort[(int)currentSymbol];
+                    AudioClip soundWon = IconsWonShort[(int)firstSymbol.GetSymbolType()];
                     // Runs of up to 2 symbols use the short sound, 3 or 4 the middle sound, and 5
                     // or more the long sound with WT_EXTRA and the longer display time.
                     if (currentCount > ShortWonEffectIconCount && currentCount < ExtraWonEffectIconCount)
                     {
                         showTime = WonEffectTime;
                         wonType = EWonType.WT_BASE;
-                        soundWon = IconsWonMiddle[(int)currentSymbol];
+                        soundWon = IconsWonMiddle[(int)firstSymbol.GetSymbolType()];
                     }
                     else if (currentCount >= ExtraWonEffectIconCount)
                     {
                         showTime = ExtraWonEffectTime;
                         wonType = EWonType.WT_EXTRA;
-                        soundWon = IconsWonLong[(int)currentSymbol];
+                        soundWon = IconsWonLong[(int)firstSymbol.GetSymbolType()];
                     }
 
                     SetGreyscaleIconMode(); // Если нет выигрыша

@@ -1353,19 +1353,19 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
                 {
                     float WonEffectTimeOut = WonEffectTime;
                     EWonType _WonType = EWonType.WT_BASE;
-                    AudioClip _AudioClip = IconsWonShort[(int)_PrevSymbolType];
+                    AudioClip _AudioClip = IconsWonShort[(int)_FirstCellSymbol.GetSymbolType()];
 
                     if (SymbolCount > ShortWonEffectIconCount && SymbolCount < ExtraWonEffectIconCount)
                     {
                         WonEffectTimeOut = WonEffectTime;
                         _WonType = EWonType.WT_BASE;
-                        _AudioClip = IconsWonMiddle[(int)_PrevSymbolType];
+                        _AudioClip = IconsWonMiddle[(int)_FirstCellSymbol.GetSymbolType()];
                     }
                     else if (SymbolCount >= ExtraWonEffectIconCount)
                     {
                         WonEffectTimeOut = ExtraWonEffectTime;
                         _WonType = EWonType.WT_EXTRA;
-                        _AudioClip = IconsWonLong[(int)_PrevSymbolType];
+                        _AudioClip = IconsWonLong[(int)_FirstCellSymbol.GetSymbolType()];
                     }
 
                     // Greys the whole grid only before the first won line is added, so it must

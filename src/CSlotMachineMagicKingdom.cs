@@ -1185,21 +1185,21 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 					{
 						EffectTime					=	WonEffectTime;
 						WonType						=	EWonType.WT_BASE;
-						// The sound lists are indexed by the anchor symbol type, so each list
+						// The sound lists are indexed by Item's symbol type, so each list
 						// needs an entry at every symbol type value.
-						Sound						=	IconsWonShort[(int)PrevSecondSymbolType];
+						Sound						=	IconsWonShort[(int)Item.GetSymbolType()];
 					}
 					else if(SymbolCount < ExtraWonEffectIconCount)
 					{
 						EffectTime					=	WonEffectTime;
 						WonType						=	EWonType.WT_BASE;
-						Sound						=	IconsWonMiddle[(int)PrevSecondSymbolType];
+						Sound						=	IconsWonMiddle[(int)Item.GetSymbolType()];
 					}
 					else
 					{
 						EffectTime					=	ExtraWonEffectTime;
 						WonType						=	EWonType.WT_EXTRA;
-						Sound						=	IconsWonLong[(int)PrevSecondSymbolType];
+						Sound						=	IconsWonLong[(int)Item.GetSymbolType()];
 					}
 					
 					// This must run before m_WonLines.Add, because SetGreyscaleIconMode does

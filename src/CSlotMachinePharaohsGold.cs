@@ -1217,7 +1217,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
                     EWonType _WonType = EWonType.WT_BASE;
                     // The clip lists are indexed by the symbol type value, so each list needs an
                     // entry for every paying type.
-                    AudioClip _WonAudioClip = IconsWonShort[(int)_ActiveIconTypeIndex];
+                    AudioClip _WonAudioClip = IconsWonShort[(int)_FirstSymbol.GetSymbolType()];
 
                     // Runs of up to 2 symbols use the short clip, 3 to 4 the middle clip, and 5 or
                     // more the long clip with the longer effect time.
@@ -1225,13 +1225,13 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
                     {
                         _EffectTime = WonEffectTime;
                         _WonType = EWonType.WT_BASE;
-                        _WonAudioClip = IconsWonMiddle[(int)_ActiveIconTypeIndex];
+                        _WonAudioClip = IconsWonMiddle[(int)_FirstSymbol.GetSymbolType()];
                     }
                     else if(_WonSymbolsCount >= ExtraWonEffectIconCount)
                     {
                         _EffectTime = ExtraWonEffectTime;
                         _WonType = EWonType.WT_EXTRA;
-                        _WonAudioClip = IconsWonLong[(int)_ActiveIconTypeIndex];
+                        _WonAudioClip = IconsWonLong[(int)_FirstSymbol.GetSymbolType()];
                     }
 
                     // This must run before m_WonLines.Add, because SetGreyscaleIconMode does

@@ -1434,18 +1434,18 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 					// The win sound lists are indexed by the symbol type's numeric value. Up to
 					// ShortWonEffectIconCount (2) symbols use the short clip, 3 and 4 the middle
 					// clip, and 5 or more the long clip with ExtraWonEffectTime.
-					var _IconWonSound = IconsWonShort[((int)_CurrentSymbolType)];
+					var _IconWonSound = IconsWonShort[((int)currentIcon.GetSymbolType())];
 					if ((nWonIconsCount > ShortWonEffectIconCount) && (nWonIconsCount < ExtraWonEffectIconCount))
 					{
 						_Timeout = WonEffectTime;
 						_WonType = EWonType.WT_BASE;
-						_IconWonSound = IconsWonMiddle[((int)_CurrentSymbolType)];
+						_IconWonSound = IconsWonMiddle[((int)currentIcon.GetSymbolType())];
 					}
 					else if (nWonIconsCount >= ExtraWonEffectIconCount)
 					{
 						_Timeout = ExtraWonEffectTime;
 						_WonType = EWonType.WT_EXTRA;
-						_IconWonSound = IconsWonLong[((int)_CurrentSymbolType)];
+						_IconWonSound = IconsWonLong[((int)currentIcon.GetSymbolType())];
 					}
 
 					// Must run before the first Add to m_WonLines, because it does nothing once

@@ -1243,7 +1243,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
                     EWonType WonType = EWonType.WT_BASE;
                     // The sound lists are indexed by symbol type. The wild-only branch always uses
                     // entry 11, so each list needs at least 12 entries.
-                    AudioClip WonSound = IconsWonShort[(int)ExamSymbolType];
+                    AudioClip WonSound = IconsWonShort[(int)FirstSymbol.GetSymbolType()];
 
 
                     // Sound tiers by run length: 2 short, 3-4 middle, 5 and more long. From 5
@@ -1251,12 +1251,12 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
                     if (SymbolsCount > ShortWonEffectIconCount && SymbolsCount < ExtraWonEffectIconCount) {
                         WonTileOut = WonEffectTime;
                         WonType = EWonType.WT_BASE;
-                        WonSound = IconsWonMiddle[(int)ExamSymbolType];
+                        WonSound = IconsWonMiddle[(int)FirstSymbol.GetSymbolType()];
                     }
                     else if (SymbolsCount >= ExtraWonEffectIconCount) {
                         WonTileOut = ExtraWonEffectTime;
                         WonType = EWonType.WT_EXTRA;
-                        WonSound = IconsWonLong[(int)ExamSymbolType];
+                        WonSound = IconsWonLong[(int)FirstSymbol.GetSymbolType()];
                     }
 
                     SetGreyscaleIconMode();

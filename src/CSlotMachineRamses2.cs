@@ -1155,20 +1155,20 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 				{
 					float ShowTime = WonEffectTime;
 					EWonType wonType = EWonType.WT_BASE;
-					AudioClip clip = IconsWonShort[(int)CurrentSymbolType];
+					AudioClip clip = IconsWonShort[(int)_Symbol.GetSymbolType()];
 					// Runs of 1 to 2 use the short clip, 3 to 4 the middle clip, and 5 or more the
 					// long clip with the extra effect and a longer show time.
 					if (Count > ShortWonEffectIconCount && Count < ExtraWonEffectIconCount)
 					{
 						ShowTime = WonEffectTime;
 						wonType = EWonType.WT_BASE;
-						clip = IconsWonMiddle[(int)CurrentSymbolType];
+						clip = IconsWonMiddle[(int)_Symbol.GetSymbolType()];
 					}
 					else if (Count >= ExtraWonEffectIconCount)
 					{
 						ShowTime = ExtraWonEffectTime;
 						wonType = EWonType.WT_EXTRA;
-						clip = IconsWonLong[(int)CurrentSymbolType];
+						clip = IconsWonLong[(int)_Symbol.GetSymbolType()];
 					}
 
 					// Set LosingIcons to grayScale

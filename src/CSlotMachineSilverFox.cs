@@ -1233,7 +1233,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 				{
 					float WonTime = WonEffectTime;
 					EWonType LineType = EWonType.WT_BASE;
-					AudioClip LoadClip = IconsWonShort[(int)ConditionIcon];
+					AudioClip LoadClip = IconsWonShort[(int)StartIconCell.GetSymbolType()];
 					
 					// Runs of up to 2 symbols use the short clip, 3 or 4 use the middle clip, and
 					// 5 or more use the long clip with the extra effect time.
@@ -1241,13 +1241,13 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 					{
 						WonTime = WonEffectTime;
 						LineType = EWonType.WT_BASE;
-						LoadClip = IconsWonMiddle[(int)ConditionIcon];
+						LoadClip = IconsWonMiddle[(int)StartIconCell.GetSymbolType()];
 					}
 					else if(FullWonSize >= ExtraWonEffectIconCount)
 					{
 						WonTime = ExtraWonEffectTime;
 						LineType = EWonType.WT_EXTRA;
-						LoadClip = IconsWonLong[(int)ConditionIcon];
+						LoadClip = IconsWonLong[(int)StartIconCell.GetSymbolType()];
 					}
 					SetGreyscaleIconMode();
 					

@@ -1148,7 +1148,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
         {
           float EffectTime = WonEffectTime;
           EWonType WonType = EWonType.WT_BASE;
-          AudioClip SoundClip = IconsWonShort[(int)SymbolType];
+          AudioClip SoundClip = IconsWonShort[(int)ContinueSymbol.GetSymbolType()];
 
           // Runs of up to 2 symbols use the short clip, 3 to 4 the middle one, and 5 or more the
           // long clip and the extra effect.
@@ -1156,13 +1156,13 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
           {
             EffectTime = WonEffectTime;
             WonType = EWonType.WT_BASE;
-            SoundClip = IconsWonMiddle[(int)SymbolType];
+            SoundClip = IconsWonMiddle[(int)ContinueSymbol.GetSymbolType()];
           }
           else if (Count >= ExtraWonEffectIconCount)
           {
             EffectTime = ExtraWonEffectTime;
             WonType = EWonType.WT_EXTRA;
-            SoundClip = IconsWonLong[(int)SymbolType];
+            SoundClip = IconsWonLong[(int)ContinueSymbol.GetSymbolType()];
           }
 
           // Only the first win of an evaluation greys the grid, because SetGreyscaleIconMode

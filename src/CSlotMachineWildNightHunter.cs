@@ -1113,19 +1113,19 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                     // The clip lists are indexed by symbol type value. Runs of up to 2 use the
                     // short clip, 3 or 4 the middle clip, 5 or more the long clip and the extra
                     // effect.
-                    AudioClip WonClip = IconsWonShort[(int)RefSymbolType];
+                    AudioClip WonClip = IconsWonShort[(int)CurrSymbol.GetSymbolType()];
 
                     if (WonSymbolsCount > ShortWonEffectIconCount && WonSymbolsCount < ExtraWonEffectIconCount)
                     {
                         ShowTime = WonEffectTime;
                         WonEffectType = EWonType.WT_BASE;
-                        WonClip = IconsWonMiddle[(int)RefSymbolType];
+                        WonClip = IconsWonMiddle[(int)CurrSymbol.GetSymbolType()];
                     }
                     else if(WonSymbolsCount >= ExtraWonEffectIconCount)
                     {
                         ShowTime = ExtraWonEffectTime;
                         WonEffectType = EWonType.WT_EXTRA;
-                        WonClip = IconsWonLong[(int)RefSymbolType];
+                        WonClip = IconsWonLong[(int)CurrSymbol.GetSymbolType()];
                     }
                     // This has to come before the first m_WonLines.Add, because greying happens
                     // only while the list is still empty.
