@@ -13,11 +13,12 @@ namespace Game.Tests
 {
     /// <summary>The slot machines with a separate scatter, part 2, each started from its scene of the
     /// example. The engine's Random is seeded before the scene loads, so the reels land the same way
-    /// every run: seed 3 gives a line win on the first spin on every machine. Each reel starts and
-    /// lands a random 10 to 13 cells on along a strip of the symbols in turn, so few stops can be
-    /// reached by the first spins and three scatters seldom come at once (on most machines never on
-    /// the first spin); the free-spin tests spin until they come, and FreeSpinsSeed names the seeds
-    /// whose spins reach three scatters within ten spins and whose free spins come to an end.</summary>
+    /// every run: seed 3 gives a line win on the first spin on every machine. Each reel's strip
+    /// holds 120 symbols (the symbols in turn, round and round) and a spin moves it 44 cells plus a
+    /// random 10 to 14; on free spins the reels move that offset off a scatter they see coming, so
+    /// free spins show fewer scatters than base spins and the bonus, at the scene's own spin count,
+    /// ends within a few minutes of game time. The free-spin tests spin until three scatters come (at
+    /// most ten spins); FreeSpinsSeed names a seed that brings them.</summary>
     public class ScatterSlotTests2 : EngineTest
     {
         public static readonly TheoryData<string> Machines = new TheoryData<string>
@@ -116,7 +117,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void AutoSpinRepeatsUntilStopped(string machine)
         {
-            // Seed 3's third spin brings the free spins, which go on spinning; seed 1's first spins do not.
+            // Seed 1's first spins bring no free spins, which would go on spinning.
             StartSeeded(machine, 1);
             Host.Command("StartSpin");
             Host.Run(0.5f);
@@ -176,16 +177,17 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
 
-        /// <summary>Seeds whose spins reach three scatters and whose free spins come to an end (3 on
-        /// most machines; Slot13's free spins add a spin for each scatter and show one a spin on
-        /// average, so few of its rounds end: seed 45's does).</summary>
-        static int FreeSpinsSeed(string machine) => machine == "WildNightHunter" ? 4 : machine == "Slot13" ? 45 : 3;
+        /// <summary>A seed whose first spin brings three scatters on every machine, and whose free spins
+        /// end and pay: after about 40 s of game time, 150 s on TheMoneysTime, TheMoneysTimeDeluxe,
+        /// TreasuresOfCleopatra and WildAfrica, and 125 s on Slot13 (whose free spins add a spin for
+        /// each scatter).</summary>
+        const int FreeSpinsSeed = 10;
 
         [Theory]
         [MemberData(nameof(Machines))]
         public void ScattersStartFreeSpinsOnTheBonusReels(string machine)
         {
-            StartSeeded(machine, FreeSpinsSeed(machine));
+            StartSeeded(machine, FreeSpinsSeed);
             for (int spin = 0; spin < 10 && !Machine.IsBonusGameActive(); spin++)
             {
                 Spin();
@@ -211,7 +213,7 @@ namespace Game.Tests
         [MemberData(nameof(Machines))]
         public void FreeSpinsResumeAfterReload(string machine)
         {
-            StartSeeded(machine, FreeSpinsSeed(machine));
+            StartSeeded(machine, FreeSpinsSeed);
             SpinUntilFreeSpins();
             Assert.True(RunUntil(() => Machine.IsBonusGameActive() && Spinning > 0, 30));
             int spinsLeft = BonusSpins, credits = Credits;
@@ -296,18 +298,25 @@ namespace Game.Tests
             Assert.Empty(EngineLoop.Exceptions);
         }
         /// <summary>A run of wilds alone (a landed line turned to wilds, then checked as the landing
-        /// does) pays without an error: its win clip is the wild's.</summary>
-        [Fact]
-        public void SimbaPaysARunOfWildsAlone()
+        /// does) pays without an error: its win clip is the wild's. Simba and the machines that read
+        /// the clip at the unset line type (-1) before.</summary>
+        [Theory]
+        [InlineData("Simba")] [InlineData("CloverOfFortune")] [InlineData("DolphinAndPearls")] [InlineData("DolphinAndPearlsDeluxe")]
+        [InlineData("GryphonTreasuresDeluxe")] [InlineData("IdolsOfAztecs")] [InlineData("TheMoneysTime")] [InlineData("TheMoneysTimeDeluxe")]
+        [InlineData("TreasuresOfCleopatra")] [InlineData("WildAfrica")] [InlineData("FruitsAndStars")] [InlineData("Kefa")]
+        public void PaysARunOfWildsAlone(string machine)
         {
-            StartSeeded("Simba", WinSeed);
+            StartSeeded(machine, WinSeed);
             Spin();
-            var symbols = (CSymbolSimba[,])Field("m_Symbols");
+            var symbols = (Array)Field("m_Symbols");
+            FieldInfo type = symbols.GetType().GetElementType().GetField("Type");
+            object wild = Enum.Parse(type.FieldType, "ST_WILD");
             foreach (Vector2 cell in ((CPayLineConfig)Field("PayLinesConfig")).GetLineCells(0))
-                symbols[(int)cell.x, (int)cell.y].Type = ESymbolTypeSimba.ST_WILD;
+                type.SetValue(symbols.GetValue((int)cell.x, (int)cell.y), wild);
             Machine.GetType().GetMethod("CheckPayLines", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Machine, null);
-            AudioClip wildClip = ((System.Collections.Generic.List<AudioClip>)Field("IconsWonLong"))[(int)ESymbolTypeSimba.ST_WILD];
+            AudioClip wildClip = ((System.Collections.Generic.List<AudioClip>)Field("IconsWonLong"))[(int)wild];
             Assert.Contains(((IEnumerable)Field("m_WonLines")).Cast<object>(), line => ReferenceEquals(Field(line, "m_WonClip"), wildClip));
+            Assert.Empty(EngineLoop.Exceptions);
         }
     }
 }
