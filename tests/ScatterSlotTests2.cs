@@ -304,6 +304,9 @@ namespace Game.Tests
         [InlineData("Simba")] [InlineData("CloverOfFortune")] [InlineData("DolphinAndPearls")] [InlineData("DolphinAndPearlsDeluxe")]
         [InlineData("GryphonTreasuresDeluxe")] [InlineData("IdolsOfAztecs")] [InlineData("TheMoneysTime")] [InlineData("TheMoneysTimeDeluxe")]
         [InlineData("TreasuresOfCleopatra")] [InlineData("WildAfrica")] [InlineData("FruitsAndStars")] [InlineData("Kefa")]
+        [InlineData("EmperorOfChina")] [InlineData("FruitsOfRa")] [InlineData("GryphonTreasures")] [InlineData("HeraldsOfLuck")] [InlineData("JuiceFruits")]
+        [InlineData("LuckyCoin")] [InlineData("LuckyLadysCharm")] [InlineData("MagicKingdom")] [InlineData("PharaohsGold")] [InlineData("PharaohsGold2")]
+        [InlineData("PharaohsGold3")] [InlineData("Ramses2")] [InlineData("SilverFox")] [InlineData("UnicornMagic")] [InlineData("WildNightHunter")]
         public void PaysARunOfWildsAlone(string machine)
         {
             StartSeeded(machine, WinSeed);
