@@ -35,7 +35,6 @@ namespace Game.Tests
         };
 
         const float SpinTime = 18f;
-        const int BonusSeed = 12;
         int m_Credits, m_Bet;
 
         public BookSlotTests() { NewPlayer(); }
@@ -223,22 +222,24 @@ namespace Game.Tests
                 foreach (string clipEvent in clips[1]) { Host.Command(clipEvent); Host.Run(0.2f); }
         }
 
+        /// <summary>The seed from which the machine lands books on the first spin and its bonus of the
+        /// scene's ten free spins a book shows an expanded symbol and ends within about a minute (the
+        /// README's seeds); the ring machines' free spins mostly bring more books and go on, but not
+        /// from 117.</summary>
+        static int FreeSpinsSeed(string machine) => machine == "BookOfStars" || machine == "PharaohsRing" ? 117 : machine == "BookOfMaya" ? 40 : 24;
+
         [Theory]
         [MemberData(nameof(Machines))]
         public void EnoughBooksStartFreeSpinsWhoseSymbolExpandsAndPaysAndTheBonusGoesOnAfterAReload(string machine)
         {
-            // Two free spins a book (a scene value) keep the bonus short. From seed 12 every machine
-            // lands books within a few spins and its two free spins show an expanded symbol.
-            string twoFreeSpins = "set CSlotMachine" + machine + ".BonusSpinCount 2";
             int credits = 0, icon = 0, total = 0;
             Seeded(machine, () =>
             {
-                Host.Command(twoFreeSpins);
                 if (!SpinUntil(BonusStarted)) return false;
                 Host.Run(10);
                 credits = Shown("CreditsText");
                 Assert.Equal(m_Credits - m_Bet + Won - Shown("WinText"), credits);
-                Assert.InRange(BonusSpinsLeft, 1, 2);
+                Assert.InRange(BonusSpinsLeft, 1, Get<int>("BonusSpinCount"));
 
                 PlayBookClips(machine);
                 Host.Run(3);
@@ -249,7 +250,6 @@ namespace Game.Tests
                 // Reloaded, the bonus goes on with its symbol and spins.
                 int left = BonusSpinsLeft;
                 Start(machine);
-                Host.Command(twoFreeSpins);
                 Assert.True(Machine.IsBonusGameActive());
                 Assert.Equal(icon, BonusIcon);
                 Assert.True(BonusSpinsLeft < left || left == 0);
@@ -266,7 +266,7 @@ namespace Game.Tests
                     expanded |= ReelSymbols().Any(s => s.Type != icon && s.Symbol.GetComponent<Animator>().CurrentState?.StartsWith("Bonus") == true);
                 }
                 return expanded && !Machine.IsBonusGameActive();
-            }, BonusSeed);
+            }, FreeSpinsSeed(machine));
             Host.Run(10);
             Assert.True(Shown("WinText") + Shown("CreditsText") > total);
 
