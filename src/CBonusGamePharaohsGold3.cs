@@ -213,9 +213,9 @@ public class CBonusGamePharaohsGold3 : MonoBehaviour {
    //-------------------------------------------
    void SetFeatureWinText (float _WinSum)
    {
-      // Once the count passes the total it shows the exact total, so float steps never leave a
+      // Once the count reaches the total it shows the exact total, so float steps never leave a
       // wrong final figure.
-      if (_WinSum > m_TotalWinSum)
+      if (_WinSum >= m_TotalWinSum)
       {
          FeatureWinValueText.text = m_TotalWinSum.ToString();
          return;
