@@ -333,7 +333,7 @@ public class CBonusGamePharaohsRing : MonoBehaviour {
    //-------------------------------------------
    void SetFeatureWinText (float _WinSum)
    {
-      if (_WinSum > m_TotalWinSum)
+      if (_WinSum >= m_TotalWinSum)
       {
          FeatureWinValueText.text = m_TotalWinSum.ToString();
          return;
