@@ -233,8 +233,8 @@ public class CBonusGameTheMoneysTimeDeluxe : MonoBehaviour
     /// </summary>
     private void SetFeatureWinText(float _WinSum)
     {
-        // The last step overshoots, so the exact total is shown instead of a truncated float.
-        if (_WinSum > m_TotalWinSum)
+        // The last step reaches or overshoots the total, so the exact total is shown instead of a truncated float.
+        if (_WinSum >= m_TotalWinSum)
         {
             FeatureWinValueText.text = m_TotalWinSum.ToString();
             return;
