@@ -243,6 +243,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -266,6 +267,10 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 		
 		m_WonLines       = new List<CWonLineAncientArk>();
 		m_IsAutoSpin     = false;
@@ -588,7 +593,9 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 			// plus the reels still to stop could reach 3. For example, the first wild on reel 1 of
 			// 5 gives 1 + 5 - 1 - 1 = 4. The clip is chosen by the wild count, so Scatters needs
 			// an entry for every count that can reach this line.
-			if (scatterOnReel && m_ScatterCount + reelCount - _ReelIndex - 1 >= 3)
+			bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+			int reelsLeft = isRightToLeft ? _ReelIndex : reelCount - 1 - _ReelIndex;
+			if (scatterOnReel && m_ScatterCount + reelsLeft >= 3)
 			{
 				clip = Scatters [m_ScatterCount - 1];
 			}
@@ -598,7 +605,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 			// Once two wilds have landed on a reel that is not the last, every later reel gets an
 			// extended spin. This happens at most once per spin, because m_CanContinueSpin is
 			// cleared below and in StopSpin.
-			if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelCount - 1)
+			if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
 			{
 				// The bonus spin sound replaces whatever is playing once the stop clip's length
 				// has passed.
@@ -606,9 +613,9 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 				float deltaTime = ScatterSpinTime;
 				// Each further reel runs half a ScatterSpinTime longer than the one before. With
 				// 1.5 the times are 1.5, 2.25, 3.0.
-				for (int i = _ReelIndex; i < reelCount - 1; ++i)
+				for (int i = 1; i <= reelsLeft; ++i)
 				{
-					m_Reels [i + 1].СontinueSpin (deltaTime, ScatterSpinSpeed);
+					m_Reels [isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin (deltaTime, ScatterSpinSpeed);
 					deltaTime += ScatterSpinTime / 2.0f;
 				}
 				m_CanContinueSpin = false;
@@ -821,6 +828,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 			if (m_IsWonEffectEnabled)
 			{
 				AutoButton.gameObject.SetActive(false);
+				m_ButtonDisabledTimeout = ButtonDisabledTime;
 				OnTakeButtonClick();
 				RiskButton.gameObject.SetActive(true);
 				SpinButton.interactable = true;
@@ -885,7 +893,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 		HideAllWonEffects();
 
 		m_Credits = m_Credits + m_WinSum;
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -909,16 +917,16 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 		}
 
 		// Credits plus the unclaimed win. The bet index is lowered first to the highest one that
-		// fits the current line count. Then lines are lowered to the most that fit the chosen bet.
-		// For example, bets {1, 2, 5} at index 2 with 9 lines and 20 available: 45 is too much, 18
-		// fits, so the bet becomes 2 and the lines stay 9.
+		// fits the current line count, or to the lowest if none fits. Then lines are lowered to
+		// the most that fit the chosen bet. For example, bets {1, 2, 5} at index 2 with 9 lines
+		// and 20 available: 45 is too much, 18 fits, so the bet becomes 2 and the lines stay 9.
 		bool validBet = false;
 		int currentCredits = m_Credits + m_WinSum;
 
 		// BET LINE
 		for (int i = m_BetLineIndex; i >= 0; --i)
 		{
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= currentCredits)
+			if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= currentCredits)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1185,7 +1193,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 					indexes.Add(stepIndex);
 					symbols.Add(symbol);
 
-					if (firstIconType == ESymbolTypeAncientArk.ST_WILD && currentIconType == ESymbolTypeAncientArk.ST_WILD)
+					if (indexes_wild.Count == j && currentIconType == ESymbolTypeAncientArk.ST_WILD)
 					{
 						indexes_wild.Add(stepIndex);
 						symbols_wild.Add(symbol);
@@ -1195,8 +1203,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 						indexes_wild.Clear();
 						symbols_wild.Clear();
 					}
-					// firstIconType now holds the previous step's type and is used to detect
-					// wild-after-wild.
+					// firstIconType now holds the previous step's type.
 					firstIconType = currentIconType;
 				}
 			}
@@ -1573,8 +1580,8 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 	}
 
 	/// <summary>
-	/// Returns the seconds the scheduled animation takes, or 0 when too few bonus icons landed.
-	/// Callers delay the next spin by this value.
+	/// Returns the seconds the scheduled animation takes, or 0 when too few reels show the bonus
+	/// icon. Callers delay the next spin by this value.
 	/// </summary>
 	float CheckBonusGameIcon()
 	{
@@ -1591,14 +1598,18 @@ public class CSlotMachineAncientArk : CSlotMachineBase
                 CSymbolAncientArk symbol = m_Symbols[x, y];
                 if (symbol.GetSymbolType() == GetBonusIconType())
                 {
-                    PositionList.Add(new Vector2(x, y));
                     IconsList.Add(symbol);
-                    IndexList.Add(x);
+                    // PositionList and IndexList hold one entry per reel that shows the icon.
+                    if (!IndexList.Contains(x))
+                    {
+                        PositionList.Add(new Vector2(x, y));
+                        IndexList.Add(x);
+                    }
                 }
             }
         }
 
-        int countIcons = IconsList.Count;
+        int countIcons = PositionList.Count;
         if (countIcons == 0 || countIcons < IconsList[0].GetMinSize())
         {
             return 0;
