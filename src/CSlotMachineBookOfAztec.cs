@@ -236,6 +236,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -259,6 +260,10 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
         BetLineText.text = ((int)GetBet()).ToString();
 
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineBookOfAztec>();
         m_IsAutoSpin = false;
@@ -579,7 +584,9 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                 // the reels still to stop can reach 3. Example: with 5 reels, reel 2 done and 1
                 // wild gives 1 + 5 - 2 - 1 = 3, so Scatters[0] plays. Scatters needs an entry for
                 // every count that can occur.
-                AudioClip audio = IsScatter && m_ScatterCount + reelsCount - _ReelIndex - 1 >= 3 ? Scatters[(m_ScatterCount - 1)] : ReelStop;
+                bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+                int ReelsLeft = IsRightToLeft ? _ReelIndex : reelsCount - 1 - _ReelIndex;
+                AudioClip audio = IsScatter && m_ScatterCount + ReelsLeft >= 3 ? Scatters[(m_ScatterCount - 1)] : ReelStop;
 
                 m_Audio.PlayOneShot(audio);
                 // Teaser: once two wilds are down, the remaining reels spin longer. This runs at
@@ -587,7 +594,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                 // the player pressed stop.
                 if (m_CanContinueSpin &&
                     m_ScatterCount >= 2 &&
-                    _ReelIndex < reelsCount - 1)
+                    ReelsLeft > 0)
                 {
                     // Switches to the bonus spin loop only after the stop or scatter sound has
                     // finished.
@@ -598,12 +605,12 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                     }));
 
                     float spinTime = ScatterSpinTime;
-                    // Each later reel gets half a ScatterSpinTime more than the one before.
-                    // Example: reel 1 done with 5 reels gives reels 2, 3 and 4 spin times of 1.5
-                    // s, 2.25 s and 3.0 s.
-                    for (int I = _ReelIndex; I < reelsCount - 1; ++I)
+                    // Each reel still spinning, in stop order, gets half a ScatterSpinTime more than
+                    // the one before. Example: reel 1 done with 5 reels (left to right) gives
+                    // reels 2, 3 and 4 spin times of 1.5 s, 2.25 s and 3.0 s.
+                    for (int I = 1; I <= ReelsLeft; ++I)
                     {
-                        m_Reels[I + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+                        m_Reels[IsRightToLeft ? _ReelIndex - I : _ReelIndex + I].СontinueSpin(spinTime, ScatterSpinSpeed);
                         spinTime += ScatterSpinTime / 2;
                     }
 
@@ -708,6 +715,8 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
@@ -917,7 +926,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
 
         m_Credits = m_Credits + m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -953,7 +962,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
         // game ends only if a single line still does not fit.
         for (int I = m_BetLineIndex; I >= 0; I--)
         {
-            if (GetBetByIndex(I) * m_ActivePayLinesCount <= Credits)
+            if (GetBetByIndex(I) * m_ActivePayLinesCount <= Credits || I == 0)
             {
                 m_BetLineIndex = I;
                 break;
@@ -1220,9 +1229,9 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
 
                 Reels.Add(ReelIndex);
                 pLineSymbols.Add(CurrentIcon);
-                // FirstType holds the previous symbol's type here, so the wild list only grows
-                // across consecutive wilds and is emptied by any non-wild.
-                if ((FirstType == ESymbolTypeBookOfAztec.ST_WILD && CurrentType == ESymbolTypeBookOfAztec.ST_WILD))
+                // The wild list only grows while every symbol from the line's start is a wild, and
+                // is emptied by any non-wild.
+                if ((WildReels.Count == J && CurrentType == ESymbolTypeBookOfAztec.ST_WILD))
                 {
                     WildReels.Add(ReelIndex);
                     WildpLineSymbols.Add(CurrentIcon);
@@ -1669,9 +1678,9 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
     //Returns timeout to next action
     private float CheckBonusGameIcon()
     {
-        // Expanding-symbol step of a bonus round. If the chosen bonus symbol appears at least its
-        // minimum count anywhere, every reel holding one turns entirely into it. Each active line
-        // then pays cost × bet for the count found before expansion. Returns the seconds until the
+        // Expanding-symbol step of a bonus round. If the chosen bonus symbol appears on at least
+        // its minimum count of reels, every reel holding one turns entirely into it. Each active
+        // line then pays cost × bet for the number of those reels. Returns the seconds until the
         // sequence ends, and callers wait that long before the next action.
         RuntimeAnimatorController BonusAnimatorController = null;
 
@@ -1687,14 +1696,17 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                 CSymbolBookOfAztec Icon = m_Symbols[I, J];
                 if (Icon.GetSymbolType() == GetBonusIconType())
                 {
-                    pCells.Add(new Vector2(I, J));
                     BonusSymbols.Add(Icon);
-                    // Holds the reel index of each hit, so a reel with two hits appears twice.
-                    Indexs.Add(I);
+                    // pCells and Indexs hold one entry per reel that shows the symbol.
+                    if (!Indexs.Contains(I))
+                    {
+                        pCells.Add(new Vector2(I, J));
+                        Indexs.Add(I);
+                    }
                 }
             }
         }
-        int BonusSymbolsSize = BonusSymbols.Count;
+        int BonusSymbolsSize = pCells.Count;
         // Below the minimum nothing expands and the caller continues without delay.
         if (BonusSymbolsSize == 0 || BonusSymbolsSize < BonusSymbols[0].GetMinSize())
         {
