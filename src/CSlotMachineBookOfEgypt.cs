@@ -212,6 +212,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
 		}
 
@@ -233,6 +234,10 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 		BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
 		BetLineText.text = GetBet().ToString();
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 		m_WonLines = new List<CWonLineBookOfEgypt>();
 		m_IsAutoSpin = false;
 		m_ScatterCount = 0;
@@ -549,13 +554,15 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 				// Plays a scatter tease when this reel shows one and the scatters so far plus the
 				// reels still to land can reach 3. With 5 reels, reel 2 landing and 1 scatter: 1 +
 				// 5 - 2 - 1 = 3.
-				AudioClip StopSoundClip = (HaveWild && (m_ScatterCount + ReelsCount - _ReelIndex - 1) >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
+				bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+				int ReelsLeft = IsRightToLeft ? _ReelIndex : ReelsCount - 1 - _ReelIndex;
+				AudioClip StopSoundClip = (HaveWild && (m_ScatterCount + ReelsLeft) >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
 				m_Audio.PlayOneShot(StopSoundClip);
 
 				// Once two scatters have landed, the remaining reels spin longer. This happens
-				// once per spin, since m_CanContinueSpin is cleared. Each later reel gets
-				// ScatterSpinTime / 2 more: 1.5, 2.25, 3.0 s.
-				if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < (ReelsCount - 1))
+				// once per spin, since m_CanContinueSpin is cleared. Each reel still spinning, in
+				// stop order, gets ScatterSpinTime / 2 more: 1.5, 2.25, 3.0 s.
+				if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
 				{
 					// Switches to the bonus spin loop only after the stop clip has finished.
 					StartCoroutine(DelayAction(StopSoundClip.length, delegate
@@ -565,9 +572,9 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 						}));
 
 					float SpinTime = ScatterSpinTime;
-					for (int i = _ReelIndex; i < ReelsCount - 1; ++i)
+					for (int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[i + 1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+						m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTime, ScatterSpinSpeed);
 						SpinTime += ScatterSpinTime / 2;
 					}
 
@@ -654,6 +661,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
+		SavePlayerStates();
 	}
 
 	public void OnRiskGameHided()
@@ -826,7 +834,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 		HideAllWonEffects();
 
 		m_Credits = m_Credits + m_WinSum;
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -856,7 +864,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 			int Credits = m_Credits + m_WinSum;
 			for (int i = m_BetLineIndex; i >= 0; --i)
 			{
-				if ((GetBetByIndex(i) * m_ActivePayLinesCount) <= Credits)
+				if (i == 0 || (GetBetByIndex(i) * m_ActivePayLinesCount) <= Credits)
 				{
 					m_BetLineIndex = i;
 					break;
@@ -1123,7 +1131,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 				WonSymbols.Add(NewSymbol);
 				// The wild run survives only while every symbol so far is a wild. Any non-wild
 				// clears it, and so does any wild after one.
-				if (FirstIconType == ESymbolTypeBookOfEgypt.ST_WILD && NewType == ESymbolTypeBookOfEgypt.ST_WILD)
+				if (WonWildReelIndexs.Count == j && NewType == ESymbolTypeBookOfEgypt.ST_WILD)
 				{
 					WonWildReelIndexs.Add(ElementIndex);
 					WonWildSymbols.Add(NewSymbol);
@@ -1515,7 +1523,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 
 	/// <summary>
 	/// Expands the chosen bonus symbol and pays for it. Returns how long the caller must wait
-	/// before continuing, or 0 when fewer than its minimum size landed.
+	/// before continuing, or 0 when it shows on fewer reels than its minimum size.
 	/// </summary>
 	private float CheckBonusGameIcon()
 	{
@@ -1531,14 +1539,18 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 				CSymbolBookOfEgypt Icon = m_Symbols[i, j];
 				if (Icon.GetSymbolType() == GetBonusIconType())
 				{
-					BonusIconCoords.Add(new Vector2(i, j));
 					BonusIconsSymbols.Add(Icon);
-					BonusIconsReelIndexes.Add(i);
+					// Coords and reel indexes hold one entry per reel that shows the symbol.
+					if (!BonusIconsReelIndexes.Contains(i))
+					{
+						BonusIconCoords.Add(new Vector2(i, j));
+						BonusIconsReelIndexes.Add(i);
+					}
 				}
 			}
 		}
 
-		int IconsCount = BonusIconsSymbols.Count;
+		int IconsCount = BonusIconCoords.Count;
 		// The count check also prevents reading element 0 of an empty list.
 		if (IconsCount == 0 || IconsCount < BonusIconsSymbols[0].GetMinSize())
 		{
@@ -1604,7 +1616,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 		}
 
 		List<CWonLineBookOfEgypt> Lines = new List<CWonLineBookOfEgypt>();
-		// Every active line pays the same amount, based on the symbol count before expansion. For
+		// Every active line pays the same amount, based on the reels that show the symbol. For
 		// example, cost 10 × bet 2 gives 20 per line, and 200 over 10 lines.
 		int Sum = BonusIconsSymbols[0].GetCost(IconsCount) * GetBet();
 
