@@ -271,6 +271,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
         
@@ -294,6 +295,11 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
         BetLineText.text = GetBet().ToString();
 
         UpdateBetLineControls();
+
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineBookOfRa>();
 
@@ -636,15 +642,17 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
             // one per reel still to stop, could reach 3. Example with five reels and the first
             // wild on reel 1: 1 + (5 - 1 - 1) = 4, so Scatters[0] plays. Scatters needs an entry
             // for every wild count that can occur.
-            var audioRef = HasWild && m_ScatterCount + Count - _ReelIndex-1 >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+            bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int ReelsLeft = IsRightToLeft ? _ReelIndex : Count - 1 - _ReelIndex;
+            var audioRef = HasWild && m_ScatterCount + ReelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
 
             m_Audio.PlayOneShot(audioRef);
 
-            // Two or more wilds before the last reel trigger a one-time extension. Every later
-            // reel in array order spins on for ScatterSpinTime, plus half of it more per reel
-            // (1.5, 2.25, 3.0 s with the defaults). m_CanContinueSpin limits this to once per
-            // spin, and StopSpin clears it.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < Count-1)
+            // Two or more wilds before the last reel trigger a one-time extension. Every reel
+            // still spinning, in stop order (right to left with CPT_RightToLeft), spins on for
+            // ScatterSpinTime, plus half of it more per reel (1.5, 2.25, 3.0 s with the defaults).
+            // m_CanContinueSpin limits this to once per spin, and StopSpin clears it.
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
             {
                 // The bonus spin loop starts only after the stop or scatter clip just played has
                 // run its length.
@@ -655,9 +663,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
                 }));
 
                 float Delta = ScatterSpinTime;
-                for (int i = _ReelIndex; i < Count-1; ++i)
+                for (int i = 1; i <= ReelsLeft; ++i)
                 {
-                    m_Reels[i + 1].СontinueSpin(Delta, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(Delta, ScatterSpinSpeed);
                     Delta += ScatterSpinTime / 2f;
                 }
 
@@ -768,6 +776,8 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
@@ -975,7 +985,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
         m_Credits += m_WinSum;
 
         // Adding a zero win changes nothing, and the rest runs only for a positive win.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -1015,7 +1025,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
         for (int i = m_BetLineIndex; i >= 0; --i)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= EstimatedCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= EstimatedCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1296,9 +1306,9 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
                 IndexList.Add(SymbolIndex);
                 IconList.Add(CurentSymbol);
                 
-                // A wild joins the special list only when the previous cell was also a wild. Any
-                // other cell empties the list.
-                if (LastSymbolType == ESymbolTypeBookOfRa.ST_WILD && CurentSymbolType == ESymbolTypeBookOfRa.ST_WILD)
+                // A wild joins the special list only when every cell before it was also a wild.
+                // Any other cell empties the list.
+                if (SpecialIndexList.Count == j && CurentSymbolType == ESymbolTypeBookOfRa.ST_WILD)
                 {
                     SpecialIndexList.Add(SymbolIndex);
                     SpecialIconList.Add(CurentSymbol);
@@ -1745,7 +1755,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
     /// <summary>
     /// Expands the chosen bonus icon over its whole reel and pays it on every active line. Returns
     /// the total delay in seconds that the caller must wait. Returns 0 and schedules nothing when
-    /// there are fewer icons than the icon's minimum count.
+    /// fewer reels show the icon than its minimum count.
     /// </summary>
     private float CheckBonusGameIcon()
     {
@@ -1762,15 +1772,18 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
                 CSymbolBookOfRa Symbol = m_Symbols[i, j];
                 if (Symbol.GetSymbolType() == GetBonusIconType())
                 {
-                    Cells.Add(new Vector2(i, j));
                     Icons.Add(Symbol);
-                    // Indexs holds the reel of each found icon.
-                    Indexs.Add(i);
+                    // Cells and Indexs hold one entry per reel that shows the icon.
+                    if (!Indexs.Contains(i))
+                    {
+                        Cells.Add(new Vector2(i, j));
+                        Indexs.Add(i);
+                    }
                 }
             }
         }
 
-        int Count = Icons.Count;
+        int Count = Cells.Count;
         if (Count == 0 || Count < Icons[0].GetMinSize())
         {
             return 0f;
@@ -1798,7 +1811,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
         }
 
         RuntimeAnimatorController BonusAnimatorController = Icons[0].GetAnimatorController();
-        // Count is the number of icons before expansion. Example: 3 icons, GetCost(3) = 5 and a
+        // Count is the number of reels showing the icon. Example: 3 reels, GetCost(3) = 5 and a
         // bet of 2 mean every active line pays 10, so 10 lines add 100.
         int BonusIconSum = Icons[0].GetCost(Count) * GetBet();
 
