@@ -285,6 +285,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }  
       
@@ -309,6 +310,10 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (m_IsBonusGameActive == false)
+        {
+            CheckCredits();
+        }
         m_WonLines = new List<CWonLineBookOfStars>();
         m_IsAutoSpin = false;
         m_ScatterCount = 0;
@@ -642,13 +647,15 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             // The scatter clip plays only if this reel holds a scatter and the reels still to land
             // could bring the total to 3. Scatters[n-1] is the clip for n scatters. Example with 5
             // reels: the second scatter landing on reel 1 gives 2 + 3 ≥ 3, so Scatters[1] plays.
-            AudioClip ReelStopClip = IsScatter == false || m_ScatterCount + (ReelCount - _ReelIndex - 1) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
+            bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int ReelsLeft = IsRightToLeft == true ? _ReelIndex : ReelCount - 1 - _ReelIndex;
+            AudioClip ReelStopClip = IsScatter == false || m_ScatterCount + ReelsLeft < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
             m_Audio.PlayOneShot(ReelStopClip);
 
             // Once two scatters are down and reels remain, the remaining reels spin longer. This
             // happens at most once per spin, because m_CanContinueSpin is cleared. StopSpin clears
             // it too, so a manual stop skips this.
-            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && ReelsLeft > 0)
             {
                 StartCoroutine(DelayAction(ReelStopClip.length, () => 
                 {
@@ -656,12 +663,12 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
                     m_Audio.PlayOneShot(ReelSpinBonus);
                 }));
                 
-                // Extension times grow by half a step per reel. With ScatterSpinTime 1.5 they are
-                // 1.5, 2.25, 3.0 s and so on.
+                // Extension times grow by half a step per reel still spinning, in stop order. With
+                // ScatterSpinTime 1.5 they are 1.5, 2.25, 3.0 s and so on.
                 float deltaTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < ReelCount - 1; i++)
+                for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(deltaTime, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft == true ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(deltaTime, ScatterSpinSpeed);
                     deltaTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;
@@ -759,6 +766,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
@@ -975,7 +983,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
 
         m_Credits += m_WinSum;
         // Sound, score and the save happen only when there was something to add.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -1000,16 +1008,17 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
    
         bool IsFind = false;
         // The budget includes the unclaimed win. The bet index is lowered first, keeping the
-        // current line count, and then the line count is lowered at the chosen bet. Example:
+        // current line count, and then the line count is lowered at the chosen bet. Extra bet
+        // doubles each stake. Example with extra bet off:
         // budget 30, bets {1,2,5,10}, index 3, 10 lines: index drops to 1 (2 × 10 = 20). If no
-        // index fits, the index stays as is and only lines shrink, for example bet 10 with 3
-        // lines.
+        // index fits, the index drops to 0 and only lines shrink, for example budget 5 gives bet
+        // 1 with 5 lines.
         int tmpCredits = m_Credits + m_WinSum;
 
         // Get bet index
         for (int BetIndex = m_BetLineIndex; BetIndex >= 0; BetIndex--)
         {
-            if (GetBetByIndex(BetIndex) * m_ActivePayLinesCount <= tmpCredits)
+            if (BetIndex == 0 || GetBetByIndex(BetIndex) * m_ActivePayLinesCount * (IsExtraBetActive == false ? 1 : 2) <= tmpCredits)
             {
                 m_BetLineIndex = BetIndex;
                 break;
@@ -1019,12 +1028,19 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
         // Get lines count
         for (int ActiveLines = m_ActivePayLinesCount; ActiveLines >= 1; ActiveLines--)
         {
-            if (GetBet() * ActiveLines <= tmpCredits)
+            if (GetBet() * ActiveLines * (IsExtraBetActive == false ? 1 : 2) <= tmpCredits)
             {
                 m_ActivePayLinesCount = ActiveLines;
                 IsFind = true;
                 break;
             }
+        }
+        // Not even one line fits: extra bet goes off first, as DecActivePayLines does.
+        if (IsFind == false && IsExtraBetActive == true)
+        {
+            IsExtraBetActive = false;
+            SetStatusExtraBetActive();
+            return CheckCredits();
         }
         UpdateBetLineControls();
         // Not even one line at the resulting bet fits the budget, so the session ends.
@@ -1118,8 +1134,8 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
 
         // The next line must be affordable at the current bet. Example: bet 5, 9 lines, 48
         // credits: 10 lines would cost 50, so the button is disabled.
-        bool IsEnableIncLines = m_ActivePayLinesCount < m_PayLines.Length && GetBet() * (m_ActivePayLinesCount + 1) <= m_Credits;
-        bool IsEnableIncBet = m_BetLineIndex < BetLineConfig.Length - 1 && GetBetByIndex(m_BetLineIndex + 1) * m_ActivePayLinesCount <= m_Credits;
+        bool IsEnableIncLines = m_ActivePayLinesCount < m_PayLines.Length && GetBet() * (m_ActivePayLinesCount + 1) * (IsExtraBetActive == false ? 1 : 2) <= m_Credits;
+        bool IsEnableIncBet = m_BetLineIndex < BetLineConfig.Length - 1 && GetBetByIndex(m_BetLineIndex + 1) * m_ActivePayLinesCount * (IsExtraBetActive == false ? 1 : 2) <= m_Credits;
         // Bet and line controls stay locked during auto, bonus, win effects, risk, a running spin,
         // or while a win is unclaimed.
         bool IsEnableControl = m_IsAutoSpin == false && m_IsBonusGameActive == false && 
@@ -1273,10 +1289,9 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
                 ReelIndices.Add(CurIndex);
                 Symbols.Add(CurSymbol2);
 
-                // A cell joins the wild run only when both it and the previous cell are wild. Any
-                // other pair empties the list. FirstType is reused here as "type of the previous
-                // cell".
-                if (FirstType == ESymbolTypeBookOfStars.ST_WILD && CurType == ESymbolTypeBookOfStars.ST_WILD)
+                // A cell joins the wild run only when it and every cell before it are wild. Any
+                // other cell empties the list.
+                if (WildReelIndices.Count == j && CurType == ESymbolTypeBookOfStars.ST_WILD)
                 {
                     WildReelIndices.Add(CurIndex);
                     WildSymbols.Add(CurSymbol2);
@@ -1692,12 +1707,16 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             {
                 CSymbolBookOfStars CurSymbol = m_Symbols[i, j];
                 // Matches are the chosen bonus type, plus ring symbols while extra bet is active.
-                // Rings count towards Count but cannot be the BonusSymbol.
+                // Their reels count towards Count, but rings cannot be the BonusSymbol.
                 if (CurSymbol.GetSymbolType() == GetBonusIconType() || (IsExtraBetActive == true && CurSymbol.IsRingType == true))
                 {
-                    SpecialPayLineCells.Add(new Vector2(i, j));
                     SpecialSymbols.Add(CurSymbol);
-                    SpecialReelIndices.Add(i);
+                    // The cells and reel indices hold one entry per reel that shows a match.
+                    if (SpecialReelIndices.Contains(i) == false)
+                    {
+                        SpecialPayLineCells.Add(new Vector2(i, j));
+                        SpecialReelIndices.Add(i);
+                    }
 
                     if (CurSymbol.IsRingType == false)
                     {
@@ -1714,7 +1733,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             return 0f;
         }
 
-        int Count = SpecialSymbols.Count;
+        int Count = SpecialPayLineCells.Count;
 
         if (Count == 0 || Count < BonusSymbol.GetMinSize())
         {
