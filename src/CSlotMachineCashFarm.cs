@@ -251,6 +251,10 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
         m_WonLines = new List<CWonLineCashFarm>();
         m_IsAutoSpin = false;
         m_ScatterCount = 0;
@@ -519,11 +523,13 @@ public class CSlotMachineCashFarm : CSlotMachineBase
             // 3, counting one per remaining reel. For example, with 5 reels, 1 scatter after reel
             // 2 gives 1+5-2-1 = 3, so Scatters[0] plays. Scatters must hold a clip for every
             // scatter count that can occur here.
-            AudioClip lClip = (lIsScatterReel && ((m_ScatterCount + lReelsCount - _ReelIndex - 1) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
+            bool lIsRightToLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft);
+            int lReelsLeft = lIsRightToLeft ? _ReelIndex : (lReelsCount - _ReelIndex - 1);
+            AudioClip lClip = (lIsScatterReel && ((m_ScatterCount + lReelsLeft) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(lClip);
             // Once two scatters are showing and reels remain, the remaining reels spin longer for
             // suspense. This happens at most once per spin, because m_CanContinueSpin is cleared.
-            if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < (lReelsCount - 1)))
+            if (m_CanContinueSpin && (m_ScatterCount >= 2) && (lReelsLeft > 0))
             {
                 StartCoroutine(DelayAction(lClip.length, 
                     delegate()
@@ -534,9 +540,9 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                 float lScatterSpinTime = ScatterSpinTime;
                 // Each following reel runs half a ScatterSpinTime longer than the one before. With
                 // 1.5 that gives 1.5, 2.25, 3.0 and so on.
-                for (int lIndex = _ReelIndex; lIndex < (lReelsCount - 1); ++lIndex)
+                for (int lIndex = 1; lIndex <= lReelsLeft; ++lIndex)
                 {
-                    m_Reels[lIndex + 1].СontinueSpin(lScatterSpinTime, ScatterSpinSpeed);
+                    m_Reels[lIsRightToLeft ? (_ReelIndex - lIndex) : (_ReelIndex + lIndex)].СontinueSpin(lScatterSpinTime, ScatterSpinSpeed);
                     lScatterSpinTime += ScatterSpinTime / 2.0f;
                 }
                 m_CanContinueSpin = false;
@@ -633,6 +639,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
@@ -824,7 +831,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         HideAllWonEffects();
         // A zero win still goes through CheckCredits, so a broke player reaches game over here.
         m_Credits += m_WinSum;
-        if ((m_WinSum > 0) && (m_Credits > 0))
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -855,7 +862,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         int lLinesBet = m_Credits + m_WinSum;
         for (int lBetIndex = m_BetLineIndex; lBetIndex >= 0; --lBetIndex)
         {
-            if (GetBetByIndex(lBetIndex) * m_ActivePayLinesCount <= lLinesBet)
+            if ((lBetIndex == 0) || (GetBetByIndex(lBetIndex) * m_ActivePayLinesCount <= lLinesBet))
             {
                 m_BetLineIndex = lBetIndex;
                 break;
@@ -1092,9 +1099,9 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                     }
                     lPayIndexes.Add(lReelIndex);
                     lPaySymbols.Add(lCurrSymbol);
-                    // A wild counts toward the wild-only payout only when the symbol before it was
-                    // also a wild.
-                    if ((lPrevSymbolType == ESymbolTypeCashFarm.ST_WILD) && (lNewSymbolType == ESymbolTypeCashFarm.ST_WILD))
+                    // A wild counts toward the wild-only payout only while every symbol before it
+                    // on the line was also a wild.
+                    if ((lWildIndexes.Count == lLineConfigIndex) && (lNewSymbolType == ESymbolTypeCashFarm.ST_WILD))
                     {
                         lWildIndexes.Add(lReelIndex);
                         lWildSymbols.Add(lCurrSymbol);
