@@ -229,6 +229,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
             {
                 //disabled bonus game
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -251,6 +252,10 @@ public class CSlotMachineCindereela : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineCindereela>();
         m_IsAutoSpin = false;
@@ -562,7 +567,9 @@ public class CSlotMachineCindereela : CSlotMachineBase
             // The scatter sound plays only while the reels still to land could bring the total to
             // 3. For example, with 5 reels, reel 2 done and 1 scatter, 1 + 5 - 2 - 1 = 3. Scatters
             // must hold a clip for every possible scatter count.
-            if (HasScatter && m_ScatterCount + ReelCount - _ReelIndex - 1 >= 3)
+            bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int ReelsLeft = IsRightToLeft ? _ReelIndex : ReelCount - 1 - _ReelIndex;
+            if (HasScatter && m_ScatterCount + ReelsLeft >= 3)
             {
                 ReelClip = Scatters[m_ScatterCount - 1];
             }
@@ -570,10 +577,10 @@ public class CSlotMachineCindereela : CSlotMachineBase
 
             if (m_CanContinueSpin)
             {
-                // With two scatters down, each reel after this one keeps spinning longer by a
+                // With two scatters down, each reel still to stop keeps spinning longer by a
                 // growing amount: 1.5, then 2.25, then 3.0 seconds. m_CanContinueSpin is cleared
                 // so this happens once per spin, and StopSpin also prevents it.
-                if (m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+                if (m_ScatterCount >= 2 && ReelsLeft > 0)
                 {
                     StartCoroutine(DelayAction(ReelClip.length, () =>
                     {
@@ -582,9 +589,9 @@ public class CSlotMachineCindereela : CSlotMachineBase
                     }));                    
 
                     float DeltaTime = ScatterSpinTime;
-                    for (int i = _ReelIndex; i < ReelCount - 1; i++)
+                    for (int i = 1; i <= ReelsLeft; i++)
                     {
-                        m_Reels[i + 1].СontinueSpin(DeltaTime, ScatterSpinSpeed);
+                        m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(DeltaTime, ScatterSpinSpeed);
                         DeltaTime += ScatterSpinTime / 2;
                     }
                     m_CanContinueSpin = false;
@@ -666,6 +673,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -679,6 +687,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -877,7 +886,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
         // The win is always added to credits. Its display, tournament score and reset happen only
         // when it is positive.
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -906,7 +915,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
         // fits.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= CurCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= CurCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1166,10 +1175,10 @@ public class CSlotMachineCindereela : CSlotMachineBase
 
                 IndexList.Add(CellsIndex);
                 SymbolsList.Add(Symbol);
-                // A wild is recorded only when it follows another wild, and any other pair empties
-                // the list. The wild run that survives is therefore one that reaches the last cell
-                // checked. For example, W W W A keeps no wilds and pays as four A.
-                if (CheckSymbolType == ESymbolTypeCindereela.ST_WILD && SymbolType == ESymbolTypeCindereela.ST_WILD)
+                // A wild is recorded only while every cell before it was a wild, and any other
+                // cell empties the list. The wild run that survives is therefore an all-wild run.
+                // For example, W W W A keeps no wilds and pays as four A.
+                if (WildIndexList.Count == j && SymbolType == ESymbolTypeCindereela.ST_WILD)
                 {
                     WildIndexList.Add(CellsIndex);
                     WildSymbolsList.Add(Symbol);
