@@ -326,6 +326,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -352,6 +353,11 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
         BetLineText.text     = GetBet().ToString();
 
         UpdateBetLineControls();
+
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines                      = new List<CWonLineCloverOfFortune>();
 
@@ -714,14 +720,16 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
             // plus one per reel still spinning could reach 3. Example with 5 reels: one scatter
             // when reel 1 stops gives 1 + 3 = 4, so Scatters[0] plays. Scatters needs an entry for
             // every scatter count that can occur.
-            AudioClip   reelStopSound   = withScatter && (m_ScatterCount + reelCount - _ReelIndex - 1) >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+            bool        isRightToLeft   = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int         reelsLeft       = isRightToLeft ? _ReelIndex : reelCount - 1 - _ReelIndex;
+            AudioClip   reelStopSound   = withScatter && (m_ScatterCount + reelsLeft) >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
 
             m_Audio.PlayOneShot(reelStopSound);
 
             // After two scatters, every reel still spinning is extended to build suspense.
             // m_CanContinueSpin limits this to once per spin, and StopSpin clears it so a manual
             // stop is not prolonged.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 StartCoroutine(DelayAction(reelStopSound.length, () =>
                 {
@@ -732,11 +740,11 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
                 float spinTime  = ScatterSpinTime;
 
-                for (int i = _ReelIndex; i < reelCount - 1; ++i)
+                for (int i = 1; i <= reelsLeft; ++i)
                 {
                     // Each later reel gets half a ScatterSpinTime more than the one before it.
                     // With 1.5 the extended reels run 1.5, 2.25, 3.0 and so on.
-                    m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime    += ScatterSpinTime / 2;
                 }
 
@@ -836,6 +844,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
             WinText.text    = m_WinSum.ToString();
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -854,6 +863,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
                 WinText.text = m_WinSum.ToString();
 
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -1085,7 +1095,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
         // This always adds m_WinSum. The sound, save and reset run only for a positive win.
         m_Credits   += m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -1123,10 +1133,10 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
         {
             // The bet index is lowered to the highest one whose cost fits. Example: 30 credits
             // with 9 lines at a bet of 5 is 45, so it drops until bet x 9 is at most 30. If none
-            // fits, the index is left as it was.
+            // fits, the lowest bet is taken.
             for (int i = m_BetLineIndex; i >= 0; --i)
             {
-                if (GetBetByIndex(i) * m_ActivePayLinesCount <= totalCredits)
+                if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= totalCredits)
                 {
                     m_BetLineIndex = i;
                     break;
@@ -1427,7 +1437,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
                 // The wild-only run grows only while every matched symbol so far is a wild. The
                 // first non-wild clears it, and it never grows again on this line.
-                if (curSymbolType == ESymbolTypeCSlotMachineCloverOfFortune.ST_WILD && symbolToCheckType == ESymbolTypeCSlotMachineCloverOfFortune.ST_WILD)
+                if (baseIndexes.Count == symbolIndex && symbolToCheckType == ESymbolTypeCSlotMachineCloverOfFortune.ST_WILD)
                 {
                     baseIndexes.Add(payLineSymbolIndex);
                     baseSymbols.Add(symbolToCheck);
