@@ -182,6 +182,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
          else
          {
             m_IsBonusGameActive = false;
+            SetCurrentReel(false);
          }
       }
 
@@ -203,6 +204,10 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
       BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
       BetLineText.text = GetBet().ToString();
       UpdateBetLineControls();
+      if (!m_IsBonusGameActive)
+      {
+         CheckCredits();
+      }
       m_WonLines = new List<CWonLineDolphinAndPearls>();
 
       m_IsAutoSpin = false;
@@ -519,9 +524,11 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
 
          AudioClip Audio = ReelStop;
          // Plays a scatter sound only while three scatters are still reachable, counting the reels
-         // after this one. For example, the first scatter on reel index 2 of 5 gives 1 + 5 - 2 - 1
+         // still to stop. For example, the first scatter on reel index 2 of 5 gives 1 + 5 - 2 - 1
          // = 3, so Scatters[0] plays.
-         if (IsHasScatter && m_ScatterCount + ReelCount - _ReelIndex - 1 >= 3)
+         bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+         int ReelsLeft = IsRightToLeft ? _ReelIndex : ReelCount - 1 - _ReelIndex;
+         if (IsHasScatter && m_ScatterCount + ReelsLeft >= 3)
          {
             Audio = Scatters[m_ScatterCount - 1];
          }
@@ -531,7 +538,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
          // After two scatters, the reels not yet finished spin longer, each one longer than the
          // one before. With ScatterSpinTime 1.5 they run 1.5, 2.25, 3.0 and so on. Clearing
          // m_CanContinueSpin limits this to once per spin, and StopSpin clears it too.
-         if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+         if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
          {
             StartCoroutine(DelayAction(Audio.length, () =>
             {
@@ -540,9 +547,9 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
             }));
 
             float SpinTimeForContinue = ScatterSpinTime;
-            for (int i = _ReelIndex; i < ReelCount - 1; i++)
+            for (int i = 1; i <= ReelsLeft; i++)
             {
-               m_Reels[i + 1].СontinueSpin(SpinTimeForContinue, ScatterSpinSpeed);
+               m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTimeForContinue, ScatterSpinSpeed);
                SpinTimeForContinue += ScatterSpinTime / 2.0f;
             }
 
@@ -618,6 +625,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
          m_WinSum = 0;
          WinText.text = m_WinSum.ToString();
          SetTournamentsWin(m_WinSum);
+         SavePlayerStates();
          m_Audio.PlayOneShot(RiskLost);
       }
       else
@@ -631,6 +639,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
             m_WinSum *= 2;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskWon);
          }
       }
@@ -829,7 +838,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
       m_Credits += m_WinSum;
 
       // The sound, display reset and save run only when there was a win to bank.
-      if (m_WinSum > 0 && m_Credits > 0)
+      if (m_WinSum > 0)
       {
          m_Audio.PlayOneShot(TakeWon);
          CreditsText.text = m_Credits.ToString();
@@ -859,7 +868,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
       // the lines stay at 10.
       for (int i = m_BetLineIndex; i >= 0; i--)
       {
-         if (GetBetByIndex(i) * m_ActivePayLinesCount <= Credits)
+         if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= Credits)
          {
             m_BetLineIndex = i;
             break;
@@ -1125,9 +1134,9 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
             WonLinesIndecies.Add(NewOffsetIndex);
             WonLinesSymbols.Add(NewSymbol);
 
-            // A symbol joins the wild list only when it and the previous symbol are both wilds.
-            // Any other pair empties the list.
-            if (CurrentSymbolType == ESymbolTypeDolphinAndPearls.ST_WILD && NewSymbolType == ESymbolTypeDolphinAndPearls.ST_WILD)
+            // A symbol joins the wild list only when it and every symbol before it are wilds.
+            // Any other symbol empties the list.
+            if (WonLinesIndeciesWild.Count == j && NewSymbolType == ESymbolTypeDolphinAndPearls.ST_WILD)
             {
                WonLinesIndeciesWild.Add(NewOffsetIndex);
                WonLinesSymbolsWild.Add(NewSymbol);
