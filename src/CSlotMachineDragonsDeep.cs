@@ -265,6 +265,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -288,6 +289,10 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 		BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if(!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
 		m_WonLines = new List<CWonLineDragonsDeep>();
 
@@ -626,24 +631,26 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 
             // The scatter sound plays only if this reel shows a scatter and 3 scatters are still
             // reachable. m_ScatterCount plus the reels left must be at least 3. Example: 5 reels,
-            // reel 1 lands with the first scatter, 1 + 5 - 1 - 1 = 4, so Scatters[0] plays. This
-            // assumes the reels land in index order.
-            AudioClip ReelStoped = IsScatterReelStoped && (m_ScatterCount + ReelCount - _ReelIndex - 1 >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
+            // reel 1 lands with the first scatter, 1 + 5 - 1 - 1 = 4, so Scatters[0] plays. The
+            // reels left are counted in the check direction, the order in which the reels land.
+            bool IsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int ReelsLeft = IsRightToLeft ? _ReelIndex : ReelCount - 1 - _ReelIndex;
+            AudioClip ReelStoped = IsScatterReelStoped && (m_ScatterCount + ReelsLeft >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(ReelStoped);
 
-            // Suspense: once 2 scatters are showing, every reel after this one spins longer. The
+            // Suspense: once 2 scatters are showing, every reel still to stop spins longer. The
             // extra times are ScatterSpinTime, then 1.5 times it, then 2 times it (1.5, 2.25, 3.0
             // s). The flag limits this to once per spin.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
             {
                 StartCoroutine(DelayAction(ReelStoped.length, () => {
                     m_Audio.Stop();
                     m_Audio.PlayOneShot(ReelSpinBonus);
                 }));
                 float SpinTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < ReelCount - 1; i++)
+                for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTime, ScatterSpinSpeed);
                     SpinTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;
@@ -720,6 +727,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
             WinText.text = m_WinSum.ToString();
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -734,6 +742,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
                 WinText.text = m_WinSum.ToString();
 
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -936,7 +945,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
         m_WonLinesIndex = 0;
         HideAllWonEffects();
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -970,7 +979,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 		int TotalMoney = m_Credits + m_WinSum;
 		for(int BetIndex = m_BetLineIndex; BetIndex >= 0; --BetIndex)
 		{
-			if(GetBetByIndex(BetIndex) * m_ActivePayLinesCount <= TotalMoney)
+			if(BetIndex == 0 || GetBetByIndex(BetIndex) * m_ActivePayLinesCount <= TotalMoney)
 			{
 				m_BetLineIndex = BetIndex;
 				break;
@@ -1244,9 +1253,9 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
 				WonIndexes.Add(CurReel);
 				WonSymbols.Add(CurrentSymbol);
 
-				// Holds a run of consecutive wilds. Any step that is not wild after wild empties
-				// it.
-				if (PreviousIconType == ESymbolTypeDragonsDeep.ST_WILD
+				// Holds a run of wilds from the first cell. Any step that is not wild after only
+				// wilds empties it.
+				if (WonWilsIndexes.Count == Reel
 					&& PreCurType == ESymbolTypeDragonsDeep.ST_WILD)
 				{
 					WonWilsIndexes.Add(CurReel);
