@@ -191,6 +191,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -213,6 +214,10 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineEgyptianTreasures>();
         m_IsAutoSpin = false;
@@ -501,12 +506,14 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
         // The scatter sound plays only if the reels still to stop could bring the count to 3. For
         // example, with 5 reels, one scatter and reel 3 stopping: 1 + 5 - 3 - 1 = 2, so the plain
         // stop sound plays. Scatters needs an entry for each count that can reach this branch.
-        AudioClip Clip = (!HasSpecial || (m_ScatterCount + Count - _ReelIndex - 1 < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
+        bool IsRightToLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft);
+        int ReelsLeft = IsRightToLeft ? _ReelIndex : (Count - _ReelIndex - 1);
+        AudioClip Clip = (!HasSpecial || (m_ScatterCount + ReelsLeft < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
         m_Audio.PlayOneShot(Clip);
         // With two or more scatters and at least one reel still turning, the remaining reels spin
         // longer. This happens at most once per spin, and never after StopSpin has cleared
         // m_CanContinueSpin.
-        if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < Count - 1))
+        if (m_CanContinueSpin && (m_ScatterCount >= 2) && (ReelsLeft > 0))
         {
             StartCoroutine
                 (
@@ -524,9 +531,9 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             float SpinTime = ScatterSpinTime;
             // Each later reel gets half a ScatterSpinTime more than the one before. With 1.5 that
             // is 1.5, 2.25, 3.0 seconds.
-            for (int Index = _ReelIndex; Index < Count - 1; Index++)
+            for (int Index = 1; Index <= ReelsLeft; Index++)
             {
-                m_Reels[Index + 1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+                m_Reels[IsRightToLeft ? (_ReelIndex - Index) : (_ReelIndex + Index)].СontinueSpin(SpinTime, ScatterSpinSpeed);
                 SpinTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;
@@ -607,6 +614,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -619,6 +627,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -816,7 +825,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
         HideAllWonEffects();
         m_Credits += m_WinSum;
         // Credits are added before the check, so CheckCredits sees the banked total.
-        if ((m_WinSum > 0) && (m_Credits > 0))
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -841,15 +850,15 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             // and bets 1, 2, 5 at index 2: 100 does not fit, 40 does, so the index becomes 1.
             for (int Index = m_BetLineIndex; Index >= 0; Index--)
             {
-                if (GetBetByIndex(Index) * m_ActivePayLinesCount <= Credits)
+                if (Index == 0 || GetBetByIndex(Index) * m_ActivePayLinesCount <= Credits)
                 {
                     m_BetLineIndex = Index;
                     break;
                 }
             }
             // The line count then shrinks to the largest that fits the chosen bet. If no bet
-            // fitted above, the index stays unchanged and only lines shrink. If even one line does
-            // not fit, the game ends.
+            // fitted above, the lowest bet is taken and lines shrink. If even one line does not
+            // fit, the game ends.
             for (int Index = m_ActivePayLinesCount; Index >= 1; Index--)
             {
                 if (GetBet() * Index <= Credits)
@@ -1055,10 +1064,10 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
                 }
                 IndexesRange.Add(SymbolIndex);
                 SymbolsRange.Add(Symbol);
-                // A wild is kept in the special list only when the symbol before it was also wild.
-                // Any non-wild clears the list, and every later wild then follows a non-wild. So
-                // the list is non-empty only when every cell of the line is wild.
-                if ((OtherSymbolType == ESymbolTypeEgyptianTreasures.ST_WILD) && (OtherSymbolType_Head == ESymbolTypeEgyptianTreasures.ST_WILD))
+                // A wild is kept in the special list only when every symbol before it was also
+                // wild. Any non-wild clears the list for good. So the list is non-empty only when
+                // every cell of the run is wild.
+                if ((IndexesRange_Special.Count == LineCellIndex) && (OtherSymbolType_Head == ESymbolTypeEgyptianTreasures.ST_WILD))
                 {
                     IndexesRange_Special.Add(SymbolIndex);
                     SymbolsRange_Special.Add(Symbol);
@@ -1433,13 +1442,17 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
                 CSymbolEgyptianTreasures Symbol = m_Symbols[ReelIndex, SymbolIndex];
                 if (Symbol.GetSymbolType() == GetBonusIconType())
                 {
-                    SymbolsCoords.Add(new Vector2(ReelIndex, SymbolIndex));
                     SymbolsRange.Add(Symbol);
-                    IndexesRange.Add(ReelIndex);
+                    // SymbolsCoords and IndexesRange hold one entry per reel that shows the symbol.
+                    if (!IndexesRange.Contains(ReelIndex))
+                    {
+                        SymbolsCoords.Add(new Vector2(ReelIndex, SymbolIndex));
+                        IndexesRange.Add(ReelIndex);
+                    }
                 }
             }
         }
-        int CountSpecialSymbols = SymbolsRange.Count;
+        int CountSpecialSymbols = SymbolsCoords.Count;
         // The count check comes first so that SymbolsRange[0] is read only when the list is
         // non-empty. Returning 0 lets the caller continue at once.
         if (CountSpecialSymbols == 0 || CountSpecialSymbols < SymbolsRange[0].GetMinSize())
@@ -1514,7 +1527,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
                     }
                 }
             }
-            // IndexesRange holds reel indices, one per bonus symbol found.
+            // IndexesRange holds reel indices, one per reel that shows the bonus symbol.
             Lines.Add(new CWonLineEgyptianTreasures(BonusIconSum, m_PayLines[LineIndex], IndexesRange, Range, 0, EWonType.WT_BONUS, m_Audio, IconsWonBonus));
         }
         for (int I = 0; I < SpecialList.Count; I++)
