@@ -117,6 +117,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
     private ObscuredInt m_ActivePayLinesCount = 10;
 
     public ObscuredInt m_WinSum = 0;
+    private ObscuredInt m_CreditedWinSum = 0;
     private ObscuredBool m_IsBonusGameActive = false;
     private ObscuredInt m_BonusIconType = -1;
     private ObscuredInt m_BonusSpinCount = 0;
@@ -301,7 +302,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
     public void StartSpin()
     {
 
-        if (m_Credits < GetBet() * m_ActivePayLinesCount)
+        if (!m_IsBonusGameActive && m_Credits < GetBet() * m_ActivePayLinesCount)
         {
             error_pnl.SetActive(true);
             return;
@@ -506,9 +507,11 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             }
         }
 
-        AudioClip tAudioClip = tIsScatter && m_ScatterCount + tReelCount - _ReelIndex - 1 >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+        bool tIsRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+        int tReelsLeft = tIsRightToLeft ? _ReelIndex : tReelCount - 1 - _ReelIndex;
+        AudioClip tAudioClip = tIsScatter && m_ScatterCount + tReelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
         m_Audio.PlayOneShot(tAudioClip);
-        if (m_CanContinueSpin && m_ScatterCount >= 3 && _ReelIndex < tReelCount - 1)
+        if (m_CanContinueSpin && m_ScatterCount >= 3 && tReelsLeft > 0)
         {
             StartCoroutine(DelayAction(tAudioClip.length, () =>
             {
@@ -517,9 +520,9 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             }));
 
             float tStartTime = ScatterSpinTime;
-            for (int i = _ReelIndex; i < tReelCount - 1; i++)
+            for (int i = 1; i <= tReelsLeft; i++)
             {
-                m_Reels[i + 1].СontinueSpin(tStartTime, ScatterSpinSpeed);
+                m_Reels[tIsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(tStartTime, ScatterSpinSpeed);
                 tStartTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;
@@ -591,6 +594,13 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         {
             RiskButton.gameObject.SetActive(false);
             CloseRiskButton.gameObject.SetActive(true);
+            if (m_CreditedWinSum > 0)
+            {
+                m_Credits -= m_CreditedWinSum;
+                StartCoroutine(sethistory_and_win(m_CreditedWinSum.ToString(), 1));
+                CreditsText.text = m_Credits.ToString();
+            }
+            m_CreditedWinSum = 0;
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             WinText2.text = m_WinSum.ToString();
@@ -600,11 +610,14 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         }
         else
         {
+            if (_Result != ERiskResult.RR_DeadHeat)
+            {
+                m_WinSum = m_WinSum * 2;
+            }
             OnTakeButtonClick();
             PlayWaitingTakeWon();
             if (_Result != ERiskResult.RR_DeadHeat)
             {
-                m_WinSum = m_WinSum * 2;
                 WinText.text = m_WinSum.ToString();
                 WinText2.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
@@ -804,10 +817,12 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         m_WonLinesIndex = 0;
         HideAllWonEffects();
 
-        m_Credits += m_WinSum;
+        int tTakenWin = m_WinSum - m_CreditedWinSum;
+        m_CreditedWinSum = m_WinSum;
+        m_Credits += tTakenWin;
   
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (tTakenWin > 0 && m_Credits > 0)
         {
             Debug.LogError("win amount = " + m_WinSum + " || GetBet()=  " + GetBet());
             if (m_WinSum >= (GetBet() * 200))
@@ -823,10 +838,10 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
                 StartCoroutine(win_animation.instance.onshowinninganimation());
             }
 
-            StartCoroutine(sethistory_and_win(m_WinSum.ToString(), 2));
+            StartCoroutine(sethistory_and_win(tTakenWin.ToString(), 2));
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
-            AddTournamentsScore(m_WinSum);
+            AddTournamentsScore(tTakenWin);
             SetTournamentsWin(m_WinSum);
             SavePlayerStates();
         }
@@ -846,7 +861,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         int tCheckCredits = (int)m_Credits + m_WinSum;
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * (int)m_ActivePayLinesCount <= tCheckCredits)
+            if (i == 0 || GetBetByIndex(i) * (int)m_ActivePayLinesCount <= tCheckCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1045,6 +1060,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         m_IsWonEffectEnabled = false;
         m_WonLines.Clear();
         m_WinSum = 0;
+        m_CreditedWinSum = 0;
         for (int j = 0; j < m_ActivePayLinesCount; j++)
         {
             List<int> tIconIndexs = new List<int>();
@@ -1095,7 +1111,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
                 tIconIndexs.Add(Index);
                 tSymbols.Add(tSymbol);
-                if (tIconType == ESymbolTypeFlamingFruit.ST_WILD && tStepIconType == ESymbolTypeFlamingFruit.ST_WILD)
+                if (tWilidIconIndexs.Count == i && tStepIconType == ESymbolTypeFlamingFruit.ST_WILD)
                 {
                     tWilidIconIndexs.Add(Index);
                     tWildSymbols.Add(tSymbol);
