@@ -216,6 +216,9 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 		BetLineText.text = GetBet().ToString();
 
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive) {
+			CheckCredits();
+		}
 
 		m_WonLines = new List<CWonLineFruitsAndStars>();
 		m_IsAutoSpin = false;
@@ -454,7 +457,9 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
             // plus the reels still to stop could reach 3. For example, with 5 reels, reel 2
             // stopping with 1 scatter gives 1 + 5 - 2 - 1 = 3. Scatters is indexed by count - 1,
             // so it needs an entry for every reachable count.
-            AudioClip clip = (isContainsScatter && ((m_ScatterCount + reelsCount - _ReelIndex - 1) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
+            bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int reelsLeft = isRightToLeft ? _ReelIndex : reelsCount - 1 - _ReelIndex;
+            AudioClip clip = (isContainsScatter && ((m_ScatterCount + reelsLeft) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
 
             m_Audio.PlayOneShot(clip);
 
@@ -462,15 +467,15 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 			// ScatterSpinTime/2 longer than the one before: 1.5, 2.25, 3.0 seconds with the
 			// defaults. m_CanContinueSpin limits this to once per spin, and StopSpin clears it so
 			// a manual stop skips the extension.
-			if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1) {
+			if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0) {
                 StartCoroutine(DelayAction(clip.length, () => { 
                     m_Audio.Stop();
                     m_Audio.PlayOneShot(ReelSpinBonus);
                 }));
 
                 float spinTime = ScatterSpinTime;
-				for (int i = _ReelIndex; i < reelsCount - 1; i++) {
-					m_Reels[i+1].СontinueSpin(spinTime, ScatterSpinSpeed);
+				for (int i = 1; i <= reelsLeft; i++) {
+					m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
 					spinTime += ScatterSpinTime / 2f;
 				}
 				m_CanContinueSpin = false;
@@ -541,6 +546,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 			return;
 		}
@@ -551,6 +557,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 			m_WinSum *= 2;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskWon);
 		}
 	}
@@ -698,13 +705,12 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 	}
 
 	/// <summary>
-	/// The win is cleared only when it is positive and the credits stay positive. CheckCredits runs
-	/// in either case.
+	/// The win is cleared only when it is positive. CheckCredits runs in either case.
 	/// </summary>
 	private void TakeWin() {
 		m_IsWonEffectEnabled = false; m_WonLinesIndex = 0; HideAllWonEffects();
 		m_Credits += m_WinSum;
-		if (m_WinSum > 0 && m_Credits > 0) {
+		if (m_WinSum > 0) {
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
 			AddTournamentsScore(m_WinSum);
@@ -730,7 +736,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 		bool isAvailableBet = false;
 		int maxBet = m_Credits + m_WinSum;
 		for (int i = m_BetLineIndex; i >= 0; i--) {
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= maxBet) {
+			if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= maxBet) {
 				m_BetLineIndex = i;
 				break;
 			}
@@ -943,8 +949,8 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 				wonSymbols.Add(symbol);
 
 				// Tracks a run of consecutive wilds from the start of the line. Any non-wild cell
-				// empties it, so a line reading W W A ends with no wild run.
-				if (winSymbolType == ESymbolTypeFruitsAndStars.ST_WILD && currntSymbolType == ESymbolTypeFruitsAndStars.ST_WILD) {
+				// empties it for good, so a line reading W W A ends with no wild run.
+				if (wildWonIndexes.Count == cellIndex && currntSymbolType == ESymbolTypeFruitsAndStars.ST_WILD) {
 					wildWonIndexes.Add(coordIndex);
 					wildWonSymbols.Add(symbol);
 				}
