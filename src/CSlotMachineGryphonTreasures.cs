@@ -238,6 +238,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel( false );
             }
         }
 
@@ -261,6 +262,10 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
         BetLineText.text = (GetBet()).ToString();
 
         UpdateBetLineControls();
+        if( !m_IsBonusGameActive )
+        {
+            CheckCredits();
+        }
 
         // Created after a resumed bonus spin may already have called HideAllWonEffects, which is
         // why that method checks m_WonLines for null.
@@ -592,7 +597,9 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                 // Plays a scatter-anticipation clip only if this reel shows a scatter and the
                 // scatters so far plus the reels still to stop could reach 3. For example, 2
                 // scatters on reel 2 of 5: 2 + 5 - 2 - 1 = 4.
-                if( ( _IsNextScatter ) && ( m_ScatterCount + _ReelCount - _ReelIndex - 1 >= 3 ) )
+                bool _IsRightToLeft = ( CheckType == ECheckPayLinesType.CPT_RightToLeft );
+                int _ReelsLeft = ( _IsRightToLeft ? _ReelIndex : _ReelCount - _ReelIndex - 1 );
+                if( ( _IsNextScatter ) && ( m_ScatterCount + _ReelsLeft >= 3 ) )
                 {
                     // Indexed by the running scatter count, which is at least 1 here, so Scatters
                     // needs an entry for every count that can occur.
@@ -601,10 +608,10 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                     
                 m_Audio.PlayOneShot( _Clip );
 
-                // After two scatters, every later reel spins longer to build suspense. This
+                // After two scatters, every reel still to stop spins longer to build suspense. This
                 // happens once per spin, and never after a manual stop, because both paths clear
                 // m_CanContinueSpin.
-                if( ( ( m_CanContinueSpin ) && ( m_ScatterCount >= 2 ) && ( _ReelIndex < _ReelCount - 1 ) ) )
+                if( ( ( m_CanContinueSpin ) && ( m_ScatterCount >= 2 ) && ( _ReelsLeft > 0 ) ) )
                 {
                     StartCoroutine( DelayAction( _Clip.length, () =>
                     {
@@ -616,9 +623,9 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
                     // Each later reel gets half a ScatterSpinTime more than the one before: 1.5,
                     // 2.25, 3.0 s with the defaults.
-                    for( int _Index = _ReelIndex; _Index < _ReelCount - 1; _Index++ )
+                    for( int _Index = 1; _Index <= _ReelsLeft; _Index++ )
                     {
-                        m_Reels[ _Index + 1 ].СontinueSpin( _Timer, ScatterSpinSpeed );
+                        m_Reels[ _IsRightToLeft ? _ReelIndex - _Index : _ReelIndex + _Index ].СontinueSpin( _Timer, ScatterSpinSpeed );
                         _Timer += ScatterSpinTime / 2;
                     }
 
@@ -720,6 +727,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin( m_WinSum );
+            SavePlayerStates();
             m_Audio.PlayOneShot( RiskLost );
         }
         else
@@ -732,6 +740,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin( m_WinSum );
+                SavePlayerStates();
                 m_Audio.PlayOneShot( RiskWon );
             }
         }
@@ -955,7 +964,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
         m_Credits += m_WinSum;
 
-        if( m_WinSum > 0 && m_Credits > 0 )
+        if( m_WinSum > 0 )
         {
             m_Audio.PlayOneShot( TakeWon );
             CreditsText.text = m_Credits.ToString();
@@ -988,7 +997,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
         for( int _Index = m_BetLineIndex; _Index >= 0; _Index-- )
         {
-            if( GetBetByIndex( _Index ) * m_ActivePayLinesCount <= _TotalCredits )
+            if( GetBetByIndex( _Index ) * m_ActivePayLinesCount <= _TotalCredits || _Index == 0 )
             {
                 m_BetLineIndex = _Index;
                 break;
@@ -1265,10 +1274,10 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 				_SymbolIndexes.Add( _CellIndex );
 				_Symbols.Add( _Symbol );
 
-				// A wild is added to the wild run only when the symbol before it was also wild;
-				// any other pair empties the list. So the list holds the whole run only if it
+				// A wild is added to the wild run only when every symbol before it was also wild;
+				// any other symbol empties the list. So the list holds the whole run only if it
 				// contains no non-wild.
-				if( ( _FirstSymbolType == ESymbolTypeGryphonTreasures.ST_WILD ) && ( _SymbolType == ESymbolTypeGryphonTreasures.ST_WILD ) )
+				if( ( _WildSymbolIndexes.Count == _Index1 ) && ( _SymbolType == ESymbolTypeGryphonTreasures.ST_WILD ) )
 				{
 					_WildSymbolIndexes.Add( _CellIndex );
 					_WildSymbols.Add( _Symbol );
@@ -1279,7 +1288,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 					_WildSymbols.Clear( );
 				}
 
-				// From here on this holds the previous symbol's type, for the wild-run test above.
+				// From here on this holds the previous symbol's type.
 				_FirstSymbolType = _SymbolType;
             }
 
