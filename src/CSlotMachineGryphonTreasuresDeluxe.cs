@@ -200,6 +200,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -222,6 +223,10 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineGryphonTreasuresDeluxe>();
         m_IsAutoSpin = false;
@@ -532,19 +537,21 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
             }
 
             // The scatter clip plays only if this reel shows a scatter and three scatters are
-            // still reachable: the scatters counted so far plus one for each reel with a higher
-            // index. Otherwise the plain stop clip plays. Example with five reels: one scatter so
+            // still reachable: the scatters counted so far plus one for each reel still to stop.
+            // Otherwise the plain stop clip plays. Example with five reels: one scatter so
             // far and reel 2 stopping gives 1 + 5 - 2 - 1 = 3, so Scatters[0] plays. The clip
             // index follows the running scatter count, so Scatters needs an entry for every
             // scatter that can land.
-            AudioClip audioClip = (HasScatterInReel && (m_ScatterCount + ReelsCount - _ReelIndex - 1) >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop);
+            bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int reelsLeft = isRightToLeft ? _ReelIndex : ReelsCount - 1 - _ReelIndex;
+            AudioClip audioClip = (HasScatterInReel && (m_ScatterCount + reelsLeft) >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop);
             m_Audio.PlayOneShot(audioClip);
 
-            // Once two scatters have landed on a spin the player did not stop, every reel with a
-            // higher index keeps spinning longer. Each one runs ScatterSpinTime / 2 longer than
+            // Once two scatters have landed on a spin the player did not stop, every reel still
+            // to stop keeps spinning longer. Each one runs ScatterSpinTime / 2 longer than
             // the one before, so 1.5 s, 2.25 s and 3.0 s with the default 1.5. Clearing
             // m_CanContinueSpin afterwards means this happens at most once per spin.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 // The extended-spin sound starts only after the clip just played has had its full
                 // length.
@@ -556,9 +563,9 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
                 float delay = ScatterSpinTime;
 
-                for (int i = _ReelIndex; i < ReelsCount - 1; i++)
+                for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(delay, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(delay, ScatterSpinSpeed);
                     delay += ScatterSpinTime / 2f;
                 }
 
@@ -647,6 +654,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -662,6 +670,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -860,7 +869,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
         // only when there was a win.
         m_Credits += m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -893,7 +902,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= checkSum)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= checkSum || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1134,10 +1143,10 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
                 cellsSlotIndexList.Add(jj);
                 symbolsList.Add(symbol2);
 
-                // Two wilds in a row add the second one to the wild run, and any other pair of
-                // neighbours empties it. The wild payout therefore only sees the run of wilds that
-                // ends at the last matched cell.
-                if (type == ESymbolTypeGryphonTreasuresDeluxe.ST_WILD && type2 == ESymbolTypeGryphonTreasuresDeluxe.ST_WILD)
+                // A wild joins the wild run only while every cell before it is a wild, and any
+                // other cell empties it. The wild payout therefore only sees a run of wilds from
+                // the line's start.
+                if (wildCellsSlotIndexList.Count == j && type2 == ESymbolTypeGryphonTreasuresDeluxe.ST_WILD)
                 {
                     wildCellsSlotIndexList.Add(jj);
                     wildSymbolsList.Add(symbol2);
