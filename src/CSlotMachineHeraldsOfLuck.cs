@@ -307,6 +307,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -331,6 +332,10 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineHeraldsOfLuck>();
 
@@ -595,7 +600,9 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             // could bring the total to 3. Example with 5 reels: one scatter on reel index 1 gives
             // 1 + 5 - 1 - 1 = 4, so Scatters[0] plays. Scatters needs an entry for every count
             // that can reach here.
-            if (!isContinueSpin || m_ScatterCount + reelsCount - _ReelIndex - 1 < 3)
+            bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int reelsLeft = isRightToLeft ? _ReelIndex : reelsCount - 1 - _ReelIndex;
+            if (!isContinueSpin || m_ScatterCount + reelsLeft < 3)
             {
                 clip = ReelStop;
             }
@@ -608,11 +615,11 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
 
             if (m_CanContinueSpin)
             {
-                // Once two scatters have landed, every later reel spins on, each stopping half a
-                // ScatterSpinTime after the previous one. Example with ScatterSpinTime 1.5 and
-                // this being reel 1: reels 2, 3 and 4 get 1.5, 2.25 and 3.0. Clearing
+                // Once two scatters have landed, every reel still to stop spins on, each stopping
+                // half a ScatterSpinTime after the previous one. Example with ScatterSpinTime 1.5
+                // and this being reel 1: reels 2, 3 and 4 get 1.5, 2.25 and 3.0. Clearing
                 // m_CanContinueSpin limits this to once per spin, and StopSpin clears it too.
-                if (m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+                if (m_ScatterCount >= 2 && reelsLeft > 0)
                 {
                     // The bonus spin loop starts only after the scatter clip has finished, so the
                     // two sounds don't overlap.
@@ -623,9 +630,9 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
                     }));
 
                     float time = ScatterSpinTime;
-                    for (int i = _ReelIndex; i < reelsCount - 1; i++)
+                    for (int i = 1; i <= reelsLeft; i++)
                     {
-                        m_Reels[i + 1].СontinueSpin(time, ScatterSpinSpeed);
+                        m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(time, ScatterSpinSpeed);
                         time += ScatterSpinTime / 2;
                     }
 
@@ -711,6 +718,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
             m_Audio.PlayOneShot(RiskLost);
+            SavePlayerStates();
         }
         else
         {
@@ -724,6 +732,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
                 m_Audio.PlayOneShot(RiskWon);
+                SavePlayerStates();
             }
         }
     }
@@ -919,7 +928,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
         // Added unconditionally. A zero win changes nothing, and the credit and tournament checks
         // below still run.
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -954,7 +963,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
         // even one line at the chosen bet exceeds the credits, the game is over.
         for (int i = m_BetLineIndex; i >= 0; --i)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= curCredits)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= curCredits || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1230,7 +1239,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
                 leftWonSymbols.Add(nextSymbol);
 
                 // Работа с вайлд символами
-                if (symbolType == ESymbolTypeHeraldsOfLuck.ST_WILD &&
+                if (rightWonIndices.Count == j &&
                     nextSymbolType == ESymbolTypeHeraldsOfLuck.ST_WILD)
                 {
                     rightWonIndices.Add(curReelIndex);
