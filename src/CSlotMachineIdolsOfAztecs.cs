@@ -265,6 +265,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
             else 
             { 
                 m_IsBonusGameActive = false; 
+                SetCurrentReel(false);
             }
 
         }
@@ -288,6 +289,10 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineIdolsOfAztecs>();
         m_IsAutoSpin = false;
@@ -609,7 +614,9 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
             // The scatter sound plays only while three scatters are still possible: scatters so
             // far plus reels still to stop. With 5 reels, a first scatter on reel 2 gives 1 + 2 =
             // 3, so Scatters[0] plays. Scatters needs an entry for each possible count.
-            if (containsScatter && (m_ScatterCount + (reelsCount - _ReelIndex - 1) >= 3))
+            bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int reelsLeft = isRightToLeft ? _ReelIndex : reelsCount - 1 - _ReelIndex;
+            if (containsScatter && (m_ScatterCount + reelsLeft >= 3))
                 clip = Scatters[m_ScatterCount - 1];
 
             m_Audio.PlayOneShot(clip);
@@ -617,7 +624,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
             // Once two scatters have landed, the remaining reels keep spinning with staggered
             // stops. With ScatterSpinTime = 1.5 they run 1.5, 2.25 and 3.0 s. This happens at most
             // once per spin because m_CanContinueSpin is cleared.
-            if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < reelsCount - 1))
+            if (m_CanContinueSpin && (m_ScatterCount >= 2) && (reelsLeft > 0))
             {
                 // The bonus spin sound waits for the scatter or stop clip to finish.
                 StartCoroutine(DelayAction(clip.length, () =>
@@ -627,9 +634,9 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
                 }));
 
                 float time = ScatterSpinTime;
-                for (int i = _ReelIndex; i < reelsCount-1;i++)
+                for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(time, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(time, ScatterSpinSpeed);
                     time += ScatterSpinTime / 2;
                  }
                 m_CanContinueSpin = false;
@@ -716,6 +723,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -731,6 +739,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -931,7 +940,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
         // Credits are added even when nothing is pending. Sound, labels, tournament score and the
         // save run only for a positive win.
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -961,10 +970,10 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
 
         // First step down to the highest bet that fits at the current line count. With credits 15,
         // 10 lines and bets {1, 2, 5}, starting at index 2: 50 and 20 fail, 10 fits, so index 0 is
-        // chosen. If no bet fits, the index stays as it was.
+        // chosen. If no bet fits, the lowest index 0 is chosen.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= credits)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= credits || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1223,8 +1232,9 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
                 symbolIndexes.Add(cellIndexX);
                 symbols.Add(newSymbol);
 
-                // The wild list grows only while wilds follow wilds. Any other symbol clears it.
-                if (lastType == ESymbolTypeIdolsOfAztecs.ST_WILD && newType == ESymbolTypeIdolsOfAztecs.ST_WILD)
+                // The wild list grows only while every symbol so far is a wild. Any other symbol
+                // clears it.
+                if (wildSymbolIndexes.Count == i && newType == ESymbolTypeIdolsOfAztecs.ST_WILD)
                 {
                     wildSymbolIndexes.Add(cellIndexX);
                     wildSymbols.Add(newSymbol);
