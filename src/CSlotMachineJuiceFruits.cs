@@ -246,6 +246,10 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
         BetLineText.text = GetBet().ToString();
 
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineJuiceFruits>();
 
@@ -507,21 +511,22 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
             // The scatter sound plays only if the scatters counted so far plus the reels still to
             // stop could reach 3. Example with 5 reels: reel index 2 stops with 1 scatter counted,
             // and 1 + 2 = 3 selects Scatters[0]. The list is indexed by scatter count minus one.
-            AudioClip audio = hasScatter && m_ScatterCount + reelsCount - _ReelIndex - 1 >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+            int reelsLeft = CheckType == ECheckPayLinesType.CPT_LeftToRight ? reelsCount - _ReelIndex - 1 : _ReelIndex;
+            AudioClip audio = hasScatter && m_ScatterCount + reelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(audio);
 
-            // Once two scatters are visible and reels remain, every later reel is extended once.
-            // The extensions are staggered by half of ScatterSpinTime: 1.5, 2.25, 3.0 s. Clearing
-            // m_CanContinueSpin limits this to one extension per spin.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+            // Once two scatters are visible and reels remain, every reel still to stop is extended
+            // once. The extensions are staggered by half of ScatterSpinTime: 1.5, 2.25, 3.0 s.
+            // Clearing m_CanContinueSpin limits this to one extension per spin.
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 // The bonus spin loop replaces the stop clip only after that clip has played out.
                 StartCoroutine(DelayAction(audio.length, () => { m_Audio.Stop(); m_Audio.PlayOneShot(ReelSpinBonus); }));
 
                 float time = ScatterSpinTime;
-                for (int i = _ReelIndex; i < reelsCount - 1; i++)
+                for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(time, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(time, ScatterSpinSpeed);
                     time += ScatterSpinTime / 2;
                 }
 
@@ -597,6 +602,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin((int)m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -613,6 +619,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin((int)m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -812,7 +819,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
         HideAllWonEffects();
 
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -847,7 +854,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
         int credits = (int)m_Credits + (int)m_WinSum;
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= credits)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= credits || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1103,9 +1110,9 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
                 checkedCells.Add(cellIndex);
                 checkedSymbols.Add(symbol);
 
-                // Any non-wild cell empties the wild run, so it is non-empty only when the checked
-                // cells end on consecutive wilds.
-                if (prevSymbolType == ESymbolTypeJuiceFruits.ST_WILD && symbolType == ESymbolTypeJuiceFruits.ST_WILD)
+                // Any non-wild cell empties the wild run for good, so it is non-empty only when
+                // every checked cell is a wild.
+                if (wildCheckedCells.Count == j && symbolType == ESymbolTypeJuiceFruits.ST_WILD)
                 {
                     wildCheckedCells.Add(cellIndex);
                     wildCheckedSymbols.Add(symbol);
