@@ -242,6 +242,10 @@ public class CSlotMachineKefa : CSlotMachineBase
         BetLineText.text = GetBet().ToString();
 
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineKefa>();
 
@@ -549,13 +553,14 @@ public class CSlotMachineKefa : CSlotMachineBase
             }
 
             AudioClip _Clip = ReelStop;
+            int _ReelsLeft = CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex : _ReelsCount - _ReelIndex - 1;
 
 			if (_IsHasScatter)
             {
                 // The scatter sound plays only if three scatters are still reachable, counting one
                 // per reel not yet stopped. With 5 reels, reel 2 stopping with the first scatter
                 // gives 1 + 2 = 3, so Scatters[0] plays.
-                if (m_ScatterCount + _ReelsCount - _ReelIndex - 1 >= 3)
+                if (m_ScatterCount + _ReelsLeft >= 3)
                 {
 					// Scatters is indexed by scatter count minus one, so it needs an entry for
 					// every count that can occur.
@@ -565,10 +570,10 @@ public class CSlotMachineKefa : CSlotMachineBase
 
 			m_Audio.PlayOneShot(_Clip);
 
-            // On two scatters, with reels still to stop and no manual stop, the later reels spin
-            // on. Each one runs ScatterSpinTime / 2 longer than the one before: 1.5, 2.25, 3.0 s.
+            // On two scatters, with reels still to stop and no manual stop, those reels spin on.
+            // Each one runs ScatterSpinTime / 2 longer than the one before: 1.5, 2.25, 3.0 s.
             // Clearing m_CanContinueSpin limits this to once per spin.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < _ReelsCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelsLeft > 0)
             {
                 // The bonus spin loop starts only after the stop clip has finished.
                 StartCoroutine(DelayAction(_Clip.length,
@@ -579,9 +584,9 @@ public class CSlotMachineKefa : CSlotMachineBase
 
                 float _SpinTime = ScatterSpinTime;
 
-                for (int i = _ReelIndex; i < _ReelsCount - 1; i++)
+                for (int i = 1; i <= _ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_SpinTime, ScatterSpinSpeed);
 
                     _SpinTime += ScatterSpinTime / 2.0f;
                 }
@@ -677,6 +682,7 @@ public class CSlotMachineKefa : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             
             m_Audio.PlayOneShot(RiskLost);            
         }
@@ -693,6 +699,7 @@ public class CSlotMachineKefa : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -920,7 +927,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
         m_Credits += m_WinSum;
         // Sound, display, tournament score and saving happen only when there was a win.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -954,7 +961,7 @@ public class CSlotMachineKefa : CSlotMachineBase
         // index 1 (20).
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= _Credits)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= _Credits || i == 0)
             {
                 m_BetLineIndex = i; 
                 break;
@@ -1242,7 +1249,7 @@ public class CSlotMachineKefa : CSlotMachineBase
                 // _WildIndices survives only while every symbol of the run so far is wild. The
                 // first non-wild clears it, and nothing is added after that, so _WildCount is
                 // non-zero only for an all-wild run.
-                if (_CurrentSymbolType == ESymbolTypeKefa.ST_WILD && _SymbolType == ESymbolTypeKefa.ST_WILD)
+                if (_WildIndices.Count == j && _SymbolType == ESymbolTypeKefa.ST_WILD)
                 {
                     _WildIndices.Add(_Index);
                     _WildSymbols.Add(_Symbol);
