@@ -232,6 +232,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
                 // Пустая бонусная сессия
             }
         }
@@ -258,6 +259,10 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineLuckyCoin>();
         m_IsAutoSpin = false;
@@ -684,7 +689,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         m_Credits += m_WinSum;
         // Credits were already increased above. The sound, score and zeroing of the win follow
         // only for a positive win.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -720,8 +725,8 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         {
             // Picks the highest bet index at or below the current one that covers all active
             // lines. Example: credits 25, bets 1, 5, 10, index 2 and 5 lines: 50 > 25 but 25 <=
-            // 25, so index 1. If no index fits, the index stays as it was.
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= money)
+            // 25, so index 1. If no index fits, the lowest index 0 is taken.
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= money || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1074,11 +1079,11 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
                 firstWonSymbolList.Add(calculatedSymbol);
 
                 // Для второго эффекта, если подряд идущих символов много, то это является только дополнительным эффектом.
-                // Текущий символ WILD и следующий еще будет WILD то добавляем
-                if (firstSymbolType == ESymbolTypeLuckyCoin.ST_WILD && calculatedSymbolType == ESymbolTypeLuckyCoin.ST_WILD)
+                // Все символы до текущего WILD и текущий тоже WILD, то добавляем
+                if (secondWonIndexList.Count == j && calculatedSymbolType == ESymbolTypeLuckyCoin.ST_WILD)
                 {                    
-                    // This list collects neighbouring WILDs for a separate WILD-only payout.
-                    // Accepting any symbol that does not continue a WILD-WILD pair clears it.
+                    // This list collects the WILDs from the line's start for a separate WILD-only
+                    // payout. Accepting any symbol that is not a WILD clears it for good.
                     secondWonIndexList.Add(checkIndex);
                     secondWonSymbolList.Add(calculatedSymbol);
                 }
@@ -1572,12 +1577,13 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
             // still reachable, counting scatters so far plus reels still to land. With 5 reels,
             // reel 1 landing and 1 scatter counted: 1 + 5 - 1 - 1 = 4 >= 3. The clip index is the
             // scatter count minus one, so Scatters needs a clip for every count that can occur.
-            AudioClip soundEffect = isScatter && m_ScatterCount + reelsCount - _ReelIndex - 1 >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+            int reelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : reelsCount - _ReelIndex - 1;
+            AudioClip soundEffect = isScatter && m_ScatterCount + reelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(soundEffect);
 
             // After the second scatter, the remaining reels are slowed once per spin.
             // m_CanContinueSpin is cleared here and by StopSpin, so a forced stop prevents this.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 StartCoroutine(DelayAction(soundEffect.length, () =>
                 {
@@ -1588,9 +1594,9 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
 
                 // Замедляем вращение остальных барабанов
                 float deltaTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < reelsCount - 1; ++i)
+                for (int i = 1; i <= reelsLeft; ++i)
                 {
-                    m_Reels[i + 1].СontinueSpin(deltaTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(deltaTime, ScatterSpinSpeed);
                     // Each further reel spins half a ScatterSpinTime longer than the one before:
                     // with 1.5 s the next reels get 1.5, 2.25 and 3.0 s.
                     deltaTime += ScatterSpinTime / 2f;
@@ -1691,6 +1697,8 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
