@@ -266,6 +266,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -289,6 +290,10 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (m_IsBonusGameActive == false)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineLuckyLadysCharm>();
 
@@ -640,13 +645,14 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
             // The rising scatter clip plays only if this reel shows a scatter and 3 scatters are
             // still possible with the reels left. Example: second of five reels, first scatter
             // counted: 1 + 3 ≥ 3, so Scatters[0] plays.
-            AudioClip _AudioClip = (IsScatterReel == true && (m_ScatterCount + (ReelCount - _ReelIndex - 1) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
+            int _ReelsLeft = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? (ReelCount - _ReelIndex - 1) : _ReelIndex;
+            AudioClip _AudioClip = (IsScatterReel == true && (m_ScatterCount + _ReelsLeft >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(_AudioClip);
 
-            // After two scatters every later reel spins longer, once per spin. Extra times grow by
-            // half a step: 1.5 s, 2.25 s, 3.0 s with ScatterSpinTime 1.5. The bonus spin sound
-            // starts after the current clip ends.
-            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < (ReelCount - 1))
+            // After two scatters every reel still to stop spins longer, once per spin. Extra times
+            // grow by half a step: 1.5 s, 2.25 s, 3.0 s with ScatterSpinTime 1.5. The bonus spin
+            // sound starts after the current clip ends.
+            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelsLeft > 0)
             {
                 StartCoroutine(DelayAction(_AudioClip.length, () =>
                 {
@@ -656,9 +662,9 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
                 }));
 
                 float _SpinTime = ScatterSpinTime;
-                for (int _Index = _ReelIndex; _Index < ReelCount - 1; _Index++)
+                for (int _Index = 1; _Index <= _ReelsLeft; _Index++)
                 {
-                    m_Reels[_Index + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + _Index : _ReelIndex - _Index].СontinueSpin(_SpinTime, ScatterSpinSpeed);
                     _SpinTime += ScatterSpinTime / 2;
                 }
 
@@ -749,6 +755,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
             WinText.text = m_WinSum.ToString();
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -763,6 +770,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
                 WinText.text = m_WinSum.ToString();
 
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -987,7 +995,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
         // after this line so that a winning spin cannot end the game.
         m_Credits += m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -1023,7 +1031,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 
         for (int _Index = m_BetLineIndex; _Index >= 0; _Index--)
         {
-            if (GetBetByIndex(_Index) * m_ActivePayLinesCount <= CreditsAndWinSum)
+            if (_Index == 0 || GetBetByIndex(_Index) * m_ActivePayLinesCount <= CreditsAndWinSum)
             {
                 m_BetLineIndex = _Index;
                 break;
@@ -1309,7 +1317,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
 
                 // The wild list grows only through unbroken wilds from the first cell. Any
                 // non-wild clears it, so it is non-empty only when every counted cell is a wild.
-                if (_FirstSymbolType == ESymbolTypeLuckyLadysCharm.ST_WILD && _SymbolType == ESymbolTypeLuckyLadysCharm.ST_WILD)
+                if (_WildSymbolList.Count == _PayLineCellIndex && _SymbolType == ESymbolTypeLuckyLadysCharm.ST_WILD)
                 {
                     _WildSymbolList.Add(_Index2);
                     _WildSymbolsList.Add(_CellSymbol);
