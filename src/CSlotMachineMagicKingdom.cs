@@ -220,6 +220,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 		
@@ -242,6 +243,10 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		BetText.text					 = (GetBet() * m_ActivePayLinesCount).ToString();
 		BetLineText.text				 = GetBet().ToString();
 		UpdateBetLineControls();
+		if(!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 		
 		m_WonLines					=  new List<CWonLineMagicKingdom>();
 		m_IsAutoSpin					=  false;
@@ -537,23 +542,24 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 				// holding the first scatter, so 1 + 5 - 2 - 1 = 3, which is not below 3, and
 				// Scatters[0] plays. The clip index is m_ScatterCount - 1, so Scatters needs an
 				// entry for every possible scatter count.
-				AudioClip ReelStopSound = HasScatter == false || (m_ScatterCount + ReelCount - _ReelIndex - 1) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
+				int ReelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : ReelCount - _ReelIndex - 1;
+				AudioClip ReelStopSound = HasScatter == false || (m_ScatterCount + ReelsLeft) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
 				m_Audio.PlayOneShot(ReelStopSound);
 				
 				// Once two scatters are down, every reel after this one gets extra spin time, and
 				// this happens only once per spin. Clearing m_CanContinueSpin stops later reels
 				// from extending it again, and StopSpin clears it so a manual stop is not
 				// extended.
-				if(m_CanContinueSpin && m_ScatterCount >=2 && _ReelIndex < ReelCount - 1)
+				if(m_CanContinueSpin && m_ScatterCount >=2 && ReelsLeft > 0)
 				{
 					StartCoroutine(DelayAction(ReelStopSound.length, () => { m_Audio.Stop(); m_Audio.PlayOneShot(ReelSpinBonus); }));
 					
 					// Each later reel runs another half ScatterSpinTime longer. With 1.5 s the
 					// next reels continue for 1.5, 2.25 and 3.0 s, so they stop one after another.
 					float SpinContinueTime = ScatterSpinTime;
-					for(int i = _ReelIndex; i < ReelCount - 1; ++i)
+					for(int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[i + 1].СontinueSpin(SpinContinueTime, ScatterSpinSpeed);
+						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinContinueTime, ScatterSpinSpeed);
 						SpinContinueTime += ScatterSpinTime/2.0f;
 					}
 					
@@ -625,6 +631,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -639,6 +646,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -832,7 +840,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		
 		// Credits always receive the win. Sound, display, tournament score and saving follow only
 		// for a positive win.
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text						 = m_Credits.ToString();
@@ -860,10 +868,10 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		int Credits = m_Credits + m_WinSum;
 		// First the bet index is lowered until bet * lines fits, then the line count is lowered.
 		// Example: credits 50, 20 lines, bets {1, 5, 10} at index 2 ends at index 0 with 20 lines
-		// (1 * 20 = 20). If no bet index fits, the index stays unchanged.
+		// (1 * 20 = 20). If no bet index fits, the lowest index 0 is taken.
 		for(int i = m_BetLineIndex; i >= 0; --i)
 		{
-			if(GetBetByIndex(i) * m_ActivePayLinesCount <= Credits)
+			if(i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= Credits)
 			{
 				m_BetLineIndex							 = i;
 				break;
@@ -1130,10 +1138,10 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 				SymbolIndexes.Add(Index);
 				Symbols.Add(CurrentItem);
 				
-				// The wild-run list grows only while both the previous and the current symbol are
-				// wild. Any other pair empties it, so it is non-empty only when the counted line
-				// ends in consecutive wilds.
-				if(PrevSymbolType == ESymbolTypeMagicKingdom.ST_WILD && CurrentSymbolType == ESymbolTypeMagicKingdom.ST_WILD)
+				// The wild-run list grows only while every symbol so far and the current one are
+				// wild. Any other symbol empties it for good, so it is non-empty only when the
+				// counted line is all wilds.
+				if(DefaultScatterIndexes.Count == j && CurrentSymbolType == ESymbolTypeMagicKingdom.ST_WILD)
 				{
 					DefaultScatterIndexes.Add(Index);
 					DefaultScatters.Add(CurrentItem);
