@@ -198,6 +198,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -221,6 +222,10 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
         BetText.text = (GetBet()* m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if(!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
         m_WonLines = new List<CWonLinePharaohsGold>();
         m_IsAutoSpin = false;
         m_ScatterCount = 0;
@@ -540,11 +545,12 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
             }
 
             AudioClip _ReelAudioClip = ReelStop;
+            int _ReelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : _ReelsCount - _ReelIndex - 1;
 
             // Plays a scatter clip only while 3 scatters are still reachable, that is, if every
             // remaining reel landed one. For example, with 5 reels, 1 scatter on reel 2 gives 1 +
             // 5 - 2 - 1 = 3. Scatters needs an entry for each possible count.
-            if(_IsAnySymbolScatter && m_ScatterCount + _ReelsCount - _ReelIndex - 1 >= 3)
+            if(_IsAnySymbolScatter && m_ScatterCount + _ReelsLeft >= 3)
             {
                 _ReelAudioClip = Scatters[m_ScatterCount - 1];
             }
@@ -553,7 +559,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
             // Two scatters with reels still spinning extend those reels once per spin. StopSpin
             // clears m_CanContinueSpin, so a manual stop prevents the extension.
-            if(m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < _ReelsCount - 1)
+            if(m_CanContinueSpin && m_ScatterCount >= 2 && _ReelsLeft > 0)
             {
                 // The bonus spin sound replaces the reel-stop clip only after that clip has
                 // finished.
@@ -567,9 +573,9 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
                 // Each remaining reel stops later than the one before. With ScatterSpinTime 1.5
                 // the delays are 1.5, 2.25, 3.0 and so on.
-                for(int i = _ReelIndex; i < _ReelsCount - 1; i++)
+                for(int i = 1; i <= _ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(_Delay, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_Delay, ScatterSpinSpeed);
                     _Delay += ScatterSpinTime / 2;
                 }
             
@@ -654,6 +660,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin((int)m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -667,6 +674,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
                 m_WinSum = m_WinSum * 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin((int)m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -864,8 +872,8 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
         m_Credits += (int)m_WinSum;
 
-        // Win, score and save are updated only when something was won and credits stay positive.
-        if(m_WinSum > 0 && m_Credits > 0)
+        // Win, score and save are updated only when something was won.
+        if(m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -899,7 +907,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
         for(int _BetIndex = m_BetLineIndex; _BetIndex >= 0; _BetIndex--)
         {
-            if(GetBetByIndex(_BetIndex)* m_ActivePayLinesCount <= _TmpMoney)
+            if(_BetIndex == 0 || GetBetByIndex(_BetIndex)* m_ActivePayLinesCount <= _TmpMoney)
             {
                 m_BetLineIndex = _BetIndex;
                 break;
@@ -1167,10 +1175,9 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
                 _WonSymbols.Add(_NextSymbol);
                 _WonSymbolIndexs.Add(_CheckIndex);
 
-                // _FirstSymbolTitleIndex holds the previous cell's type here, so the wild run
-                // grows only while wilds are consecutive from the start. The first non-wild
-                // empties it for good.
-                if(_FirstSymbolTitleIndex == ESymbolTypePharaohsGold.ST_WILD && _NextSymbolTitleIndex == ESymbolTypePharaohsGold.ST_WILD)
+                // The wild run grows only while every cell so far is wild, so it holds the wilds
+                // consecutive from the start. The first non-wild empties it for good.
+                if(_WildCardsWonSymbols.Count == _LineIndex && _NextSymbolTitleIndex == ESymbolTypePharaohsGold.ST_WILD)
                 {
                     _WildCardsWonSymbols.Add(_NextSymbol);
                     _WildCardsWonSymbolIndexs.Add(_CheckIndex);
