@@ -220,6 +220,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
                 StartSpin();
             } else {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -237,6 +238,9 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive) {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLinePharaohsGold3>();
         m_IsAutoSpin = false;
@@ -562,21 +566,22 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
         // 2, so ReelStop plays. 2 scatters seen and reel 1 stopped gives 5, so Scatters[1] plays.
         // m_ScatterCount counts every scatter cell that has landed, so Scatters needs an entry for
         // each possible count.
-        AudioClip ReelSoundClip = (!IsScatter || m_ScatterCount + ReelsCount - _ReelIndex - 1 < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
+        int ReelsLeft = (int)CheckType == 0 ? ReelsCount - _ReelIndex - 1 : _ReelIndex;
+        AudioClip ReelSoundClip = (!IsScatter || m_ScatterCount + ReelsLeft < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
 
         m_Audio.PlayOneShot(ReelSoundClip);    // 'Spin with 2-2 Scatters and 2 sec'
         // After the second scatter, every reel after this one has its spin extended, once per
         // spin. With ScatterSpinTime 1.5 the extra times are 1.5, 2.25, 3.0 and so on. StopSpin
         // clears m_CanContinueSpin, so a manual stop prevents the extension.
-        if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1) {
+        if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0) {
             StartCoroutine(DelayAction(ReelSoundClip.length, () => {
                 m_Audio.Stop();
                 m_Audio.PlayOneShot(ReelSpinBonus);
             }));
 
             float spinTime = ScatterSpinTime;
-            for (int i = _ReelIndex; i < ReelsCount - 1; i++) {
-                m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+            for (int i = 1; i <= ReelsLeft; i++) {
+                m_Reels[(int)CheckType == 0 ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(spinTime, ScatterSpinSpeed);
                 spinTime += ScatterSpinTime / 2.0f;
             }
             m_CanContinueSpin = false;
@@ -663,6 +668,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             // sound 'Loss Risk Game'
             m_Audio.PlayOneShot(RiskLost);
@@ -676,6 +682,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
                     m_WinSum = m_WinSum * 2;
                     WinText.text = m_WinSum.ToString();
                     SetTournamentsWin(m_WinSum);
+                    SavePlayerStates();
 
                 // sound 'Win Risk Game'
                 m_Audio.PlayOneShot(RiskWon);
@@ -871,9 +878,8 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
         HideAllWonEffects();
         m_Credits += m_WinSum;
 
-        // Display, tournament score and save are updated only for a positive win with a positive
-        // balance.
-        if (m_WinSum > 0 && m_Credits > 0)
+        // Display, tournament score and save are updated only for a positive win.
+        if (m_WinSum > 0)
         {
             // sound 'Win Credis Transfer'
             m_Audio.PlayOneShot(TakeWon);
@@ -905,9 +911,9 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
 
         // The bet index is lowered before the line count. Example: credits 40, 9 lines, bets
         // {1,5,10}, index 2: 90 and 45 exceed 40, so index 0 is chosen and 9 lines stay. If no bet
-        // fits, the index is left as it was.
+        // fits, the lowest index 0 is taken.
         for (int i = m_BetLineIndex; i >= 0; i--) {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= Credits) {
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= Credits) {
                 m_BetLineIndex = i;
                 break;
             }
@@ -1195,10 +1201,10 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
                 SymbolIndices.Add(Offset);
                 Symbols.Add(Symbol);
 
-                // The wild run grows only while the previous and the current symbol are both wild.
-                // Any other pair empties it, so W W W A ends with no wild run, and A W W ends with
-                // a run of one.
-                if (FirstSymbolType == ESymbolTypePharaohsGold3.ST_WILD && SymbolType == ESymbolTypePharaohsGold3.ST_WILD)
+                // The wild run grows only while every symbol so far and the current one are wild.
+                // Any other symbol empties it for good, so W W W A and A W W both end with no wild
+                // run.
+                if (WildIndices.Count == j && SymbolType == ESymbolTypePharaohsGold3.ST_WILD)
                 {
                     WildIndices.Add(Offset);
                     Wilds.Add(Symbol);
