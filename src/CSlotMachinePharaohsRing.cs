@@ -288,6 +288,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -311,6 +312,10 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLinePharaohsRing>();
         m_IsAutoSpin = false;
@@ -630,13 +635,14 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                 // 5 reels: one scatter when reel 1 stops gives 1 + 5 - 1 - 1 = 4, so Scatters[0]
                 // plays. The clip is picked by the running count, so Scatters needs an entry for
                 // every count that can land.
-                AudioClip ReelAudio = (!HasScatterOnReel || m_ScatterCount + ReelCount - _ReelIndex - 1 < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
+                int ReelsLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex : ReelCount - _ReelIndex - 1;
+                AudioClip ReelAudio = (!HasScatterOnReel || m_ScatterCount + ReelsLeft < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
                 m_Audio.PlayOneShot(ReelAudio);
 
                 // Two scatters before the last reel stretch the remaining reels. This happens at
                 // most once per spin, because m_CanContinueSpin is cleared below and also by
                 // StopSpin.
-                if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+                if (m_CanContinueSpin == true && m_ScatterCount >= 2 && ReelsLeft > 0)
                 {
                     // The bonus spin sound starts only after the clip just played has finished.
                     StartCoroutine(DelayAction(ReelAudio.length, () => { m_Audio.Stop(); m_Audio.PlayOneShot(ReelSpinBonus);  }));
@@ -644,9 +650,9 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                     // Each later reel spins longer. Example with ScatterSpinTime 1.5: 1.5 s, 2.25
                     // s, 3.0 s.
                     float DelayTime = ScatterSpinTime;
-                    for (int ReelIndex = _ReelIndex; ReelIndex < ReelCount - 1; ++ReelIndex)
+                    for (int ReelIndex = 1; ReelIndex <= ReelsLeft; ++ReelIndex)
                     {
-                        m_Reels[ReelIndex + 1].СontinueSpin(DelayTime, ScatterSpinSpeed);
+                        m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - ReelIndex : _ReelIndex + ReelIndex].СontinueSpin(DelayTime, ScatterSpinSpeed);
                         DelayTime += ScatterSpinTime / 2.0f;
                     }
 
@@ -736,6 +742,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -747,6 +754,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -979,7 +987,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         // Credits gain the win even when it is zero. The sound, tournament score and save happen
         // only for a positive win.
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -1001,9 +1009,11 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             return true;
 
         // This first lowers the bet to the largest one affordable at the current line count, then
-        // lowers the line count at that bet. Example: with 300 credits, 20 lines and bet 50,
-        // totals of 1000 and 500 are too much, but bet 10 gives 200, so the index becomes 0 and 20
-        // lines stay. If no count down to one line fits, the game is over.
+        // lowers the line count at that bet. Stakes count double while the extra bet is on.
+        // Example with it off: 300 credits, 20 lines and bet 50, totals of 1000 and 500 are too
+        // much, but bet 10 gives 200, so the index becomes 0 and 20 lines stay. If no count down
+        // to one line fits, the extra bet goes off first, as DecActivePayLines does; without it
+        // the game is over.
         bool CanPlay = false;
         // The pending win is counted as well, since it will be banked.
         int CurrentCredits = m_Credits + m_WinSum;
@@ -1011,7 +1021,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         //Check bet line
         for (int BeetIndex = m_BetLineIndex; BeetIndex >= 0; --BeetIndex)
         {
-            if (GetBetByIndex(BeetIndex) * m_ActivePayLinesCount <= CurrentCredits)
+            if (BeetIndex == 0 || GetBetByIndex(BeetIndex) * m_ActivePayLinesCount * ((!IsExtraBetActive) ? 1 : 2) <= CurrentCredits)
             {
                 m_BetLineIndex = BeetIndex;
                 break;
@@ -1021,12 +1031,19 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         //Check pay lines count
         for (int PayLinesCount = m_ActivePayLinesCount; PayLinesCount >= 1; --PayLinesCount)
         {
-            if (GetBet() * PayLinesCount <= CurrentCredits)
+            if (GetBet() * PayLinesCount * ((!IsExtraBetActive) ? 1 : 2) <= CurrentCredits)
             {
                 m_ActivePayLinesCount = PayLinesCount;
                 CanPlay = true;
                 break;
             }
+        }
+
+        if (!CanPlay && IsExtraBetActive)
+        {
+            IsExtraBetActive = false;
+            SetStatusExtraBetActive();
+            return CheckCredits();
         }
 
         UpdateBetLineControls();
@@ -1125,8 +1142,8 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         LinesText.text = m_ActivePayLinesCount.ToString();
         BetLineText.text = GetBet().ToString();
 
-        bool CanPlayByLinesCount = (m_ActivePayLinesCount < m_PayLines.Length) && (GetBet() * (m_ActivePayLinesCount + 1) <= m_Credits);
-        bool CanPlayByBetLine = (m_BetLineIndex < BetLineConfig.Length - 1) && (GetBetByIndex(m_BetLineIndex+1) * m_ActivePayLinesCount <= m_Credits);
+        bool CanPlayByLinesCount = (m_ActivePayLinesCount < m_PayLines.Length) && (GetBet() * (m_ActivePayLinesCount + 1) * ((!IsExtraBetActive) ? 1 : 2) <= m_Credits);
+        bool CanPlayByBetLine = (m_BetLineIndex < BetLineConfig.Length - 1) && (GetBetByIndex(m_BetLineIndex+1) * m_ActivePayLinesCount * ((!IsExtraBetActive) ? 1 : 2) <= m_Credits);
         // Bet and lines are locked during auto-spin, the bonus, win effects and the risk round,
         // while reels move, and while a win is unbanked.
         bool CanChangeParams = (!m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0);
@@ -1273,10 +1290,10 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
 
                 LineReelIndexes.Add(ReelCellIndex);
                 LineSymbols.Add(Symbol);
-                // The wild list grows only while consecutive symbols are wilds. Any accepted
-                // non-wild empties it, so a wild payout never counts wilds that sit before a
-                // non-wild.
-                if (CurrentConcreteIconType == ESymbolTypePharaohsRing.ST_WILD && SymbolType == ESymbolTypePharaohsRing.ST_WILD)
+                // The wild list grows only while every symbol from the line's start is a wild.
+                // Any accepted non-wild empties it for good, so a wild payout never counts wilds
+                // that sit before or after a non-wild.
+                if (WildReelIndexes.Count == CellIndex && SymbolType == ESymbolTypePharaohsRing.ST_WILD)
                 {
                     WildReelIndexes.Add(ReelCellIndex);
                     WildLineSymbols.Add(Symbol);
@@ -1688,9 +1705,13 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                 // extra bet is on.
                 if (CurrentSymbol.GetSymbolType() == GetBonusIconType() || (IsExtraBetActive == true && CurrentSymbol.IsRingType == true) )
                 {
-                    BonusCells.Add(new Vector2(ReelIndex, SymbolIndex));
                     BonusLineSymbols.Add(CurrentSymbol);
-                    BonusReelIndexes.Add(ReelIndex);
+                    // BonusCells and BonusReelIndexes hold one entry per reel that shows a match.
+                    if (!BonusReelIndexes.Contains(ReelIndex))
+                    {
+                        BonusCells.Add(new Vector2(ReelIndex, SymbolIndex));
+                        BonusReelIndexes.Add(ReelIndex);
+                    }
                     if(CurrentSymbol.IsRingType == false)
                     {
                         BonusIcon = CurrentSymbol;
@@ -1700,14 +1721,14 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             }
         }
 
-        // At least one real bonus-type symbol is needed, so ring symbols alone pay nothing. Ring
-        // symbols do count towards the min size.
+        // At least one real bonus-type symbol is needed, so ring symbols alone pay nothing. Reels
+        // with ring symbols do count towards the min size.
         if (BonusIcon == null)
         {
             return 0.0f;
         }
 
-        int SameBonusIconCount = BonusLineSymbols.Count;
+        int SameBonusIconCount = BonusCells.Count;
         if (SameBonusIconCount == 0 || SameBonusIconCount < BonusIcon.GetMinSize())
         {
             return 0.0f;
@@ -1805,8 +1826,8 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         }
         //Show pay lines
         List<CWonLinePharaohsRing> WonLines = new List<CWonLinePharaohsRing>();
-        // Every active line pays the same amount: the cost for the bonus count times the bet.
-        // Example: a cost of 2 for 3 symbols at bet 10 pays 20 per line, 400 over 20 lines.
+        // Every active line pays the same amount: the cost for the bonus reel count times the bet.
+        // Example: a cost of 2 for 3 reels at bet 10 pays 20 per line, 400 over 20 lines.
         int BonusIconSum = BonusIcon.GetCost(SameBonusIconCount) * GetBet();
         List<CSymbolPharaohsRing> SpecialIcons = new List<CSymbolPharaohsRing>();
         for (int LineIndex = 0; LineIndex < m_ActivePayLinesCount; ++LineIndex)
@@ -1818,7 +1839,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                 for (int PayLineIndex = 0; PayLineIndex < PayLineCells.Length; ++PayLineIndex)
                 {
                     // Matching is by reel only. Each line adds its own cell on every reel that
-                    // holds a bonus cell, once per bonus cell on that reel.
+                    // holds a bonus cell, once per reel.
                     if (BonusCells[SameBonusIndex].x == PayLineCells[PayLineIndex].x)
                     {
                         CSymbolPharaohsRing Symbol = m_Symbols[(int)PayLineCells[PayLineIndex].x, (int)PayLineCells[PayLineIndex].y];
