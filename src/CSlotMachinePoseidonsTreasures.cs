@@ -236,6 +236,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel (false);
 			}
 		}
 
@@ -259,6 +260,10 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 		BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
 		BetLineText.text = GetBet().ToString();
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
         m_WonLines = new List<CWonLinePoseidonsTreasures>();
 		m_IsAutoSpin = false;
@@ -598,14 +603,15 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 				// 5 reels, reel index 3 and a count of 1, that is 1 + 5 - 3 - 1 = 2, so the plain
 				// stop clip plays. Scatters is indexed by count - 1 and needs an entry for every
 				// count that can reach here.
-				AudioClip PlayingClip = !IsScatter || m_ScatterCount + ReelsCount - _ReelIndex - 1 < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
+				int ReelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : ReelsCount - _ReelIndex - 1;
+				AudioClip PlayingClip = !IsScatter || m_ScatterCount + ReelsLeft < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
 
 				m_Audio.PlayOneShot(PlayingClip);
 
-				// After two scatters, every reel right of this one spins longer, staggered by half
+				// After two scatters, every reel still to stop spins longer, staggered by half
 				// of ScatterSpinTime. With 1.5 s that is 1.5, 2.25 and 3.0 s. Clearing
 				// m_CanContinueSpin limits this to once per spin, and StopSpin also clears it.
-				if(m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+				if(m_CanContinueSpin == true && m_ScatterCount >= 2 && ReelsLeft > 0)
 				{
 					StartCoroutine(DelayAction(PlayingClip.length, () => 
 						{
@@ -615,9 +621,9 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
 					float StatDelayTime = ScatterSpinTime;
 
-					for(int k = _ReelIndex; k < ReelsCount - 1; k++)
+					for(int k = 1; k <= ReelsLeft; k++)
 					{
-						m_Reels[k + 1].СontinueSpin(StatDelayTime, ScatterSpinSpeed);
+						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - k : _ReelIndex + k].СontinueSpin(StatDelayTime, ScatterSpinSpeed);
 						StatDelayTime += ScatterSpinTime / 2f;	
 					}
 
@@ -706,6 +712,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 
 			m_Audio.PlayOneShot(RiskLost);
 		}
@@ -719,6 +726,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 
 				m_Audio.PlayOneShot(RiskWon);
 			}
@@ -934,7 +942,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 		// positive win.
 		m_Credits += m_WinSum;
 
-		if(m_WinSum > 0 && m_Credits > 0)
+		if(m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 		    CreditsText.text = m_Credits.ToString ();
@@ -962,12 +970,12 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 		int RealCredits = m_Credits + m_WinSum;
 
 		// The bet index steps down to the highest bet whose cost on the current lines fits credits
-		// plus the pending win. If none fits, the index stays. For example, with bets {1, 2, 5},
+		// plus the pending win. If none fits, index 0 is taken. For example, with bets {1, 2, 5},
 		// index 2, 20 lines and 30 credits: 100 and 40 don't fit, and 20 does, so the index
 		// becomes 0.
 		for (var i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= RealCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= RealCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1242,9 +1250,9 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 				SymbolIndexList.Add(ReelIndex);
 				SymbolList.Add(Symbol);
 
-				// The wild run grows only while both the previous and the current symbol are wild.
-				// Any other pair empties it.
-				if(SymbolBaseType == ESymbolTypePoseidonsTreasures.ST_WILD && SymbolType == ESymbolTypePoseidonsTreasures.ST_WILD)
+				// The wild run grows only while every symbol so far and the current one are wild.
+				// Any other symbol empties it for good.
+				if(WildSymbolIndexList.Count == i && SymbolType == ESymbolTypePoseidonsTreasures.ST_WILD)
 				{
 					WildSymbolIndexList.Add(ReelIndex);
 					WildSymbolList.Add(Symbol);
@@ -1669,7 +1677,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
     /// <summary>
     /// This turns the non-bonus symbols on every reel that shows the bonus icon into that icon,
     /// then pays each active line. It returns the total length of this sequence, which callers wait
-    /// out before the next step. It returns 0 when fewer bonus icons are found than their minimum
+    /// out before the next step. It returns 0 when fewer reels show the bonus icon than its minimum
     /// size.
     /// </summary>
     private float CheckBonusGameIcon()
@@ -1688,15 +1696,18 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
                 if (Icon.GetSymbolType() == GetBonusIconType())
                 {
-                    BonusIconCells.Add(new Vector2(r, s));
                     BonusIconList.Add(Icon);
-                    // The reel index of each bonus icon is stored, not a running count.
-                    SymbolIndexs.Add(r);
+                    // BonusIconCells and SymbolIndexs hold one entry per reel that shows the icon.
+                    if (!SymbolIndexs.Contains(r))
+                    {
+                        BonusIconCells.Add(new Vector2(r, s));
+                        SymbolIndexs.Add(r);
+                    }
                 }
             }
         }
 
-        int BonusIconCount = BonusIconList.Count;
+        int BonusIconCount = BonusIconCells.Count;
 
         if (BonusIconCount == 0 || BonusIconCount < BonusIconList[0].GetMinSize())
         {
