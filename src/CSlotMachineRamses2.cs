@@ -203,7 +203,10 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 				StartSpin();
 			}
 			else
+			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
+			}
 		}
 
 		if (m_IsTournamentActive) // Start Tournaments game
@@ -224,6 +227,10 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 		BetLineText.text = GetBet().ToString();
 
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		m_WonLines = new List<CWonLineRamses2>();
 		m_IsAutoSpin = false;
@@ -519,7 +526,8 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 			// could reach 3. With 5 reels, reel 3 stopping with 1 scatter gives 1 + 1 = 2, so the
 			// plain stop sound plays. Scatters must hold a clip for every count that can reach
 			// this point.
-			if (!IsScatterReel || ((m_ScatterCount + ReelCount - _ReelIndex - 1) < 3))
+			int ReelsLeft = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? ReelCount - _ReelIndex - 1 : _ReelIndex;
+			if (!IsScatterReel || ((m_ScatterCount + ReelsLeft) < 3))
 				clip = ReelStop;
 			else
 				clip = Scatters[m_ScatterCount - 1];
@@ -531,7 +539,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 			// happen once per spin, and a manual StopSpin also prevents it.
 			if (m_CanContinueSpin && m_ScatterCount >= 2)
 			{
-				if (_ReelIndex < ReelCount - 1)
+				if (ReelsLeft > 0)
 				{
 					// The bonus spin sound starts only after the current stop or scatter clip has
 					// finished.
@@ -541,9 +549,9 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 					}));
 
 					float delay = ScatterSpinTime;
-					for (int i = _ReelIndex; i < (ReelCount - 1); ++i)
+					for (int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[i + 1].СontinueSpin(delay, ScatterSpinSpeed);
+						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(delay, ScatterSpinSpeed);
 						delay += ScatterSpinTime / 2;
 					}
 
@@ -627,6 +635,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -641,6 +650,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -828,7 +838,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 
 		m_Credits += m_WinSum;
 		// The win joins credits before the check below.
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 
@@ -858,8 +868,8 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 		// Checking BetLine index
 		for (int i = m_BetLineIndex; i >= 0; --i)
 		{
-			// If no bet index fits, the index stays as it was and the line loop below decides.
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= Temp)
+			// If no bet index fits, the lowest index 0 is taken and the line loop below decides.
+			if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= Temp)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1111,10 +1121,10 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 				_LineReelIndexes.Add(ReelIndex);
 				_LineSymbols.Add(Symbol);
 
-				// The wild lists grow only while two wilds sit next to each other. Any other pair
-				// clears them. So W W W followed by A leaves them empty, and a wild-only payout
-				// needs the matched run to end on wilds.
-				if (Type == ESymbolTypeRamses2.ST_WILD && NextType == ESymbolTypeRamses2.ST_WILD)
+				// The wild lists grow only while every symbol so far is a wild. Any other symbol
+				// clears them for good. So W W W followed by A leaves them empty, and a wild-only
+				// payout needs the matched run to be all wilds.
+				if (_WildReelIndexes.Count == j && NextType == ESymbolTypeRamses2.ST_WILD)
 				{
 					_WildReelIndexes.Add(ReelIndex);
 					_WildSymbols.Add(Symbol);
