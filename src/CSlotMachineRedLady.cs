@@ -207,6 +207,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -229,6 +230,10 @@ public class CSlotMachineRedLady : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineRedLady>();
         m_IsAutoSpin = false;
@@ -576,18 +581,19 @@ public class CSlotMachineRedLady : CSlotMachineBase
             }
 
             // The scatter clip plays only if this reel holds a scatter and three are still
-            // reachable. Reachable means the count so far plus the reels with higher indices.
+            // reachable. Reachable means the count so far plus the reels still to stop.
             // Example: with 5 reels, reel 1 with count 1 gives 1 + 3 = 4, which plays Scatters[0].
             // Reel 4 with count 1 gives 1, which plays ReelStop. Scatters needs a clip for each
             // count this can reach.
-            var Clip = (IsScatter == true && m_ScatterCount + ReelCount - _ReelIndex - 1 >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop);
+            var ReelsLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : ReelCount - _ReelIndex - 1);
+            var Clip = (IsScatter == true && m_ScatterCount + ReelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop);
 
             m_Audio.PlayOneShot(Clip);
              
-            // Two scatters with reels still to land extend every higher-index reel. Each extension
+            // Two scatters with reels still to land extend every reel still to stop. Each extension
             // is half a ScatterSpinTime longer than the last: 1.5, 2.25, 3.0 s. Clearing
             // m_CanContinueSpin limits this to once per spin. StopSpin also blocks it.
-            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && ReelsLeft > 0)
             {       
                 StartCoroutine(DelayAction(Clip.length, delegate ()
                 {
@@ -595,9 +601,9 @@ public class CSlotMachineRedLady : CSlotMachineBase
                     m_Audio.PlayOneShot(ReelSpinBonus);
                 }));
                 float TempSpinTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < ReelCount - 1; i++)
+                for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(TempSpinTime, ScatterSpinSpeed);
+                    m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i)].СontinueSpin(TempSpinTime, ScatterSpinSpeed);
                     TempSpinTime += ScatterSpinTime / 2;
                 }
 
@@ -687,6 +693,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -699,6 +706,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -911,7 +919,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
         // tournament and saves.
         m_Credits += m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -945,7 +953,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
         // index 1 (100). The 20 lines are then kept.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1217,9 +1225,9 @@ public class CSlotMachineRedLady : CSlotMachineBase
                 DefaultCellIndexList.Add(NextIndex);
                 DefaultSymbolList.Add(NewSymbol);
 
-                // A cell joins the wild list only when both it and the cell before it are ST_WILD.
-                // Any other pair empties the list.
-                if (SymbolType == ESymbolTypeRedLady.ST_WILD && NewSymbolType == ESymbolTypeRedLady.ST_WILD)
+                // A cell joins the wild list only when it and every cell before it are ST_WILD.
+                // Any other cell empties the list for good.
+                if (WildCellIndexList.Count == CellIndex && NewSymbolType == ESymbolTypeRedLady.ST_WILD)
                 {
                     WildCellIndexList.Add(NextIndex);
                     WildSymbolList.Add(NewSymbol);
@@ -1660,16 +1668,20 @@ public class CSlotMachineRedLady : CSlotMachineBase
                 var TempSymbol = m_Symbols[Reel, Symbol];
                 if (TempSymbol.GetSymbolType() == GetBonusIconType())
                 {
-                    DefaultCellIndexList.Add(new Vector2(Reel, Symbol));
                     DefaultSymbolList.Add(TempSymbol);
-                    DefaultIndexList.Add(Reel);
+                    // The cell and reel index lists hold one entry per reel that shows the icon.
+                    if (!DefaultIndexList.Contains(Reel))
+                    {
+                        DefaultCellIndexList.Add(new Vector2(Reel, Symbol));
+                        DefaultIndexList.Add(Reel);
+                    }
                 }
             }
         }
 
-        int DefaultSymbolCount = DefaultSymbolList.Count;
-        // Returns 0 when no bonus icon type is set or fewer than its minimum appear, so callers
-        // continue at once.
+        int DefaultSymbolCount = DefaultCellIndexList.Count;
+        // Returns 0 when no bonus icon type is set or fewer reels than its minimum show it, so
+        // callers continue at once.
         if (DefaultSymbolCount == 0 || DefaultSymbolCount < DefaultSymbolList[0].GetMinSize())
         {
             return 0;
@@ -1696,7 +1708,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
         }
 
         RuntimeAnimatorController BonusAnimatorController = DefaultSymbolList[0].GetAnimatorController();
-        // This is the per-line payout. Example: 3 icons with cost 10 at bet 5 give 50 per line, so
+        // This is the per-line payout. Example: 3 reels with cost 10 at bet 5 give 50 per line, so
         // 20 active lines add 1000 in total.
         int BonusIconSum = DefaultSymbolList[0].GetCost(DefaultSymbolCount) * GetBet();
         float CommonDelayTime = 0;
@@ -1718,10 +1730,10 @@ public class CSlotMachineRedLady : CSlotMachineBase
             }
         }
 
-        // Each bonus-icon hit converts every other icon on its reel, from the top row index down.
+        // Each reel with a bonus icon has every other icon converted, from the top row index down.
         // Each conversion lands BonusSetingIconTimeout later than the previous one. Example: one
         // hit on a reel of 3 rows gives 2 conversions, at 0.25 s and 0.5 s. Two hits on one reel
-        // walk that reel twice.
+        // walk that reel once.
         foreach (Vector2 _Cell in DefaultCellIndexList)
         {
             for (int Symbol = SymbolsCount - 1; Symbol >= 0; Symbol--)
@@ -1771,8 +1783,8 @@ public class CSlotMachineRedLady : CSlotMachineBase
                     }
                 }
             }
-            // DefaultIndexList holds one reel index per hit, so it repeats when a reel has two
-            // hits.
+            // DefaultIndexList holds one reel index per reel with a hit, so it never repeats a
+            // reel.
             BonusWonLines.Add(new CWonLineRedLady(BonusIconSum, m_PayLines[LineIndex], DefaultIndexList, Symbols1, 0, EWonType.WT_BONUS, m_Audio, IconsWonBonus));
         }
 
