@@ -237,6 +237,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -259,6 +260,10 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineScrollOfAdventure>();
         m_IsAutoSpin = false;
@@ -565,13 +570,14 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
         // plus the reels still to stop could still reach 3. With 5 reels, reel index 2 and one
         // scatter: 1 + 5 - 2 - 1 = 3, so Scatters[0] plays. m_ScatterCount is at least 1 whenever
         // IsValidColumn is true, so the list index is never negative.
-        AudioClip ReelStopAudio = (IsValidColumn && (m_ScatterCount + m_ReelCount - _ReelIndex - 1) >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop; 
+        int ReelsLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex : (m_ReelCount - _ReelIndex - 1);
+        AudioClip ReelStopAudio = (IsValidColumn && (m_ScatterCount + ReelsLeft) >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop; 
         m_Audio.PlayOneShot(ReelStopAudio);
         // Once two scatters have landed, every later reel gets a longer spin, each one
         // ScatterSpinTime / 2 later than the last. With 1.5 s that is 1.5, 2.25 and 3.0 s.
         // Clearing m_CanContinueSpin limits this to one time per spin, and StopSpin clears it too,
         // so a manual stop is never extended.
-        if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < m_ReelCount - 1)
+        if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
         {
             StartCoroutine(DelayAction(ReelStopAudio.length, delegate
             {
@@ -580,9 +586,10 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
             }));
 
             float _SpinTime = ScatterSpinTime;
-            for (int i = _ReelIndex; i < m_ReelCount - 1; ++i)
+            for (int i = 0; i < ReelsLeft; ++i)
             {
-                m_Reels[i + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                int NextReel = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (_ReelIndex - 1 - i) : (_ReelIndex + 1 + i);
+                m_Reels[NextReel].СontinueSpin(_SpinTime, ScatterSpinSpeed);
                 _SpinTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;
@@ -658,6 +665,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
                     m_WinSum = 0;
                     WinText.text = m_WinSum.ToString();
                     SetTournamentsWin(m_WinSum);
+                    SavePlayerStates();
                     m_Audio.PlayOneShot(RiskLost);
                 }
                 break;
@@ -674,6 +682,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
                         m_WinSum *= 2;
                         WinText.text = m_WinSum.ToString();
                         SetTournamentsWin(m_WinSum);
+                        SavePlayerStates();
                         m_Audio.PlayOneShot(RiskWon);
                     }
                 }
@@ -867,7 +876,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
         m_Credits += m_WinSum;
         // The sound, score and save happen only when there was a win. Credits and tournament are
         // checked every time.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -897,7 +906,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
 		int TotalCredits = m_Credits + m_WinSum;
 		for (int i = m_BetLineIndex; i >= 0; --i)
 		{
-			if(GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCredits)
+			if(i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= TotalCredits)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1156,10 +1165,10 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
                 SpinedIndexInActiveLineList.Add(Index2);
                 SpinedSymbolInActiveLineList.Add(Symbol2);
 
-                // The second list grows only while a wild follows a wild. Any non-wild cell
-                // empties it, so its prize applies only to wild runs that survive to the end of
-                // the walk.
-                if (PrecType == ESymbolTypeScrollOfAdventure.ST_WILD && Type2 == ESymbolTypeScrollOfAdventure.ST_WILD)
+                // The second list grows only while every cell so far is a wild. Any non-wild cell
+                // empties it for good, so its prize applies only to a walk made of wilds from the
+                // line's start.
+                if (SpinedIndexInInActiveLineList.Count == j && Type2 == ESymbolTypeScrollOfAdventure.ST_WILD)
                 {
                     SpinedIndexInInActiveLineList.Add(Index2);
                     SpinedSymbolInInActiveLineList.Add(Symbol2);
@@ -1560,8 +1569,8 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
 
     /// <summary>
     /// Returns the total length in seconds of the animation it schedules, so callers can delay the
-    /// next step by that much. It returns 0 when fewer bonus icons than the icon's min size are on
-    /// screen.
+    /// next step by that much. It returns 0 when fewer reels show the bonus icon than the icon's
+    /// min size.
     /// </summary>
     private float CheckBonusGameIcon()
     {
@@ -1577,14 +1586,18 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
                 var Symbol = m_Symbols[i, j];
                 if (Symbol.GetSymbolType() == GetBonusIconType())
                 {
-                    Indexes.Add(new Vector2(i, j));
                     Symbols.Add(Symbol);
-                    IndexesInReel.Add(i);
+                    // Indexes and IndexesInReel hold one entry per reel that shows the icon.
+                    if (!IndexesInReel.Contains(i))
+                    {
+                        Indexes.Add(new Vector2(i, j));
+                        IndexesInReel.Add(i);
+                    }
                 }
             }
         }
 
-        int SpinedIndexSize = Symbols.Count;
+        int SpinedIndexSize = Indexes.Count;
         if ((SpinedIndexSize == 0)
           || (SpinedIndexSize < Symbols[0].GetMinSize()))
         {
@@ -1681,7 +1694,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
                 }
             }
 
-            // Each active line pays the same BonusIconSum (cost for the icon count × bet), and it
+            // Each active line pays the same BonusIconSum (cost for the reel count × bet), and it
             // is added one line at a time below.
             LinesForWonSum.Add(new CWonLineScrollOfAdventure(BonusIconSum, m_PayLines[i], IndexesInReel, Symbols2, 0, EWonType.WT_BONUS, m_Audio, IconsWonBonus));
         }
