@@ -211,6 +211,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -234,6 +235,10 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 		BetLineText.text = GetBet().ToString();
 
 		UpdateBetLineControls();
+		if(!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		m_WonLines = new List<CWonLineTheMoneysTime>();
 		m_IsAutoSpin = false;
@@ -528,10 +533,11 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 			}
 
 			AudioClip SoundToPlay;
+			int ReelsLeft = CheckType == ECheckPayLinesType.CPT_LeftToRight ? ReelCount - _ReelIndex - 1 : _ReelIndex;
 			// Plain stop sound unless three scatters are still reachable. This counts the scatters
 			// so far plus one per reel still to stop. Example: 5 reels, reel 3 stops with 1
 			// scatter so far: 1 + 5 - 3 - 1 = 2 < 3.
-			if(!ExistScatter || m_ScatterCount + ReelCount - _ReelIndex - 1 < 3)
+			if(!ExistScatter || m_ScatterCount + ReelsLeft < 3)
 			{
 				SoundToPlay = ReelStop;
 			}
@@ -546,7 +552,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 			// After the second scatter, the remaining reels spin longer, each one ScatterSpinTime
 			// / 2 later than the one before (1.5, 2.25, 3.0 s with the defaults). Clearing
 			// m_CanContinueSpin makes this happen at most once per spin.
-			if(m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelCount - 1)
+			if(m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
 			{
 				// The bonus spin loop only starts after the scatter or stop clip has finished
 				// playing.
@@ -556,9 +562,9 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 												m_Audio.PlayOneShot(ReelSpinBonus);
 																			}));
 				float DelayTime = ScatterSpinTime;
-				for(int i = _ReelIndex; i < ReelCount - 1; i++)
+				for(int i = 1; i <= ReelsLeft; i++)
 				{
-					m_Reels[i + 1].СontinueSpin(DelayTime, ScatterSpinSpeed);
+					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(DelayTime, ScatterSpinSpeed);
 					DelayTime += ScatterSpinTime / 2;
 				}
 				m_CanContinueSpin = false;
@@ -638,6 +644,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -650,6 +657,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 				m_WinSum = m_WinSum * 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -831,7 +839,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 		// The win is added to credits before the check, so the display and save below run only
 		// when there was something to take.
 		m_Credits += m_WinSum;
-		if(m_WinSum > 0 && m_Credits > 0)
+		if(m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -860,7 +868,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 		// so index 1 and 10 lines. If not even one line fits, the game is over.
 		for(int i = m_BetLineIndex; i >= 0; i--)
 		{
-			if(GetBetByIndex(i) * m_ActivePayLinesCount <= WinCredits)
+			if(i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= WinCredits)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1100,9 +1108,9 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 				PayCells.Add(Index);
 				PaySymbols.Add(Symbol);
 
-				// Any non-wild after the first cell empties the wild run. So an all-wild line
-				// keeps every cell, while a mixed line rarely leaves anything in WildPayCells.
-				if(LastType == ESymbolTypeTheMoneysTime.ST_WILD && SymbolType == ESymbolTypeTheMoneysTime.ST_WILD)
+				// Any non-wild after the first cell empties the wild run for good. So an all-wild
+				// line keeps every cell, while a mixed line leaves nothing in WildPayCells.
+				if(WildPayCells.Count == i && SymbolType == ESymbolTypeTheMoneysTime.ST_WILD)
 				{
 					WildPayCells.Add(Index);
 					WildPaySymbols.Add(Symbol);
