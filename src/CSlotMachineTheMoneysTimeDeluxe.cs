@@ -200,6 +200,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }         
         }
 
@@ -225,6 +226,10 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
         BetLineText.text = GetBet().ToString();
 
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineTheMoneysTimeDeluxe>();
         m_IsAutoSpin = false;
@@ -568,13 +573,14 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
         // reachable: the count so far plus the reels still to stop. With 5 reels, one scatter at
         // reel 2 gives 1 + 5 - 2 - 1 = 3 and plays Scatters[0]; the same count at reel 3 gives 2
         // and plays ReelStop. Scatters needs one clip per possible scatter count.
-        AudioClip sound = (!HasScatter || m_ScatterCount + ReelsCount - _ReelIndex - 1 < 3) ?  ReelStop : Scatters[m_ScatterCount - 1];
+        int ReelsLeft = ((int)CheckType == (int)ECheckPayLinesType.CPT_LeftToRight) ? ReelsCount - _ReelIndex - 1 : _ReelIndex;
+        AudioClip sound = (!HasScatter || m_ScatterCount + ReelsLeft < 3) ?  ReelStop : Scatters[m_ScatterCount - 1];
         m_Audio.PlayOneShot(sound);
 
         // Once two scatters have landed, the reels not yet stopped spin longer so the third can
         // land. m_CanContinueSpin limits this to once per spin, and StopSpin clears it, so a
         // manual stop never extends the spin.
-        if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+        if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
         {
             StartCoroutine(DelayAction(sound.length, () => {
                 m_Audio.Stop();
@@ -583,11 +589,11 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
 
             float Offset = ScatterSpinTime;
 
-            // Each later reel waits another half ScatterSpinTime. With the defaults the next reels
-            // get 1.5, 2.25 and 3.0 seconds.
-            for (int i = _ReelIndex; i < ReelsCount - 1; i++)
+            // Each reel still to stop waits another half ScatterSpinTime. With the defaults the
+            // next reels get 1.5, 2.25 and 3.0 seconds.
+            for (int i = 1; i <= ReelsLeft; i++)
             {
-                m_Reels[i + 1].СontinueSpin(Offset, ScatterSpinSpeed);
+                m_Reels[((int)CheckType == (int)ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(Offset, ScatterSpinSpeed);
                 Offset += ScatterSpinTime / 2;
             }
 
@@ -659,6 +665,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
             WinText.text = m_WinSum.ToString();
 
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -673,6 +680,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
                 m_WinSum = m_WinSum * 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }            
@@ -864,7 +872,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
         m_WonLinesIndex = 0;
         HideAllWonEffects();
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -895,10 +903,10 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
         int CreditsAndWinSum = m_Credits + m_WinSum;
         // First lowers the bet step to the highest one that covers the current line count.
         // Example: 50 to spend, 20 lines and steps {1, 2, 5, 10} leave step 2 (2 * 20 = 40). If no
-        // step fits, the index is left as it was.
+        // step fits, the lowest index 0 is taken.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if(GetBetByIndex(i) * m_ActivePayLinesCount <= CreditsAndWinSum)
+            if(i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= CreditsAndWinSum)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1119,10 +1127,10 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
                 Indexes.Add(Index);
                 SymbolParts.Add(NextSymbol);
 
-                // WildIndexes only gains a wild that comes straight after another wild, and every
-                // other step empties it. A line that opens with wilds keeps that leading run until
-                // the first non-wild.
-                if (LeftType == ESymbolTypeTheMoneysTimeDeluxe.ST_WILD && NextType == ESymbolTypeTheMoneysTimeDeluxe.ST_WILD)
+                // WildIndexes only gains a wild while every symbol before it is a wild, and every
+                // other step empties it for good. A line that opens with wilds keeps that leading
+                // run until the first non-wild.
+                if (WildIndexes.Count == j && NextType == ESymbolTypeTheMoneysTimeDeluxe.ST_WILD)
                 {
                     WildIndexes.Add(Index);
                     WildSymbolParts.Add(NextSymbol);
