@@ -229,6 +229,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -252,6 +253,10 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = (GetBet()).ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
         m_WonLines = new List<CWonLineTreasuresOfCleopatra>();
         m_IsAutoSpin = false;
         m_ScatterCount = 0;
@@ -638,11 +643,12 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         // counted, 1 + 5 - 2 - 1 = 3, so Scatters[0] plays. The index m_ScatterCount - 1 is never
         // negative here, because isScatter means this reel added at least one scatter. Scatters
         // must hold an entry for every scatter count that can occur.
-        AudioClip clip = (isScatter && ((m_ScatterCount + len - _ReelIndex - 1) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
+        int reelsLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex : (len - _ReelIndex - 1);
+        AudioClip clip = (isScatter && ((m_ScatterCount + reelsLeft) >= 3)) ? Scatters[m_ScatterCount - 1] : ReelStop;
         m_Audio.PlayOneShot(clip);
 
         //Start wait delay sound
-        if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < (len - 1)))
+        if (m_CanContinueSpin && (m_ScatterCount >= 2) && (reelsLeft > 0))
         {
             StartCoroutine(DelayAction(clip.length, () =>
             {
@@ -652,9 +658,9 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
 
             //Set scatter reels spins settings
             float _SpinTime = ScatterSpinTime;
-            for (int i = _ReelIndex; i < (len - 1); i++)
+            for (int i = 1; i <= reelsLeft; i++)
             {
-                m_Reels[i + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (_ReelIndex - i) : (_ReelIndex + i)].СontinueSpin(_SpinTime, ScatterSpinSpeed);
                 // Each later reel spins half a ScatterSpinTime longer. With 1.5 the remaining
                 // reels get 1.5, 2.25 and 3.0 seconds, so they stop one after another.
                 _SpinTime += ScatterSpinTime / 2;
@@ -749,6 +755,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
             return;
         }
@@ -760,6 +767,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             m_WinSum = m_WinSum * 2;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskWon);
         }
     }
@@ -975,9 +983,8 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         HideAllWonEffects();
 
         m_Credits = m_Credits + m_WinSum;
-        // The sound, score and reset run only for a positive win, and only if credits stay
-        // positive.
-        if ((m_WinSum > 0) && (m_Credits > 0))
+        // The sound, score and reset run only for a positive win.
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -1020,7 +1027,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
 
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if ((GetBetByIndex(i) * m_ActivePayLinesCount) <= allCredits)
+            if ((i == 0) || ((GetBetByIndex(i) * m_ActivePayLinesCount) <= allCredits))
             {
                 m_BetLineIndex = i;
                 break;
@@ -1337,7 +1344,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
                 Symbols.Add(Symbol);
 
                 //Save wild combo data
-                if ((PrevSymbolType == ESymbolTypeTreasuresOfCleopatra.ST_WILD) && (SymbolType == ESymbolTypeTreasuresOfCleopatra.ST_WILD))
+                if ((SymbolsWildIndex.Count == j) && (SymbolType == ESymbolTypeTreasuresOfCleopatra.ST_WILD))
                 {
                     SymbolsWildIndex.Add(ReelCorrectedIndex);
                     SymbolsWild.Add(Symbol);
