@@ -180,8 +180,8 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
 
     SetBaseGameControlsVisible(!m_IsTournamentActive);
 
-    // A restored bonus with spins left resumes at once. A saved flag with zero spins is simply
-    // cleared.
+    // A restored bonus with spins left resumes at once. A saved flag with zero spins is cleared
+    // and the base reels set back.
     if (m_IsBonusGameActive)
     {
       if (m_BonusSpinCount > 0)
@@ -192,6 +192,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
       else
       {
         m_IsBonusGameActive = false;
+        SetCurrentReel(false);
       }
     }
 
@@ -214,6 +215,10 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
     BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
     BetLineText.text = GetBet().ToString();
     UpdateBetLineControls();
+    if (!m_IsBonusGameActive)
+    {
+      CheckCredits();
+    }
     m_WonLines = new List<CWonLineUnicornMagic>();
     m_IsAutoSpin = false;
     m_ScatterCount = 0;
@@ -521,13 +526,14 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
       // plus the reels still to stop, could still reach 3. With 5 reels, stopping reel 3 at count
       // 1 gives 1 + 1 = 2, so the plain stop sound plays. HasScatter means the count is at least
       // 1, so the index is not negative.
-      AudioClip SoundClip = (!HasScatter || m_ScatterCount + (Count - _ReelIndex - 1) < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
+      int ReelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : Count - _ReelIndex - 1;
+      AudioClip SoundClip = (!HasScatter || m_ScatterCount + ReelsLeft < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
       m_Audio.PlayOneShot(SoundClip);
-      // Once two scatters are down and later reels remain, those reels keep spinning with
+      // Once two scatters are down and reels still to stop remain, those reels keep spinning with
       // staggered extra time. With ScatterSpinTime 1.5 they get 1.5, 2.25 and 3.0 seconds.
       // Clearing m_CanContinueSpin limits this to once per spin, and StopSpin clears it so a
       // manual stop is never extended.
-      if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < Count -1)
+      if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
       {
         // The bonus spin loop starts only after the scatter clip's length has passed, so the two
         // clips do not overlap.
@@ -537,9 +543,9 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
           m_Audio.PlayOneShot(ReelSpinBonus);
         }));
         float SpinTime = ScatterSpinTime;
-        for (int I = _ReelIndex; I < Count -1; ++I)
+        for (int I = 1; I <= ReelsLeft; ++I)
         {
-          m_Reels[I+1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+          m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - I : _ReelIndex + I].СontinueSpin(SpinTime, ScatterSpinSpeed);
           SpinTime += ScatterSpinTime / 2.0f;
         }
         m_CanContinueSpin = false;
@@ -613,6 +619,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
       m_WinSum = 0;
       WinText.text = m_WinSum.ToString();
       SetTournamentsWin(m_WinSum);
+      SavePlayerStates();
       m_Audio.PlayOneShot(RiskLost);
     }
     else
@@ -625,6 +632,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
         m_WinSum *= 2;
         WinText.text = m_WinSum.ToString();
         SetTournamentsWin(m_WinSum);
+        SavePlayerStates();
         m_Audio.PlayOneShot(RiskWon);
       }
     }
@@ -818,7 +826,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
     // Credits always add the pending win. Sound, score and saving happen only when the win is
     // positive.
     m_Credits = m_Credits + m_WinSum;
-    if (m_WinSum > 0 && m_Credits > 0)
+    if (m_WinSum > 0)
     {
       m_Audio.PlayOneShot(TakeWon);
       CreditsText.text = m_Credits.ToString();
@@ -852,7 +860,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
 
       for (int BetI = m_BetLineIndex; BetI >= 0; --BetI)
       {
-        if (GetBetByIndex(BetI) * m_ActivePayLinesCount <= TotalCredits)
+        if (BetI == 0 || GetBetByIndex(BetI) * m_ActivePayLinesCount <= TotalCredits)
         {
           m_BetLineIndex = BetI;
           break;
@@ -1101,9 +1109,9 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
         StartWonIcons.Add(NextSymbolI);
         WonWonIconSymbols.Add(NextSymbol);
 
-        // WonIcons collects consecutive wilds. Any pair that is not wild followed by wild clears
-        // it, so it can pay as a pure wild line.
-        if (ContinueSymboltype == ESymbolTypeUnicornMagic.ST_WILD && NextSymboltype == ESymbolTypeUnicornMagic.ST_WILD)
+        // WonIcons collects the wilds from the line's start. Any symbol that is not a wild clears
+        // it for good, so it can pay as a pure wild line.
+        if (WonIcons.Count == i && NextSymboltype == ESymbolTypeUnicornMagic.ST_WILD)
         {
           WonIcons.Add(NextSymbolI);
           WonSymbols.Add(NextSymbol);
