@@ -177,6 +177,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 	        else //cheat case
 	        {
 		        m_IsBonusGameActive = false;
+		        SetCurrentReel(false);
 	        }
         }
 
@@ -199,6 +200,10 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         BetText.text      = (GetBet() *  m_ActivePayLinesCount).ToString();
         BetLineText.text  = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines         = new List<CWonLineWildNightHunter>();
         m_IsAutoSpin       = false;
@@ -497,13 +502,14 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             // plus the reels still to stop could reach three. With 5 reels, one scatter and reel 2
             // just full: 1 + 5 - 1 - 2 = 3, so Scatters[0] plays. m_ScatterCount counts symbols,
             // not reels, so Scatters needs an entry for every count that can occur.
-            AudioClip Clip = IsScatterEnabled && m_ScatterCount + ReelsCount - 1 - _ReelIndex >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+            int ReelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : ReelsCount - 1 - _ReelIndex;
+            AudioClip Clip = IsScatterEnabled && m_ScatterCount + ReelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
             m_Audio.PlayOneShot(Clip);
 
             // Once two scatters have landed and reels remain, the remaining reels spin longer.
             // This happens at most once per spin, because m_CanContinueSpin is cleared below and
             // StopSpin clears it too.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
             {
                 StartCoroutine(DelayAction(Clip.length, 
                         () => 
@@ -513,9 +519,9 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                         }));  
 
                 float ScatterTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < ReelsCount - 1; i++)
+                for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(ScatterTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(ScatterTime, ScatterSpinSpeed);
                     // Each later reel gets half a ScatterSpinTime more than the one before. With
                     // 1.5 this gives 1.5, 2.25 and 3.0 seconds, so they stop one by one.
                     ScatterTime += ScatterSpinTime / 2.0f;
@@ -587,6 +593,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -599,6 +606,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -796,7 +804,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         m_Credits += m_WinSum;
         // Sound, score and save happen only when something was actually won. The credit checks run
         // in every case.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -825,7 +833,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
         // does.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= NewCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= NewCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1067,7 +1075,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 
                 // The wild lists survive only while every matched symbol so far is a wild. Any
                 // non-wild in the run empties them for good.
-                if (CurrSymbolType == ESymbolTypeWildNightHunter.ST_WILD && WonSymbolType == ESymbolTypeWildNightHunter.ST_WILD)
+                if (WonLineWildIndeces.Count == i && WonSymbolType == ESymbolTypeWildNightHunter.ST_WILD)
                 {
                     WonLineWildIndeces.Add(CurrWonSymbolIdx);
                     WonWildSymbols.Add(WonSymbol);
