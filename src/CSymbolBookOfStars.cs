@@ -383,9 +383,9 @@ public class CSymbolBookOfStars : CSymbolBase
 
                         m_ShiftedDistance += increment;
 
-                        // This is an equality test. If one frame moves the rounded-up cell count
-                        // past 20, the jump is skipped for this spin.
-                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                        // This is a threshold test. If one frame moves the rounded-up cell count
+                        // past 20, the jump still fires once for this spin.
+                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                         {
                             MoveOn(m_RandomIndex);
                             m_CanRandomize = false;
@@ -395,6 +395,11 @@ public class CSymbolBookOfStars : CSymbolBase
                     {
                         // The target is the cell boundary at or above y, so the symbol always
                         // eases back up. Cell 2, y -3.4: ceil(-1.7) = -1, target -2, index 0.
+                        if (m_CanRandomize)
+                        {
+                            MoveOn(m_RandomIndex);
+                            m_CanRandomize = false;
+                        }
                         m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
                         m_ScrollType = ScrollType.SCROLL_UP;
 
