@@ -275,8 +275,8 @@ public class CSymbolFlamingFruit : CSymbolBase
                             }
                             m_ShiftedDistance += scrollSpeed;
                             // Fires once per spin, when the travelled distance reaches the 20th
-                            // cell; m_CanRandomize blocks repeats while the ceiling stays at 20.
-                            if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                            // cell or passes it; m_CanRandomize blocks repeats after that.
+                            if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                             {
                                 MoveOn(m_RandomIndex);
                                 m_CanRandomize = false;
@@ -284,6 +284,12 @@ public class CSymbolFlamingFruit : CSymbolBase
                         }
                         else
                         {
+                            if (m_CanRandomize)
+                            {
+                                MoveOn(m_RandomIndex);
+                                m_CanRandomize = false;
+                            }
+
                             // Rounds up to the cell boundary above, so the symbol settles by
                             // moving upward. Example: height 2, y = -3.4 gives target -2.
                             m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
