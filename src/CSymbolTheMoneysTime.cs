@@ -302,7 +302,7 @@ public class CSymbolTheMoneysTime : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// Fires once per spin, guarded by m_CanRandomize.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
