@@ -102,8 +102,8 @@ public class CTournamentButton : MonoBehaviour
     }
 
     /// <summary>
-    /// With time left, only replay and its countdown show. Otherwise PlayButtonOff always shows,
-    /// PlayButton shows only with enough credits, and GetCreditsButton shows only without them.
+    /// With time left, only replay and its countdown show. Otherwise PlayButton shows only with
+    /// enough credits, and PlayButtonOff and GetCreditsButton show only without them.
     /// </summary>
     private void UpdateButtonState()
     {
@@ -114,7 +114,7 @@ public class CTournamentButton : MonoBehaviour
         RePlayButton.gameObject.SetActive(hasTimeLeft);
         RePlayTimeText.gameObject.SetActive(hasTimeLeft);
         PlayButton.gameObject.SetActive(enoughCredits && !hasTimeLeft);
-        PlayButtonOff.gameObject.SetActive(!hasTimeLeft);
+        PlayButtonOff.gameObject.SetActive(!enoughCredits && !hasTimeLeft);
 
         if (GetCreditsButton != null) GetCreditsButton.gameObject.SetActive(!enoughCredits && !hasTimeLeft);
     }
