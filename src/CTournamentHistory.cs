@@ -153,7 +153,10 @@ public class CTournamentHistory : MonoBehaviour
                                     {
                                         // Error - there is no ID and match data
                                         if (MatchResponse.HasErrors)
+                                        {
+                                            OnTreatedMatchesRequest();
                                             return;
+                                        }
 
                                         // Get place & prize data
                                         int Place_ = 0;
