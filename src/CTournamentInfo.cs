@@ -79,6 +79,11 @@ public class CTournamentInfo : MonoBehaviour
         m_Audio.PlayOneShot(ButtonClick);
 
         int LeftCredits = m_Credits - m_EntryCost;
+        if (LeftCredits < 0)
+        {
+            NotEnoughCreditPanel.SetActive(true);
+            return;
+        }
         ObscuredPrefs.SetBool("IsTournamentActive", true);
         ObscuredPrefs.Save();
         UserManager.Instance.SaveUserStates(LeftCredits);
@@ -91,6 +96,11 @@ public class CTournamentInfo : MonoBehaviour
         m_Audio.PlayOneShot(ButtonClick);
 
         int LeftCredits = m_Credits - m_EntryCost;
+        if (LeftCredits < 0)
+        {
+            NotEnoughCreditPanel.SetActive(true);
+            return;
+        }
         ObscuredPrefs.SetBool("IsTournamentActive", true);
         ObscuredPrefs.Save();
         UserManager.Instance.SaveUserStates(LeftCredits);
@@ -103,6 +113,11 @@ public class CTournamentInfo : MonoBehaviour
         m_Audio.PlayOneShot(ButtonClick);
 
         int LeftCredits = m_Credits - m_EntryCost;
+        if (LeftCredits < 0)
+        {
+            NotEnoughCreditPanel.SetActive(true);
+            return;
+        }
         ObscuredPrefs.SetBool("IsTournamentActive", true);
         ObscuredPrefs.Save();
         UserManager.Instance.SaveUserStates(LeftCredits);
