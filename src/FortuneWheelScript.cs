@@ -103,7 +103,7 @@ public class FortuneWheelScript : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.A))
+        if (Application.isEditor && Input.GetKeyDown(KeyCode.A))
         {
             Debug.LogError(remainigTime);
             remainigTime = new System.TimeSpan(0, 0, 2);
