@@ -149,7 +149,7 @@ namespace Ludo2
                 if (GetParentScript().IsMe())
                 {
                     MovableTokensData movableTokensData = AIManager.instance.GetTokenStats(GetParentScript(), GetParentScript().GetDiceResult());
-                    if (movableTokensData == null)
+                    if (movableTokensData != null)
                     {
                         AIManager.instance.LearnPlayerAction(movableTokensData, this);
                     }
