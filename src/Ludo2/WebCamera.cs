@@ -62,6 +62,7 @@ namespace Ludo2
                 CameraIndex = 0; //returned to 0
             }
 
+            StopCamera(); //stop the camera that is currently playing
             string cameraName = devices[CameraIndex].name; //set camera name to current index camera
             webcamTexture = new WebCamTexture(cameraName); //make our webcam texture
             rawimage.texture = webcamTexture; //set our texture
