@@ -81,6 +81,11 @@ public class save_profile_name : MonoBehaviour
             yield return request.SendWebRequest();
             Debug.Log("update name responce = " + request.downloadHandler.text);
             savenameandotherdetails_responce tr = JsonConvert.DeserializeObject<savenameandotherdetails_responce>(request.downloadHandler.text);
+            if (tr == null)
+            {
+                MainMenuController.instance.ShowMessage("Something went wrong, please try again");
+                yield break;
+            }
             if (tr.success == 1)
             {
                 GlobalGameManager.instance.GetPlayerPersonalDetails().userName = name_txt.text;
