@@ -1635,7 +1635,7 @@ public class MainMenuController : MonoBehaviour
                 }
                 else
                 {
-                    playerProfile.userProfileImageUrl = responseData["result"]["userProfile"].ToString();
+                    playerProfile.userProfileImageUrl = "";
                 }
 
                 if (responseData["result"]["referalCode"] != null && responseData["result"]["referalCode"].ToString().Length > 0)
