@@ -671,13 +671,12 @@ public class MainMenuRoomHandller : MonoBehaviour
             if (global_all_scene_manager.instance.assetsbundlelistgameobject[12] != null)
             {
 
-                dragonvstiger_gameicon.transform.Find("download").gameObject.SetActive(false);
+                fruitline_gameicon.transform.Find("download").gameObject.SetActive(false);
 
             }
             else
             {
-                dragonvstiger_gameicon.transform.Find("download").gameObject.SetActive(false);
-                StartCoroutine(Loadassetsbundle.instance.loadassets("https://cdn.example/studio3/fruitline", "fruit_line_gamescene", dragonvstiger_gameicon, gameassetsdownloadlist.FruitLine));
+                fruitline_gameicon.transform.Find("download").gameObject.SetActive(false);
                 
 
             }
@@ -859,7 +858,7 @@ public class MainMenuRoomHandller : MonoBehaviour
             {
 
                 Roulette12_gameicon.transform.Find("download").gameObject.SetActive(false);
-                StartCoroutine(Loadassetsbundle.instance.loadassets("https://cdn.example/studio2/roulette12", "https://cdn.example/studio2/roulette12", Roulette12_gameicon, gameassetsdownloadlist.Roulette12));
+                StartCoroutine(Loadassetsbundle.instance.loadassets("https://cdn.example/studio2/roulette12", "table_12_casino", Roulette12_gameicon, gameassetsdownloadlist.Roulette12));
                 
 
             }
