@@ -148,6 +148,7 @@ public class MenuControllerScript : MonoBehaviour
 
 		// The reward amount is cast to int, so a fraction is dropped (2.9 gives 2). Stopped again
 		// in OnDisable.
+		if (Ads.Instance != null)
 		Ads.Instance.Rewards.StartRewardDetection ((double Value) => 
 		{
 			//Play sound and add credits from 3D ad
