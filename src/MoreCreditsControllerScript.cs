@@ -289,16 +289,21 @@ public class MoreCreditsControllerScript : MonoBehaviour
 
     public void OnEveryHourButtonPressed()
     {
-        // Credits are added and saved before the server records the claim; on a failed request the
-        // button state is not refreshed.
-        MenuController.AddCredits(m_EveryHourReward, true, true);
+        // The button stays disabled while the claim is sent; credits are added and saved only after
+        // the server records the claim, and a failed request enables the button again.
+        EveryHourButton.interactable = false;
 
 		new GameSparks.Api.Requests.LogEventRequest()
 			.SetEventKey("USER_FREE_CREDITS_EVERY_HOUR_SET_TIME")
 			.Send((response) => {
 				if (!response.HasErrors)
 				{
+					MenuController.AddCredits(m_EveryHourReward, true, true);
 					UpdateEveryHourButtonState();
+				}
+				else
+				{
+					EveryHourButton.interactable = true;
 				}
 			});
     }
