@@ -108,7 +108,10 @@ public class TournamentControllerScript : MonoBehaviour
             
             new LogEventRequest().SetEventKey("USER_MATCH_GET_LOST_TIME").SetEventAttribute("Type", Type).Send((LostTimeResponse) => {
                 if (LostTimeResponse.HasErrors)
+                {
+                    TornamentBackEmpty.SetActive(false);
                     return;
+                }
                 
                 List<GSData> MatchesLostTime = LostTimeResponse.ScriptData.GetGSDataList("MatchesLostTime");
                 
