@@ -103,7 +103,10 @@ public class TournamentHistoryControllerScript : MonoBehaviour
                             {
                                 new LogEventRequest().SetEventKey("GET_MATCH_DATA").SetEventAttribute("MatchID", ID).Send((MatchResponse) => {
                                     if (MatchResponse.HasErrors)
+                                    {
+                                        OnTreatedMatchesRequest();
                                         return;
+                                    }
                                     
                                     int PlayerPlace = 0;
                                     int PlayerPrize = 0;
