@@ -41,13 +41,13 @@ public class autoscroll_banner_ad : MonoBehaviour
 		yield return new WaitForSeconds(3f);
 		base.gameObject.transform.GetChild(0).GetComponent<AnimatableObject>().Animate(false);
 		UnityEngine.Object.Destroy(base.gameObject.transform.GetChild(0).gameObject, 0.1f);
-		if (currunt_index == 3)
+		if (currunt_index >= targets.Count)
 		{
 			currunt_index = 0;
 		}
 		yield return new WaitForSeconds(2f);
 		Debug.LogError(currunt_index);
-		if (currunt_index == 3)
+		if (currunt_index >= targets.Count)
 		{
 			currunt_index = 0;
 		}
