@@ -42,6 +42,11 @@ public class avatar_controller : MonoBehaviour
 		yield return wwwprofileimage.SendWebRequest();
 		Debug.Log("profile downloadd sended  = " + wwwprofileimage.downloadHandler.text);
 		profilerespone _decode_data = JsonConvert.DeserializeObject<profilerespone>(wwwprofileimage.downloadHandler.text);
+		if (_decode_data == null)
+		{
+			MainMenuController.instance.ShowMessage(string.IsNullOrEmpty(wwwprofileimage.error) ? "Profile image upload failed" : wwwprofileimage.error, null, "OK");
+			yield break;
+		}
 		Debug.Log(_decode_data.msg);
 		Debug.Log(_decode_data.data);
 		if (_decode_data.msg == "file saved successfully")
