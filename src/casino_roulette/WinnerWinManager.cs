@@ -1667,7 +1667,7 @@ namespace casino_roulette
                                 continue;
                             }
                             if (grandparentname == "2nd12"
-                                 || grandparentname == "2to1Up"
+                                 || grandparentname == "2to1Middle"
                             )
                             {
                                 int winamt = amfbte * for1st12_2to1;
@@ -1776,7 +1776,7 @@ namespace casino_roulette
                             }
                             if (grandparentname == "19_22"
                             || grandparentname == "22_25"
-                            || grandparentname == "22_24"
+                            || grandparentname == "22_23"
                             )
                             {
                                 int winamt = amfbte * fortwojoin;
@@ -2801,7 +2801,7 @@ namespace casino_roulette
                                 continue;
                             }
 
-                            if (grandparentname == "32_36_32_35" || grandparentname == "33_36_32_35")
+                            if (grandparentname == "32_35_31_34" || grandparentname == "33_36_32_35")
                             {
                                 int winamt = amfbte * forfourjoin;
                                 totaladdeded = totaladdeded + winamt;
@@ -4614,7 +4614,7 @@ namespace casino_roulette
                                 continue;
                             }
                             if (grandparentname == "2nd12"
-                                 || grandparentname == "2to1Up"
+                                 || grandparentname == "2to1Middle"
                             )
                             {
                                 int winamt = amfbte * for1st12_2to1;
@@ -4723,7 +4723,7 @@ namespace casino_roulette
                             }
                             if (grandparentname == "19_22"
                             || grandparentname == "22_25"
-                            || grandparentname == "22_24"
+                            || grandparentname == "22_23"
                             )
                             {
                                 int winamt = amfbte * fortwojoin;
@@ -5748,7 +5748,7 @@ namespace casino_roulette
                                 continue;
                             }
 
-                            if (grandparentname == "32_36_32_35" || grandparentname == "33_36_32_35")
+                            if (grandparentname == "32_35_31_34" || grandparentname == "33_36_32_35")
                             {
                                 int winamt = amfbte * forfourjoin;
                                 totaladdeded = totaladdeded + winamt;
