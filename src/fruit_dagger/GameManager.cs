@@ -213,12 +213,12 @@ namespace fruit_dagger
                 if (SmashedPlayer2 >= 10)
                 {
                     SmashedPlayer2 = SmashedPlayer2 - 10;
-                    UIM.AddScore(SmashedPlayer2);
+                    UIM.AddScorePlayer2(SmashedPlayer2);
                 }
                 else
                 {
                     SmashedPlayer2 = 0;
-                    UIM.AddScore(Smashed);
+                    UIM.AddScorePlayer2(SmashedPlayer2);
                 }
             }
         }
