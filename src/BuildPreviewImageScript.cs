@@ -28,7 +28,8 @@ public class BuildPreviewImageScript : MonoBehaviour
         UserManager.Instance.RecommendedMinVersion = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("RecommendedMinVersion", "0");
 
         // Without stored values, the banner refresh is 30 and the video reward is 500 credits.
-        ZalsaNia.Ads.Instance.BannerVerboseRefresh = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("BannerVerboseRefresh", 30);
+        if (ZalsaNia.Ads.Instance != null)
+            ZalsaNia.Ads.Instance.BannerVerboseRefresh = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("BannerVerboseRefresh", 30);
         UserManager.Instance.AdsBonusVideoRewardCredits = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt("AdsBonusVideoRewardCredits", 500);
 
         UserManager.Instance.SlotUpdateUrl = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("SlotUpdateUrl");
