@@ -209,6 +209,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 		if (m_IsTournamentActive)
@@ -232,6 +233,10 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		BetLineText.text						= GetBet().ToString();
 
 		UpdateBetLineControls	();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits		();
+		}
 
 		m_WonLines								= new List<CWonLineBookOfMaya>();
 
@@ -561,14 +566,16 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 			// 3 to land. With 5 reels, reel 1 stopping at count 1 gives 1+5-1-1 = 4, which is at
 			// least 3, so Scatters[0] plays. Reel 4 at count 1 gives 1, so ReelStop plays.
 			// Scatters needs one clip per possible count.
-			AudioClip ReeltopAudio					= !HaveScatters || (m_ScatterCount + k - _ReelIndex - 1) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
+			bool IsRightToLeft						= CheckType == ECheckPayLinesType.CPT_RightToLeft;
+			int ReelsLeft							= IsRightToLeft ? _ReelIndex : k - 1 - _ReelIndex;
+			AudioClip ReeltopAudio					= !HaveScatters || (m_ScatterCount + ReelsLeft) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
 
 			m_Audio.PlayOneShot						(ReeltopAudio);
 
-			// Once 2 ST_WILD symbols have landed, every later reel is made to spin longer.
-			// m_CanContinueSpin limits this to once per spin, and StopSpin clears it so a manual
-			// stop is not extended.
-			if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < k - 1)
+			// Once 2 ST_WILD symbols have landed, every reel still spinning (in stop order) is
+			// made to spin longer. m_CanContinueSpin limits this to once per spin, and StopSpin
+			// clears it so a manual stop is not extended.
+			if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
 			{
 				StartCoroutine(DelayAction(ReeltopAudio.length, delegate
 				{
@@ -576,9 +583,9 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 					m_Audio.PlayOneShot						(ReelSpinBonus);
 				}));
 				float NewSpinTime						= ScatterSpinTime;
-				for(int i = _ReelIndex; i < k - 1; ++i)
+				for(int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[i+1].СontinueSpin(NewSpinTime, ScatterSpinSpeed);
+					m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(NewSpinTime, ScatterSpinSpeed);
 					// Each further reel gets half a ScatterSpinTime more than the one before. With
 					// 1.5 that is 1.5, 2.25, 3.0.
 					NewSpinTime							+= ScatterSpinTime / 2.0f;
@@ -683,6 +690,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				m_Audio.PlayOneShot					(RiskWon);
 			}
 		}
+		SavePlayerStates						();
 	}
 /*-------------------------------------------------------------------------------------*/
 	public void OnRiskGameHided()
@@ -899,7 +907,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 
 		// Credits always get the win; the other updates run only for a positive win.
 		m_Credits									+= m_WinSum;
-		if(m_WinSum > 0 && m_Credits > 0)
+		if(m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot						(TakeWon);
 			CreditsText.text						= m_Credits.ToString();
@@ -923,30 +931,38 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		else
 		{
 			bool CanPlayOnAnyLinesCount					= false;
-			// Extra-bet doubling is not part of this check.
+			// Extra bet doubles each stake, as StartSpin charges it.
 			int Credits									= m_Credits + m_WinSum;
 
 			// Budget includes the unpaid win. The bet index drops to the highest one that fits the
-			// current lines. Credits 30, bets {1,2,5,10}, index 3, 10 lines gives 100, 50, then 20
-			// at index 1. If none fits, the index stays as it is.
+			// current lines. Credits 30, bets {1,2,5,10}, index 3, 10 lines, no extra bet gives
+			// 100, 50, then 20 at index 1. If none fits, the index drops to 0.
 			for(int i = m_BetLineIndex; i >= 0; --i)
 			{
-				if(GetBetByIndex(i) * (int) m_ActivePayLinesCount <= Credits)
+				if(i == 0 || GetBetByIndex(i) * (int) m_ActivePayLinesCount * (!IsExtraBetActive ? 1 : 2) <= Credits)
 				{
 					m_BetLineIndex				= i;
 					break;
 				}
 			}
 
-			// Then lines drop until one fits; game over when not even one line does.
+			// Then lines drop until one fits. When not even one line does, the extra bet goes off
+			// first, as DecActivePayLines does; without it the game is over.
 			for(int i = m_ActivePayLinesCount; i >= 1; --i)
 			{
-				if(GetBet() * i <= Credits)
+				if(GetBet() * i * (!IsExtraBetActive ? 1 : 2) <= Credits)
 				{
 					m_ActivePayLinesCount				= i;
 					CanPlayOnAnyLinesCount				= true;
 					break;
 				}
+			}
+
+			if(!CanPlayOnAnyLinesCount && IsExtraBetActive)
+			{
+				IsExtraBetActive						= false;
+				SetStatusExtraBetActive					();
+				return CheckCredits						();
 			}
 
 			UpdateBetLineControls						();
@@ -1043,9 +1059,9 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		BetLineText.text						= GetBet().ToString();
 
 		bool CanIncreaseLines					= (int)m_ActivePayLinesCount < m_PayLines.Length &&
-													GetBet() * ((int)m_ActivePayLinesCount + 1) <= m_Credits;
+													GetBet() * ((int)m_ActivePayLinesCount + 1) * (!IsExtraBetActive ? 1 : 2) <= m_Credits;
 		bool CanIncreaseBetRates				= (int)m_BetLineIndex < BetLineConfig.Length - 1 &&
-													GetBetByIndex((int)m_BetLineIndex + 1) * (int)m_ActivePayLinesCount <= m_Credits;
+													GetBetByIndex((int)m_BetLineIndex + 1) * (int)m_ActivePayLinesCount * (!IsExtraBetActive ? 1 : 2) <= m_Credits;
 		// Bet and line buttons work only when idle: no auto, bonus, win effect or risk, reels
 		// stopped and nothing left to take.
 		bool IsSpinFinish						= !m_IsAutoSpin && !m_IsBonusGameActive && !m_IsWonEffectEnabled && !m_IsRiskGameActive && m_SpinedSymbolsCount <= 0 && m_WinSum == 0;
@@ -1201,9 +1217,9 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 						yCoords.Add					(x);
 						WonIcons.Add				(Icon2);
 
-						// A wild joins the scatter run only when the previous cell was also a
+						// A wild joins the scatter run only when every cell before it was also a
 						// wild. Any other cell empties the run.
-						if (CurSymbolType == ESymbolTypeBookOfMaya.ST_WILD && SymbolType == ESymbolTypeBookOfMaya.ST_WILD)
+						if (yScatterCoords.Count == j && SymbolType == ESymbolTypeBookOfMaya.ST_WILD)
 						{
 							yScatterCoords.Add		(x);
 							ScatterIcons.Add		(Icon2);
@@ -1647,14 +1663,18 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				CSymbolBookOfMaya Icon			= m_Symbols[x, y];
 				if(Icon.GetSymbolType() == GetBonusIconType())
 				{
-					yCoords.Add					(new Vector2(x, y));
 					WonIcons.Add				(Icon);
-					xCoords.Add					(x);
+					// yCoords and xCoords hold one entry per reel that shows the icon.
+					if(!xCoords.Contains(x))
+					{
+						yCoords.Add				(new Vector2(x, y));
+						xCoords.Add				(x);
+					}
 				}
 			}
 		}
 
-		int WonIconsCount						= WonIcons.Count;
+		int WonIconsCount						= yCoords.Count;
 		// WonIcons[0] is read only after the count check, so an empty board never indexes the
 		// list.
 		if(WonIconsCount == 0 || WonIconsCount < WonIcons[0].GetMinSize())
@@ -1685,8 +1705,8 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 			}
 
 			var BonusAnimatorController				= WonIcons[0].GetAnimatorController();
-			// Price comes from the count of bonus icons before expansion, times the line bet. With
-			// 3 icons, cost 20 and bet 2, that is 40. Each active payline adds it once, so 10
+			// Price comes from the count of reels showing the bonus icon, times the line bet. With
+			// 3 reels, cost 20 and bet 2, that is 40. Each active payline adds it once, so 10
 			// lines pay 400.
 			int BonusIconSum						= WonIcons[0].GetCost(WonIconsCount) * GetBet();
 			float ReelStopTime = 0.0f;
@@ -1713,8 +1733,8 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 			}
 
 			// Every non-bonus symbol on a reel holding a bonus icon turns into the bonus symbol,
-			// bottom row first. Each one is staggered by BonusSetingIconTimeout. A reel with two
-			// bonus icons is walked twice.
+			// bottom row first. Each one is staggered by BonusSetingIconTimeout. Each reel is
+			// walked once.
 			foreach (Vector2 WonIconCoords in yCoords)
 			{
 				for(int SymbolIndex = SymbolsCount - 1; SymbolIndex >= 0; SymbolIndex--)
