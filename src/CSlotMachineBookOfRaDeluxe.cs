@@ -223,6 +223,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
         if (m_IsTournamentActive)
@@ -245,6 +246,10 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
 		BetText.text = GetBet() * m_ActivePayLinesCount + "";
         BetLineText.text = GetBet() + "";
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
 		m_WonLines = new List<CWonLineBookOfRaDeluxe>();
 
@@ -550,13 +555,15 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
             // stop could bring the count to 3. With 5 reels and 1 scatter, reel 1 gives 1+5-1-1 =
             // 4, so Scatters[0] plays. Reel 3 gives 2, so ReelStop plays. Scatters needs an entry
             // for every count reachable here.
-            AudioClip resultSoundEffect = scatterReel == false || (m_ScatterCount + reelsCount - _ReelIndex - 1) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
+            bool isRightToLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft;
+            int reelsLeft = isRightToLeft ? _ReelIndex : reelsCount - 1 - _ReelIndex;
+            AudioClip resultSoundEffect = scatterReel == false || (m_ScatterCount + reelsLeft) < 3 ? ReelStop : Scatters[m_ScatterCount - 1];
             m_Audio.PlayOneShot(resultSoundEffect);
 
-            // After two scatters, each later reel keeps spinning for a staggered extra time: 1.5,
-            // 2.25, 3.0 s with the defaults. m_CanContinueSpin limits this to once per spin, and
-            // StopSpin clears it so a manual stop gets no extension.
-            if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+            // After two scatters, each reel still spinning (in stop order) keeps spinning for a
+            // staggered extra time: 1.5, 2.25, 3.0 s with the defaults. m_CanContinueSpin limits
+            // this to once per spin, and StopSpin clears it so a manual stop gets no extension.
+            if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 StartCoroutine(
                     DelayAction(resultSoundEffect.length, () => {
@@ -566,9 +573,9 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 );
 
                 float startIncreaseTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < reelsCount - 1; i++)
+                for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[i + 1].СontinueSpin(startIncreaseTime, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(startIncreaseTime, ScatterSpinSpeed);
                     startIncreaseTime += ScatterSpinTime / 2.0f;
                 }
 
@@ -670,6 +677,8 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
+
+        SavePlayerStates();
     }
 
     public void OnRiskGameHided()
@@ -863,10 +872,9 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
         m_WonLinesIndex = 0;
         HideAllWonEffects();
 
-        // The win is cleared and saved only when it was positive and the resulting credits are
-        // positive.
+        // The win is cleared and saved only when it was positive.
         m_Credits += m_WinSum;
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
 
@@ -899,12 +907,12 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
 
         bool creditsPositives = false;
         int currentCredits = m_Credits + m_WinSum;
-        // The bet index is lowered first at the current line count, then lines at the resulting
-        // bet. For example, with 30 credits, bets {1,2,5} at index 2 and 10 lines: 50 > 30, then
-        // 20 fits, so index becomes 1 and lines stay 10.
+        // The bet index is lowered first at the current line count (to the lowest if none fits),
+        // then lines at the resulting bet. For example, with 30 credits, bets {1,2,5} at index 2
+        // and 10 lines: 50 > 30, then 20 fits, so index becomes 1 and lines stay 10.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= currentCredits)
+            if (i == 0 || GetBetByIndex(i) * m_ActivePayLinesCount <= currentCredits)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1154,9 +1162,9 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 forwardSymbols.Add(currentSymbol);
 
                 // This list grows only while every cell so far is a wild. Any non-wild clears it,
-                // and because currentType then stays non-wild it never refills. So it is non-empty
-                // after the loop only when the whole line is wilds.
-                if (currentType == ESymbolTypeBookOfRaDeluxe.ST_WILD && currentSymbolType == ESymbolTypeBookOfRaDeluxe.ST_WILD)
+                // and because its count then trails the cell index it never refills. So it is
+                // non-empty after the loop only when the whole line is wilds.
+                if (backwardReelPosition.Count == j && currentSymbolType == ESymbolTypeBookOfRaDeluxe.ST_WILD)
                 {
                     backwardReelPosition.Add(currentCellIndex);
                     backwardSymbols.Add(currentSymbol);
@@ -1585,15 +1593,19 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 CSymbolBookOfRaDeluxe currentSymbol = m_Symbols[i, j];
                 if (currentSymbol.GetSymbolType() == GetBonusIconType())
                 {
-                    bonusCells.Add(new Vector2(i, j));
                     bonusSymbols.Add(currentSymbol);
-                    bonusPosition.Add(i);
+                    // bonusCells and bonusPosition hold one entry per reel that shows the symbol.
+                    if (!bonusPosition.Contains(i))
+                    {
+                        bonusCells.Add(new Vector2(i, j));
+                        bonusPosition.Add(i);
+                    }
                 }
             }
         }
 
-        int bonusCount = bonusSymbols.Count;
-        // The count is per symbol, not per reel. Below the symbol's minimum size nothing happens
+        int bonusCount = bonusCells.Count;
+        // The count is per reel, not per symbol. Below the symbol's minimum size nothing happens
         // and no delay is needed.
         if (bonusCount == 0 || bonusCount < bonusSymbols[0].GetMinSize())
         {
