@@ -205,6 +205,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -227,6 +228,10 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		BetLineText.text = GetBet().ToString();
 
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		m_WonLines = new List<CWonLineDolphinAndPearlsDeluxe>();
 		m_IsAutoSpin = false;
@@ -568,16 +573,17 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			// and one scatter: 1 + 5 - 2 - 1 = 3, so Scatters[0] plays. At reel index 3 with one
 			// scatter the sum is 2, so the plain stop clip plays. Scatters needs a clip for every
 			// scatter count that can reach here.
-			AudioClip SymbolStopedClip = (!IsScatterInsymbols || m_ScatterCount + ReelsCount - _ReelIndex - 1 < 3)
+			int ReelsLeft = CheckType == ECheckPayLinesType.CPT_LeftToRight ? ReelsCount - _ReelIndex - 1 : _ReelIndex;
+			AudioClip SymbolStopedClip = (!IsScatterInsymbols || m_ScatterCount + ReelsLeft < 3)
 				? ReelStop
 				: Scatters[m_ScatterCount - 1];
 			m_Audio.PlayOneShot(SymbolStopedClip);
 
-			// Once two scatters have landed before the last reel, every later reel keeps spinning
-			// longer, each half a ScatterSpinTime after the one before. With 1.5 s and reel index
+			// Once two scatters have landed before the last reel, every reel still to stop keeps
+			// spinning longer, each half a ScatterSpinTime after the one before. With 1.5 s and reel index
 			// 1 that gives 1.5, 2.25 and 3.0 s. Clearing m_CanContinueSpin limits this to once per
 			// spin, and StopSpin clears it so a manual stop skips it.
-			if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+			if (m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
 			{
 				StartCoroutine(DelayAction(SymbolStopedClip.length, 
 					() => 
@@ -587,9 +593,9 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 					}));
 
 				float SpinTime = ScatterSpinTime;
-				for (int i = _ReelIndex; i < ReelsCount - 1; ++i)
+				for (int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[i + 1].СontinueSpin(SpinTime, ScatterSpinSpeed);
+					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(SpinTime, ScatterSpinSpeed);
 					SpinTime += (ScatterSpinTime / 2);
 				}
 
@@ -676,6 +682,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -690,6 +697,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -904,7 +912,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		m_Credits += m_WinSum;
 
 		// Credits and score update only for a positive win.
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -935,7 +943,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		int MaxPossibleCredits = m_Credits + m_WinSum;
 		for (int i = m_BetLineIndex; i >= 0; i--)
 		{
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= MaxPossibleCredits)
+			if (GetBetByIndex(i) * m_ActivePayLinesCount <= MaxPossibleCredits || i == 0)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1225,9 +1233,9 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				LineCellsWithoutWild.Add(CheckIndex);
 				lineSymbolsWithoutWild.Add(Symbol);
 
-				// A cell joins the wild-only run only when it and the previous cell are both wild.
-				// Any other pair clears the run.
-				if (OldSymbolType == ESymbolTypeDolphinAndPearlsDeluxe.ST_WILD && SymbolType == ESymbolTypeDolphinAndPearlsDeluxe.ST_WILD)
+				// A cell joins the wild-only run only when it and every cell before it are wild.
+				// Any other cell clears the run.
+				if (LineCellsOnlyWild.Count == j && SymbolType == ESymbolTypeDolphinAndPearlsDeluxe.ST_WILD)
 				{
 					LineCellsOnlyWild.Add(CheckIndex);
 					LineSymbolsOnlyWild.Add(Symbol);
