@@ -212,6 +212,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -234,6 +235,10 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 		BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
 		BetLineText.text = GetBet().ToString();
 		UpdateBetLineControls();
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		m_WonLines = new List<CWonLineEmperorOfChina>();
 		m_IsAutoSpin = false;
@@ -556,9 +561,10 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 			}
 
 			// Plays the plain stop sound when this reel has no scatter, or when three scatters can
-			// no longer be reached even if every later reel shows one. With 5 reels, reel 2
+			// no longer be reached even if every reel still to stop shows one. With 5 reels, reel 2
 			// stopping and one scatter so far gives 1 + 5 - 2 - 1 = 3, so Scatters[0] plays.
-			if (!bHasScatter || ((m_ScatterCount + ReelsCount - _ReelIndex - 1) < 3))
+			int ReelsLeft = (CheckType == ECheckPayLinesType.CPT_LeftToRight ? ReelsCount - _ReelIndex - 1 : _ReelIndex);
+			if (!bHasScatter || ((m_ScatterCount + ReelsLeft) < 3))
 			{
 				Clip = ReelStop;
 			}
@@ -571,10 +577,10 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 
 			m_Audio.PlayOneShot(Clip);
 
-			// After two scatters, every later reel is kept spinning with a staggered extra time.
+			// After two scatters, every reel still to stop keeps spinning with a staggered extra time.
 			// With ScatterSpinTime 1.5 the next reels get 1.5, 2.25, 3.0 and so on. Clearing
 			// m_CanContinueSpin limits this to once per spin, and a manual StopSpin prevents it.
-			if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < (ReelsCount - 1)))
+			if (m_CanContinueSpin && (m_ScatterCount >= 2) && (ReelsLeft > 0))
 			{
 				StartCoroutine(DelayAction(Clip.length, () =>
 				{
@@ -583,9 +589,9 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 				}));
 
 				float Offset = ScatterSpinTime;
-				for (int i = _ReelIndex; i < (ReelsCount - 1); ++i)
+				for (int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[i + 1].СontinueSpin(Offset, ScatterSpinSpeed);
+					m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i)].СontinueSpin(Offset, ScatterSpinSpeed);
 					Offset += ScatterSpinTime / 2;
 				}
 				m_CanContinueSpin = false;
@@ -664,6 +670,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -676,6 +683,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -867,7 +875,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 
 		m_Credits += m_WinSum;
 		// With no win, only the credit and tournament checks run.
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -899,7 +907,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 		// too much, 2 * 20 = 40 fits, so the index becomes 1 and the lines stay at 20.
 		for (int i = m_BetLineIndex; i >= 0; i--)
 		{
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= AvailabeCredits)
+			if (GetBetByIndex(i) * m_ActivePayLinesCount <= AvailabeCredits || i == 0)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1164,15 +1172,15 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 				ApplyingReels.Add(CheckReelIndex);
 				ApplyingSymbols.Add(Symbol);
 
-				if (FirstSymbolType == ESymbolTypeEmperorOfChina.ST_WILD && SymbolTypeTmp == ESymbolTypeEmperorOfChina.ST_WILD)
+				if (ApplyingWildReels.Count == j && SymbolTypeTmp == ESymbolTypeEmperorOfChina.ST_WILD)
 				{
 					ApplyingWildReels.Add(CheckReelIndex);
 					ApplyingWildSymbols.Add(Symbol);
 				}
 				else
 				{
-					// Any non-wild in the run empties the wild list, so the wild payout only
-					// counts wilds that follow one another.
+					// Any non-wild in the run empties the wild list for good, so the wild payout
+					// only counts wilds from the line's start.
 					ApplyingWildReels.Clear();
 					ApplyingWildSymbols.Clear();
 				}
