@@ -268,14 +268,15 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 			// If there is still the number of games of bonus-shafts
 			if (m_BonusSpinCount > 0)
 			{
-				// A saved bonus with spins left resumes at once; one with no spins left only has
-				// its flag cleared.
+				// A saved bonus with spins left resumes at once; one with no spins left has its
+				// flag cleared and the base reels set back.
 				m_BonusGame.LoadGame(); // Load the bonus round
 				StartSpin();        // Run the scroll of the wheel
 			}
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -299,6 +300,10 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();   // The sum of the bet
 		BetLineText.text = GetBet().ToString(); // The bet on one line
 		UpdateBetLineControls();  // Update the Bet controls
+		if (!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		// Created after the possible StartSpin above, which is why HideAllWonEffects accepts a
 		// null list.
@@ -661,7 +666,8 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 			}
 
 		// Determine which sound will reproyiced (scroll reels or reel symbol)
-		var _ReelStopSound = ((!_IsScatterSymbolOnReel) || (m_ScatterCount + _CountReels - _ReelIndex - 1 < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
+		var _ReelsLeft = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _CountReels - _ReelIndex - 1 : _ReelIndex;
+		var _ReelStopSound = ((!_IsScatterSymbolOnReel) || (m_ScatterCount + _ReelsLeft < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
 
 		// The anticipation clip plays only when this reel holds a scatter and the scatters so far,
 		// plus one for each reel still to stop, reach 3. With 5 reels, stopping reel 3 with 1
@@ -670,7 +676,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		m_Audio.PlayOneShot(_ReelStopSound);
 
 		// Slow the movement of the reels to the night (if in this regima not launched yet)
-		if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelIndex < _CountReels - 1))
+		if (m_CanContinueSpin && (m_ScatterCount >= 2) && (_ReelsLeft > 0))
 		{
 			// Call a method with a delay for setting new values
 			StartCoroutine(DelayAction(_ReelStopSound.length, () => {
@@ -679,17 +685,17 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 				m_Audio.PlayOneShot(ReelSpinBonus);
 			}));
 
-			// Once two scatters have landed, every later reel gets a slower, extended spin, each
-			// half a ScatterSpinTime longer than the one before. With 1.5 s, those reels get 1.5,
-			// 2.25, 3.0 s and so on. The bonus spin sound starts only after the current stop clip
+			// Once two scatters have landed, every reel still to stop gets a slower, extended spin,
+			// each half a ScatterSpinTime longer than the one before. With 1.5 s, those reels get
+			// 1.5, 2.25, 3.0 s and so on. The bonus spin sound starts only after the current stop clip
 			// has finished.
 			float _SpinTime = ScatterSpinTime;
 
 			// Start slow scroll of the wheel
-			for (int i = _ReelIndex; i < _CountReels - 1; i++)
+			for (int i = 1; i <= _ReelsLeft; i++)
 			{
 				// Apply new values
-				m_Reels[i + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+				m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(_SpinTime, ScatterSpinSpeed);
 				_SpinTime += ScatterSpinTime / 2;
 			}
 			// Cleared so the extension is applied once per spin. StopSpin also clears it, so a
@@ -794,6 +800,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 				m_WinSum = 0;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskLost);
 				break;
 
@@ -811,6 +818,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 				break;
 		}
@@ -1040,7 +1048,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		// pending win, only the credit and tournament checks run.
 		m_Credits += m_WinSum;      // Add to winnings
 
-		if (m_WinSum > 0 && m_Credits > 0)
+		if (m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);   // Play sound when taking winnings
 			CreditsText.text = m_Credits.ToString();
@@ -1082,12 +1090,12 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		for (int i = m_BetLineIndex; i >= 0; i--)
 		{
 			// If Bet the current (equal to = Bet of a single line * the number of active paylines) greater than credit Credit then
-			if (GetBetByIndex(i) * m_ActivePayLinesCount <= nCreditsResult)
+			if (GetBetByIndex(i) * m_ActivePayLinesCount <= nCreditsResult || i == 0)
 			{
 				// Ended. Assign the index of the current rate and break the loop
 				m_BetLineIndex = i;
-				// Takes the first index that fits walking downward; if none fits, the index stays
-				// as it was.
+				// Takes the first index that fits walking downward; if none fits, the lowest index
+				// 0 is taken.
 				break;
 			}
 		}
@@ -1376,12 +1384,12 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 				_WonPositions.Add(_SymbolIndex);
 				_SymbolList.Add(_Symbol);
 
-				// If the last character was wild and current character wild, then to the index of the icon and itself to write for wild lists
-				if ((_LastSymbolType == ESymbolTypePharaohsGold2.ST_WILD) && (_Type == ESymbolTypePharaohsGold2.ST_WILD))
+				// If every character so far was wild and current character wild, then to the index of the icon and itself to write for wild lists
+				if ((_WonWildPositions.Count == j) && (_Type == ESymbolTypePharaohsGold2.ST_WILD))
 				{
-					// The wild list grows only while a wild follows a wild, and any other pair
-					// empties it, so it ends non-empty only if the matched run ends on wilds. For
-					// example, W W W A leaves it empty, while W W W cut off by a scatter keeps
+					// The wild list grows only while every symbol so far is a wild, and any other
+					// symbol empties it, so it ends non-empty only if the matched run is all wilds.
+					// For example, W W W A leaves it empty, while W W W cut off by a scatter keeps
 					// three positions.
 					_WonWildPositions.Add(_SymbolIndex);
 					_WildSymbolList.Add(_Symbol);
