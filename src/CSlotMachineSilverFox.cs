@@ -223,6 +223,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 			else
 			{
 				m_IsBonusGameActive = false;
+				SetCurrentReel(false);
 			}
 		}
 
@@ -245,6 +246,10 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 		BetText.text        = (GetBet()*m_ActivePayLinesCount).ToString();
 		BetLineText.text    = GetBet().ToString();
 		UpdateBetLineControls();
+		if(!m_IsBonusGameActive)
+		{
+			CheckCredits();
+		}
 
 		m_WonLines           = new List<CWonLineSilverFox>();
 		m_IsAutoSpin         = false;
@@ -567,14 +572,15 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 				// spinning, could still reach three. Example: one scatter on reel 2 of 5 gives 1 +
 				// 5 - 2 - 1 = 3, so Scatters[0] plays. Scatters is indexed by the scatter count
 				// minus one.
-				AudioClip LoadClip = (HasScatter && m_ScatterCount + ReelsCount - _ReelIndex - 1 >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
+				int ReelsLeft = (CheckType == ECheckPayLinesType.CPT_LeftToRight) ? ReelsCount - _ReelIndex - 1 : _ReelIndex;
+				AudioClip LoadClip = (HasScatter && m_ScatterCount + ReelsLeft >= 3) ? Scatters[m_ScatterCount - 1] : ReelStop;
 
 				m_Audio.PlayOneShot(LoadClip);
 
 				// Once two scatters are down, the remaining reels spin longer for suspense.
 				// m_CanContinueSpin is cleared after this, and StopSpin clears it too, so the
 				// extension happens at most once per spin.
-				if(m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < ReelsCount - 1)
+				if(m_CanContinueSpin && m_ScatterCount >= 2 && ReelsLeft > 0)
 				{
 					StartCoroutine(DelayAction(LoadClip.length, delegate {
 						m_Audio.Stop();
@@ -584,9 +590,9 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 					// Each later reel waits half a ScatterSpinTime more than the one before. With
 					// 1.5 s that gives 1.5, 2.25 and 3.0 s.
 					float Delay = ScatterSpinTime;
-					for(int i = _ReelIndex; i < ReelsCount - 1; ++i)
+					for(int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[i + 1].СontinueSpin(Delay, ScatterSpinSpeed);
+						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(Delay, ScatterSpinSpeed);
 						Delay += ScatterSpinTime * 0.5f;
 					}
 					m_CanContinueSpin = false;
@@ -672,6 +678,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 			m_WinSum = 0;
 			WinText.text = m_WinSum.ToString();
 			SetTournamentsWin(m_WinSum);
+			SavePlayerStates();
 			m_Audio.PlayOneShot(RiskLost);
 		}
 		else
@@ -684,6 +691,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 				m_WinSum *= 2;
 				WinText.text = m_WinSum.ToString();
 				SetTournamentsWin(m_WinSum);
+				SavePlayerStates();
 				m_Audio.PlayOneShot(RiskWon);
 			}
 		}
@@ -884,7 +892,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 		m_Credits += m_WinSum;
 		// Credits are always increased, but the sound, score, reset and save happen only for a
 		// positive win.
-		if(m_WinSum > 0 && m_Credits > 0)
+		if(m_WinSum > 0)
 		{
 			m_Audio.PlayOneShot(TakeWon);
 			CreditsText.text = m_Credits.ToString();
@@ -912,7 +920,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 		// unaffordable.
 		for(int i = m_BetLineIndex; i >= 0; i--)
 		{
-			if(GetBetByIndex(i)*m_ActivePayLinesCount <= TotalCerdits)
+			if(GetBetByIndex(i)*m_ActivePayLinesCount <= TotalCerdits || i == 0)
 			{
 				m_BetLineIndex = i;
 				break;
@@ -1184,9 +1192,9 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 				IconIndices.Add(Index);
 				IconList.Add(CurrIconCell);
 
-				// The wild-only run grows only while a wild follows a wild. Any non-wild symbol
-				// empties it.
-				if(StartIconWithoutWild == ESymbolTypeSilverFox.ST_WILD && kIcon == ESymbolTypeSilverFox.ST_WILD)
+				// The wild-only run grows only while every symbol so far is a wild. Any non-wild
+				// symbol empties it.
+				if(IconWithoutWIldIndices.Count == k && kIcon == ESymbolTypeSilverFox.ST_WILD)
 				{
 					IconWithoutWIldIndices.Add(Index);
 					IconWithoutWIldList.Add(CurrIconCell);
