@@ -234,6 +234,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -671,21 +672,22 @@ public class CSlotMachineSimba : CSlotMachineBase
                 // still to report, could reach three. For example, with five reels, reel 2 just
                 // filled and one scatter counted: 1 + 5 - 3 = 3, so Scatters[0] plays. Scatters
                 // needs a clip for each count that can occur.
-                AudioClip _Sound = _IsHaveScatter && m_ScatterCount + reelsCount - (_ReelIndex + 1) >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
+                int reelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : reelsCount - (_ReelIndex + 1);
+                AudioClip _Sound = _IsHaveScatter && m_ScatterCount + reelsLeft >= 3 ? Scatters[m_ScatterCount - 1] : ReelStop;
                 m_Audio.PlayOneShot(_Sound);
                 // Once two scatters have landed, and unless the player pressed stop, every reel
-                // with a higher index keeps spinning, each one longer than the last. With
+                // still to stop keeps spinning, each one longer than the last. With
                 // ScatterSpinTime 1.5 the times are 1.5, 2.25, 3.0 and 3.75. The flag is cleared
                 // so this happens at most once per spin.
-                if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+                if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
                 {
                     // The bonus spin loop starts only after the landing clip has finished.
                     StartCoroutine(DelayAction(_Sound.length, delegate { m_Audio.Stop(); m_Audio.PlayOneShot(ReelSpinBonus); }));
                     float _UsingSpinTime = ScatterSpinTime;
-                    for (int i = _ReelIndex; i < reelsCount - 1; ++i)
+                    for (int i = 1; i <= reelsLeft; ++i)
                     {
                         {
-                            m_Reels[i + 1].СontinueSpin(_UsingSpinTime, ScatterSpinSpeed);
+                            m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_UsingSpinTime, ScatterSpinSpeed);
                             _UsingSpinTime += ScatterSpinTime / 2f;
                         }
                     }
@@ -761,6 +763,7 @@ public class CSlotMachineSimba : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -772,6 +775,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -984,7 +988,7 @@ public class CSlotMachineSimba : CSlotMachineBase
         HideAllWonEffects();
         m_Credits += m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -1284,7 +1288,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 // _Wilds holds only the unbroken wild prefix of a run that began with a wild, and
                 // any non-wild symbol clears it. This lets a pure wild prefix score on the wild's
                 // own minimum length.
-                if(_CheckSymbolType == ESymbolTypeSimba.ST_WILD && _SymbolType == ESymbolTypeSimba.ST_WILD)
+                if(_Wilds.Count == j && _SymbolType == ESymbolTypeSimba.ST_WILD)
                 {
                     _Wilds.Add(_Index);
                     _WildsSymbols.Add(_Symbol);
