@@ -206,6 +206,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
 
@@ -228,6 +229,10 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         BetText.text = (GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = GetBet().ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineSlot13>();
         WildSymbolsRunAnim = new List<CSymbolSlot13WithPos>();
@@ -562,13 +567,14 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             }
             //Остановились
             AudioClip _ToneSound = ReelStop;
+            int reelsLeft = CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex : reelsCount - _ReelIndex - 1;
             if (_IsScatterPresent == true)
             {
-                // Counts each reel after this one as still able to add a scatter. With 5 reels, a
+                // Counts each reel still to stop as still able to add a scatter. With 5 reels, a
                 // first scatter on reel 1 gives 1 + 5 - 1 - 1 = 4 and plays Scatters[0]. A first
                 // scatter on reel 3 gives 2 and keeps the plain stop sound. Scatters needs one
                 // entry per scatter count that can reach here.
-                if ((m_ScatterCount + reelsCount - _ReelIndex - 1) >= 3)
+                if ((m_ScatterCount + reelsLeft) >= 3)
                 {
                     _ToneSound = Scatters[m_ScatterCount - 1];
                 }
@@ -576,10 +582,10 @@ public class CSlotMachineSlot13 : CSlotMachineBase
          
             m_Audio.PlayOneShot(_ToneSound);
 
-            // Base game only, once per spin. After a second scatter, the reels to the right keep
+            // Base game only, once per spin. After a second scatter, the reels still to stop keep
             // spinning longer, each one half a ScatterSpinTime more than the one before (1.5,
             // 2.25, 3.0 s). StopSpin clears m_CanContinueSpin, so a manual stop skips this.
-            if (!IsBonusGameActive() && m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < (reelsCount - 1))
+            if (!IsBonusGameActive() && m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
             {
                 // Switches to the bonus spin sound once the current stop tone has played out.
                 StartCoroutine(DelayAction(_ToneSound.length, () => 
@@ -589,9 +595,9 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 }));
 
                 float spinTime = ScatterSpinTime;
-                for (int i = _ReelIndex; i < reelsCount - 1; ++i)
+                for (int i = 1; i <= reelsLeft; ++i)
                 {
-                    m_Reels[i + 1].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime += ScatterSpinTime / 2.0f;
                 } 
                 m_CanContinueSpin = false; 
@@ -679,6 +685,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -692,6 +699,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -900,7 +908,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         m_Credits += m_WinSum;
 
         // Sound, tournament score and saving happen only when there was a win.
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -930,10 +938,10 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         int CreditsInPlay = m_Credits + m_WinSum;
         // Steps the bet down first, then the lines. With a bet list of 1, 2, 5 at index 2, 10
         // lines and 30 in play, 5 × 10 = 50 is too much and 2 × 10 = 20 fits. The index drops to 1
-        // and all 10 lines stay. If no index fits, it stays as it was.
+        // and all 10 lines stay. If no index fits, the lowest index 0 is taken.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= CreditsInPlay)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= CreditsInPlay || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1202,10 +1210,10 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 _SymbolIndices.Add(_SymbolIndex);
                 _Symbols.Add(_NextSymbol);
                 _SymbolsWithPos.Add(new CSymbolSlot13WithPos(_NextSymbol, (int)_PayLineCells[_SymbolIndex].x, (int)_PayLineCells[_SymbolIndex].y));
-                // _StartSymbolType holds the previous cell's type here, so wilds are collected
-                // only while every cell so far is wild. The first non-wild clears the list and it
-                // can never refill, so a wild prize exists only for an all-wild run.
-                if (_StartSymbolType == ESymbolTypeSlot13.ST_WILD && _NextSymbolType == ESymbolTypeSlot13.ST_WILD)
+                // Wilds are collected only while every cell so far is wild. The first non-wild
+                // clears the list and it can never refill, so a wild prize exists only for an
+                // all-wild run.
+                if (_WildSymbolIndices.Count == _SymbolOffset && _NextSymbolType == ESymbolTypeSlot13.ST_WILD)
                 {
                     _WildSymbolIndices.Add(_SymbolIndex);
                     _WildSymbols.Add(_NextSymbol);
