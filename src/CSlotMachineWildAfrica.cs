@@ -220,6 +220,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
             else
             {
                 m_IsBonusGameActive = false;
+                SetCurrentReel(false);
             }
         }
         if (m_IsTournamentActive)
@@ -240,6 +241,10 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
         BetLineText.text = GetBet().ToString();
 
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineWildAfrica>();
         m_IsAutoSpin = false;
@@ -574,14 +579,15 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
             // when reel index 3 stops gives 1+5-3-1 = 2 < 3, so the plain stop sound plays.
             // Scatters is indexed by m_ScatterCount-1, which is at least 0 here because this reel
             // supplied a scatter. It needs one clip for each possible scatter count.
+            int _ReelsLeft = CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex : _ReelsLen - _ReelIndex - 1;
             AudioClip _ReelSoundEffect= 
-                (!isNextReelScatter || m_ScatterCount + _ReelsLen - _ReelIndex - 1 < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
+                (!isNextReelScatter || m_ScatterCount + _ReelsLeft < 3) ? ReelStop : Scatters[m_ScatterCount - 1];
             
             m_Audio.PlayOneShot(_ReelSoundEffect);
-            // Once two scatters have landed and at least one reel is still to stop, every later
-            // reel is kept spinning longer. m_CanContinueSpin limits this to once per spin, and
+            // Once two scatters have landed and at least one reel is still to stop, every reel
+            // still to stop is kept spinning longer. m_CanContinueSpin limits this to once per spin, and
             // StopSpin clears it so a manual stop is not extended.
-            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelIndex < _ReelsLen - 1)
+            if (m_CanContinueSpin == true && m_ScatterCount >= 2 && _ReelsLeft > 0)
             {
                 StartCoroutine(DelayAction(_ReelSoundEffect.length, () =>
                 {
@@ -591,9 +597,9 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 float _SpinTime = ScatterSpinTime;
                 // Extensions are staggered: the next reel gets ScatterSpinTime and each following
                 // one half of it more. With 1.5 that is 1.5, 2.25, 3.0 s.
-                for (int _ChangeReelIndex = _ReelIndex; _ChangeReelIndex < _ReelsLen - 1; _ChangeReelIndex++)
+                for (int _ChangeReelIndex = 1; _ChangeReelIndex <= _ReelsLeft; _ChangeReelIndex++)
                 {
-                    m_Reels[_ChangeReelIndex + 1].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - _ChangeReelIndex : _ReelIndex + _ChangeReelIndex].СontinueSpin(_SpinTime, ScatterSpinSpeed);
                     _SpinTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;
@@ -674,6 +680,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
             m_Audio.PlayOneShot(RiskLost);
         }
         else
@@ -688,6 +695,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
                 m_Audio.PlayOneShot(RiskWon);
             }
         }
@@ -884,9 +892,9 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
         HideAllWonEffects();
 
         m_Credits += m_WinSum;
-        // The credit display, tournament score and save are updated only when there was a win and
-        // the balance is positive. CheckCredits still runs either way.
-        if (m_WinSum > 0 && m_Credits > 0)
+        // The credit display, tournament score and save are updated only when there was a win.
+        // CheckCredits still runs either way.
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -918,7 +926,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
         // and is kept.
         for (int i = m_BetLineIndex; i >= 0; i--)
         {
-            if (GetBetByIndex(i) * m_ActivePayLinesCount <= _LocalCredits)
+            if (GetBetByIndex(i) * m_ActivePayLinesCount <= _LocalCredits || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1220,10 +1228,10 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 _SymbolIndex.Add(_ReelIndex);
                 _Symbol.Add(_Symbol2);
                 
-                // The wild list is appended to only when two wilds are adjacent and is emptied as
-                // soon as a non-wild follows. It is therefore non-empty only if the run ends on
-                // consecutive wilds.
-                if (_PrevTemplateType == ESymbolTypeWildAfrica.ST_WILD && _Symbol2Type == ESymbolTypeWildAfrica.ST_WILD)
+                // The wild list is appended to only while every cell so far is a wild and is
+                // emptied as soon as a non-wild follows. It is therefore non-empty only if the
+                // whole run is wilds.
+                if (_WildSymbolIndex.Count == _SymbolOnPayLineIndex && _Symbol2Type == ESymbolTypeWildAfrica.ST_WILD)
                 {
                     _WildSymbolIndex.Add(_ReelIndex);
                     _WildSymbol.Add(_Symbol2);
