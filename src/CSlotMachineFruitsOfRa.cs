@@ -238,6 +238,10 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
         BetText.text = ((int)GetBet() * m_ActivePayLinesCount).ToString();
         BetLineText.text = ((int)GetBet()).ToString();
         UpdateBetLineControls();
+        if (!m_IsBonusGameActive)
+        {
+            CheckCredits();
+        }
 
         m_WonLines = new List<CWonLineFruitsOfRa>();
         m_IsAutoSpin = false;
@@ -514,14 +518,15 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
         // far and reel index 3 stopping gives 1 + 5 - 3 - 1 = 1, below 3, so the plain stop clip
         // plays. Scatters is indexed by the running scatter count, so it needs an entry for every
         // count that can occur.
-        AudioClip reelStopClip = (!hasScarter || (m_ScatterCount + reelsCount - _ReelIndex - 1 < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
+        int reelsLeft = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex : reelsCount - _ReelIndex - 1;
+        AudioClip reelStopClip = (!hasScarter || (m_ScatterCount + reelsLeft < 3)) ? ReelStop : Scatters[m_ScatterCount - 1];
         m_Audio.PlayOneShot(reelStopClip);
 
         // With two or more scatters and reels still turning, each remaining reel keeps spinning
         // longer. Each later reel gets half of ScatterSpinTime more than the one before: with 1.5
         // that is 1.5, 2.25 and 3.0 seconds. The flag is then cleared so this happens once per
         // spin. StopSpin clears it too, so a manual stop never extends the reels.
-        if (m_CanContinueSpin && m_ScatterCount >= 2 && _ReelIndex < reelsCount - 1)
+        if (m_CanContinueSpin && m_ScatterCount >= 2 && reelsLeft > 0)
         {
             StartCoroutine(DelayAction(reelStopClip.length, () =>
             {
@@ -530,9 +535,9 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             }));
 
             float offsetTime = ScatterSpinTime;
-            for (int i = _ReelIndex; i < reelsCount - 1; ++i)
+            for (int i = 1; i <= reelsLeft; ++i)
             {
-                m_Reels[i + 1].СontinueSpin(offsetTime, ScatterSpinSpeed);
+                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(offsetTime, ScatterSpinSpeed);
                 offsetTime += ScatterSpinTime / 2.0f;
             }
 
@@ -614,6 +619,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             m_WinSum = 0;
             WinText.text = m_WinSum.ToString();
             SetTournamentsWin(m_WinSum);
+            SavePlayerStates();
 
             m_Audio.PlayOneShot(RiskLost);
         }
@@ -627,6 +633,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
                 m_WinSum *= 2;
                 WinText.text = m_WinSum.ToString();
                 SetTournamentsWin(m_WinSum);
+                SavePlayerStates();
 
                 m_Audio.PlayOneShot(RiskWon);
             }
@@ -811,10 +818,10 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
         m_WonLinesIndex = 0;
         HideAllWonEffects();
         // The win is always added to credits; sound, display, score and saving happen only when
-        // the win and the credits are both positive.
+        // the win is positive.
         m_Credits += (int)m_WinSum;
 
-        if (m_WinSum > 0 && m_Credits > 0)
+        if (m_WinSum > 0)
         {
             m_Audio.PlayOneShot(TakeWon);
             CreditsText.text = m_Credits.ToString();
@@ -840,10 +847,10 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
         // First lowers the bet index, then the line count, until bet times lines fits the credits
         // plus the untaken win. Example: 30 credits, bets [1, 5, 10], index 2 and 5 lines. 10 * 5
         // = 50 is too much, so the index drops to 1, where 5 * 5 = 25 fits. If no index fits, the
-        // index stays as it was and only the line loop adjusts.
+        // lowest index 0 is taken and the line loop adjusts.
         for (int i = m_BetLineIndex; i >= 0; --i)
         {
-            if(GetBetByIndex(i) * m_ActivePayLinesCount <= credits)
+            if(GetBetByIndex(i) * m_ActivePayLinesCount <= credits || i == 0)
             {
                 m_BetLineIndex = i;
                 break;
@@ -1090,10 +1097,9 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
                 row.Add(symbolIndex);
                 symbols.Add(symbol);
 
-                // wilds collects consecutive wild positions as a separate wild-only combination.
-                // Any non-wild clears it, because firstSymbolType holds the previous cell's type
-                // after each step.
-                if (firstSymbolType == ESymbolTypeFruitsOfRa.ST_WILD && symbolType == ESymbolTypeFruitsOfRa.ST_WILD)
+                // wilds collects the wild positions from the line's start as a separate wild-only
+                // combination. Any non-wild clears it for good.
+                if (wilds.Count == i && symbolType == ESymbolTypeFruitsOfRa.ST_WILD)
                 {
                     wilds.Add(symbolIndex);
                     wildsymbols.Add(symbol);
