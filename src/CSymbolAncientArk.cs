@@ -342,13 +342,19 @@ public class CSymbolAncientArk : CSymbolBase
                     m_ShiftedDistance += l_CurrentScrollSpeed;
 
                     // Fires when the rounded-up travelled cell count reaches 20.
-                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                     {
                         MoveOn(m_RandomIndex);
                     }
                 }
                 else
                 {
+                    // A spin that ends before reaching the count still makes its jump.
+                    if (m_CanRandomize)
+                    {
+                        MoveOn(m_RandomIndex);
+                    }
+
                     // Takes the cell boundary at or above the current y, so the settle always
                     // moves up: cell 1.5 and y -2 give -1.5.
                     m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
