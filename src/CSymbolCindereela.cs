@@ -336,9 +336,9 @@ public class CSymbolCindereela : CSymbolBase
 
                         m_ShiftedDistance += increment;
 
-                        // The jump happens only if the rounded-up cell count lands on exactly 20.
-                        // A frame moving more than one cell can skip it.
-                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                        // The jump happens on the first frame where the rounded-up cell count
+                        // reaches 20.
+                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                         {
                             MoveOn(m_RandomIndex);
                             m_CanRandomize = false;
@@ -346,6 +346,12 @@ public class CSymbolCindereela : CSymbolBase
                     }
                     else
                     {
+                        if (m_CanRandomize)
+                        {
+                            MoveOn(m_RandomIndex);
+                            m_CanRandomize = false;
+                        }
+
                         // The nearest boundary at or above y. Cell 2 and y -0.5 give ceil(-0.25) =
                         // 0, target 0, index 1.
                         m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
