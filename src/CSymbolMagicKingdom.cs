@@ -302,9 +302,9 @@ public class CSymbolMagicKingdom : CSymbolBase
 
                         m_ShiftedDistance += increment;
 
-                        // Fires only on a frame where the rounded-up shifted cell count equals
-                        // exactly 20.
-                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                        // Fires on the first frame where the rounded-up shifted cell count reaches
+                        // 20.
+                        if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                         {
                             MoveOn(m_RandomIndex);
                             m_CanRandomize = false;
@@ -312,6 +312,12 @@ public class CSymbolMagicKingdom : CSymbolBase
                     }
                     else
                     {
+                        if (m_CanRandomize)
+                        {
+                            MoveOn(m_RandomIndex);
+                            m_CanRandomize = false;
+                        }
+
                         // Rounding up picks the boundary above. Cell 1.5 and y -2 give ceil(-1.33)
                         // = -1, so the target is -1.5.
                         m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
