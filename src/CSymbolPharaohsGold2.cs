@@ -294,7 +294,7 @@ public class CSymbolPharaohsGold2 : CSymbolBase
 					m_ShiftedDistance += num;
 					// Fires once per spin, when the travelled distance rounds up to 20 cells, e.g.
 					// past 28.5 units with cell 1.5.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -302,6 +302,12 @@ public class CSymbolPharaohsGold2 : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// Takes the boundary at or above y, so the snap always moves up, by less than
 					// one cell.
 					m_TargetCellPosY = (float)Mathf.CeilToInt(base.transform.position.y / m_CellHeight) * m_CellHeight;
