@@ -290,7 +290,7 @@ public class CSymbolPharaohsGold3 : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// Triggers once per spin, when the distance rounds up to 20 cells.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -298,6 +298,12 @@ public class CSymbolPharaohsGold3 : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// Boundary at or above y, so the snap is upward and less than one cell.
 					m_TargetCellPosY = (float)Mathf.CeilToInt(base.transform.position.y / m_CellHeight) * m_CellHeight;
 					m_ScrollType = CSymbolPharaohsGold3.ScrollType.SCROLL_UP;
