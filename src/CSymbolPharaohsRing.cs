@@ -329,7 +329,7 @@ public class CSymbolPharaohsRing : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// Fires once per spin, when the distance rounds up to 20 cells.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -337,6 +337,12 @@ public class CSymbolPharaohsRing : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// The snap target is always above or at y, within one cell.
 					m_TargetCellPosY = (float)Mathf.CeilToInt(base.transform.position.y / m_CellHeight) * m_CellHeight;
 					m_ScrollType = CSymbolPharaohsRing.ScrollType.SCROLL_UP;
