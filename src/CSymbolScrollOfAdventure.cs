@@ -334,14 +334,19 @@ public class CSymbolScrollOfAdventure : CSymbolBase
 
                     m_ShiftedDistance += l_CurrentScrollSpeed;
 
-                    // Triggers once the rounded-up number of travelled cells equals 20.
-                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+                    // Triggers once the rounded-up number of travelled cells reaches 20.
+                    if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
                     {
                         MoveOn(m_RandomIndex);
                     }
                 }
                 else
                 {
+                    if (m_CanRandomize)
+                    {
+                        MoveOn(m_RandomIndex);
+                    }
+
                     // Rounds up to a cell boundary so the settle moves upward: cell 1.5 and y -2
                     // give -1.5.
                     m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
