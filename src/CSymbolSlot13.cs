@@ -320,7 +320,7 @@ public class CSymbolSlot13 : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// m_CanRandomize limits the jump to one per spin.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -328,6 +328,12 @@ public class CSymbolSlot13 : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// Target is the cell boundary at or above y, so the symbol always settles
 					// upward. With cell 1.2 and y=-2.5, ceil(-2.08)=-2 gives target -2.4 and cell
 					// index -1.
