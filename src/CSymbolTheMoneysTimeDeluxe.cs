@@ -301,7 +301,7 @@ public class CSymbolTheMoneysTimeDeluxe : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// m_CanRandomize makes the jump happen once per spin.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -309,6 +309,12 @@ public class CSymbolTheMoneysTimeDeluxe : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// Boundary at or above y, so the settle only moves up. With cell 1.2 and
 					// y=-2.5 the target is -2.4 and the index is -1.
 					m_TargetCellPosY = (float)Mathf.CeilToInt(base.transform.position.y / m_CellHeight) * m_CellHeight;
