@@ -276,7 +276,7 @@ public class CSymbolWildAfrica : CSymbolBase
 					}
 					m_ShiftedDistance += num;
 					// Fires once per spin, guarded by m_CanRandomize.
-					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized)
+					if (m_CanRandomize && Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized)
 					{
 						MoveOn(m_RandomIndex);
 						m_CanRandomize = false;
@@ -284,6 +284,12 @@ public class CSymbolWildAfrica : CSymbolBase
 				}
 				else
 				{
+					if (m_CanRandomize)
+					{
+						MoveOn(m_RandomIndex);
+						m_CanRandomize = false;
+					}
+
 					// Cell boundary at or above y, so settling is always upward. With cell 1.2 and
 					// y=-2.5 the target is -2.4 and the cell index is -1.
 					m_TargetCellPosY = (float)Mathf.CeilToInt(base.transform.position.y / m_CellHeight) * m_CellHeight;
