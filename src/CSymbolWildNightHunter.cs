@@ -293,10 +293,10 @@ public class CSymbolWildNightHunter : CSymbolBase
                 transform.position = new Vector3(transform.position.x, m_StartPositionY + newYPos, transform.position.z);
 
             m_ShiftedDistance += offset;
-            // Fires on the frame whose rounded-up count of shifted cells equals
+            // Fires on the first frame whose rounded-up count of shifted cells reaches
             // m_ShiftedCellsToRamdomized. m_CanRandomize limits this jump to the random index to
             // once per spin.
-            if (m_CanRandomize && (Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) == m_ShiftedCellsToRamdomized))
+            if (m_CanRandomize && (Mathf.CeilToInt(m_ShiftedDistance / m_CellHeight) >= m_ShiftedCellsToRamdomized))
             {
                 MoveOn(m_RandomIndex);
                 m_CanRandomize = false;
@@ -304,6 +304,12 @@ public class CSymbolWildNightHunter : CSymbolBase
         }
         else
         {
+            if (m_CanRandomize)
+            {
+                MoveOn(m_RandomIndex);
+                m_CanRandomize = false;
+            }
+
             // Rounds up to a cell boundary at or above y, so the settle phase only ever moves
             // upward. For example, cell 2 and y 3.1 give 4.
             m_TargetCellPosY = Mathf.CeilToInt(transform.position.y / m_CellHeight) * m_CellHeight;
