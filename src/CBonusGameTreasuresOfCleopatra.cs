@@ -193,8 +193,8 @@ public class CBonusGameTreasuresOfCleopatra : MonoBehaviour
     /// </summary>
     private void SetFeatureWinText(float _WinSum)
     {
-        // The last step overshoots, so the exact total is shown.
-        if (_WinSum > m_TotalWinSum)
+        // The last step reaches or overshoots the total, so the exact total is shown.
+        if (_WinSum >= m_TotalWinSum)
         {
             FeatureWinValueText.text = m_TotalWinSum.ToString();
             return;
