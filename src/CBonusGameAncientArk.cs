@@ -319,12 +319,12 @@ public class CBonusGameAncientArk : MonoBehaviour
 
 	/// <summary>
 	/// Counts up in hundredths of the total, one step every ShowWinTextTimeout/200 seconds. With a
-	/// 7 s timeout and a win of 250, it steps by 2.5 every 0.035 s and passes 250 after about 3.5
+	/// 7 s timeout and a win of 250, it steps by 2.5 every 0.035 s and reaches 250 after about 3.5
 	/// s.
 	/// </summary>
 	private void SetFeatureWinText(float _WinSum)
     {
-		if(_WinSum > m_TotalWinSum)
+		if(_WinSum >= m_TotalWinSum)
         {
 			return;
         }
