@@ -58,6 +58,9 @@ namespace Game.Tests
         [InlineData(17, "2nd12", 30)]
         [InlineData(17, "Black", 20)]
         [InlineData(37, "00", 360)]
+        [InlineData(22, "22_23", 180)]
+        [InlineData(35, "32_35_31_34", 90)]
+        [InlineData(20, "2to1Middle", 30)]
         [InlineData(2, "17", 0)]
         public void EachWinningBetPaysItsMultiplierOnThe36NumberTable(int number, string spot, int paid)
         {
@@ -76,6 +79,9 @@ namespace Game.Tests
         [InlineData(17, "16_17", 50)]
         [InlineData(17, "16to18", 30)]
         [InlineData(17, "Black", 20)]
+        [InlineData(22, "22_23", 50)]
+        [InlineData(35, "32_35_31_34", 90)]
+        [InlineData(20, "2to1Middle", 30)]
         public void The12NumberTablePaysElevenFiveAndThree(int number, string spot, int paid)
         {
             PlayerPrefs.SetInt("game_mode", 1);
