@@ -248,6 +248,12 @@ namespace Game.Tests
             Assert.True(deadHeat, "a dead heat was dealt");
             PlayRisk(c => c < 0);
             Assert.Equal(0, Win);
+
+            // The lost win stays lost when the machine starts again.
+            int credits = Credits;
+            SceneManager.LoadScene(machine);
+            Host.Run(1);
+            Assert.Equal((credits, 0), (Credits, Win));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

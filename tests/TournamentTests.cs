@@ -184,5 +184,19 @@ namespace Game.Tests
             Assert.Equal(credits, Credits());
             Assert.Empty(EngineLoop.Exceptions);
         }
+
+        [Fact]
+        public void TheInfoSceneShowsTheMessageForAnEntryTheCreditsDoNotCover()
+        {
+            OpenTournaments(50);
+            Host.Command("InfoButtonPressed @TournamentPlayPlankBase(Clone)");
+            Host.Command("scene TournamentInfo");
+            Host.Run(0.1f);
+
+            Host.Command("OnPlayButtonClick");
+            Host.Run(1.2f);
+            Assert.True(Host.Find<CTournamentInfo>().NotEnoughCreditPanel.activeSelf);
+            Assert.Equal(("TournamentInfo", 50), (SceneManager.GetActiveScene().name, Credits()));
+        }
     }
 }
