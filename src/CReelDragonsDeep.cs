@@ -52,11 +52,11 @@ public class CReelDragonsDeep : MonoBehaviour
 		return m_Symbols.Length;
 	}
 
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		foreach (var symbol in m_Symbols)
 		{
-			symbol.СontinueSpin(_ScrollTime, _ScrollSpeed);
+			symbol.ContinueSpin(_ScrollTime, _ScrollSpeed);
 		}
 	}
 

@@ -62,11 +62,11 @@ public class CReelScrollOfAdventure : MonoBehaviour
 	}
 
 	// Довращать барабан, если закончилась анимация suspense, но мы ещё не приняли данные с сервера
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		foreach (CSymbolScrollOfAdventure item in m_Symbols)
 		{
-			item.СontinueSpin(_ScrollTime, _ScrollSpeed);
+			item.ContinueSpin(_ScrollTime, _ScrollSpeed);
 		}
 	}
 

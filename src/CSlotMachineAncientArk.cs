@@ -615,7 +615,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 				// 1.5 the times are 1.5, 2.25, 3.0.
 				for (int i = 1; i <= reelsLeft; ++i)
 				{
-					m_Reels [isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin (deltaTime, ScatterSpinSpeed);
+					m_Reels [isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin (deltaTime, ScatterSpinSpeed);
 					deltaTime += ScatterSpinTime / 2.0f;
 				}
 				m_CanContinueSpin = false;

@@ -610,7 +610,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
                     // reels 2, 3 and 4 spin times of 1.5 s, 2.25 s and 3.0 s.
                     for (int I = 1; I <= ReelsLeft; ++I)
                     {
-                        m_Reels[IsRightToLeft ? _ReelIndex - I : _ReelIndex + I].СontinueSpin(spinTime, ScatterSpinSpeed);
+                        m_Reels[IsRightToLeft ? _ReelIndex - I : _ReelIndex + I].ContinueSpin(spinTime, ScatterSpinSpeed);
                         spinTime += ScatterSpinTime / 2;
                     }
 

@@ -574,7 +574,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 					float SpinTime = ScatterSpinTime;
 					for (int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTime, ScatterSpinSpeed);
+						m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(SpinTime, ScatterSpinSpeed);
 						SpinTime += ScatterSpinTime / 2;
 					}
 

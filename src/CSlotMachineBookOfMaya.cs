@@ -585,7 +585,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				float NewSpinTime						= ScatterSpinTime;
 				for(int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(NewSpinTime, ScatterSpinSpeed);
+					m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(NewSpinTime, ScatterSpinSpeed);
 					// Each further reel gets half a ScatterSpinTime more than the one before. With
 					// 1.5 that is 1.5, 2.25, 3.0.
 					NewSpinTime							+= ScatterSpinTime / 2.0f;

@@ -665,7 +665,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
                 float Delta = ScatterSpinTime;
                 for (int i = 1; i <= ReelsLeft; ++i)
                 {
-                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(Delta, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(Delta, ScatterSpinSpeed);
                     Delta += ScatterSpinTime / 2f;
                 }
 

@@ -575,7 +575,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 float startIncreaseTime = ScatterSpinTime;
                 for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(startIncreaseTime, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(startIncreaseTime, ScatterSpinSpeed);
                     startIncreaseTime += ScatterSpinTime / 2.0f;
                 }
 

@@ -668,7 +668,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
                 float deltaTime = ScatterSpinTime;
                 for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[IsRightToLeft == true ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(deltaTime, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft == true ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(deltaTime, ScatterSpinSpeed);
                     deltaTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;

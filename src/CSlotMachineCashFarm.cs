@@ -542,7 +542,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                 // 1.5 that gives 1.5, 2.25, 3.0 and so on.
                 for (int lIndex = 1; lIndex <= lReelsLeft; ++lIndex)
                 {
-                    m_Reels[lIsRightToLeft ? (_ReelIndex - lIndex) : (_ReelIndex + lIndex)].СontinueSpin(lScatterSpinTime, ScatterSpinSpeed);
+                    m_Reels[lIsRightToLeft ? (_ReelIndex - lIndex) : (_ReelIndex + lIndex)].ContinueSpin(lScatterSpinTime, ScatterSpinSpeed);
                     lScatterSpinTime += ScatterSpinTime / 2.0f;
                 }
                 m_CanContinueSpin = false;

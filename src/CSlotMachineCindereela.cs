@@ -591,7 +591,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
                     float DeltaTime = ScatterSpinTime;
                     for (int i = 1; i <= ReelsLeft; i++)
                     {
-                        m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(DeltaTime, ScatterSpinSpeed);
+                        m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(DeltaTime, ScatterSpinSpeed);
                         DeltaTime += ScatterSpinTime / 2;
                     }
                     m_CanContinueSpin = false;

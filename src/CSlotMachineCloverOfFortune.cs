@@ -744,7 +744,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
                 {
                     // Each later reel gets half a ScatterSpinTime more than the one before it.
                     // With 1.5 the extended reels run 1.5, 2.25, 3.0 and so on.
-                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime    += ScatterSpinTime / 2;
                 }
 

@@ -549,7 +549,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
             float SpinTimeForContinue = ScatterSpinTime;
             for (int i = 1; i <= ReelsLeft; i++)
             {
-               m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTimeForContinue, ScatterSpinSpeed);
+               m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(SpinTimeForContinue, ScatterSpinSpeed);
                SpinTimeForContinue += ScatterSpinTime / 2.0f;
             }
 

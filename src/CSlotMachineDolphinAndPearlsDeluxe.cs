@@ -595,7 +595,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 				float SpinTime = ScatterSpinTime;
 				for (int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(SpinTime, ScatterSpinSpeed);
+					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(SpinTime, ScatterSpinSpeed);
 					SpinTime += (ScatterSpinTime / 2);
 				}
 

@@ -650,7 +650,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
                 float SpinTime = ScatterSpinTime;
                 for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinTime, ScatterSpinSpeed);
+                    m_Reels[IsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(SpinTime, ScatterSpinSpeed);
                     SpinTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;

@@ -533,7 +533,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             // is 1.5, 2.25, 3.0 seconds.
             for (int Index = 1; Index <= ReelsLeft; Index++)
             {
-                m_Reels[IsRightToLeft ? (_ReelIndex - Index) : (_ReelIndex + Index)].СontinueSpin(SpinTime, ScatterSpinSpeed);
+                m_Reels[IsRightToLeft ? (_ReelIndex - Index) : (_ReelIndex + Index)].ContinueSpin(SpinTime, ScatterSpinSpeed);
                 SpinTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;

@@ -591,7 +591,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 				float Offset = ScatterSpinTime;
 				for (int i = 1; i <= ReelsLeft; ++i)
 				{
-					m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i)].СontinueSpin(Offset, ScatterSpinSpeed);
+					m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i)].ContinueSpin(Offset, ScatterSpinSpeed);
 					Offset += ScatterSpinTime / 2;
 				}
 				m_CanContinueSpin = false;

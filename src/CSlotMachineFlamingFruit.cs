@@ -522,7 +522,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             float tStartTime = ScatterSpinTime;
             for (int i = 1; i <= tReelsLeft; i++)
             {
-                m_Reels[tIsRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(tStartTime, ScatterSpinSpeed);
+                m_Reels[tIsRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(tStartTime, ScatterSpinSpeed);
                 tStartTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;

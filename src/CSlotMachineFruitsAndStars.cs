@@ -475,7 +475,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 
                 float spinTime = ScatterSpinTime;
 				for (int i = 1; i <= reelsLeft; i++) {
-					m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
+					m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(spinTime, ScatterSpinSpeed);
 					spinTime += ScatterSpinTime / 2f;
 				}
 				m_CanContinueSpin = false;

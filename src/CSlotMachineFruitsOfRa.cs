@@ -537,7 +537,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             float offsetTime = ScatterSpinTime;
             for (int i = 1; i <= reelsLeft; ++i)
             {
-                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(offsetTime, ScatterSpinSpeed);
+                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(offsetTime, ScatterSpinSpeed);
                 offsetTime += ScatterSpinTime / 2.0f;
             }
 

@@ -625,7 +625,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
                     // 2.25, 3.0 s with the defaults.
                     for( int _Index = 1; _Index <= _ReelsLeft; _Index++ )
                     {
-                        m_Reels[ _IsRightToLeft ? _ReelIndex - _Index : _ReelIndex + _Index ].СontinueSpin( _Timer, ScatterSpinSpeed );
+                        m_Reels[ _IsRightToLeft ? _ReelIndex - _Index : _ReelIndex + _Index ].ContinueSpin( _Timer, ScatterSpinSpeed );
                         _Timer += ScatterSpinTime / 2;
                     }
 

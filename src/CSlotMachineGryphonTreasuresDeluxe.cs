@@ -565,7 +565,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
                 for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(delay, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(delay, ScatterSpinSpeed);
                     delay += ScatterSpinTime / 2f;
                 }
 

@@ -632,7 +632,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
                     float time = ScatterSpinTime;
                     for (int i = 1; i <= reelsLeft; i++)
                     {
-                        m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(time, ScatterSpinSpeed);
+                        m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(time, ScatterSpinSpeed);
                         time += ScatterSpinTime / 2;
                     }
 

@@ -636,7 +636,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
                 float time = ScatterSpinTime;
                 for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(time, ScatterSpinSpeed);
+                    m_Reels[isRightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(time, ScatterSpinSpeed);
                     time += ScatterSpinTime / 2;
                  }
                 m_CanContinueSpin = false;

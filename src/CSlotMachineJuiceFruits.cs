@@ -526,7 +526,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
                 float time = ScatterSpinTime;
                 for (int i = 1; i <= reelsLeft; i++)
                 {
-                    m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(time, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(time, ScatterSpinSpeed);
                     time += ScatterSpinTime / 2;
                 }
 

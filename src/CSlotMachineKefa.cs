@@ -586,7 +586,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
                 for (int i = 1; i <= _ReelsLeft; i++)
                 {
-                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(_SpinTime, ScatterSpinSpeed);
 
                     _SpinTime += ScatterSpinTime / 2.0f;
                 }

@@ -1596,7 +1596,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
                 float deltaTime = ScatterSpinTime;
                 for (int i = 1; i <= reelsLeft; ++i)
                 {
-                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(deltaTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(deltaTime, ScatterSpinSpeed);
                     // Each further reel spins half a ScatterSpinTime longer than the one before:
                     // with 1.5 s the next reels get 1.5, 2.25 and 3.0 s.
                     deltaTime += ScatterSpinTime / 2f;

@@ -664,7 +664,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
                 float _SpinTime = ScatterSpinTime;
                 for (int _Index = 1; _Index <= _ReelsLeft; _Index++)
                 {
-                    m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + _Index : _ReelIndex - _Index].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + _Index : _ReelIndex - _Index].ContinueSpin(_SpinTime, ScatterSpinSpeed);
                     _SpinTime += ScatterSpinTime / 2;
                 }
 

@@ -559,7 +559,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 					float SpinContinueTime = ScatterSpinTime;
 					for(int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(SpinContinueTime, ScatterSpinSpeed);
+						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(SpinContinueTime, ScatterSpinSpeed);
 						SpinContinueTime += ScatterSpinTime/2.0f;
 					}
 					

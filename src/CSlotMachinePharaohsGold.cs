@@ -575,7 +575,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
                 // the delays are 1.5, 2.25, 3.0 and so on.
                 for(int i = 1; i <= _ReelsLeft; i++)
                 {
-                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_Delay, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(_Delay, ScatterSpinSpeed);
                     _Delay += ScatterSpinTime / 2;
                 }
             

@@ -695,7 +695,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 			for (int i = 1; i <= _ReelsLeft; i++)
 			{
 				// Apply new values
-				m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+				m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(_SpinTime, ScatterSpinSpeed);
 				_SpinTime += ScatterSpinTime / 2;
 			}
 			// Cleared so the extension is applied once per spin. StopSpin also clears it, so a

@@ -581,7 +581,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
 
             float spinTime = ScatterSpinTime;
             for (int i = 1; i <= ReelsLeft; i++) {
-                m_Reels[(int)CheckType == 0 ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(spinTime, ScatterSpinSpeed);
+                m_Reels[(int)CheckType == 0 ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(spinTime, ScatterSpinSpeed);
                 spinTime += ScatterSpinTime / 2.0f;
             }
             m_CanContinueSpin = false;

@@ -652,7 +652,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
                     float DelayTime = ScatterSpinTime;
                     for (int ReelIndex = 1; ReelIndex <= ReelsLeft; ++ReelIndex)
                     {
-                        m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - ReelIndex : _ReelIndex + ReelIndex].СontinueSpin(DelayTime, ScatterSpinSpeed);
+                        m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? _ReelIndex - ReelIndex : _ReelIndex + ReelIndex].ContinueSpin(DelayTime, ScatterSpinSpeed);
                         DelayTime += ScatterSpinTime / 2.0f;
                     }
 

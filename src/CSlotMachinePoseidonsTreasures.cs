@@ -623,7 +623,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
 					for(int k = 1; k <= ReelsLeft; k++)
 					{
-						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - k : _ReelIndex + k].СontinueSpin(StatDelayTime, ScatterSpinSpeed);
+						m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - k : _ReelIndex + k].ContinueSpin(StatDelayTime, ScatterSpinSpeed);
 						StatDelayTime += ScatterSpinTime / 2f;	
 					}
 

@@ -551,7 +551,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 					float delay = ScatterSpinTime;
 					for (int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(delay, ScatterSpinSpeed);
+						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(delay, ScatterSpinSpeed);
 						delay += ScatterSpinTime / 2;
 					}
 

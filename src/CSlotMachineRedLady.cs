@@ -603,7 +603,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
                 float TempSpinTime = ScatterSpinTime;
                 for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i)].СontinueSpin(TempSpinTime, ScatterSpinSpeed);
+                    m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i)].ContinueSpin(TempSpinTime, ScatterSpinSpeed);
                     TempSpinTime += ScatterSpinTime / 2;
                 }
 

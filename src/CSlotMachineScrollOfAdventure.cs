@@ -589,7 +589,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
             for (int i = 0; i < ReelsLeft; ++i)
             {
                 int NextReel = (CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (_ReelIndex - 1 - i) : (_ReelIndex + 1 + i);
-                m_Reels[NextReel].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                m_Reels[NextReel].ContinueSpin(_SpinTime, ScatterSpinSpeed);
                 _SpinTime += ScatterSpinTime / 2;
             }
             m_CanContinueSpin = false;

@@ -592,7 +592,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 					float Delay = ScatterSpinTime;
 					for(int i = 1; i <= ReelsLeft; ++i)
 					{
-						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(Delay, ScatterSpinSpeed);
+						m_Reels[(CheckType == ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(Delay, ScatterSpinSpeed);
 						Delay += ScatterSpinTime * 0.5f;
 					}
 					m_CanContinueSpin = false;

@@ -687,7 +687,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                     for (int i = 1; i <= reelsLeft; ++i)
                     {
                         {
-                            m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(_UsingSpinTime, ScatterSpinSpeed);
+                            m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(_UsingSpinTime, ScatterSpinSpeed);
                             _UsingSpinTime += ScatterSpinTime / 2f;
                         }
                     }

@@ -597,7 +597,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
                 float spinTime = ScatterSpinTime;
                 for (int i = 1; i <= reelsLeft; ++i)
                 {
-                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(spinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(spinTime, ScatterSpinSpeed);
                     spinTime += ScatterSpinTime / 2.0f;
                 } 
                 m_CanContinueSpin = false; 

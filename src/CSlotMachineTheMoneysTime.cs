@@ -564,7 +564,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 				float DelayTime = ScatterSpinTime;
 				for(int i = 1; i <= ReelsLeft; i++)
 				{
-					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(DelayTime, ScatterSpinSpeed);
+					m_Reels[CheckType == ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(DelayTime, ScatterSpinSpeed);
 					DelayTime += ScatterSpinTime / 2;
 				}
 				m_CanContinueSpin = false;

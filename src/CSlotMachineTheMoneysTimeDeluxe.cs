@@ -593,7 +593,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
             // next reels get 1.5, 2.25 and 3.0 seconds.
             for (int i = 1; i <= ReelsLeft; i++)
             {
-                m_Reels[((int)CheckType == (int)ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].СontinueSpin(Offset, ScatterSpinSpeed);
+                m_Reels[((int)CheckType == (int)ECheckPayLinesType.CPT_LeftToRight) ? _ReelIndex + i : _ReelIndex - i].ContinueSpin(Offset, ScatterSpinSpeed);
                 Offset += ScatterSpinTime / 2;
             }
 

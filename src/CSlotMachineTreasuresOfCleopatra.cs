@@ -660,7 +660,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
             float _SpinTime = ScatterSpinTime;
             for (int i = 1; i <= reelsLeft; i++)
             {
-                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (_ReelIndex - i) : (_ReelIndex + i)].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                m_Reels[(CheckType == ECheckPayLinesType.CPT_RightToLeft) ? (_ReelIndex - i) : (_ReelIndex + i)].ContinueSpin(_SpinTime, ScatterSpinSpeed);
                 // Each later reel spins half a ScatterSpinTime longer. With 1.5 the remaining
                 // reels get 1.5, 2.25 and 3.0 seconds, so they stop one after another.
                 _SpinTime += ScatterSpinTime / 2;

@@ -545,7 +545,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
         float SpinTime = ScatterSpinTime;
         for (int I = 1; I <= ReelsLeft; ++I)
         {
-          m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - I : _ReelIndex + I].СontinueSpin(SpinTime, ScatterSpinSpeed);
+          m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - I : _ReelIndex + I].ContinueSpin(SpinTime, ScatterSpinSpeed);
           SpinTime += ScatterSpinTime / 2.0f;
         }
         m_CanContinueSpin = false;

@@ -599,7 +599,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 // one half of it more. With 1.5 that is 1.5, 2.25, 3.0 s.
                 for (int _ChangeReelIndex = 1; _ChangeReelIndex <= _ReelsLeft; _ChangeReelIndex++)
                 {
-                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - _ChangeReelIndex : _ReelIndex + _ChangeReelIndex].СontinueSpin(_SpinTime, ScatterSpinSpeed);
+                    m_Reels[CheckType != ECheckPayLinesType.CPT_LeftToRight ? _ReelIndex - _ChangeReelIndex : _ReelIndex + _ChangeReelIndex].ContinueSpin(_SpinTime, ScatterSpinSpeed);
                     _SpinTime += ScatterSpinTime / 2;
                 }
                 m_CanContinueSpin = false;

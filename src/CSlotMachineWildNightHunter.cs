@@ -521,7 +521,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
                 float ScatterTime = ScatterSpinTime;
                 for (int i = 1; i <= ReelsLeft; i++)
                 {
-                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].СontinueSpin(ScatterTime, ScatterSpinSpeed);
+                    m_Reels[CheckType == ECheckPayLinesType.CPT_RightToLeft ? _ReelIndex - i : _ReelIndex + i].ContinueSpin(ScatterTime, ScatterSpinSpeed);
                     // Each later reel gets half a ScatterSpinTime more than the one before. With
                     // 1.5 this gives 1.5, 2.25 and 3.0 seconds, so they stop one by one.
                     ScatterTime += ScatterSpinTime / 2.0f;

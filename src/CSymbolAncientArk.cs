@@ -93,7 +93,7 @@ public class CSymbolAncientArk : CSymbolBase
     /// phase: at time 1 of max 2 the speed is at its peak, and after adding 2 it drops to sin(π/4)
     /// ≈ 0.71 of it.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

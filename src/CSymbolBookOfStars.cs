@@ -112,7 +112,7 @@ public class CSymbolBookOfStars : CSymbolBase
     /// Has an effect only before the snap back begins. Raising the max time mid-spin also changes
     /// t/T, so the sine speed curve shifts.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

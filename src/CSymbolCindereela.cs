@@ -108,7 +108,7 @@ public class CSymbolCindereela : CSymbolBase
     /// Ignored once the symbol is rising to its cell. Otherwise the spin gets longer and uses the
     /// new speed.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

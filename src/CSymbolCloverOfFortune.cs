@@ -104,7 +104,7 @@ public class CSymbolCloverOfFortune : CSymbolBase
     /// Only lengthens a spin still moving down. Since t/T drops, the symbol speeds back up along
     /// the sine curve.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

@@ -79,7 +79,7 @@ public class CSymbolFlamingFruit : CSymbolBase
     /// Only extends a spin still in its downward phase; once the symbol is snapping back up, the
     /// call is ignored.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

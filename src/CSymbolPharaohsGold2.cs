@@ -100,7 +100,7 @@ public class CSymbolPharaohsGold2 : CSymbolBase
 		m_CanRandomize = true;
 	}
 
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == CSymbolPharaohsGold2.ScrollType.SCROLL_DOWN)
 		{

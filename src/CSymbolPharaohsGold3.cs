@@ -99,7 +99,7 @@ public class CSymbolPharaohsGold3 : CSymbolBase
 		m_CanRandomize = true;
 	}
 
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == CSymbolPharaohsGold3.ScrollType.SCROLL_DOWN)
 		{

@@ -104,7 +104,7 @@ public class CSymbolPharaohsRing : CSymbolBase
 		m_CanRandomize = true;
 	}
 
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == CSymbolPharaohsRing.ScrollType.SCROLL_DOWN)
 		{

@@ -92,7 +92,7 @@ public class CSymbolRedLady : CSymbolBase
     /// Has no effect once the upward settle has begun. Extending max time rescales the sine phase:
     /// time 1 of max 2 is full speed, and after adding 2 the factor is about 0.71.
     /// </summary>
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         if (m_ScrollType == ScrollType.SCROLL_DOWN)
         {

@@ -108,7 +108,7 @@ public class CSymbolSilverFox : CSymbolBase
 	/// Ignored once settling has begun. A longer max time lowers the phase: at t=1 of 2 the step is
 	/// at peak, and with 2 added it is sin(π/4)≈0.71.
 	/// </summary>
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == ScrollType.SCROLL_DOWN)
 		{

@@ -121,7 +121,7 @@ public class CSymbolSlot13 : CSymbolBase
 	/// Ignored once settling has begun. Raising the max time also shifts the sine phase: at t=1 of
 	/// 2 the step is at peak, and after adding 2 it drops to sin(π/4)≈0.71 of full speed.
 	/// </summary>
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == ScrollType.SCROLL_DOWN)
 		{

@@ -112,7 +112,7 @@ public class CSymbolTheMoneysTimeDeluxe : CSymbolBase
 	/// Has no effect after settling starts. Extending the max time lowers the sine phase: at t=1 of
 	/// 2 the step is at peak, and with 2 added it is about 0.71 of speed.
 	/// </summary>
-	public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+	public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
 	{
 		if (m_ScrollType == ScrollType.SCROLL_DOWN)
 		{

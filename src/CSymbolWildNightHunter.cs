@@ -96,7 +96,7 @@ public class CSymbolWildNightHunter : CSymbolBase
         m_CanRandomize = true;
     }
 
-    public void СontinueSpin(float _ScrollTime, float _ScrollSpeed)
+    public void ContinueSpin(float _ScrollTime, float _ScrollSpeed)
     {
         // Only extends the downward phase; once the symbol is easing back up, the extra time and
         // speed are ignored.
