@@ -62,6 +62,7 @@ namespace Game.Tests
         [InlineData(35, "32_35_31_34", 90)]
         [InlineData(20, "2to1Middle", 30)]
         [InlineData(2, "17", 0)]
+        [InlineData(16, "2", 0)]
         public void EachWinningBetPaysItsMultiplierOnThe36NumberTable(int number, string spot, int paid)
         {
             PlayerPrefs.SetInt("game_mode", 1);
@@ -82,6 +83,7 @@ namespace Game.Tests
         [InlineData(22, "22_23", 50)]
         [InlineData(35, "32_35_31_34", 90)]
         [InlineData(20, "2to1Middle", 30)]
+        [InlineData(16, "2", 0)]
         public void The12NumberTablePaysElevenFiveAndThree(int number, string spot, int paid)
         {
             PlayerPrefs.SetInt("game_mode", 1);

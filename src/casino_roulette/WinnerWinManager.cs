@@ -1296,14 +1296,6 @@ namespace casino_roulette
                             var grandparentname = bteted.transform.parent.name;
                             Debug.Log("case 16 calling" + grandparentname);
 
-                            if (DataManager.Instance.GameType == eBettingType.AmericanRoulette && (grandparentname == "2"))
-                            {
-                                int winamt = amfbte * 11;
-                                totaladdeded = totaladdeded + winamt;
-                                WinGOBJ.Add(bteted);
-                                continue;
-                            }
-
                             if (grandparentname == "16")
                             {
                                 Debug.Log("case 16 calling parent true");
@@ -4245,13 +4237,6 @@ namespace casino_roulette
                             var grandparentname = bteted.transform.parent.name;
                             Debug.Log("case 16 calling" + grandparentname);
 
-                            if (DataManager.Instance.GameType == eBettingType.AmericanRoulette && (grandparentname == "2"))
-                            {
-                                int winamt = amfbte * 11;
-                                totaladdeded = totaladdeded + winamt;
-                                WinGOBJ.Add(bteted);
-                                continue;
-                            }
                             if (grandparentname == "16")
                             {
                                 Debug.Log("case 16 calling parent true");
