@@ -86,7 +86,6 @@ public class Loadassetsbundle : MonoBehaviour
 			Debug.LogError(string.Concat("isfile saved in local = ", File.Exists(Application.persistentDataPath + "/bundle/" + assetsname)));
 			Debug.LogError(string.Concat("downloaded assets path = ", File.Exists(Application.persistentDataPath)));
 			Debug.LogError("request responced");
-			PlayerPrefs.SetInt(assetsname, 1);
 			AssetBundle bundle = web.assetBundle;
 			Debug.LogError("request responced 2");
 			if (bundle == null)
@@ -94,6 +93,7 @@ public class Loadassetsbundle : MonoBehaviour
 				Debug.LogError("Failed to download AssetBundle!");
 				yield break;
 			}
+			PlayerPrefs.SetInt(assetsname, 1);
 			Debug.LogError("request responced");
 			Debug.LogError("instanciated request responced 2");
 			global_all_scene_manager.instance.assetsbundlelistgameobject[(int)assetstype] = bundle.LoadAsset(assetsname) as GameObject;
@@ -139,7 +139,6 @@ public class Loadassetsbundle : MonoBehaviour
 		{
 			Debug.LogError("downloaded assets");
 			Debug.LogError("request responced");
-			PlayerPrefs.SetInt(assetsname, 1);
 			AssetBundle bundle = web.assetBundle;
 			Debug.LogError("request responced 2");
 			if (bundle == null)
@@ -147,6 +146,7 @@ public class Loadassetsbundle : MonoBehaviour
 				Debug.LogError("Failed to download AssetBundle!");
 				yield break;
 			}
+			PlayerPrefs.SetInt(assetsname, 1);
 			Debug.LogError("request responced");
 			Debug.LogError("instanciated request responced 2");
 			loadingparent.transform.Find("download").gameObject.SetActive(false);

@@ -190,7 +190,9 @@ namespace UnityEngine.Networking
                     {
                         result = Result.ProtocolError;
                         error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
-                        downloadHandler?.Received(body);
+                        // An error page is no asset bundle: that handler ends with none.
+                        if (downloadHandler is DownloadHandlerAssetBundle) downloadHandler.isDone = true;
+                        else downloadHandler?.Received(body);
                         return;
                     }
                     (downloadHandler ?? (downloadHandler = new DownloadHandlerBuffer())).Received(body);
