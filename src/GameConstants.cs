@@ -147,7 +147,7 @@ public class GameConstants : MonoBehaviour
 
     internal const string FRUIT_Dagger_socket_url = "http://game-server.example:3011";
     public const string NORMAL_GAMES_URL = "http://game-server.example:2001/";
-    public const string NORMAL_GAMES_URL_2 = "http://game-server.example:2001";
+    public const string NORMAL_GAMES_URL_2 = "https://game-server.example:2001";
     public const string TOURNAMAMENT_URL = "http://203.0.113.10:3032/";
     public const string PAYMENT_BASE_URL = "https://payments.example/PhpApis";
     public const string PAYTM_PAYMENT_URL = "https://game-server.example/PhpApis/Paytm/pay_by_paytm/";

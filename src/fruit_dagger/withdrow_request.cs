@@ -144,7 +144,7 @@ namespace fruit_dagger
             form.AddField("upi_id", upiid.text);
             form.AddField("amount", amount.text);
 
-            UnityWebRequest requist = UnityWebRequest.Post("http://game-server.example:2001/withdraw", form);
+            UnityWebRequest requist = UnityWebRequest.Post("https://game-server.example:2001/withdraw", form);
             yield return requist.SendWebRequest();
             Debug.Log("transaction responce = " + requist.downloadHandler.text);
             withdraw responce = JsonConvert.DeserializeObject<withdraw>(requist.downloadHandler.text);
