@@ -82,10 +82,10 @@ namespace Ludo2
             Debug.Log("transaction responce = " + requist.downloadHandler.text);
 
 
-            List<user_details_refered> tr = JsonConvert.DeserializeObject<List<user_details_refered>>(requist.downloadHandler.text);
+            List<user_details_refered> tr = string.IsNullOrEmpty(requist.error) ? JsonConvert.DeserializeObject<List<user_details_refered>>(requist.downloadHandler.text) : null;
             MainMenuController.instance.DestroyOldScreens(ScreenType.FETCHING_DATA);
 
-            if (tr.Count > 0)
+            if (tr != null && tr.Count > 0)
             {
                 SpawnHistoryData_(tr);
             }
@@ -197,7 +197,7 @@ namespace Ludo2
             form.AddField("senderId", GlobalGameManager.instance.GetPlayerPersonalDetails().userId);
             form.AddField("recieverId", user_id_);
             form.AddField("amount", amount_send_users.text);
-            UnityWebRequest requist = UnityWebRequest.Post("http://game-server.example:2001/transferAmountBitweenUsers", form);
+            UnityWebRequest requist = UnityWebRequest.Post("https://game-server.example:2001/transferAmountBitweenUsers", form);
             yield return requist.SendWebRequest();
             Debug.Log("transaction responce = " + requist.downloadHandler.text);
 
