@@ -266,7 +266,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
         forma.AddField("betAmount", betamount);
         forma.AddField("roomId", "00483");
 
-        UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post("http://api.slots.example:2001/fruitline", forma);
+        UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post("https://api.slots.example:2001/fruitline", forma);
         yield return www.SendWebRequest();
         Debug.LogError("responce founded fruitline= " + www.downloadHandler.text);
     }
