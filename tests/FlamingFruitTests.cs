@@ -88,6 +88,7 @@ namespace Game.Tests
                 expected.Add(("2", win));
             }
             Assert.Equal(expected, History());
+            Assert.StartsWith("https://", Address("/fruitline"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 

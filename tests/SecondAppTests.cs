@@ -57,6 +57,9 @@ namespace Game.Tests
         }
 
         protected static string Message() { return Host.Find<MessageScript>()?.descText.text; }
+
+        /// <summary>The address the code named for the last request to that path.</summary>
+        protected static string Address(string path) { return UnityEngine.Networking.WebSettings.Requested.Last(u => u.EndsWith(path)); }
     }
 
     /// <summary>The second app's main menu: sign-in, game launcher, screens, rooms and spin wheel,
@@ -77,6 +80,7 @@ namespace Game.Tests
             Assert.Equal("101", GlobalGameManager.instance.GetPlayerPersonalDetails().userId);
             Assert.Contains(ScreenType.MAIN_MENU, Screens());
             Assert.Contains("\"email\":\"9000000001\",\"password\":\"pass123\"", m_Server.Requests.First(r => r.Path == "/login").Body);
+            Assert.StartsWith("https://", Address("/login"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -122,6 +126,7 @@ namespace Game.Tests
             Host.Command("HandleUiEvents Andar_bahar @andarbahar_gameicon");
             Host.Run(0.5f);
             Assert.Equal("andarbahar_gamescene", global_all_scene_manager.instance.assetsbundlelistgameobject[3].name);
+            Assert.Equal(1, PlayerPrefs.GetInt("andarbahar_gamescene"));
             Host.Command("HandleUiEvents Andar_bahar @andarbahar_gameicon");
             Assert.NotNull(GameObject.Find("andarbahar_gamescene(Clone)"));
 
@@ -135,6 +140,15 @@ namespace Game.Tests
             Host.Command("HandleUiEvents Teenpatti @teenpatti_gameicon");
             Assert.Equal("Please login to continue", Message());
             Assert.Null(global_all_scene_manager.instance.assetsbundlelistgameobject[1]);
+
+            // A bundle the server does not have is not recorded as downloaded, in either way of loading.
+            GlobalGameManager.instance.GetPlayerPersonalDetails().IsOtpVerified = true;
+            Host.Command("OnClickOnOk");
+            Host.Run(1);
+            Host.Command("HandleUiEvents roullet12 @Roulette12_gameicon");
+            Host.Command("HandleUiEvents Teenpatti @teenpatti_gameicon");
+            Host.Run(1);
+            Assert.False(PlayerPrefs.HasKey("table_12_casino") || PlayerPrefs.HasKey("teenpatti_object"));
         }
 
         [Fact]

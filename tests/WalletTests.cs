@@ -114,6 +114,7 @@ namespace Game.Tests
             string body = m_Server.Requests.Single().Body;
             Assert.Equal(("upi", "asha@upi", "50"), (Field(body, "type"), Field(body, "upi_id"), Field(body, "amount")));
             Assert.Equal("WithDraw Request is send Successfully.", withdraw.error_txt.text);
+            Assert.StartsWith("https://", Address("/withdraw"));
             Assert.Empty(EngineLoop.Exceptions);
         }
 
@@ -174,6 +175,26 @@ namespace Game.Tests
             string body = m_Server.Requests.Single(r => r.Path == "/transferAmountBitweenUsers").Body;
             Assert.Equal(("101", "102", "50"), (Field(body, "senderId"), Field(body, "recieverId"), Field(body, "amount")));
             Assert.Equal("Amount transferred", Message());
+            Assert.StartsWith("https://", Address("/transferAmountBitweenUsers"));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
+        [Fact]
+        public void AReferralListTheServerFailsToSendShowsNoRecordAndGoesBackToTheProfile()
+        {
+            SavedPlayer();
+            Serve(("/login", Asha), ("/getSettings", UpToDate));
+            StartMenu();
+            Host.Command("HandleUiEvents PLAYER_PROFILE");
+            Host.Run(1);
+            Host.Command("show referrals");
+            Host.Run(0.5f);
+
+            Assert.Equal("No record found", Message());
+            Assert.DoesNotContain(ScreenType.FETCHING_DATA, Screens());
+            Host.Command("OnClickOnOk");
+            Host.Run(1);
+            Assert.Contains(ScreenType.PLAYER_PROFILE, Screens());
             Assert.Empty(EngineLoop.Exceptions);
         }
 
