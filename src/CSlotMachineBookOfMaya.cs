@@ -348,16 +348,16 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		for(int i=0; i<k; ++i)
 		{
 			// Only reels without a bonus icon spin again; m_SpinedSymbolsCount counts just those.
-			if (!IndexReelWithBonusIcon[i])
+			int j = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? k - 1 - i : i);
+			if (!IndexReelWithBonusIcon[j])
 			{
-				int j = (CheckType == ECheckPayLinesType.CPT_RightToLeft ? k - 1 - i : i);
 				int StepCount						= UnityEngine.Random.Range(RandMin, RandMax);
 				if (m_IsBonusGameActive && UnityEngine.Random.Range(0, 100) >= ChanceGetScatterInBonusGame)
 				{
 					StepCount						= m_Reels[j].GetSpinOffsetWithoutScatter(StepCount);
 				}
 				m_SpinedSymbolsCount				+= m_Reels[j].StartSpin(SpinTime, SpinSpeed, ReelDelayTime * i, StepCount);
-				m_SpinedReels[i]					= 0;
+				m_SpinedReels[j]					= 0;
 			}
 
 		}
@@ -1765,6 +1765,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 				m_BonusGame.IsExtraBetSpinned = true;
 
 				IndexReelWithBonusIcon.Clear();
+				BonusSymbolOnReels.Clear();
 				for (int i = 0; i < ReelsCount; ++i)
 				{
 					IndexReelWithBonusIcon.Add(false);

@@ -363,6 +363,25 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>BookOfMaya's extra-bet round respins only the reels that show no book, whichever
+        /// side the pay lines are read from (here the first reel shows one).</summary>
+        [Fact]
+        public void TheExtraBetRespinLeavesTheReelsWithABookRightToLeftToo()
+        {
+            Start("BookOfMaya");
+            Host.Run(0.5f);
+            Press("StartSpin");
+            Host.Run(8);
+            Host.Command("set CSlotMachineBookOfMaya.CheckType CPT_RightToLeft");
+            Get<List<bool>>("IndexReelWithBonusIcon").AddRange(new[] { true, false, false, false, false });
+            Press("SpinExtraBetMode");
+            Host.Run(0.5f);
+            Assert.True(Spinning(4));
+            Host.Run(3);
+            Assert.False(Spinning(0));
+            Assert.Empty(EngineLoop.Exceptions);
+        }
+
         [Theory]
         [InlineData("BookOfStars")]
         [InlineData("PharaohsRing")]
