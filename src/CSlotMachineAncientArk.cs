@@ -1750,6 +1750,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 	}
 
 	bool m_IsWaitingEnabled = false;
+	Coroutine m_WaitingEffect;
 	void PlayWaitingEffect()
 	{
 		if (m_IsWaitingEnabled)
@@ -1769,7 +1770,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 
 			// Reschedules itself every PlayWaitingEffectTime seconds until m_IsWaitingEnabled is
 			// cleared.
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
 		}
 	}
 	void StopWaitingEfect()
@@ -1777,6 +1778,7 @@ public class CSlotMachineAncientArk : CSlotMachineBase
 		// The sprite must be reset before the flag is cleared, because SetTakeRiskButtonSprite
 		// does nothing once waiting is off. Toggles still pending then do nothing.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 	void SetTakeRiskButtonSprite(bool _IsTakeEnabled, bool _IsRiskEnabled)

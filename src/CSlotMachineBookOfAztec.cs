@@ -155,6 +155,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
     [HideInInspector]
@@ -1915,7 +1916,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
             m_Audio.PlayOneShot(WaitingTakeWon);
             // Reschedules itself every PlayWaitingEffectTime until StopWaitingEfect clears
             // m_IsWaitingEnabled.
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1927,6 +1928,7 @@ public class CSlotMachineBookOfAztec : CSlotMachineBase
         // Restores both sprites before clearing the flag, because SetTakeRiskButtonSprite does
         // nothing once the flag is false.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

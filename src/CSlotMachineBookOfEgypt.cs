@@ -149,6 +149,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 	public GameObject DebugPanel;
 	float PlayWaitingEffectTime = 2.0f;
 	bool m_IsWaitingEnabled;
+	Coroutine m_WaitingEffect;
 	private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
 
 	// Tournaments
@@ -1703,7 +1704,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 			}
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); }));
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); }));
 		}
 	}
 
@@ -1712,6 +1713,7 @@ public class CSlotMachineBookOfEgypt : CSlotMachineBase
 		// Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite acts only
 		// while waiting is enabled.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

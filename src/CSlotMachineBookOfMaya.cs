@@ -132,6 +132,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin = false;
 	private bool m_IsWaitingEnabled = false;
+	private Coroutine m_WaitingEffect;
 	private bool m_IsWonEffectShowFirstTime = true;
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
@@ -1911,7 +1912,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 
 			m_Audio.PlayOneShot							(WaitingTakeWon);
 			// Reschedules itself every cycle until m_IsWaitingEnabled turns false.
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
 			{
 				PlayWaitingEffect						();
 			}));
@@ -1923,6 +1924,7 @@ public class CSlotMachineBookOfMaya : CSlotMachineBase
 		// Sprites must be reset before the flag clears, because SetTakeRiskButtonSprite does
 		// nothing once it is false.
 		SetTakeRiskButtonSprite						(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled							= false;
 	}
 /*-------------------------------------------------------------------------------------*/

@@ -185,6 +185,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
 
     private float PlayWaitingEffectTime = 2f;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1997,7 +1998,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
             
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -2009,6 +2010,7 @@ public class CSlotMachineBookOfRa : CSlotMachineBase
         // The sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite
         // changes nothing once waiting is off. That also makes pending callbacks do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -157,6 +157,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
     private bool m_CanContinueSpin;
 
 	private bool m_IsWaitingEnabled;
+	private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2.0f;
 
     public CAdsSystem m_AdsSystem;
@@ -1790,7 +1791,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
                 );
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(
+            m_WaitingEffect = StartCoroutine(
                 DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); })
             );
         }
@@ -1801,6 +1802,7 @@ public class CSlotMachineBookOfRaDeluxe : CSlotMachineBase
         // Sprites are restored before the flag is cleared, because SetTakeRiskButtonSprite only
         // acts while waiting.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -219,6 +219,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
     private bool m_CanContinueSpin;
 
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1967,7 +1968,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
         }
     }
 
@@ -1979,6 +1980,7 @@ public class CSlotMachineBookOfStars : CSlotMachineBase
     private void StopWaitingEfect()
     {
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -167,6 +167,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
     bool m_CanContinueSpin = false;
 
     bool m_IsWaitingEnabled = false;
+    Coroutine m_WaitingEffect;
 
     AudioSource m_Audio = null;
     AudioSource m_BonusBackAudio = null;
@@ -1540,7 +1541,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
                     }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, 
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, 
                 delegate()
                 {
                     PlayWaitingEffect();
@@ -1553,6 +1554,7 @@ public class CSlotMachineCashFarm : CSlotMachineBase
         // Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite does
         // nothing once waiting is off. That also turns pending sprite swaps into no-ops.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

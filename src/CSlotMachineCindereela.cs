@@ -156,6 +156,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
 
     private float PlayWaitingEffectTime = 2f;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1652,7 +1653,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
                 }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1666,6 +1667,7 @@ public class CSlotMachineCindereela : CSlotMachineBase
         // This flag is cleared only after the sprites above are reset, because
         // SetTakeRiskButtonSprite does nothing once it is false. Delayed sprite callbacks that are
         // already scheduled become no-ops from here on.
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -241,6 +241,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
     bool                            m_CanContinueSpin               = false;
 
     bool                            m_IsWaitingEnabled              = false;
+    Coroutine                            m_WaitingEffect;
 
     EEffectType                     m_CheatEffectType               = EEffectType.ET_Grayscale;
 
@@ -2002,7 +2003,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 
                 PlayWaitingEffect();
@@ -2017,6 +2018,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
         // flag is cleared.
         SetTakeRiskButtonSprite(true, true);
 
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled  = false;
     }
 

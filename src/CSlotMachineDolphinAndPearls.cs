@@ -118,6 +118,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
    private int m_ScatterCount;
    private bool m_CanContinueSpin;
    private bool m_IsWaitingEnabled;
+   private Coroutine m_WaitingEffect;
    private float PlayWaitingEffectTime = 2;
    private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
    private AudioSource m_Audio;
@@ -1609,7 +1610,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
       }
 
       m_Audio.PlayOneShot(WaitingTakeWon);
-      StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
+      m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
          PlayWaitingEffect();
       }));
    }
@@ -1621,6 +1622,7 @@ public class CSlotMachineDolphinAndPearls : CSlotMachineBase
    private void StopWaitingEfect()
    {
       SetTakeRiskButtonSprite(true, true);
+      if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
       m_IsWaitingEnabled = false;
    }
 

@@ -141,6 +141,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 	private int m_ScatterCount;
 	private bool m_CanContinueSpin;
 	private bool m_IsWaitingEnabled;
+	private Coroutine m_WaitingEffect;
 	private float PlayWaitingEffectTime = 2;
 	private AudioSource m_Audio, m_BonusBackAudio;
 	[HideInInspector] public AudioSource m_ButtonsAudio;
@@ -1719,7 +1720,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 			}
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
 		}
 	}
 
@@ -1729,6 +1730,7 @@ public class CSlotMachineDolphinAndPearlsDeluxe : CSlotMachineBase
 		// The sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite does
 		// nothing once the flag is off. The same check makes frames still pending do nothing.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

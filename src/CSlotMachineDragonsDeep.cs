@@ -186,6 +186,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
     private bool m_CanContinueSpin = false;
 
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2f;
 
     private int TotalQtyWinScatters = 0;
@@ -1711,7 +1712,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
                 }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
         }
     }
 
@@ -1721,6 +1722,7 @@ public class CSlotMachineDragonsDeep : CSlotMachineBase
         // does nothing once it is false. That same check makes pending flips do nothing after a
         // stop.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

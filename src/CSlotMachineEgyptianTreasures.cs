@@ -116,6 +116,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
     [HideInInspector]
@@ -1594,7 +1595,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
             // The effect reschedules itself each period until m_IsWaitingEnabled is cleared.
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
         }
     }
 
@@ -1603,6 +1604,7 @@ public class CSlotMachineEgyptianTreasures : CSlotMachineBase
         // The sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite
         // ignores calls while the flag is off.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -130,6 +130,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 	private bool					m_CanContinueSpin;
 
 	private bool					m_IsWaitingEnabled;
+	private Coroutine					m_WaitingEffect;
 	private float					PlayWaitingEffectTime			= 2.0f;
 
 	private ObscuredInt				m_Credits						= 0;
@@ -1661,7 +1662,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 			}
 			m_Audio.PlayOneShot(WaitingTakeWon);
 			// Runs again every PlayWaitingEffectTime until StopWaitingEfect clears the flag.
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
 			{
 				PlayWaitingEffect();
 			}));
@@ -1673,6 +1674,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 		// The sprites must be reset while m_IsWaitingEnabled is still true;
 		// SetTakeRiskButtonSprite ignores calls once it is false.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

@@ -151,6 +151,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
 
     private float PlayWaitingEffectTime = 2f;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
 
     private AudioSource m_Audio;
@@ -1550,7 +1551,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1559,6 +1560,7 @@ public class CSlotMachineFlamingFruit : CSlotMachineBase
     private void StopWaitingEfect()
     {
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

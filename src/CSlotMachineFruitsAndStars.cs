@@ -130,6 +130,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin;
 	private bool m_IsWaitingEnabled;
+	private Coroutine m_WaitingEffect;
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
 
@@ -1364,7 +1365,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
             
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, ()=> {
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, ()=> {
                 PlayWaitingEffect();
             }));
         }
@@ -1376,6 +1377,7 @@ public class CSlotMachineFruitsAndStars : CSlotMachineBase {
 	/// </summary>
 	private void StopWaitingEfect() {
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

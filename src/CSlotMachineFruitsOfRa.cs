@@ -132,6 +132,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
     private bool m_CanContinueSpin = false;
 
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingEffect;
 
     /// <summary>
     /// Obscured types keep these values encrypted in memory.
@@ -1545,7 +1546,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1560,6 +1561,7 @@ public class CSlotMachineFruitsOfRa : CSlotMachineBase
     private void StopWaitingEfect()
     {
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

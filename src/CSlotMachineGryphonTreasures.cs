@@ -160,6 +160,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
     private float PlayWaitingEffectTime = 2.0f;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
 
@@ -1848,7 +1849,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
 
             m_Audio.PlayOneShot( WaitingTakeWon );
 
-            StartCoroutine( DelayAction( PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine( DelayAction( PlayWaitingEffectTime, () =>
                 {
                     PlayWaitingEffect( );
                 }
@@ -1863,6 +1864,7 @@ public class CSlotMachineGryphonTreasures : CSlotMachineBase
     private void StopWaitingEfect()
     {
         SetTakeRiskButtonSprite( true, true );
+        if( m_WaitingEffect != null ) StopCoroutine( m_WaitingEffect );
         m_IsWaitingEnabled = false;
     }
 

@@ -128,6 +128,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
     private bool m_IsRiskGameActive;
     private int m_ScatterCount;
     private bool m_CanContinueSpin, m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2f;
 
     private AudioSource m_Audio;
@@ -1616,7 +1617,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
             {
                 PlayWaitingEffect();
             }));
@@ -1629,6 +1630,7 @@ public class CSlotMachineGryphonTreasuresDeluxe : CSlotMachineBase
         // ignores calls once the flag is false, which also drops the flashes still queued by
         // PlayWaitingEffect.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

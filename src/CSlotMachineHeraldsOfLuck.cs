@@ -224,6 +224,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
 
     // Включен ли на данный момент эффект ожидания кнопки TAKE
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private float PlayWaitingEffectTime = 2f;
 
@@ -1724,7 +1725,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
         }
     }
 
@@ -1734,6 +1735,7 @@ public class CSlotMachineHeraldsOfLuck : CSlotMachineBase
         // Sprites are reset before the flag is cleared because the setter ignores calls once
         // waiting is off. Swaps already scheduled then do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
     private void SetTakeRiskButtonSprite(bool _IsTakeEnabled, bool _IsRiskEnabled)

@@ -180,6 +180,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
 
     // *** WAITING ***
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2.0f;
 
     // Sound
@@ -1710,7 +1711,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
         }
 
         m_Audio.PlayOneShot(WaitingTakeWon);
-        StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+        m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
     }
 
     private void StopWaitingEfect()
@@ -1718,6 +1719,7 @@ public class CSlotMachineIdolsOfAztecs : CSlotMachineBase
         // Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite does
         // nothing once waiting is off. Pending steps also become no-ops for the same reason.
         SetTakeRiskButtonSprite(true,true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

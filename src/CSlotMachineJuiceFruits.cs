@@ -160,6 +160,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
     private bool m_CanContinueSpin = false;
 
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingEffect;
 
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio = null;
@@ -1531,7 +1532,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
         }
     }
 
@@ -1540,6 +1541,7 @@ public class CSlotMachineJuiceFruits : CSlotMachineBase
         // The sprites are restored before the flag is cleared, because SetTakeRiskButtonSprite
         // does nothing once waiting is disabled.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

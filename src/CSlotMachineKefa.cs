@@ -142,6 +142,7 @@ public class CSlotMachineKefa : CSlotMachineBase
     private bool m_CanContinueSpin;
 
     private bool m_IsWaitingEnabled = false;
+    private Coroutine m_WaitingEffect;
 
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1827,7 +1828,7 @@ public class CSlotMachineKefa : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime,
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime,
                 delegate
                 {
                     PlayWaitingEffect();
@@ -1840,6 +1841,7 @@ public class CSlotMachineKefa : CSlotMachineBase
         // Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite applies
         // only while waiting is on.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

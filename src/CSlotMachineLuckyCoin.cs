@@ -161,6 +161,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1762,7 +1763,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1775,6 +1776,7 @@ public class CSlotMachineLuckyCoin : CSlotMachineBase
         // nothing once m_IsWaitingEnabled is false. That same check makes any still-pending steps
         // no-ops.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -190,6 +190,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     private float PlayWaitingEffectTime = 2f;
     private bool m_WasBonusGamePlaing = false;
@@ -1796,7 +1797,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
             }
 
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1808,6 +1809,7 @@ public class CSlotMachineLuckyLadysCharm : CSlotMachineBase
         // Must come before the flag is cleared, because SetTakeRiskButtonSprite does nothing once
         // waiting is off. Pending swaps do nothing for the same reason.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

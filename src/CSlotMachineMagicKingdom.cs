@@ -114,6 +114,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 	private int										m_ScatterCount						= 0;
 	private bool									m_CanContinueSpin					= false;
 	private bool									m_IsWaitingEnabled					= false;
+	private Coroutine									m_WaitingEffect;
 	private float									PlayWaitingEffectTime               = 2.0f;
 	private EEffectType								m_CheatEffectType					= EEffectType.ET_Grayscale;
 	private AudioSource								m_Audio								= null;
@@ -1640,7 +1641,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 			}
 			
 			m_Audio.PlayOneShot(WaitingTakeWon);
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
 		}
 	}
 	
@@ -1650,6 +1651,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 		// ignores calls while waiting is off. The same check makes any still-pending sprite
 		// coroutines harmless after a stop.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 	

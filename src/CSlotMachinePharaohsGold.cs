@@ -123,6 +123,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2.0f;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1699,7 +1700,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate()
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate()
             {
                 PlayWaitingEffect();
             }));
@@ -1712,6 +1713,7 @@ public class CSlotMachinePharaohsGold : CSlotMachineBase
         // ignores calls once waiting is off. Delayed calls still pending from PlayWaitingEffect
         // are ignored the same way.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

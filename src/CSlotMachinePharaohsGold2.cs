@@ -181,6 +181,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 	private AudioSource m_Audio;					// The main sound source
 	private AudioSource m_BonusBackAudio;			// Sound source bonus game background
 	private bool m_IsWaitingEnabled;			// Flag whether enable queue effects
+	private Coroutine m_WaitingEffect;
 
 	/// <summary>
 	/// Kept as an int so it can be saved; -1 means nothing is set.
@@ -1915,7 +1916,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 			// Play the sound effect of waiting
 			m_Audio.PlayOneShot(WaitingTakeWon);
 			// We need to repeat the effect until they stop effects
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
 		}
 	}
 
@@ -1926,6 +1927,7 @@ public class CSlotMachinePharaohsGold2 : CSlotMachineBase
 		// Must come before the flag is cleared, because SetTakeRiskButtonSprite ignores calls once
 		// waiting is off. Steps still pending after that do nothing.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;         // Showing that the effect no longer includes
 	}
 

@@ -134,6 +134,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
     private float ButtonDisabledTime = 0.3f;                       // таймаут запрета нажатия на кнопки
     private float WonEffectShowSecondTime = 1f;                    // таймаут повторной отрисовки выиграшной линии
     private bool m_IsWaitingEnabled = false;                       // таймаут проигрования эффектов при отсутствии действий пользователя
+    private Coroutine m_WaitingEffect;
 
     private bool m_IsWonEffectShowFirstTime = true;                // первое отображение выиграшной линии
     private float WonEffectTime = 2f;                              // таймаут отображения 2-х индентичных символов
@@ -1671,7 +1672,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
             // Waiting sound
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
                 PlayWaitingEffect();
             }));
         }
@@ -1682,6 +1683,7 @@ public class CSlotMachinePharaohsGold3 : CSlotMachineBase {
         // calls once the flag is false. The same check makes the blink callbacks still queued
         // after a stop do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
     /// <summary>

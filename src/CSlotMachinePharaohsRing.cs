@@ -220,6 +220,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
     [HideInInspector]
@@ -1916,7 +1917,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
             // This repeats every PlayWaitingEffectTime until StopWaitingEfect clears the flag.
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => { PlayWaitingEffect(); }));
         }
     }
 
@@ -1926,6 +1927,7 @@ public class CSlotMachinePharaohsRing : CSlotMachineBase
         // Sprites are reset while the flag is still set, because SetTakeRiskButtonSprite ignores
         // calls once it is cleared. Clearing it also makes pending steps do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -162,6 +162,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin = false;
 	private bool m_IsWaitingEnabled = false;
+	private Coroutine m_WaitingEffect;
 
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
@@ -1911,7 +1912,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
 
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
 				{
 					PlayWaitingEffect();		
 				}));
@@ -1921,6 +1922,7 @@ public class CSlotMachinePoseidonsTreasures : CSlotMachineBase
 	private void StopWaitingEfect()
 	{
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;	
 	}
 

@@ -126,6 +126,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 	private int m_ScatterCount = 0;
 	private bool m_CanContinueSpin = false;
 	private bool m_IsWaitingEnabled = false;
+	private Coroutine m_WaitingEffect;
 
 	private AudioSource m_Audio;
 	private AudioSource m_BonusBackAudio;
@@ -1574,7 +1575,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
 
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => {
 				PlayWaitingEffect();
 			}));
 		}
@@ -1585,6 +1586,7 @@ public class CSlotMachineRamses2 : CSlotMachineBase
 		// Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite ignores
 		// calls once waiting is off.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

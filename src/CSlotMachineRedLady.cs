@@ -129,6 +129,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private float m_PlayWaitingEffectTime = 2.0f;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
@@ -1886,9 +1887,9 @@ public class CSlotMachineRedLady : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            // The loop re-arms itself every 2 s while m_IsWaitingEnabled is true. Stopping takes
-            // effect at the next re-arm.
-            StartCoroutine(DelayAction(m_PlayWaitingEffectTime, delegate ()
+            // The loop re-arms itself every 2 s while m_IsWaitingEnabled is true. Stopping cancels
+            // the pending re-arm.
+            m_WaitingEffect = StartCoroutine(DelayAction(m_PlayWaitingEffectTime, delegate ()
             {
                 PlayWaitingEffect();
             }));
@@ -1901,6 +1902,7 @@ public class CSlotMachineRedLady : CSlotMachineBase
         // The sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite
         // ignores calls once waiting is off. That also makes toggles already scheduled do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

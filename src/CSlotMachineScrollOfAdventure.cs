@@ -94,6 +94,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     //-----------------------------------------------------------------------
 
     //--------------------------Menu info block------------------------------
@@ -1785,7 +1786,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
 
             m_Audio.PlayOneShot(WaitingTakeWon);
 
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
             {
                 PlayWaitingEffect();
             }));
@@ -1797,6 +1798,7 @@ public class CSlotMachineScrollOfAdventure : CSlotMachineBase
         // Sprites change only while waiting is enabled, so they are restored before the flag is
         // cleared. Scheduled sprite swaps that fire later do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

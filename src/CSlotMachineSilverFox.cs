@@ -151,6 +151,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 
 	private bool m_CanContinueSpin;
 	private bool m_IsWaitingEnabled;
+	private Coroutine m_WaitingEffect;
 
 	private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
 
@@ -1681,7 +1682,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 			}
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
-			StartCoroutine( DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); } ));
+			m_WaitingEffect = StartCoroutine( DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); } ));
 		}
 	}
 
@@ -1691,6 +1692,7 @@ public class CSlotMachineSilverFox : CSlotMachineBase
 		// ignores calls once waiting is off. That same check makes still-pending sprite coroutines
 		// do nothing after the stop.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

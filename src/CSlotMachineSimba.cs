@@ -163,6 +163,7 @@ public class CSlotMachineSimba : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
 
     public GameObject BonusBackgroundGroup;
 
@@ -1788,7 +1789,7 @@ public class CSlotMachineSimba : CSlotMachineBase
                 StartCoroutine(DelayAction(_DeltaTime, delegate { SetTakeRiskButtonSprite(_IsTakeEnabled, !_IsTakeEnabled); }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); }));
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate { PlayWaitingEffect(); }));
         }
     }
 
@@ -1799,6 +1800,7 @@ public class CSlotMachineSimba : CSlotMachineBase
     private void StopWaitingEfect()
     {
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

@@ -139,6 +139,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private AudioSource m_Audio;
     private AudioSource m_BonusBackAudio;
     [HideInInspector] public AudioSource m_ButtonsAudio;
@@ -1767,7 +1768,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
             m_Audio.PlayOneShot(WaitingTakeWon);
 
             // Repeats every PlayWaitingEffectTime until StopWaitingEfect clears the flag.
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => 
             {
                 PlayWaitingEffect();
             }));
@@ -1779,6 +1780,7 @@ public class CSlotMachineSlot13 : CSlotMachineBase
         // Sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite does
         // nothing once m_IsWaitingEnabled is false. Steps already scheduled then have no effect.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

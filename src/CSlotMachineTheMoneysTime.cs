@@ -146,6 +146,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 	private int							m_ScatterCount;
 	private bool						m_CanContinueSpin;
 	private bool						m_IsWaitingEnabled	= false;
+	private Coroutine						m_WaitingEffect;
 	private AudioSource					m_Audio;
 	private AudioSource					m_BonusBackAudio;
 	[HideInInspector]
@@ -1593,7 +1594,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 			}
 
 			m_Audio.PlayOneShot(WaitingTakeWon);
-			StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+			m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
 			                           {
 											PlayWaitingEffect();
 						                }));	
@@ -1605,6 +1606,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 		// The sprites are reset before the flag is cleared, because SetTakeRiskButtonSprite does
 		// nothing once waiting is off. That same check silences callbacks still pending.
 		SetTakeRiskButtonSprite(true, true);
+		if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
 		m_IsWaitingEnabled = false;
 	}
 

@@ -128,6 +128,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private float PlayWaitingEffectTime = 2f;
 
     private AudioSource m_Audio;
@@ -1608,7 +1609,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
                 }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1620,6 +1621,7 @@ public class CSlotMachineTheMoneysTimeDeluxe : CSlotMachineBase
         // The sprites must be reset before the flag is cleared, because SetTakeRiskButtonSprite
         // only acts while waiting is enabled. Pending sprite callbacks then do nothing.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

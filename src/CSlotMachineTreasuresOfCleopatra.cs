@@ -143,6 +143,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
     private int m_ScatterCount;
     private bool m_CanContinueSpin;
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     private bool m_IsWonEffectShowFirstTime = true;
     private float PlayWaitingEffectTime = 2f;
     private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
@@ -1887,7 +1888,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
                 }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1898,6 +1899,7 @@ public class CSlotMachineTreasuresOfCleopatra : CSlotMachineBase
         // The sprites reset before the flag clears, because SetTakeRiskButtonSprite does nothing
         // once waiting is off. Coroutines still pending are ignored for the same reason.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

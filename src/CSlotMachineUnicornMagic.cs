@@ -122,6 +122,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
   private int m_ScatterCount;
   private bool m_CanContinueSpin;
   private bool m_IsWaitingEnabled;
+  private Coroutine m_WaitingEffect;
   private float PlayWaitingEffectTime = 2.0f;
   private EEffectType m_CheatEffectType = EEffectType.ET_Grayscale;
   private AudioSource m_Audio;
@@ -1600,7 +1601,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
         }));
       }
       m_Audio.PlayOneShot(WaitingTakeWon);
-      StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
+      m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, delegate
       {
         PlayWaitingEffect();
       }));
@@ -1612,6 +1613,7 @@ public class CSlotMachineUnicornMagic : CSlotMachineBase
     // The sprites are reset while the flag is still true, because SetTakeRiskButtonSprite ignores
     // calls once it is false. That also makes already queued swaps do nothing.
     SetTakeRiskButtonSprite(true, true);
+    if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
     m_IsWaitingEnabled = false;
   }
 

@@ -146,6 +146,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
     private bool m_CanContinueSpin;
 
     private bool m_IsWaitingEnabled;
+    private Coroutine m_WaitingEffect;
     public CTournamentGame m_TournamentGame;
     public ObscuredBool m_IsTournamentActive = false;
 
@@ -1731,7 +1732,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
                 }));
             }
             m_Audio.PlayOneShot(WaitingTakeWon);
-            StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
+            m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () =>
             {
                 PlayWaitingEffect();
             }));
@@ -1743,6 +1744,7 @@ public class CSlotMachineWildAfrica : CSlotMachineBase
         // The sprites are restored before the flag is cleared, because SetTakeRiskButtonSprite
         // ignores calls once waiting is off.
         SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
     }
 

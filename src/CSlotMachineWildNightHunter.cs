@@ -111,6 +111,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
     private int                         m_ScatterCount;
     private bool                        m_CanContinueSpin;
     private bool						m_IsWaitingEnabled;
+    private Coroutine						m_WaitingEffect;
     public static Vector2 CellSize = new Vector2(1.4f, 1.27f);
     public static int LabelOnSymbol = 5;
     private AudioSource             m_Audio;
@@ -1535,7 +1536,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 		m_Audio.PlayOneShot(WaitingTakeWon);
 		// Reschedules itself every cycle until StopWaitingEfect clears the flag. Steps already
 		// queued then do nothing, because the sprite setter checks the flag.
-		StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
+		m_WaitingEffect = StartCoroutine(DelayAction(PlayWaitingEffectTime, () => PlayWaitingEffect()));
 	}
 
 	private void StopWaitingEfect()
@@ -1543,6 +1544,7 @@ public class CSlotMachineWildNightHunter : CSlotMachineBase
 		// The sprites are reset before the flag is cleared, because the setter ignores calls once
 		// waiting is off.
 		SetTakeRiskButtonSprite(true, true);
+        if (m_WaitingEffect != null) StopCoroutine(m_WaitingEffect);
         m_IsWaitingEnabled = false;
 	}
 

@@ -277,6 +277,39 @@ namespace Game.Tests
             return deadHeat;
         }
 
+        /// <summary>Risk rounds won (or tied) one after another, each opened as soon as the last is
+        /// done: the waiting blink that each of them starts stays one, its sound once a cycle (2 s).</summary>
+        [Theory]
+        [MemberData(nameof(Machines))]
+        public void RiskRoundsWonInARowKeepOneWaitingBlink(string machine)
+        {
+            StartSeeded(machine, WinSeed);
+            Spin();
+            object riskGame = Field("m_RiskGame");
+            Button risk = (Button)Field("RiskButton");
+            for (int kept = 0, round = 0; kept < 2 && round < 40; round++)
+            {
+                Host.Command("OnRiskButtonClick");
+                Host.Run(kept == 0 ? 3 : 1.2f);
+                ECardType dealer = ((CCard)Field(riskGame, "DealerCard")).GetCardType();
+                CCard card = ((IEnumerable)Field(riskGame, "PlayerCards")).Cast<CCard>().FirstOrDefault(c => c.GetCardType() >= dealer);
+                if (card == null) continue;
+                Host.Command("OnMouseUp @" + card.name);
+                Assert.True(RunUntil(() => risk.interactable, 2));
+                kept++;
+            }
+
+            AudioSource audio = (AudioSource)Field("m_Audio");
+            int plays = 0;
+            for (int i = 0; i < 3 / Host.FrameLength; i++)
+            {
+                audio.PlayOneShot(null);
+                Host.Frame();
+                if (audio.LastOneShot == (AudioClip)Field("WaitingTakeWon")) plays++;
+            }
+            Assert.Equal(1, plays);
+        }
+
         [Theory]
         [MemberData(nameof(Machines))]
         public void InfoPagesAndExits(string machine)
