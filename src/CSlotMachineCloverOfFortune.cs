@@ -241,7 +241,7 @@ public class CSlotMachineCloverOfFortune : CSlotMachineBase
     bool                            m_CanContinueSpin               = false;
 
     bool                            m_IsWaitingEnabled              = false;
-    Coroutine                            m_WaitingEffect;
+    Coroutine                       m_WaitingEffect;
 
     EEffectType                     m_CheatEffectType               = EEffectType.ET_Grayscale;
 

@@ -130,7 +130,7 @@ public class CSlotMachineEmperorOfChina : CSlotMachineBase
 	private bool					m_CanContinueSpin;
 
 	private bool					m_IsWaitingEnabled;
-	private Coroutine					m_WaitingEffect;
+	private Coroutine				m_WaitingEffect;
 	private float					PlayWaitingEffectTime			= 2.0f;
 
 	private ObscuredInt				m_Credits						= 0;

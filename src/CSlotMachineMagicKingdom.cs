@@ -114,7 +114,7 @@ public class CSlotMachineMagicKingdom : CSlotMachineBase
 	private int										m_ScatterCount						= 0;
 	private bool									m_CanContinueSpin					= false;
 	private bool									m_IsWaitingEnabled					= false;
-	private Coroutine									m_WaitingEffect;
+	private Coroutine								m_WaitingEffect;
 	private float									PlayWaitingEffectTime               = 2.0f;
 	private EEffectType								m_CheatEffectType					= EEffectType.ET_Grayscale;
 	private AudioSource								m_Audio								= null;

@@ -146,7 +146,7 @@ public class CSlotMachineTheMoneysTime : CSlotMachineBase
 	private int							m_ScatterCount;
 	private bool						m_CanContinueSpin;
 	private bool						m_IsWaitingEnabled	= false;
-	private Coroutine						m_WaitingEffect;
+	private Coroutine					m_WaitingEffect;
 	private AudioSource					m_Audio;
 	private AudioSource					m_BonusBackAudio;
 	[HideInInspector]
